@@ -1,0 +1,69 @@
+/*
+ * Interop layouts and enums for the detection device: platform info, a mode that selects default
+ * or callback delivery of detection data, and per-object and per-tag records with centre, size and
+ * status.
+ */
+using System.Runtime.InteropServices;
+using UnityEngine;
+
+public struct DEVICE_PLATFORM_INFO
+{
+    /// <summary>
+    /// Marshalled as a fixed inline character buffer of 14, so longer serials are cut off in the
+    /// copy.
+    /// </summary>
+    [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 14)]
+    public string SN;
+    public int w;
+    public int h;
+}
+
+public enum GET_DETECTION_DATA_MODE : int
+{
+    DEFAULT_MODE = 0,
+    CALLBACK_MODE = 1
+}
+
+public struct ObjectDetail
+{
+    public int id;
+    public int type;
+    /// <summary>
+    /// A fixed 256-byte inline buffer. The managed array must hold exactly that many bytes when
+    /// marshalled back.
+    /// </summary>
+    [MarshalAs(UnmanagedType.ByValArray, SizeConst = 256, ArraySubType = UnmanagedType.ByValArray)]
+    public byte[] type_description;
+    public float cx;
+    public float cy;
+    public float w;
+    public float h;
+    public int status;
+}
+
+public enum ObjectType : int
+{
+    SHOE_0 = 0,
+    SHOE_1 = 1,
+    JUICE_0 = 2,
+    JUICE_1 = 3,
+    CAR_0 = 4,
+    CAR_1 = 5,
+    BOTTLE_0 = 6,
+    BOTTLE_1 = 7,
+    INTERACTOR_TYPE = 8,
+    NORMAL_CUP_0 = 9,
+    SMARTPHONE = 10,
+    UNKNOWN = 32
+}
+
+public struct TagDetail
+{
+    public int id;
+    public int type;
+    public float cx;
+    public float cy;
+    public float w;
+    public float h;
+    public int status;
+}

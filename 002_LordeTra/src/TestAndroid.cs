@@ -1,0 +1,25 @@
+/*
+ * Each frame fetches the current Unity activity through JNI, calls two of its methods and shows
+ * their results in _Text.
+ */
+using UnityEngine;
+using UnityEngine.UI;
+public class TestAndroid : MonoBehaviour
+{    
+	// Use this for initialization
+	void Start () {
+		
+	}
+    public AndroidJavaClass jc = null;
+    public AndroidJavaObject jo = null;
+    public Text _Text;
+    // Update is called once per frame
+    void Update () {
+        jc = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
+        jo = jc.GetStatic<AndroidJavaObject>("currentActivity");
+        // Arguments are 3 and a random integer from 1 to 99.
+        int testInt = jo.Call<int>("GetTestNum", new object[] { 3, (int)Random.Range(1, 100) });
+        float setSize = jo.Call<float>("GetFingerTouchSize");
+        _Text.text = testInt.ToString() + "size : " + setSize;
+    }
+}

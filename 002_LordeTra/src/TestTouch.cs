@@ -1,0 +1,19 @@
+/*
+ * An empty component whose Start and Update do nothing.
+ */
+using UnityEngine;
+
+public class TestTouch : MonoBehaviour
+{
+
+	// Use this for initialization
+	void Start ()
+    {
+		
+	}
+	
+	// Update is called once per frame
+	void Update ()
+    {
+	}
+}

@@ -1,0 +1,21 @@
+/*
+ * Logs a message once on Start, then logs a counter counting up from 0 each frame.
+ */
+using Mono.Xml;
+using Mono.Xml.Schema;
+using UnityEngine;
+
+public class TestXml : MonoBehaviour
+{
+    private SecurityParser sp = null;
+    // Use this for initialization
+    void Start () {
+        Debug.Log("return!");
+    }
+
+    private int i = 0;
+    // Update is called once per frame
+    void Update () {
+        Debug.Log(i++);
+    }
+}
