@@ -10,7 +10,6 @@ using LordeTra;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using LordeTra.Detection;
 public class AlertManager : SingletonClass<AlertManager>
 {
     //弱的Notice

@@ -6,7 +6,6 @@
  * the resources it shows, and GetMaxCountInInfos reports the largest resource count among those
  * entries.
  */
-using LordeTra.Detection;
 using System;
 using System.Collections.Generic;
 using UnityEngine;

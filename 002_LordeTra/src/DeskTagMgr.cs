@@ -58,7 +58,7 @@ public class DeskTagMgr : SingletonClass<DeskTagMgr>
     /// Only acts for the three real tag types, while no car effect is running, and only when
     /// spawnPosTouchId is -876.
     /// </summary>
-    public void LoadOneTag(TagType tagType,Vector2 pos,float angle)
+    public void LoadOneTag(TagType tagType,Vector2 pos,float angle = 0)
     {
         if((int)tagType <= 2 && !(CarTagMgr.me && CarTagMgr.me.hasCarEffect) && PhoneStateValue.spawnPosTouchId == -876)
         {

@@ -18,29 +18,6 @@ public struct DEVICE_PLATFORM_INFO
     public int h;
 }
 
-public enum GET_DETECTION_DATA_MODE : int
-{
-    DEFAULT_MODE = 0,
-    CALLBACK_MODE = 1
-}
-
-public struct ObjectDetail
-{
-    public int id;
-    public int type;
-    /// <summary>
-    /// A fixed 256-byte inline buffer. The managed array must hold exactly that many bytes when
-    /// marshalled back.
-    /// </summary>
-    [MarshalAs(UnmanagedType.ByValArray, SizeConst = 256, ArraySubType = UnmanagedType.ByValArray)]
-    public byte[] type_description;
-    public float cx;
-    public float cy;
-    public float w;
-    public float h;
-    public int status;
-}
-
 public enum ObjectType : int
 {
     SHOE_0 = 0,
@@ -54,16 +31,7 @@ public enum ObjectType : int
     INTERACTOR_TYPE = 8,
     NORMAL_CUP_0 = 9,
     SMARTPHONE = 10,
-    UNKNOWN = 32
-}
-
-public struct TagDetail
-{
-    public int id;
-    public int type;
-    public float cx;
-    public float cy;
-    public float w;
-    public float h;
-    public int status;
+    UNKNOWN = 32,
+    NHUA_CAR_TYPE2 = 33,
+    SHOE_IXROVEL = 34
 }

@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using BitBenderGames;
 /// <summary>
 /// Asks the player to confirm before leaving the hockey game.
 /// </summary>

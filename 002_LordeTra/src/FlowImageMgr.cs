@@ -254,7 +254,7 @@ public class FlowImageMgr
     }
     public void CheckTag(DeskTagMgr.TagType tagType)
     {
-        if (tagType == DeskTagMgr.TagType.Fish)
+        if (tagType == DeskTagMgr.TagType.OceanTag)
         {
             if (Flow_Images != null)
             {

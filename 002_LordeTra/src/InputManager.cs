@@ -99,7 +99,7 @@ public class MagicTableInterface
     /// <summary>
     /// Query Points
     /// </summary>
-    public int GetObjects(ref List<TagDetail> lTags,ref List<ObjectDetail> lBigPoints, ref ObjectDetail obj)
+    public unsafe int GetObjects(ref List<TagDetail> lTags,ref List<ObjectDetail> lBigPoints, ref ObjectDetail obj)
     {
         DetectionData detectionData = new DetectionData();
 
@@ -654,7 +654,7 @@ public class InputManager : SingletonClass<InputManager>
     /// <param name="title"></param>
     /// <param name="content"></param>
     /// <param name="rectTransform"></param>
-    public void SetOneMessageToToast(AlertManager.AlertType alertType, string title, string content, RectTransform rectTransform)
+    public void SetOneMessageToToast(AlertManager.AlertType alertType, string title, string content = "", RectTransform rectTransform = null)
     {
         AlertManager.NoticeInfo noticeInfo = new AlertManager.NoticeInfo(alertType, title, content, rectTransform);
         AlertManager._Instance.CreateOneAlert(noticeInfo);

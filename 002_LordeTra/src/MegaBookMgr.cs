@@ -8,6 +8,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using UnityEngine;
+using LordeTra;
 
 public class MegaBookMgr : SingletonClass<MegaBookMgr>
 {

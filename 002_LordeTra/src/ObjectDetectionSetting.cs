@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using LordeTra;
+using LordeTra.Phone;
 
 public class ObjectDetectionSetting : SettingWidget
 {

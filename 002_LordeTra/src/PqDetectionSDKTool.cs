@@ -57,19 +57,6 @@ public enum REPORT_MODE : int
 }
 
 /// <summary>
-/// Sequential layout keeps the fields in declared order so they line up with the native struct,
-/// which GetPlatFormInfo fills through a reference.
-/// </summary>
-[StructLayout(LayoutKind.Sequential, CharSet = CharSet.Ansi)]
-public struct DEVICE_PLATFORM_INFO
-{
-    public int unity_platform;
-    public int unity_graph;
-    public int platform_error_code;
-    public int graph_error_code;
-}
-
-/// <summary>
 /// struct and enum define
 /// </summary>
 [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Ansi)]

@@ -681,7 +681,7 @@ public class ResourceMgr
     {
     }
 
-    public void UpdateShipInfoByFingerId(int fingerId, Vector3 targetPos, bool tween)
+    public void UpdateShipInfoByFingerId(int fingerId, Vector3 targetPos, bool tween = true)
     {
         for (int i = 0; i < _curShipsExsitInScene.Count; i++)
         {

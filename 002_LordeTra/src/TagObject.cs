@@ -61,12 +61,12 @@ public class TagObject : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Exactly one group stays active: the select buttons for PicTag, the change-background and
+	/// Exactly one group stays active: the select buttons for OceanTag, the change-background and
 	/// open-folder group for BookTag, and the middle group for any other type.
 	/// </summary>
 	void UpdateBtns()
 	{
-		if(m_tagType == DeskTagMgr.TagType.PicTag)
+		if(m_tagType == DeskTagMgr.TagType.OceanTag)
 		{
 			m_SelectParentTrans.gameObject.SetActive(true);
             m_ChangeBackAndOpenDirTrans.gameObject.SetActive(false);
@@ -88,7 +88,7 @@ public class TagObject : MonoBehaviour
 
 	public void HandleSelectBtnClick(int index)
 	{
-		if(m_tagType != DeskTagMgr.TagType.PicTag)
+		if(m_tagType != DeskTagMgr.TagType.OceanTag)
 		{
 			return;
 		}
@@ -209,9 +209,9 @@ public class TagObject : MonoBehaviour
             return;
         }
 		bool isNeedPlayIn = false;
-        // A tag opens only in its own scene: PicTag in LordeTraProject, BookTag in Book and
+        // A tag opens only in its own scene: OceanTag in LordeTraProject, BookTag in Book and
         // TimelineTag in Timeline; in any other scene an open tag closes.
-        if((m_tagType == DeskTagMgr.TagType.PicTag && sceneName == "LordeTraProject" ||
+        if((m_tagType == DeskTagMgr.TagType.OceanTag && sceneName == "LordeTraProject" ||
             (m_tagType == DeskTagMgr.TagType.BookTag && sceneName == "Book" ||
             (m_tagType == DeskTagMgr.TagType.TimelineTag && sceneName == "Timeline"))))
 		{

@@ -5,7 +5,6 @@
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
-using Standard;
 using LordeTra;
 
 public class TempStaticSceneMgr : SingletonClass<TempStaticSceneMgr>

@@ -2,7 +2,6 @@
  * Logs a message once on Start, then logs a counter counting up from 0 each frame.
  */
 using Mono.Xml;
-using Mono.Xml.Schema;
 using UnityEngine;
 
 public class TestXml : MonoBehaviour

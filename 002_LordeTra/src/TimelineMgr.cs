@@ -395,7 +395,7 @@ using UnityEngine;
                 }
                 else
                 {
-                    GameObject obj = GameObject.Instantiate<GameObject>(centerDot, parent);
+                    GameObject obj = GameObject.Instantiate<GameObject>(this.centerDot, parent);
                     RectTransform centerDot = obj.GetComponent<RectTransform>();
                     centerDot.anchoredPosition = new Vector2(prePos + dis, 0);
 

@@ -15,6 +15,7 @@ using Mono.Xml;
 using UnityEngine;
 using UnityEngine.UI;
 using LordeTra;
+using LordeTra.Phone;
 
 public class TimelineSetting : SettingWidget
 {

@@ -62,7 +62,7 @@ namespace LordeTra.Phone
 			{
 				string initDir = Environment.CurrentDirectory;   //文件夹路径写成当前路径，方便文件转换临时保存
 
-				LordeTra.OpenFileName ofn = new LordeTra.OpenFileName();  //新建ofn
+				OpenFileName ofn = new OpenFileName();  //新建ofn
 				ofn.structSize = System.Runtime.InteropServices.Marshal.SizeOf(ofn);
 				ofn.filter = "Pdf File(*.pdf)\0*.pdf\0PPT File(*.ppt;*.pptx)\0*.ppt;*.pptx\0";  //能打开格式以 如下格式 其他文件不能打开
 
@@ -79,7 +79,7 @@ namespace LordeTra.Phone
 				ofn.defExt = "ppt";//显示文件的类型
 				ofn.flags = 0x00080000 | 0x00001000 | 0x00000800 | 0x00000008;//OFN_EXPLORER|OFN_FILEMUSTEXIST|OFN_PATHMUSTEXIST|OFN_NOCHANGEDIR
 
-				if (LordeTra.OpenFileDialog.GetOpenFileName(ofn))
+				if (OpenFileDialog.GetOpenFileName(ofn))
 				{
 
 					List<string> fileWans = new List<string>();

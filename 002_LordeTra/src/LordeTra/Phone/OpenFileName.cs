@@ -21,10 +21,10 @@ namespace LordeTra.Phone
         public int maxCustFilter = 0;
         public int filterIndex = 0;
         /// <summary>
-        /// Passed as a string but filled by the dialog; the caller reads the result back through an
-        /// IntPtr.
+        /// A buffer the caller allocates (StringToBSTR) and the dialog fills; the caller reads the
+        /// result back through the pointer.
         /// </summary>
-        public string file = null;
+        public IntPtr file = IntPtr.Zero;
         public int maxFile = 0;
         public string fileTitle = null;
         public int maxFileTitle = 0;

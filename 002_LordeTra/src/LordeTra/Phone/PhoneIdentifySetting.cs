@@ -351,7 +351,7 @@ namespace LordeTra.Phone
             UpdateType opType = (UpdateType)index;
             switch (opType)
             {
-                case UpdateType.Photo:
+                case UpdateType.Image:
                     {
                         GameObject prefab = Resources.Load<GameObject>("Prefabs/ObjDetectItem");
                         foreach (var file in files)

@@ -323,7 +323,7 @@ namespace LordeTra.Phone
             if (m_CurPhoneEffect == null)
             {
                 //选择其中的波纹
-                if (showPhoneStyle == PhoneEffectStyle.Zhang)
+                if (showPhoneStyle == PhoneEffectStyle.Zou)
                 {
                     m_CurPhoneEffect = Boot.me.phoneManager.GetComponent<Z_PhoneEffect>();
                 }

@@ -1,5 +1,5 @@
 /*
- * One PhoneEffect look, chosen by RippleEffect when showPhoneStyle is Zhang. Entering resizes the
+ * One PhoneEffect look, chosen by RippleEffect when showPhoneStyle is Zou. Entering resizes the
  * panel, hides the background and restarts the animator; ShowBackground fades the background in,
  * and exiting fades it out.
  */

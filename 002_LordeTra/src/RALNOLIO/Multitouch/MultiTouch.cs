@@ -58,7 +58,7 @@ namespace RALNOLIO.Multitouch
 		{
 			Type typeToLaunch = null;
 			switch (mode) {
-			case MTInputMode.Socket:
+			case MTInputMode.DEFAULT_MODE:
 				typeToLaunch = typeof(MTSocketClient);
 				break;
 			default:

@@ -78,4 +78,14 @@ namespace RALNOLIO.Multitouch
         TouchMove,
         TouchUp
     }
+
+    internal enum BlobAttr : int
+    {
+        ID,
+        ACTION,
+        X,
+        Y,
+        W,
+        H
+    }
 }

@@ -60,7 +60,7 @@ namespace RALNOLIO.Multitouch
 			}
 		}
 
-		internal static MTInputMode InputMode = MTInputMode.Socket;
+		internal static MTInputMode InputMode = MTInputMode.DEFAULT_MODE;
 
 		internal static bool TO_SET_RAWDATA_RESOLUTION;
 	}

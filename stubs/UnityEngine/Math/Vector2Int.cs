@@ -1,0 +1,113 @@
+// Stand-in for UnityEngine's Vector2Int (part of the engine stand-in, see README).
+using System;
+
+namespace UnityEngine
+{
+    [Serializable]
+    public struct Vector2Int : IEquatable<Vector2Int>
+    {
+        int m_X;
+        int m_Y;
+
+        public Vector2Int(int x, int y)
+        {
+            m_X = x;
+            m_Y = y;
+        }
+
+        public int x { get { return m_X; } set { m_X = value; } }
+        public int y { get { return m_Y; } set { m_Y = value; } }
+
+        public int this[int index]
+        {
+            get
+            {
+                switch (index)
+                {
+                    case 0: return x;
+                    case 1: return y;
+                    default: throw new IndexOutOfRangeException("Invalid Vector2Int index addressed: " + index + "!");
+                }
+            }
+            set
+            {
+                switch (index)
+                {
+                    case 0: x = value; break;
+                    case 1: y = value; break;
+                    default: throw new IndexOutOfRangeException("Invalid Vector2Int index addressed: " + index + "!");
+                }
+            }
+        }
+
+        public static Vector2Int zero { get { return new Vector2Int(0, 0); } }
+        public static Vector2Int one { get { return new Vector2Int(1, 1); } }
+        public static Vector2Int up { get { return new Vector2Int(0, 1); } }
+        public static Vector2Int down { get { return new Vector2Int(0, -1); } }
+        public static Vector2Int left { get { return new Vector2Int(-1, 0); } }
+        public static Vector2Int right { get { return new Vector2Int(1, 0); } }
+
+        public float magnitude { get { return (float)Math.Sqrt(x * x + y * y); } }
+        public int sqrMagnitude { get { return x * x + y * y; } }
+
+        public void Set(int x, int y)
+        {
+            m_X = x;
+            m_Y = y;
+        }
+
+        public static float Distance(Vector2Int a, Vector2Int b)
+        {
+            return (a - b).magnitude;
+        }
+
+        public static Vector2Int Min(Vector2Int lhs, Vector2Int rhs)
+        {
+            return new Vector2Int(Mathf.Min(lhs.x, rhs.x), Mathf.Min(lhs.y, rhs.y));
+        }
+
+        public static Vector2Int Max(Vector2Int lhs, Vector2Int rhs)
+        {
+            return new Vector2Int(Mathf.Max(lhs.x, rhs.x), Mathf.Max(lhs.y, rhs.y));
+        }
+
+        public static Vector2Int Scale(Vector2Int a, Vector2Int b)
+        {
+            return new Vector2Int(a.x * b.x, a.y * b.y);
+        }
+
+        public static Vector2Int FloorToInt(Vector2 v) { return new Vector2Int(Mathf.FloorToInt(v.x), Mathf.FloorToInt(v.y)); }
+        public static Vector2Int CeilToInt(Vector2 v) { return new Vector2Int(Mathf.CeilToInt(v.x), Mathf.CeilToInt(v.y)); }
+        public static Vector2Int RoundToInt(Vector2 v) { return new Vector2Int(Mathf.RoundToInt(v.x), Mathf.RoundToInt(v.y)); }
+
+        public static implicit operator Vector2(Vector2Int v) { return new Vector2(v.x, v.y); }
+        public static explicit operator Vector3Int(Vector2Int v) { return new Vector3Int(v.x, v.y, 0); }
+
+        public static Vector2Int operator +(Vector2Int a, Vector2Int b) { return new Vector2Int(a.x + b.x, a.y + b.y); }
+        public static Vector2Int operator -(Vector2Int a, Vector2Int b) { return new Vector2Int(a.x - b.x, a.y - b.y); }
+        public static Vector2Int operator *(Vector2Int a, Vector2Int b) { return new Vector2Int(a.x * b.x, a.y * b.y); }
+        public static Vector2Int operator *(Vector2Int a, int b) { return new Vector2Int(a.x * b, a.y * b); }
+        public static bool operator ==(Vector2Int lhs, Vector2Int rhs) { return lhs.x == rhs.x && lhs.y == rhs.y; }
+        public static bool operator !=(Vector2Int lhs, Vector2Int rhs) { return !(lhs == rhs); }
+
+        public override bool Equals(object other)
+        {
+            return other is Vector2Int && Equals((Vector2Int)other);
+        }
+
+        public bool Equals(Vector2Int other)
+        {
+            return x == other.x && y == other.y;
+        }
+
+        public override int GetHashCode()
+        {
+            return x.GetHashCode() ^ (y.GetHashCode() << 2);
+        }
+
+        public override string ToString()
+        {
+            return "(" + x + ", " + y + ")";
+        }
+    }
+}

@@ -1,0 +1,215 @@
+// Stand-in for UnityEngine.Networking's UnityWebRequest family (part of the engine stand-in, see README): real HTTP and file:// reads on a background thread.
+using System;
+using System.Collections.Generic;
+using System.Text;
+
+namespace UnityEngine.Networking
+{
+    public class DownloadHandler : IDisposable
+    {
+        private byte[] m_Data;
+
+        public bool isDone { get; internal set; }
+
+        public byte[] data { get { return m_Data; } }
+
+        public string text
+        {
+            get
+            {
+                if (m_Data == null)
+                {
+                    return null;
+                }
+                int start = m_Data.Length >= 3 && m_Data[0] == 0xEF && m_Data[1] == 0xBB && m_Data[2] == 0xBF ? 3 : 0;
+                return Encoding.UTF8.GetString(m_Data, start, m_Data.Length - start);
+            }
+        }
+
+        internal virtual void Receive(byte[] received)
+        {
+            m_Data = received ?? new byte[0];
+            isDone = true;
+        }
+
+        public void Dispose()
+        {
+        }
+    }
+
+    public sealed class DownloadHandlerBuffer : DownloadHandler
+    {
+    }
+
+    public sealed class DownloadHandlerTexture : DownloadHandler
+    {
+        private Texture2D m_Texture;
+
+        public DownloadHandlerTexture()
+        {
+        }
+
+        public DownloadHandlerTexture(bool readable)
+        {
+        }
+
+        // Decoded on first read, on the caller's thread.
+        public Texture2D texture
+        {
+            get
+            {
+                if (m_Texture == null && data != null)
+                {
+                    m_Texture = new Texture2D(2, 2);
+                    m_Texture.LoadImage(data);
+                }
+                return m_Texture;
+            }
+        }
+
+        public static Texture2D GetContent(UnityWebRequest www)
+        {
+            DownloadHandlerTexture handler = www.downloadHandler as DownloadHandlerTexture;
+            return handler != null ? handler.texture : null;
+        }
+    }
+
+    public class UploadHandler : IDisposable
+    {
+        public byte[] data { get; protected set; }
+        public string contentType { get; set; }
+
+        public void Dispose()
+        {
+        }
+    }
+
+    public sealed class UploadHandlerRaw : UploadHandler
+    {
+        public UploadHandlerRaw(byte[] data)
+        {
+            this.data = data;
+        }
+    }
+
+    // Yielded from a coroutine it waits until the request is done.
+    public class UnityWebRequestAsyncOperation : AsyncOperation
+    {
+        public UnityWebRequest webRequest { get; internal set; }
+    }
+
+    public class UnityWebRequest : IDisposable
+    {
+        public const string kHttpVerbGET = "GET";
+        public const string kHttpVerbPOST = "POST";
+
+        private readonly Dictionary<string, string> m_Headers = new Dictionary<string, string>();
+        private WebTransfer m_Transfer;
+
+        public UnityWebRequest()
+        {
+            method = kHttpVerbGET;
+        }
+
+        public UnityWebRequest(string url) : this()
+        {
+            this.url = url;
+        }
+
+        public UnityWebRequest(string url, string method, DownloadHandler downloadHandler, UploadHandler uploadHandler)
+        {
+            this.url = url;
+            this.method = method;
+            this.downloadHandler = downloadHandler;
+            this.uploadHandler = uploadHandler;
+        }
+
+        public static UnityWebRequest Get(string uri)
+        {
+            return new UnityWebRequest(uri, kHttpVerbGET, new DownloadHandlerBuffer(), null);
+        }
+
+        public static UnityWebRequest Post(string uri, WWWForm formData)
+        {
+            UnityWebRequest request = new UnityWebRequest(uri, kHttpVerbPOST, new DownloadHandlerBuffer(), new UploadHandlerRaw(formData.data));
+            foreach (KeyValuePair<string, string> header in formData.headers)
+            {
+                request.SetRequestHeader(header.Key, header.Value);
+            }
+            return request;
+        }
+
+        public string url { get; set; }
+        public string method { get; set; }
+        public DownloadHandler downloadHandler { get; set; }
+        public UploadHandler uploadHandler { get; set; }
+
+        public bool isDone { get { return m_Transfer != null && m_Transfer.IsDone; } }
+        public long responseCode { get { return isDone ? m_Transfer.ResponseCode : 0; } }
+        public bool isNetworkError { get { return isDone && m_Transfer.NetworkError; } }
+        public bool isHttpError { get { return isDone && !m_Transfer.NetworkError && m_Transfer.ResponseCode >= 400; } }
+
+        // The network failure, or "HTTP/1.1 <status>" for an HTTP error; null otherwise.
+        public string error
+        {
+            get
+            {
+                if (isNetworkError)
+                {
+                    return m_Transfer.Error;
+                }
+                return isHttpError ? "HTTP/1.1 " + m_Transfer.StatusLine : null;
+            }
+        }
+
+        public void SetRequestHeader(string name, string value)
+        {
+            m_Headers[name] = value;
+        }
+
+        public UnityWebRequestAsyncOperation SendWebRequest()
+        {
+            UnityWebRequestAsyncOperation operation = new UnityWebRequestAsyncOperation();
+            operation.webRequest = this;
+            Dictionary<string, string> headers = new Dictionary<string, string>(m_Headers);
+            byte[] body = uploadHandler != null ? uploadHandler.data : null;
+            if (uploadHandler != null && uploadHandler.contentType != null && !headers.ContainsKey("Content-Type"))
+            {
+                headers["Content-Type"] = uploadHandler.contentType;
+            }
+            m_Transfer = new WebTransfer(url, method, body, headers);
+            WebTransfer transfer = m_Transfer;
+            DownloadHandler handler = downloadHandler;
+            m_Transfer.Start(delegate
+            {
+                if (handler != null)
+                {
+                    handler.Receive(transfer.Data);
+                }
+            });
+            // The engine completes the operation on its own thread once the transfer is done.
+            operation.m_Poll = () => transfer.IsDone;
+            return operation;
+        }
+
+        public void Abort()
+        {
+            if (m_Transfer != null)
+            {
+                m_Transfer.Abort();
+            }
+        }
+
+        public void Dispose()
+        {
+            if (downloadHandler != null)
+            {
+                downloadHandler.Dispose();
+            }
+            if (uploadHandler != null)
+            {
+                uploadHandler.Dispose();
+            }
+        }
+    }
+}

@@ -1,0 +1,26 @@
+// Stand-in for UnityEngine.EventSystems.BaseRaycaster (part of the engine stand-in, see README).
+using System.Collections.Generic;
+
+namespace UnityEngine.EventSystems
+{
+    public abstract class BaseRaycaster : UIBehaviour
+    {
+        internal static readonly List<BaseRaycaster> s_Raycasters = new List<BaseRaycaster>();
+
+        public abstract Camera eventCamera { get; }
+
+        public abstract void Raycast(PointerEventData eventData, List<RaycastResult> resultAppendList);
+
+        protected override void OnEnable()
+        {
+            base.OnEnable();
+            s_Raycasters.Add(this);
+        }
+
+        protected override void OnDisable()
+        {
+            s_Raycasters.Remove(this);
+            base.OnDisable();
+        }
+    }
+}

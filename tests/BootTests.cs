@@ -1,0 +1,33 @@
+using System;
+using System.IO;
+using LordeTra;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+public class BootTests
+{
+    [Fact]
+    public void FrameworkStartInitialisesInputMakesExtFoldersAndLoadsTempScene()
+    {
+        string dir = Path.Combine(Path.GetTempPath(), "boot-" + Guid.NewGuid().ToString("N"));
+        Directory.CreateDirectory(dir);
+        Environment.CurrentDirectory = dir;
+
+        StandInHost.Boot();
+        Program.BootObjects();
+        StandInHost.Frames(5);
+
+        Assert.True(SingletonClass<InputManager>._Instance.hasUsb);
+        Assert.Equal(dir + "/LordeTraExt", SingletonClass<InputManager>._Instance.usbPath);
+        foreach (string sub in new[] { "Books", "Timeline", "FlowImage", "SmartTable" })
+        {
+            Assert.True(Directory.Exists(Path.Combine(dir, "LordeTraExt", sub)), sub);
+        }
+        Assert.Equal("TempScene", SceneManager.GetActiveScene().name);
+        Assert.True(SingletonClass<FrameStateMgr>._Instance.IsTempScene);
+        Assert.NotNull(UnityEngine.Object.FindObjectOfType<FrameworkStart>());
+    }
+}
