@@ -59,11 +59,12 @@ public static class Program
         return 0;
     }
 
-    // The first scene's boot objects: the framework's boot object and the main camera prefab.
+    // The first scene's boot objects: the framework's boot object, the main camera prefab and the desk tags' holder.
     public static void BootObjects()
     {
         StandInHost.CreateFromPrefab("Prefabs/OceanMainCamera", "OceanMainCamera", null);
         StandInHost.Create("FrameworkStart", new[] { "FrameworkStart" }, null);
+        StandInHost.CreateFromPrefab("Prefabs/DontDestroyedWhenLoadScene", "DontDestroyedWhenLoadScene", null);
     }
 
     static bool Run(string line, ref float waitUntil, float now)

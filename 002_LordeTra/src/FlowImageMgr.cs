@@ -208,7 +208,9 @@ public class FlowImageMgr
     }
     public int GetFlowImageDirNum()
     {
-        return 0;
+        // One ring pair of the ocean tag per picture folder under <usb>/FlowImage.
+        string dir = LordeTra.SingletonClass<InputManager>._Instance.usbPath + "/FlowImage";
+        return LordeTra.SingletonClass<InputManager>._Instance.hasUsb && Directory.Exists(dir) ? Directory.GetDirectories(dir).Length : 0;
     }
 
     public string GetLoadImageDir()

@@ -194,6 +194,28 @@ public class TagObject : MonoBehaviour
 
     public void CheckWhenInsertUsb()
     {
+        // playNum has just been changed by DeskTagMgr.UpdateRingNum. Before the start check nothing
+        // is shown yet; an open ring shows the pairs of the new count and clears the others; a ring
+        // that had no pairs to open opens now if the scene matches.
+        if(!m_playerover)
+        {
+            return;
+        }
+        if(m_OpenFunctionStatus)
+        {
+            for(int i = 0; i < m_ringParentTrans.childCount; i++)
+            {
+                SpriteRenderer pair = m_ringParentTrans.GetChild(i).GetComponent<SpriteRenderer>();
+                if(pair)
+                {
+                    pair.material.color = new Color(1,1,1,i < playNum*2 ? 0.5f : 0);
+                }
+            }
+        }
+        else
+        {
+            CheckFunctionOpen(LordeTra.SingletonClass<FrameStateMgr>._Instance.GetCurrentSceneName());
+        }
     }
 
     void OnSceneLoaded(string sceneName)
