@@ -162,4 +162,29 @@ public class DeskTagTests : IDisposable
         }
         Assert.True(File.Exists(dir + "/launched"));
     }
+
+    [Fact]
+    public void OceanRingHasAPairPerPictureFolderAndShowsTheNewCountAfterAUsbStick()
+    {
+        // The ocean scene's own data (sea bottom, table settings bundle) is not here; its load sets the scene first.
+        StandInHost.SendMessage("FrameworkStart", "LoadSceneAsyn", "LordeTraProject");
+        StandInHost.Frames(5);
+        Directory.CreateDirectory("LordeTraExt/FlowImage/a");
+        Place("tag 1 0 0 0.5 0.5 0.05 0.05");
+        StandInHost.Frames(70);
+        TagObject ring = Ring(DeskTagMgr.TagType.OceanTag);
+        Assert.Equal(1, ring.playNum);
+        Assert.True(ring.m_OpenFunctionStatus);
+        Assert.True(Find("SelectBtns").activeSelf);
+
+        Directory.CreateDirectory("LordeTraExt/FlowImage/b");
+        Directory.CreateDirectory("LordeTraExt/FlowImage/c");
+        StandInHost.SendMessage("FrameworkStart", "GetUsbPath", "/media/usb");
+        Assert.Equal(3, ring.playNum);
+        Assert.Equal(0.5f, Find("Pair3a").GetComponent<SpriteRenderer>().material.color.a);
+        Assert.Equal(0f, Find("Pair4a").GetComponent<SpriteRenderer>().material.color.a);
+        Assert.True(StandInHost.Press("Select2"));
+        Assert.Equal(1f, Find("Pair2b").GetComponent<SpriteRenderer>().material.color.a);
+        Assert.Equal(2, DeskTagMgr._Instance.m_TagObjectSelectIndex);
+    }
 }
