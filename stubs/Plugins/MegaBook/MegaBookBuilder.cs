@@ -1,8 +1,6 @@
 // Stand-in for the MegaBook plug-in's MegaBookBuilder and MegaBookPageParams (page state and page turning, no mesh).
 using System;
 using System.Collections.Generic;
-using System.IO;
-using System.Runtime.InteropServices;
 using UnityEngine;
 
 /// <summary>
@@ -20,8 +18,8 @@ public class MegaBookPageParams
 /// cover, NumPages = every leaf turned); Flip follows it smoothly over about turntime seconds,
 /// and turnspd is Flip's current speed in pages per second (0 once the turn has settled).
 /// pageChangeEvent(page, NumPages) is raised whenever page changes or the book is rebuilt.
-/// UpdateWithDir and UpdateFromPdf (the project's additions to the builder) rebuild the leaves
-/// from a folder of pictures or from a PDF, two sides per leaf.
+/// The leaves come from MegaBookMgr; UpdateWithDir and UpdateFromPdf (the project's additions to
+/// the builder) rebuild them from a folder of pictures or from a PDF, two sides per leaf.
 /// </summary>
 public class MegaBookBuilder : MonoBehaviour
 {
@@ -60,111 +58,79 @@ public class MegaBookBuilder : MonoBehaviour
     }
 
     /// <summary>
-    /// Builds the leaves from the .jpg/.jpeg/.png files of the folder, in name order.
+    /// The leaves MegaBookMgr paired from the Books folder when the book scene was prepared.
     /// </summary>
-    public void UpdateWithDir(string dirPath)
+    private void Start()
     {
-        if (!Directory.Exists(dirPath))
+        List<MegaBookPageParams> made = MegaBookMgr._Instance.getParams();
+        if (made != null)
         {
-            return;
+            pages = new List<MegaBookPageParams>(made);
         }
-        List<string> files = new List<string>();
-        foreach (string file in Directory.GetFiles(dirPath))
-        {
-            string ext = Path.GetExtension(file).ToLowerInvariant();
-            if (ext == ".jpg" || ext == ".jpeg" || ext == ".png")
-            {
-                files.Add(file);
-            }
-        }
-        files.Sort(StringComparer.Ordinal);
-        List<Texture2D> sides = new List<Texture2D>();
-        for (int i = 0; i < files.Count; i++)
-        {
-            Texture2D texture = new Texture2D(2, 2, TextureFormat.RGB24, false);
-            texture.LoadImage(File.ReadAllBytes(files[i]));
-            sides.Add(texture);
-        }
-        rebuild(sides);
     }
 
     /// <summary>
-    /// Renders every page of the PDF (through PDFium, as PdfCore2 binds it) at one pixel per
-    /// point and builds the leaves from them.
+    /// Builds the leaves from the folder's pictures, paired by MegaBookMgr's page logic.
     /// </summary>
-    public void UpdateFromPdf(string pdfPath)
+    public void UpdateWithDir(string dirPath)
     {
-        if (!File.Exists(pdfPath))
+        List<MegaBookPageParams> made = MegaBookMgr._Instance.getParams();
+        if (made == null)
         {
             return;
         }
-        byte[] data = File.ReadAllBytes(pdfPath);
-        List<Texture2D> sides = new List<Texture2D>();
-        GCHandle pin = GCHandle.Alloc(data, GCHandleType.Pinned);
-        try
-        {
-            PdfCore2.FPDF_InitLibrary();
-            IntPtr document = PdfCore2.FPDF_LoadMemDocument(data, data.Length, string.Empty);
-            if (document == IntPtr.Zero)
-            {
-                Debug.LogError("MegaBook: cannot read PDF " + pdfPath);
-                return;
-            }
-            int count = PdfCore2.FPDF_GetPageCount(document);
-            for (int i = 0; i < count; i++)
-            {
-                Texture2D side = renderPdfPage(document, i);
-                if (side != null)
-                {
-                    sides.Add(side);
-                }
-            }
-            PdfCore2.FPDF_CloseDocument(document);
-        }
-        finally
-        {
-            pin.Free();
-        }
-        rebuild(sides);
+        made.Clear();
+        MegaBookMgr._Instance.UpdateWithDir(dirPath);
+        rebuild(new List<MegaBookPageParams>(made));
     }
 
-    private static Texture2D renderPdfPage(IntPtr document, int index)
+    /// <summary>
+    /// Renders every page of the PDF through PdfCore2 (PDFium, one pixel per point) and builds
+    /// the leaves from them, two sides per leaf. MegaBookMgr's PDF tip shows while it renders.
+    /// </summary>
+    public void UpdateFromPdf(string pdfPath)
     {
-        IntPtr pdfPage = PdfCore2.FPDF_LoadPage(document, index);
-        if (pdfPage == IntPtr.Zero)
+        MegaBookMgr._Instance.ChangePdfVisible(true);
+        PdfCore2 core = new PdfCore2();
+        PdfDocument document = core.newDocument(pdfPath);
+        if (document == null || document.filePtr == IntPtr.Zero)
         {
-            return null;
+            Debug.LogError("MegaBook: cannot read PDF " + pdfPath);
+            MegaBookMgr._Instance.ChangePdfVisible(false);
+            return;
         }
-        int width = Math.Max(1, (int)PdfCore2.FPDF_GetPageWidth(pdfPage));
-        int height = Math.Max(1, (int)PdfCore2.FPDF_GetPageHeight(pdfPage));
-        int stride = width * 4;
-        byte[] pixels = new byte[stride * height];
-        GCHandle pin = GCHandle.Alloc(pixels, GCHandleType.Pinned);
-        try
+        List<MegaBookPageParams> leaves = new List<MegaBookPageParams>();
+        int count = core.getPageCount(document);
+        for (int i = 0; i < count; i++)
         {
-            // Format 4 is PDFium's BGRA; the bitmap writes straight into pixels.
-            IntPtr bitmap = PdfCore2.FPDFBitmap_CreateEx(width, height, 4, pin.AddrOfPinnedObject(), stride);
-            if (bitmap == IntPtr.Zero)
+            int width, height;
+            Texture2D side = bgrTexture(core.getPage(document, i, out width, out height), width, height);
+            if (i % 2 == 0)
             {
-                return null;
+                leaves.Add(new MegaBookPageParams());
+                leaves[leaves.Count - 1].front = side;
             }
-            PdfCore2.FPDFBitmap_FillRect(bitmap, 0, 0, width, height, 0xFFFFFFFF);
-            PdfCore2.FPDF_RenderPageBitmap(bitmap, pdfPage, 0, 0, width, height, 0, 0);
-            PdfCore2.FPDFBitmap_Destroy(bitmap);
+            else
+            {
+                leaves[leaves.Count - 1].back = side;
+            }
         }
-        finally
+        core.closeDocument(document);
+        rebuild(leaves);
+        MegaBookMgr._Instance.ChangePdfVisible(false);
+    }
+
+    // PDFium's BGR bitmap: rows top to bottom, 3 bytes a pixel, each row padded to 4 bytes.
+    private static Texture2D bgrTexture(byte[] pixels, int width, int height)
+    {
+        Texture2D texture = new Texture2D(Math.Max(1, width), Math.Max(1, height), TextureFormat.RGB24, false);
+        int stride = (width * 3 + 3) / 4 * 4;
+        for (int y = 0; pixels != null && y < height; y++)
         {
-            pin.Free();
-            PdfCore2.FPDF_ClosePage(pdfPage);
-        }
-        Texture2D texture = new Texture2D(width, height, TextureFormat.RGB24, false);
-        for (int y = 0; y < height; y++)
-        {
-            // PDFium rows run top to bottom, texture rows bottom to top.
             int row = (height - 1 - y) * stride;
             for (int x = 0; x < width; x++)
             {
-                int p = row + x * 4;
+                int p = row + x * 3;
                 texture.SetPixel(x, y, new Color(pixels[p + 2] / 255f, pixels[p + 1] / 255f, pixels[p] / 255f, 1f));
             }
         }
@@ -172,16 +138,9 @@ public class MegaBookBuilder : MonoBehaviour
         return texture;
     }
 
-    private void rebuild(List<Texture2D> sides)
+    private void rebuild(List<MegaBookPageParams> leaves)
     {
-        pages.Clear();
-        for (int i = 0; i < sides.Count; i += 2)
-        {
-            MegaBookPageParams leaf = new MegaBookPageParams();
-            leaf.front = sides[i];
-            leaf.back = i + 1 < sides.Count ? sides[i + 1] : null;
-            pages.Add(leaf);
-        }
+        pages = leaves;
         page = 0f;
         Flip = 0f;
         turnspd = 0f;

@@ -87,7 +87,20 @@ namespace UnityEngine.Events
                     types = new[] { typeof(bool) };
                     break;
             }
-            MethodInfo method = FindMethod(m_Target.GetType(), types);
+            Object target = m_Target;
+            MethodInfo method = FindMethod(target.GetType(), types);
+            // The plain forms name a GameObject ("@Path"): the call goes to its first component with the method.
+            if (method == null && target is GameObject)
+            {
+                foreach (Component c in ((GameObject)target).GetComponents<Component>())
+                {
+                    if ((method = FindMethod(c.GetType(), types)) != null)
+                    {
+                        target = c;
+                        break;
+                    }
+                }
+            }
             if (method == null)
             {
                 return;
@@ -107,7 +120,7 @@ namespace UnityEngine.Events
             }
             try
             {
-                method.Invoke(m_Target, args);
+                method.Invoke(target, args);
             }
             catch (TargetInvocationException e)
             {
