@@ -10,8 +10,8 @@ using Xunit;
 
 public class BookTimelineTests : IDisposable
 {
-    // Singletons outlive a Boot: each test starts and ends with fresh ones (the stale InputManager
-    // would keep listening to the last run's TouchScript).
+    // Singletons and the boot objects' first-run flags outlive a Boot: each test starts and ends with
+    // them as in a fresh process (a stale InputManager would keep listening to the last run's TouchScript).
     public BookTimelineTests()
     {
         FreshSingletons();
@@ -37,6 +37,8 @@ public class BookTimelineTests : IDisposable
                 me.SetValue(null, null);
             }
         }
+        FrameworkStart.is_Init = false;
+        OceanMainCamera.is_Init = false;
     }
 
     static string Start()
