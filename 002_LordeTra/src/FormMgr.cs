@@ -162,16 +162,19 @@ public class FormMgr : LordeTra.SingletonClass<FormMgr>
         if (string.IsNullOrEmpty(selectFormPath))
         {
             m_curSelectPathIndex = 0;
-            if (Directory.Exists(formRootPath))
+            m_curShowDirs = new string[0];
+            if (Directory.Exists(formRootPath) && Directory.GetDirectories(formRootPath).Length > 0)
             {
                 // Index 0 is whichever folder GetDirectories returns first, and this same array
                 // backs the names and indexes of the set list.
                 m_curShowDirs = Directory.GetDirectories(formRootPath);
+                Array.Sort(m_curShowDirs, StringComparer.OrdinalIgnoreCase);
                 selectFormPath = m_curShowDirs[m_curSelectPathIndex];
 
                 // Each file becomes one page in the order GetFiles returns, and each load adds its
                 // height to m_TotalHeight.
                 string[] imgPaths = Directory.GetFiles(selectFormPath);
+                Array.Sort(imgPaths, StringComparer.OrdinalIgnoreCase);
                 for (int i = 0; i < imgPaths.Length; i++)
                 {
                     Sprite sp = CreateOneSpriteFromPath(imgPaths[i]);
@@ -184,8 +187,10 @@ public class FormMgr : LordeTra.SingletonClass<FormMgr>
             // A set is already chosen, so only the folder list is refreshed; m_curSelectPathIndex
             // stays as ReLoadScene left it.
             m_curShowDirs = Directory.GetDirectories(formRootPath);
+            Array.Sort(m_curShowDirs, StringComparer.OrdinalIgnoreCase);
             
             string[] imgPaths = Directory.GetFiles(selectFormPath);
+            Array.Sort(imgPaths, StringComparer.OrdinalIgnoreCase);
             for (int i = 0; i < imgPaths.Length; i++)
             {
                 Sprite sp = CreateOneSpriteFromPath(imgPaths[i]);

@@ -40,7 +40,7 @@ public class GenerateContent : MonoBehaviour
             {
                 continue;
             }
-            float height = Mathf.RoundToInt(pageWidth * sprite.texture.height / sprite.texture.width);
+            float height = Mathf.RoundToInt(pageWidth / (sprite.texture.width * 1f / sprite.texture.height));
 
             GameObject page = new GameObject("Page" + i, typeof(RectTransform), typeof(Image), typeof(Painting));
             RectTransform pageRect = page.transform as RectTransform;

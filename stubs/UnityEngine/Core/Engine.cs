@@ -1102,6 +1102,34 @@ namespace UnityEngine
             }
         }
 
+        // Rendering draws nothing, but its script messages run as in Unity: each enabled camera in depth
+        // order, then OnPostRender on the scripts of that camera's object; then OnGUI on every script.
+        static void RunRender()
+        {
+            List<Camera> cameras = new List<Camera>();
+            foreach (Component c in s_Components.ToArray())
+            {
+                Camera cam = c as Camera;
+                if (cam != null && !cam.m_Destroyed && cam.isActiveAndEnabled)
+                {
+                    cameras.Add(cam);
+                }
+            }
+            List<Camera> order = new List<Camera>(cameras);
+            cameras.Sort((a, b) => a.depth != b.depth ? a.depth.CompareTo(b.depth) : order.IndexOf(a).CompareTo(order.IndexOf(b)));
+            foreach (Camera cam in cameras)
+            {
+                foreach (Component c in cam.gameObject.m_Components.ToArray())
+                {
+                    if (c is MonoBehaviour && c.m_Started && c.m_EnableCalled && !c.m_Destroyed)
+                    {
+                        Call(c, "OnPostRender");
+                    }
+                }
+            }
+            RunMessage("OnGUI");
+        }
+
         internal static void Frame(float deltaTime)
         {
             Time.Advance(deltaTime);
@@ -1123,6 +1151,7 @@ namespace UnityEngine
             RunCoroutines(Coroutine.Wait.NextFrame);
             RunInvokes();
             RunMessage("LateUpdate");
+            RunRender();
             RunCoroutines(Coroutine.Wait.EndOfFrame);
             RunDestroyQueue();
             RunPending();
