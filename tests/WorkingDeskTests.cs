@@ -7,16 +7,32 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
-public class WorkingDeskTests
+public class WorkingDeskTests : IDisposable
 {
-    // Booted program with the persistent data path in a fresh folder, a fresh FormMgr, in TempScene.
-    static string BootInTempScene()
+    // Every SingletonClass instance and the boot objects' once-flags go, so that no test sees
+    // another's managers.
+    public void Dispose()
     {
+        FrameworkStart.is_Init = false;
+        OceanMainCamera.is_Init = false;
+        foreach (Type t in typeof(FormMgr).Assembly.GetTypes())
+        {
+            Type b = t.BaseType;
+            if (b != null && b.IsGenericType && b.GetGenericTypeDefinition() == typeof(SingletonClass<>) && !b.ContainsGenericParameters)
+            {
+                b.GetField("_me", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+            }
+        }
+    }
+
+    // Booted program with the persistent data path in a fresh folder, a fresh FormMgr, in TempScene.
+    string BootInTempScene()
+    {
+        Dispose();
         string dir = Path.Combine(Path.GetTempPath(), "desk-" + Guid.NewGuid().ToString("N"));
         Directory.CreateDirectory(dir);
         Environment.CurrentDirectory = dir;
         Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", dir + "/persistent");
-        typeof(SingletonClass<FormMgr>).GetField("_me", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
         StandInHost.Boot();
         Program.BootObjects();
         StandInHost.Frames(5);
