@@ -218,4 +218,52 @@ public class WorkingDeskTests : IDisposable
             Assert.Equal(0, tools.m_DirList.transform.childCount);
         }
     }
+
+    [Fact]
+    public void OverlaysAndTestBehavioursDoWhatTheySay()
+    {
+        Dispose();
+        StandInHost.Boot();
+        StringWriter output = new StringWriter();
+        TextWriter console = Console.Out;
+        Console.SetOut(output);
+        try
+        {
+            new GameObject("Cam", typeof(Camera)).tag = "MainCamera";
+            new GameObject("Fps", typeof(ShowFps));
+            new GameObject("LordeTraFps", typeof(LordeTra.ShowFps));
+            LogShow.m_instance = false;
+            LogShow.InstanceThis();
+            TestDrawingLine trail = new GameObject("Trail", typeof(TestDrawingLine)).GetComponent<TestDrawingLine>();
+            GameObject board = new GameObject("Board", typeof(MeshRenderer));
+            board.GetComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Unlit/Texture"));
+            PQWriter writer = board.AddComponent<PQWriter>();
+            writer.width = writer.height = 64;
+            GameObject clickable = new GameObject("Clickable", typeof(BoxCollider), typeof(TestMouseClick));
+            clickable.transform.position = new Vector3(0, 0, 10);
+
+            StandInHost.Frames(2);
+            StandInHost.MouseDown(0, new Vector2(Screen.width / 2, Screen.height / 2));
+            StandInHost.Frames(1);
+            StandInHost.MouseMove(new Vector2(10, 20));
+            StandInHost.Frames(70);
+
+            Assert.Contains("mouse down", output.ToString());
+            Texture2D tex = (Texture2D)board.GetComponent<MeshRenderer>().sharedMaterial.mainTexture;
+            Assert.Equal((Color32)writer.m_WriteColor, (Color32)tex.GetPixel(10, 20));
+            Assert.Equal((Color32)writer.m_Back, (Color32)tex.GetPixel(11, 20));
+            Assert.Equal(new Vector2(10, Screen.height - 20), trail.prePos);
+            Assert.NotNull(Drawing.lineTex);
+            Assert.Equal(Matrix4x4.identity, GUI.matrix);
+            GUIText[] texts = UnityEngine.Object.FindObjectsOfType<GUIText>();
+            Assert.Equal(3, texts.Length);
+            Assert.Contains(texts, t => System.Text.RegularExpressions.Regex.IsMatch(t.text, @"^\d+\.\dms \d+\.\d\d$"));
+            Assert.Contains(texts, t => System.Text.RegularExpressions.Regex.IsMatch(t.text, @"^\d+\.\dms  \d+\.00FPS$"));
+            Assert.Equal(2, Array.FindAll(texts, t => t.text == LogShow.log).Length);
+        }
+        finally
+        {
+            Console.SetOut(console);
+        }
+    }
 }

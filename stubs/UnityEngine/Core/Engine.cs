@@ -1102,6 +1102,59 @@ namespace UnityEngine
             }
         }
 
+        // OnMouseDown, sent before Update on the frame the left button goes down, to the object whose enabled
+        // BoxCollider (on an active object) the main camera's ray through the mouse meets first.
+        static void RunMouseDown()
+        {
+            Camera cam = Camera.main;
+            if (cam == null || !Input.GetMouseButtonDown(0))
+            {
+                return;
+            }
+            Ray ray = cam.ScreenPointToRay(Input.mousePosition);
+            GameObject hit = null;
+            float nearest = float.MaxValue;
+            foreach (Component c in s_Components.ToArray())
+            {
+                BoxCollider box = c as BoxCollider;
+                if (box == null || box.m_Destroyed || !box.enabled || !box.gameObject.activeInHierarchy)
+                {
+                    continue;
+                }
+                // The ray in the box's own space, where the box is centre +- size / 2; t stays the world distance.
+                Vector3 o = box.transform.InverseTransformPoint(ray.origin);
+                Vector3 d = box.transform.InverseTransformPoint(ray.origin + ray.direction) - o;
+                float tMin = 0f;
+                float tMax = float.MaxValue;
+                for (int i = 0; i < 3 && tMin <= tMax; i++)
+                {
+                    float lo = box.center[i] - box.size[i] / 2f;
+                    float hi = box.center[i] + box.size[i] / 2f;
+                    if (Mathf.Abs(d[i]) < 1e-9f)
+                    {
+                        if (o[i] < lo || o[i] > hi)
+                        {
+                            tMax = -1f;
+                        }
+                        continue;
+                    }
+                    float t1 = (lo - o[i]) / d[i];
+                    float t2 = (hi - o[i]) / d[i];
+                    tMin = Math.Max(tMin, Math.Min(t1, t2));
+                    tMax = Math.Min(tMax, Math.Max(t1, t2));
+                }
+                if (tMin <= tMax && tMin < nearest)
+                {
+                    nearest = tMin;
+                    hit = box.gameObject;
+                }
+            }
+            if (hit != null)
+            {
+                SendMessage(hit, "OnMouseDown", null, false, SendMessageOptions.DontRequireReceiver);
+            }
+        }
+
         // Rendering draws nothing, but its script messages run as in Unity: each enabled camera in depth
         // order, then OnPostRender on the scripts of that camera's object; then OnGUI on every script.
         static void RunRender()
@@ -1147,6 +1200,7 @@ namespace UnityEngine
                 RunCoroutines(Coroutine.Wait.FixedUpdate);
             }
             Time.s_InFixedStep = false;
+            RunMouseDown();
             RunMessage("Update");
             RunCoroutines(Coroutine.Wait.NextFrame);
             RunInvokes();
