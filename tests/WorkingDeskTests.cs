@@ -145,6 +145,20 @@ public class WorkingDeskTests : IDisposable
         Assert.Equal(Color.black, pen.GetCurPenColor());
         Assert.Equal(FormMgr.Zoom.ZoomOut, FormMgr._Instance.m_curZoomState);
 
+        // Leaving a page ends its stroke: coming back starts a new one, with no line across.
+        StandInHost.MouseDown(0, ScreenPoint(Page(0), new Vector2(-200, 0)));
+        StandInHost.Frames(2);
+        foreach (Vector2 p in new[] { ScreenPoint(Page(1), Vector2.zero), ScreenPoint(Page(0), new Vector2(200, 0)), ScreenPoint(Page(0), new Vector2(200, 10)) })
+        {
+            StandInHost.MouseMove(p);
+            StandInHost.Frames(1);
+        }
+        StandInHost.MouseUp(0, ScreenPoint(Page(0), new Vector2(200, 10)));
+        StandInHost.Frames(1);
+        Assert.Equal(Color.black, Ink(Page(0), new Vector2(-200, 0)));
+        Assert.Equal(Color.black, Ink(Page(0), new Vector2(200, 10)));
+        Assert.Equal(0f, Ink(Page(0), new Vector2(0, 5)).a);
+
         Assert.True(StandInHost.Press("SettingBtn"));
         StandInHost.Frames(1);
         Assert.True(FormMgr._Instance.isSettingPanelShow);
