@@ -230,6 +230,11 @@ public class WorkingDeskTests : IDisposable
             Assert.True(StandInHost.Press("SettingBtn"));
             StandInHost.Frames(1);
             Assert.Equal(0, tools.m_DirList.transform.childCount);
+            // Closing the list with the set unchanged keeps the desk.
+            Assert.True(StandInHost.Press("SettingBtn"));
+            StandInHost.Frames(5);
+            Assert.False(FormMgr._Instance.isSettingPanelShow);
+            Assert.Equal("WorkingDesk", SceneManager.GetActiveScene().name);
         }
     }
 
