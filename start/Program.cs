@@ -105,7 +105,8 @@ public static class Program
                 Report(StandInHost.TypeText(w[1], Rest(w, 2)), w[1]);
                 break;
             case "send":
-                Report(StandInHost.SendMessage(w[1], w[2], w.Length > 3 ? Rest(w, 3) : null), w[1]);
+                string arg = w.Length > 3 ? Rest(w, 3) : null;
+                Report(StandInHost.SendMessage(w[1], w[2], arg == "\"\"" ? "" : arg), w[1]);
                 break;
             case "create":
                 string parent = null, prefab = null;

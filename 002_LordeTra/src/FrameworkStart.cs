@@ -168,6 +168,8 @@ public class FrameworkStart : MonoBehaviour
     //apk name & save
     public void GeneratePackageIconFinished(string addAppUrl)
     {
+        string[] result = System.IO.Path.GetFileNameWithoutExtension(addAppUrl).Split(',');
+        AppPackInfo._Instance.SetAppNameToProfiler(result[1], result[0]);
         AppPackInfo._Instance.AddApp(addAppUrl);
     }
 

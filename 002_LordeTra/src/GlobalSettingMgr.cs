@@ -93,7 +93,7 @@ public class GlobalSettingMgr : MonoBehaviour {
 	/// <param name="type">Type.</param>
 	void HandleBtnClick(Button btn, int type) {
 		// Tapping the tab that is already shown does nothing, so the page is not rebuilt.
-		LeftClickSettingType leftClickSettingType = (LeftClickSettingType)type;
+		LeftClickSettingType leftClickSettingType = (LeftClickSettingType)(type + 1);
 		if (curWidget != null) {
 			if (curWidget.widgetType != leftClickSettingType) {
 				curWidget.OnChange();

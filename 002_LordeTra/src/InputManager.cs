@@ -763,6 +763,7 @@ public class InputManager : SingletonClass<InputManager>
                 {
                     TouchesAdded(this, new PQTouchEventArgs(pqTouch));
                 }
+                TouchClickedMeHandler.HandleClickEvent(p.Position);
             }
         }
     }

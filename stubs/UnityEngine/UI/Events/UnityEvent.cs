@@ -88,6 +88,20 @@ namespace UnityEngine.Events
                     break;
             }
             MethodInfo method = FindMethod(m_Target.GetType(), types);
+            Object target = m_Target;
+            // The plain prefab form names an object ("@Path"): the listener is its component that has the method.
+            if (method == null && m_Target is GameObject)
+            {
+                foreach (Component c in ((GameObject)m_Target).GetComponents<Component>())
+                {
+                    method = FindMethod(c.GetType(), types);
+                    if (method != null)
+                    {
+                        target = c;
+                        break;
+                    }
+                }
+            }
             if (method == null)
             {
                 return;
@@ -107,7 +121,7 @@ namespace UnityEngine.Events
             }
             try
             {
-                method.Invoke(m_Target, args);
+                method.Invoke(target, args);
             }
             catch (TargetInvocationException e)
             {
