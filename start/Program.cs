@@ -40,6 +40,7 @@ public static class Program
                 {
                     if (!Run(line, ref waitUntil, now))
                     {
+                        PlayerPrefs.Save(); // as the player does when it is closed
                         return 0;
                     }
                 }
@@ -56,6 +57,7 @@ public static class Program
             now += FrameTime;
             Thread.Sleep((int)(FrameTime * 1000));
         }
+        PlayerPrefs.Save();
         return 0;
     }
 

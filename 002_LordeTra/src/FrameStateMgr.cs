@@ -56,7 +56,7 @@ public class FrameStateMgr : SingletonClass<FrameStateMgr>
             string selectImage = PlayerPrefs.GetString("SelectSeaBottom");
             if (!string.IsNullOrEmpty(selectImage))
             {
-                // Video selections leave this at 0. After a video is set up, the material is still
+                // A video selection counts as loaded once a SeaBottomMedia takes it; without one, the material is
                 // reset to background0 and the saved key is deleted.
                 var loadedstate = 0;
                 if (selectImage.EndsWith(".mp4") || selectImage.EndsWith(".avi"))
@@ -66,6 +66,7 @@ public class FrameStateMgr : SingletonClass<FrameStateMgr>
                     {
                         seaBottomMedia.SetMedia(selectImage);
                         seaBottomMedia.enabled = true;
+                        loadedstate = 1;
                     }
                 }
                 else

@@ -95,8 +95,9 @@ public class ObjectDetectionSetting : SettingWidget
 
         // Rows not handled above still get edit handlers; this assumes saved rows are the lowest
         // indices.
-        for (int j = profilecount; j < editorBtn.Length; j++)
+        for (int j = 0; j < editorBtn.Length; j++)
         {
+            if (hasProfile && profileDic.ContainsKey(j)) continue;
             int tmpIndex = j;
             Button editorButton = editorBtn[tmpIndex];
             editorButton.onClick.AddListener(() => HandleEditBtn(editorButton, tmpIndex));
