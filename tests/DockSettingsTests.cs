@@ -20,62 +20,29 @@ public class DockSettingsTests : IDisposable
 {
     string dir;
 
-    // A run with its own working and persistent folders; the process-wide singletons and first-instance
-    // flags of an earlier run are dropped first. beforeFrames runs after boot, before the first frame.
     void Start(Action beforeFrames = null)
     {
-        Dispose();
-        dir = Path.Combine(Path.GetTempPath(), "dock-" + Guid.NewGuid().ToString("N"));
-        Directory.CreateDirectory(dir + "/pd/BottomIcons");
-        Environment.CurrentDirectory = dir;
-        Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", dir + "/pd");
-        StandInHost.Boot();
-        Program.BootObjects();
-        if (beforeFrames != null)
-        {
-            beforeFrames();
-        }
-        StandInHost.Frames(5);
+        dir = TableRun.Start(beforeFrames, d => dir = d);
     }
 
     public void Dispose()
     {
-        Fresh<InputManager>();
-        Fresh<FrameStateMgr>();
-        Fresh<AlertManager>();
-        Fresh<DeskTagMgr>();
-        Fresh<AssetBundleMgr>();
-        Fresh<MegaBookMgr>();
-        typeof(AppPackInfo).GetField("me", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-        FrameworkStart.is_Init = false;
-        OceanMainCamera.is_Init = false;
-        Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", null);
-    }
-
-    static void Fresh<T>() where T : new()
-    {
-        FieldInfo f = typeof(SingletonClass<T>).GetField("_me", BindingFlags.NonPublic | BindingFlags.Static);
-        object old = f.GetValue(null);
-        if (old != null)
-        {
-            GC.SuppressFinalize(old); // InputManager's finalizer would reach the engine from another thread
-        }
-        f.SetValue(null, null);
+        TableRun.Reset();
     }
 
     static void Wait(float seconds)
     {
-        StandInHost.Frames((int)(seconds * 60) + 1);
+        TableRun.Wait(seconds);
     }
 
     static void Send(string method, string arg)
     {
-        Assert.True(StandInHost.SendMessage("FrameworkStart", method, arg));
+        TableRun.Send(method, arg);
     }
 
     static void Press(string name)
     {
-        Assert.True(StandInHost.Press(name), name);
+        TableRun.Press(name);
     }
 
     static List<string> Toasts()
@@ -99,7 +66,7 @@ public class DockSettingsTests : IDisposable
     string Script(string path, string marker)
     {
         File.WriteAllText(path, "#!/bin/sh\necho ran > " + dir + "/" + marker + "\n");
-        System.Diagnostics.Process.Start("chmod", "+x " + path).WaitForExit();
+        TableRun.Shell("chmod +x " + path);
         return path;
     }
 
@@ -341,5 +308,87 @@ public class DockSettingsTests : IDisposable
         Wait(0.2f);
         Assert.Equal("TempScene", SceneManager.GetActiveScene().name);
         Assert.Equal(DeskTagMgr.TagType.OceanTag, SingletonClass<TempStaticSceneMgr>._Instance.tagType);
+    }
+}
+
+// A run of the program for one test: its own working and persistent folders, the boot objects, frames. The
+// process-wide singletons and first-instance flags of an earlier run are dropped first.
+static class TableRun
+{
+    public static string Start(Action beforeFrames = null, Action<string> beforeBoot = null)
+    {
+        Reset();
+        string dir = Path.Combine(Path.GetTempPath(), "table-" + Guid.NewGuid().ToString("N"));
+        Directory.CreateDirectory(dir + "/pd/BottomIcons");
+        Environment.CurrentDirectory = dir;
+        Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", dir + "/pd");
+        if (beforeBoot != null)
+        {
+            beforeBoot(dir);
+        }
+        StandInHost.Boot();
+        Program.BootObjects();
+        if (beforeFrames != null)
+        {
+            beforeFrames();
+        }
+        StandInHost.Frames(5);
+        return dir;
+    }
+
+    public static void Reset()
+    {
+        Fresh<InputManager>();
+        Fresh<FrameStateMgr>();
+        Fresh<AlertManager>();
+        Fresh<DeskTagMgr>();
+        Fresh<AssetBundleMgr>();
+        Fresh<MegaBookMgr>();
+        typeof(AppPackInfo).GetField("me", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+        FrameworkStart.is_Init = false;
+        OceanMainCamera.is_Init = false;
+        Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", null);
+        Environment.SetEnvironmentVariable("OPEN_FILE_DIALOG_ANSWER", null);
+    }
+
+    static void Fresh<T>() where T : new()
+    {
+        FieldInfo f = typeof(SingletonClass<T>).GetField("_me", BindingFlags.NonPublic | BindingFlags.Static);
+        object old = f.GetValue(null);
+        if (old != null)
+        {
+            GC.SuppressFinalize(old); // InputManager's finalizer would reach the engine from another thread
+        }
+        f.SetValue(null, null);
+    }
+
+    public static void Wait(float seconds)
+    {
+        StandInHost.Frames((int)(seconds * 60) + 1);
+    }
+
+    // Frames until cond holds (at most a few seconds): files and web requests load on their own threads.
+    public static void Until(Func<bool> cond)
+    {
+        for (int i = 0; i < 300 && !cond(); i++)
+        {
+            StandInHost.Frame();
+            Thread.Sleep(10);
+        }
+    }
+
+    public static void Send(string method, string arg)
+    {
+        Assert.True(StandInHost.SendMessage("FrameworkStart", method, arg));
+    }
+
+    public static void Press(string name)
+    {
+        Assert.True(StandInHost.Press(name), name);
+    }
+
+    public static void Shell(string command)
+    {
+        System.Diagnostics.Process.Start("sh", "-c \"" + command + "\"").WaitForExit();
     }
 }
