@@ -40,6 +40,7 @@ public static class Program
                 {
                     if (!Run(line, ref waitUntil, now))
                     {
+                        PlayerPrefs.Save(); // as the player does when it is closed
                         return 0;
                     }
                 }
@@ -56,6 +57,7 @@ public static class Program
             now += FrameTime;
             Thread.Sleep((int)(FrameTime * 1000));
         }
+        PlayerPrefs.Save();
         return 0;
     }
 
@@ -106,7 +108,8 @@ public static class Program
                 Report(StandInHost.TypeText(w[1], Rest(w, 2)), w[1]);
                 break;
             case "send":
-                Report(StandInHost.SendMessage(w[1], w[2], w.Length > 3 ? Rest(w, 3) : null), w[1]);
+                string arg = w.Length > 3 ? Rest(w, 3) : null;
+                Report(StandInHost.SendMessage(w[1], w[2], arg == "\"\"" ? "" : arg), w[1]);
                 break;
             case "create":
                 string parent = null, prefab = null;
