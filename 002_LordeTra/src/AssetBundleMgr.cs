@@ -46,16 +46,12 @@ public class AssetBundleMgr : LordeTra.SingletonClass<AssetBundleMgr>
         // The bundle itself is loaded only when it has no dependencies; otherwise only the names
         // returned here are loaded.
         string[] strs = mainAssetBundleManifest.GetAllDependencies(bundleName);
-        if (strs.Length == 0)
-        {
-            LoadOneBundle(bundleName);
-            return;
-        }
         foreach (var str in strs)
         {
             if(!string.IsNullOrEmpty(str))
             LoadOneBundle(str);
         }
+        LoadOneBundle(bundleName);
     }
     void LoadOneBundle(string bundleName, bool loadAllAssets = true)
     {

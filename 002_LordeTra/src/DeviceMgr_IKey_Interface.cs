@@ -32,6 +32,6 @@ public enum ObjectType : int
     NORMAL_CUP_0 = 9,
     SMARTPHONE = 10,
     UNKNOWN = 32,
-    NHUA_CAR_TYPE2 = 33,
-    SHOE_IXROVEL = 34
+    NHUA_CAR_TYPE2 = CAR_0,
+    SHOE_IXROVEL = SHOE_0
 }

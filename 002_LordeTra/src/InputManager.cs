@@ -345,6 +345,7 @@ public class InputManager : SingletonClass<InputManager>
         //=============================
         int[] idArray = null;
         int count = 0;
+        bool hasShoes = false;
 
         // Big points drive effects only in the main ocean scene. Elsewhere count stays 0, and
         // ClearGrassPoints then removes every tracked grass effect.
@@ -441,6 +442,14 @@ public class InputManager : SingletonClass<InputManager>
                             ResourceMgr._Instance.LoadAllAniamtion(pos, id, type);
 
                             break;
+                        case ObjectType.SHOE_0:
+                        case ObjectType.SHOE_1:
+                            hasShoes = true;
+                            playShoesAnim.setType(type);
+                            playShoesAnim.setLeftOrRight(pos.x < Screen.width / 2 ? 0 : 1);
+                            playShoesAnim.setPosition(pos);
+                            playShoesAnim.StartRendering();
+                            break;
                         default:
                             break;
                     }
@@ -453,6 +462,10 @@ public class InputManager : SingletonClass<InputManager>
         // Runs on every successfully polled frame, including outside the ocean scene, where
         // idArray is null and count is 0.
         ClearGrassPoints(idArray, count);
+        if (!hasShoes && playShoesAnim != null && playShoesAnim.shoesType != ObjectType.UNKNOWN)
+        {
+            playShoesAnim.StopRendering();
+        }
 
 
         //=================TAG=======================

@@ -214,7 +214,7 @@ public class PQNormalCupEffect : PQNormalBaseEffect
 
 		// A saved list in PlayerPrefs is used first; otherwise the subfolders of ExternalCup next
 		// to the project folder are used, one per slot.
-		if (!PQNormalEffectMgr._Instance.HasProfile(out fileInfos))
+		if (!PQNormalEffectMgr._Instance.HasProfile(out fileInfos) || !fileInfos.ContainsKey(index))
 		{
 			var dirInfo = new DirectoryInfo(RenderHeads.Media.AVProVideo.MediaPlayer.GetPath(RenderHeads.Media.AVProVideo.MediaPlayer.FileLocation.RelativeToProjectFolder) + "/ExternalCup");
 			DirectoryInfo[] directoryInfos = dirInfo.GetDirectories();

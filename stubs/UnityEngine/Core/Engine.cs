@@ -153,7 +153,8 @@ namespace UnityEngine
             Component c;
             try
             {
-                c = (Component)Activator.CreateInstance(type, true);
+                c = (Component)(type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null
+                    ? Activator.CreateInstance(type, true) : Serializer.Create(type));
             }
             catch (TargetInvocationException e)
             {
