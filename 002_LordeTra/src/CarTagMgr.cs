@@ -304,7 +304,7 @@ public class CarTagMgr : MonoBehaviour
                 bt.SetActive(false);
                 RectTransform rct = bt.GetComponent<RectTransform>();
                 rct.anchoredPosition = new Vector2(rct.anchoredPosition.x, firstYPos - (tagConfig.btnGap + btHeight) * i);
-                Text text = bt.GetComponentInChildren<Text>();
+                Text text = bt.GetComponentInChildren<Text>(true);
                 text.text = tagConfig.infos[i].btnName;
 
 
