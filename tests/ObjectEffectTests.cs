@@ -254,7 +254,7 @@ public class ObjectEffectTests : IDisposable
         Detect(2);
         Assert.False(Find("OceanMainCamera/EffectCanvas").activeSelf);
         Assert.False(ResourceMgr._Instance.IsBlockingEffect);
-        Assert.False(AssetBundleMgr._Instance.LoadAssetFromBundle<GameObject>("lordetra.pqnormalcupeffect", "NormalCup"));
+        Assert.True(effect == null);
     }
 
     [Fact]

@@ -423,6 +423,7 @@ public class InputManager : SingletonClass<InputManager>
                         case ObjectType.JUICE_0:
                         case ObjectType.JUICE_1:
                         case ObjectType.NORMAL_CUP_0:
+                        case ObjectType.INTERACTOR_TYPE:
                         case ObjectType.UNKNOWN:
                             hasBigPoint = true;
                             if (!grassId.Contains(id))
