@@ -108,6 +108,30 @@ public class ObjectEffectTests : IDisposable
         return StandInHost.FindObject(path);
     }
 
+    // A JPEG whose EXIF XPComment (tag 40092, UTF-16) holds the caption.
+    static void JpegWithComment(string path, string comment)
+    {
+        MemoryStream jpeg = new MemoryStream();
+        new System.Drawing.Bitmap(4, 4).Save(jpeg, System.Drawing.Imaging.ImageFormat.Jpeg);
+        byte[] j = jpeg.ToArray();
+        byte[] value = System.Text.Encoding.Unicode.GetBytes(comment);
+        MemoryStream app1 = new MemoryStream();
+        BinaryWriter w = new BinaryWriter(app1);
+        w.Write(new byte[] { 0xFF, 0xE1, 0, 0 });
+        w.Write(System.Text.Encoding.ASCII.GetBytes("Exif\0\0II*\0"));
+        w.Write(8); w.Write((short)1); w.Write((ushort)0x9C9C); w.Write((short)1); w.Write(value.Length); w.Write(26); w.Write(0);
+        w.Write(value);
+        byte[] a = app1.ToArray();
+        a[2] = (byte)((a.Length - 2) >> 8);
+        a[3] = (byte)(a.Length - 2);
+        using (FileStream f = File.Create(path))
+        {
+            f.Write(j, 0, 2);
+            f.Write(a, 0, a.Length);
+            f.Write(j, 2, j.Length - 2);
+        }
+    }
+
     [Fact]
     public void BlobEffectAppearsFollowsRebuildsOnTypeChangeAndGoes()
     {
@@ -220,7 +244,7 @@ public class ObjectEffectTests : IDisposable
     {
         string row = Path.Combine(dir, "ExternalCup", "A");
         Directory.CreateDirectory(row);
-        File.WriteAllBytes(Path.Combine(row, "a.png"), new byte[0]);
+        JpegWithComment(Path.Combine(row, "a.jpg"), "Sunrise");
         File.WriteAllBytes(Path.Combine(row, "b.mp4"), new byte[0]);
         string saved = Path.Combine(dir, "saved.png");
         File.WriteAllBytes(saved, new byte[0]);
@@ -241,6 +265,28 @@ public class ObjectEffectTests : IDisposable
         Assert.Equal(Vector3.one * 2, picture.parent_rt.localScale);
         Assert.True(picture.parent_rt.GetComponent<Wiggle>().enabled);
         Assert.True(Array.Exists(tiles, t => t.playBtn.transform.parent.gameObject.activeSelf && t._mediaPlayer.m_VideoPath.EndsWith("b.mp4")));
+
+        picture.InfoBtn.onClick.Invoke();
+        Assert.Equal("Sunrise", picture.imageObject.GetComponentInChildren<Text>().text);
+
+        // A drag moves the tile with the finger; a tap brings it to the middle, enlarged.
+        Vector2 at = picture.transform.position;
+        StandInHost.TouchDown(2, at);
+        StandInHost.Frame();
+        StandInHost.TouchMove(2, at + new Vector2(50, 0));
+        StandInHost.Frame();
+        StandInHost.TouchMove(2, at + new Vector2(150, 0));
+        StandInHost.Frame();
+        StandInHost.TouchUp(2, at + new Vector2(150, 0));
+        StandInHost.Frame();
+        Assert.Equal(at.x + 150, picture.transform.position.x, 1);
+        at = picture.transform.position;
+        StandInHost.TouchDown(1, at);
+        StandInHost.Frame();
+        StandInHost.TouchUp(1, at);
+        StandInHost.Frames(30);
+        Assert.Equal(new Vector3(5, 5, 1), picture.parent_rt.localScale);
+        Assert.False(picture.canWiggling);
 
         picture.fullScreenBtn.onClick.Invoke();
         Assert.True(picture.IsFullScreen);
