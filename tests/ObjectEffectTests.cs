@@ -301,6 +301,11 @@ public class ObjectEffectTests : IDisposable
         Assert.False(Find("OceanMainCamera/EffectCanvas").activeSelf);
         Assert.False(ResourceMgr._Instance.IsBlockingEffect);
         Assert.True(effect == null);
+
+        // A profile whose only row is empty counts as none.
+        PlayerPrefs.SetString("PQNormalCupFiles", "{\"keys\":[0],\"values\":[\"\"]}");
+        System.Collections.Generic.Dictionary<int, string> rows;
+        Assert.False(PQNormalEffectMgr._Instance.HasProfile(out rows));
     }
 
     [Fact]

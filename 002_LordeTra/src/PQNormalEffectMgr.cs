@@ -158,9 +158,9 @@ public class PQNormalEffectMgr : LordeTra.SingletonClass<PQNormalEffectMgr>
 			}
 		}
 		normal = PlayerPrefs.GetString("PQNormalCupFiles");
-		fileInfos = JsonUtility.FromJson<Serialization<int, string>>(normal).ToDictionary();
+		fileInfos = string.IsNullOrEmpty(normal) ? null : JsonUtility.FromJson<Serialization<int, string>>(normal).ToDictionary();
 
-		return true;
+		return fileInfos != null;
 	}
     public void DeleteProfilePath(string path, int key)
 	{
