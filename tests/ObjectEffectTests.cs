@@ -313,7 +313,7 @@ public class ObjectEffectTests : IDisposable
     {
         OceanScene();
         PlayShoesAnim shoes = Find("OceanMainCamera/ShoesCanvas").GetComponent<PlayShoesAnim>();
-        Detect(2, "2 1 0.75 0.5");
+        Detect(2, "2 0 0.75 0.5");
         Assert.True(shoes.gameObject.activeSelf);
         Assert.False(Find("OceanMainCamera/BottonItemCanvas").activeSelf);
         Assert.False(ResourceMgr._Instance.m_UpdateOcean);
