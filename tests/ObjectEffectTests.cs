@@ -56,7 +56,7 @@ public class ObjectEffectTests : IDisposable
     }
 
     // Boots, loads the ocean scene by name as the host does and creates the scene's phone boot object.
-    internal static void OceanScene(bool load = true)
+    static void OceanScene(bool load = true)
     {
         StandInHost.Boot();
         Program.BootObjects();

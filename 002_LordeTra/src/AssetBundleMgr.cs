@@ -43,8 +43,7 @@ public class AssetBundleMgr : LordeTra.SingletonClass<AssetBundleMgr>
     }
     public void LoadBundle(string bundleName, bool loadallAssets = true)
     {
-        // The bundle itself is loaded only when it has no dependencies; otherwise only the names
-        // returned here are loaded.
+        // The dependencies named by the manifest are loaded first, then the bundle itself.
         string[] strs = mainAssetBundleManifest.GetAllDependencies(bundleName);
         foreach (var str in strs)
         {
