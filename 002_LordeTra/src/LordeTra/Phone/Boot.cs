@@ -74,6 +74,7 @@ namespace LordeTra.Phone
 
             m_me = this;
             netInit = false;
+            RALNOLIO.Multitouch.MultiTouch.Init(rippleEffect);
 
             // The table is static and outlives this component, so it is cleared and replaced on
             // every Awake.

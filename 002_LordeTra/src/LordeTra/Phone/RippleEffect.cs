@@ -22,7 +22,7 @@ namespace LordeTra.Phone
     /// Must sit on a GameObject with a Camera, because UpdateShaderParameters reads the camera's
     /// aspect and Unity only calls OnRenderImage on camera objects.
     /// </summary>
-    public class RippleEffect : MonoBehaviour
+    public class RippleEffect : MonoBehaviour, ITouchManager
     {
         private Shader rippleShader;
         private delegate void SynAllImage_DeleGate(ImageShowState imageShowState = ImageShowState.DontChange);
@@ -579,6 +579,43 @@ namespace LordeTra.Phone
         public void onTouchFrameEnd()
         {
 
+        }
+
+        /// <summary>
+        /// The touch client calls these on its socket thread, so the work is queued here and run
+        /// by Update on the main thread.
+        /// </summary>
+        private readonly List<Action> socketTouches = new List<Action>();
+
+        public void onTouchMove(TouchEventArgs e)
+        {
+            Vector2 p = remaptouch(e);
+            lock (socketTouches)
+            {
+                socketTouches.Add(() => onTouchMove(e.TouchID, (float)e.Width, (float)e.Height, p));
+            }
+        }
+
+        public void onTouchUp(TouchEventArgs e)
+        {
+            lock (socketTouches)
+            {
+                socketTouches.Add(() => onTouchUp(e.TouchID));
+            }
+        }
+
+        void Update()
+        {
+            Action[] touches;
+            lock (socketTouches)
+            {
+                touches = socketTouches.ToArray();
+                socketTouches.Clear();
+            }
+            foreach (Action touch in touches)
+            {
+                touch();
+            }
         }
         #endregion
         /// <summary>

@@ -1,0 +1,174 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
+using System.Threading;
+using LordeTra;
+using LordeTra.Phone;
+using RALNOLIO.Multitouch;
+using TouchScript.Behaviors;
+using TouchScript.Gestures;
+using TouchScript.Gestures.TransformGestures;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+public class TouchTests
+{
+    // A fresh run in its own directory: the project's lazy singletons from earlier tests are dropped.
+    static void Start(string detection = "")
+    {
+        string dir = Path.Combine(Path.GetTempPath(), "touch-" + Guid.NewGuid().ToString("N"));
+        Directory.CreateDirectory(dir);
+        Environment.CurrentDirectory = dir;
+        File.WriteAllText(Path.Combine(dir, "detection.txt"), detection);
+        typeof(SingletonClass<InputManager>).GetField("_me", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+        typeof(ResourceMgr).GetField("_me", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+        StandInHost.Boot();
+        Program.BootObjects();
+        StandInHost.Frames(3);
+    }
+
+    static GameObject Ui(string name, Transform parent, params Type[] components)
+    {
+        GameObject go = new GameObject(name, typeof(RectTransform));
+        go.SetActive(false);
+        go.transform.SetParent(parent, false);
+        foreach (Type t in components)
+        {
+            go.AddComponent(t);
+        }
+        return go;
+    }
+
+    static GameObject Ships(out ShipController first, out ShipController second)
+    {
+        GameObject cam = StandInHost.Create("ShipCamera", new[] { "Camera" }, null);
+        GameObject canvas = StandInHost.Create("ShipCanvas", new[] { "Canvas" }, null);
+        canvas.GetComponent<Canvas>().worldCamera = cam.GetComponent<Camera>();
+        first = StandInHost.Create("Ship1", new[] { "ShipController" }, "ShipCanvas").GetComponent<ShipController>();
+        second = StandInHost.Create("Ship2", new[] { "ShipController" }, "ShipCanvas").GetComponent<ShipController>();
+        StandInHost.Frames(2);
+        return cam;
+    }
+
+    [Fact]
+    public void FingersReachInputManagerSubscribersAndMouseIsIgnored()
+    {
+        Start();
+        InputManager input = SingletonClass<InputManager>._Instance;
+        var seen = new List<string>();
+        input.TouchesAdded += (s, e) => seen.Add("add " + e.touch.position);
+        input.TouchesUpdated += (s, e) => seen.Add("move " + e.touch.position);
+        input.TouchesRemoved += (s, e) => seen.Add("up " + e.touch.id);
+
+        StandInHost.TouchDown(4, new Vector2(100, 200));
+        StandInHost.Frame();
+        Assert.Equal(1, input.touchCount);
+        Assert.Equal(4, Input.touches[0].fingerId);
+        StandInHost.TouchMove(4, new Vector2(150, 250));
+        StandInHost.Frame();
+        int id = new List<int>(new[] { 0, 1, 2, 3, 4 }).Find(i => input.GetTouch(i).position == new Vector2(150, 250));
+        StandInHost.TouchUp(4, new Vector2(150, 250));
+        StandInHost.Frame();
+        StandInHost.MouseDown(0, new Vector2(300, 300));
+        StandInHost.Frame();
+        StandInHost.MouseUp(0, new Vector2(300, 300));
+        StandInHost.Frame();
+
+        Assert.Equal(new[] { "add " + new Vector2(100, 200), "move " + new Vector2(150, 250), "up " + id }, seen);
+        Assert.Equal(0, input.touchCount);
+    }
+
+    [Fact]
+    public void AFingerAddedBeforeTheRelayStillSteersAndFreesAShipButRaisesNoEvents()
+    {
+        Start();
+        ShipController ship, other;
+        Ships(out ship, out other);
+        // A new InputManager subscribes after TouchScript already has the finger.
+        StandInHost.TouchDown(9, new Vector2(10, 10));
+        StandInHost.Frame();
+        typeof(SingletonClass<InputManager>).GetField("_me", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+        InputManager input = SingletonClass<InputManager>._Instance;
+        input.Init();
+        int removed = 0;
+        input.TouchesRemoved += (s, e) => removed++;
+        ResourceMgr._Instance.NotifyMoveFinger(ship._ShipInfo.fingerID);
+
+        StandInHost.TouchMove(9, new Vector2(20, 20));
+        StandInHost.Frame();
+        Assert.True(ship._ShipInfo.IsTouch);
+        StandInHost.TouchUp(9, new Vector2(20, 20));
+        StandInHost.Frame();
+
+        Assert.Equal(0, removed);
+        Assert.Equal(0, input.touchCount);
+        Assert.False(ship._ShipInfo.IsTouch);
+        Assert.Equal(-1500, ship._ShipInfo.fingerID);
+    }
+
+    [Fact]
+    public void AShipFollowsANewFingerAndCruisesAgainWhenItLifts()
+    {
+        Start();
+        ShipController ship, other;
+        Camera cam = Ships(out ship, out other).GetComponent<Camera>();
+        Vector3 finger = new Vector3(1400, 800, 0);
+        Vector3 target = cam.ScreenToWorldPoint(new Vector3(finger.x, finger.y, 100f));
+
+        StandInHost.TouchDown(1, finger);
+        StandInHost.Frame();
+        Assert.True(ship._ShipInfo.IsTouch);
+        Assert.False(other._ShipInfo.IsTouch);
+        float before = Vector3.Distance(ship.transform.position, target);
+        StandInHost.Frames(240);
+        Assert.True(Vector3.Distance(ship.transform.position, target) < before - 5f);
+
+        StandInHost.TouchUp(1, finger);
+        StandInHost.Frames(2);
+        Assert.False(ship._ShipInfo.IsTouch);
+        Assert.Equal(ShipTarget.ExecType.START, ship.shipTarget._ExecType);
+        // The turn ends by iTween's End message and the ship sails on to its point.
+        StandInHost.Frames(250);
+        Assert.Equal(ShipTarget.ExecType.END, ship.shipTarget._ExecType);
+    }
+
+    [Fact]
+    public void ACupTileIsDraggedAndTappedThroughItsGestures()
+    {
+        Start();
+        GameObject canvas = StandInHost.Create("CupCanvas", new[] { "Canvas" }, null);
+        GameObject group = Ui("Group", Ui("Holder", canvas.transform).transform);
+        GameObject tile = Ui("Tile", group.transform, typeof(TransformGesture), typeof(TapGesture), typeof(Transformer));
+        GameObject cupObject = Ui("Cup", tile.transform);
+        PQMagicCup cup = cupObject.AddComponent<PQMagicCup>();
+        cup.parent_rt = (RectTransform)tile.transform;
+        cup.selectAnimator = cupObject.AddComponent<Animator>();
+        ((RectTransform)cupObject.transform).sizeDelta = new Vector2(200, 200);
+        foreach (GameObject go in new[] { group.transform.parent.gameObject, group, tile, cupObject })
+        {
+            go.SetActive(true);
+        }
+        StandInHost.Frame();
+        Vector2 centre = RectTransformUtility.WorldToScreenPoint(null, cupObject.transform.position);
+
+        StandInHost.TouchDown(1, centre);
+        StandInHost.Frame();
+        for (int i = 1; i <= 5; i++)
+        {
+            StandInHost.TouchMove(1, centre + new Vector2(20 * i, 0));
+            StandInHost.Frame();
+        }
+        StandInHost.TouchUp(1, centre + new Vector2(100, 0));
+        StandInHost.Frame();
+        Assert.Equal(100f, tile.transform.position.x - canvas.transform.position.x, 1);
+
+        centre += new Vector2(100, 0);
+        StandInHost.TouchDown(2, centre);
+        StandInHost.Frame();
+        StandInHost.TouchUp(2, centre);
+        StandInHost.Frames(30);
+        Assert.Equal(new Vector3(5, 5, 1), tile.transform.localScale);
+    }
+}
