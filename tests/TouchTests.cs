@@ -13,8 +13,16 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-public class TouchTests
+public class TouchTests : IDisposable
 {
+    // Later tests (of other topics too) get fresh project singletons.
+    public void Dispose()
+    {
+        FrameworkStart.is_Init = false;
+        typeof(SingletonClass<InputManager>).GetField("_me", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+        typeof(ResourceMgr).GetField("_me", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+    }
+
     // A fresh run in its own directory: the project's lazy singletons from earlier tests are dropped.
     static void Start(string detection = "")
     {
@@ -170,5 +178,113 @@ public class TouchTests
         StandInHost.TouchUp(2, centre);
         StandInHost.Frames(30);
         Assert.Equal(new Vector3(5, 5, 1), tile.transform.localScale);
+    }
+
+    // The ocean scene with the phone link's Boot and its RippleEffect, and a touch frame server.
+    static RippleEffect BootWithRipple(TouchFrameServer server)
+    {
+        Start("sn AB55123\n");
+        Directory.CreateDirectory("DefaultContent");
+        FieldInfo client = typeof(MultiTouch).GetField("currClient", BindingFlags.NonPublic | BindingFlags.Static);
+        object old = client.GetValue(null);
+        if (old != null)
+        {
+            old.GetType().GetMethod("Dispose").Invoke(old, null);
+            client.SetValue(null, null);
+        }
+        server.Start();
+        typeof(FrameStateMgr).GetField("isMainOceanScene", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(SingletonClass<FrameStateMgr>._Instance, true);
+        GameObject cam = new GameObject("RippleCamera");
+        cam.SetActive(false);
+        cam.AddComponent<Camera>();
+        RippleEffect ripple = cam.AddComponent<RippleEffect>();
+        GameObject pai = StandInHost.Create("PaiCanvas", new[] { "Canvas" }, null);
+        StandInHost.Create("ScanLineImage", new[] { "SelectLineType" }, "PaiCanvas");
+        GameObject boot = new GameObject("Boot");
+        boot.SetActive(false);
+        Boot b = boot.AddComponent<Boot>();
+        b.rippleEffect = ripple;
+        b.paiRoot = StandInHost.Create("PaiRoot", null, "PaiCanvas").transform;
+        cam.SetActive(true);
+        boot.SetActive(true);
+        return ripple;
+    }
+
+    static bool FramesUntil(Func<bool> done)
+    {
+        for (int i = 0; i < 500 && !done(); i++)
+        {
+            StandInHost.Frame();
+            Thread.Sleep(10);
+        }
+        return done();
+    }
+
+    [Fact]
+    public void TheTouchClientHandsResolutionSerialAndFingersToRippleEffect()
+    {
+        TouchFrameServer server = new TouchFrameServer();
+        try
+        {
+            RippleEffect ripple = BootWithRipple(server);
+            Assert.True(FramesUntil(() => ripple.DeviceSerialNumber == "AB55123" && NetManager.me.PqmlSockets != null));
+            Assert.Equal(new[] { "send_threshold", "send_request", "get_resolution" }, server.Received);
+            Assert.Equal(3840f, ripple.ResolutionX);
+            Assert.Equal(2160f, ripple.ResolutionY);
+            Assert.Equal(1210f, ripple.PhysicalScreenWidth);
+
+            server.Touch(0, 3, 1000, 500, 300, 400);
+            server.Touch(1, 3, 1000, 500, 300, 400);
+            Assert.True(FramesUntil(() => PhoneStateValue.PhoneStateValues.ContainsKey(3)));
+            server.Touch(2, 3, 1000, 500, 300, 400);
+            Assert.True(FramesUntil(() => !PhoneStateValue.PhoneStateValues.ContainsKey(3)));
+        }
+        finally
+        {
+            server.Stop();
+        }
+    }
+
+    [Fact]
+    public void AMoveFrameSplitAcrossReadsStillArrives()
+    {
+        TouchFrameServer server = new TouchFrameServer();
+        try
+        {
+            RippleEffect ripple = BootWithRipple(server);
+            Assert.True(FramesUntil(() => ripple.DeviceSerialNumber == "AB55123" && NetManager.me.PqmlSockets != null));
+            string frame = "<invoke name=\"frame\" returntype=\"xml\"><arguments><number>1</number><number>0</number><object>"
+                + "<property id=\"5\"><array><number>5</number><number>1</number><number>900</number><number>900</number>"
+                + "<number>300</number><number>400</number></array></property></object></arguments></invoke>\0";
+            server.SendRaw(frame.Substring(0, 100));
+            Thread.Sleep(100);
+            StandInHost.Frame();
+            server.SendRaw(frame.Substring(100));
+            Assert.True(FramesUntil(() => PhoneStateValue.PhoneStateValues.ContainsKey(5)));
+        }
+        finally
+        {
+            server.Stop();
+        }
+    }
+
+    [Fact]
+    public void AnOldServerGetsNoRequestAndSendsNoFingers()
+    {
+        TouchFrameServer server = new TouchFrameServer();
+        server.Minor = 5;
+        try
+        {
+            RippleEffect ripple = BootWithRipple(server);
+            Assert.True(FramesUntil(() => server.Received.Count > 0 && NetManager.me.PqmlSockets != null));
+            Assert.True(server.Touch(1, 6, 1000, 500, 300, 400));
+            Assert.False(FramesUntil(() => PhoneStateValue.PhoneStateValues.ContainsKey(6)));
+            Assert.Equal(new[] { "send_threshold" }, server.Received);
+            Assert.Equal(0f, ripple.ResolutionX);
+        }
+        finally
+        {
+            server.Stop();
+        }
     }
 }
