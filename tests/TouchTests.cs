@@ -19,6 +19,7 @@ public class TouchTests : IDisposable
     public void Dispose()
     {
         FrameworkStart.is_Init = false;
+        OceanMainCamera.is_Init = false;
         typeof(SingletonClass<InputManager>).GetField("_me", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
         typeof(ResourceMgr).GetField("_me", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
     }
@@ -26,9 +27,12 @@ public class TouchTests : IDisposable
     // A fresh run in its own directory: the project's lazy singletons from earlier tests are dropped.
     static void Start(string detection = "")
     {
-        string dir = Path.Combine(Path.GetTempPath(), "touch-" + Guid.NewGuid().ToString("N"));
+        // The camera device's flag file lies beside the working directory.
+        string dir = Path.Combine(Path.GetTempPath(), "touch-" + Guid.NewGuid().ToString("N"), "table");
         Directory.CreateDirectory(dir);
+        File.WriteAllText(Path.Combine(dir, "../flag"), "");
         Environment.CurrentDirectory = dir;
+        RippleEffect.hasCameraDevice = true;
         File.WriteAllText(Path.Combine(dir, "detection.txt"), detection);
         typeof(SingletonClass<InputManager>).GetField("_me", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
         typeof(ResourceMgr).GetField("_me", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
@@ -210,9 +214,9 @@ public class TouchTests : IDisposable
         return ripple;
     }
 
-    static bool FramesUntil(Func<bool> done)
+    static bool FramesUntil(Func<bool> done, int frames = 500)
     {
-        for (int i = 0; i < 500 && !done(); i++)
+        for (int i = 0; i < frames && !done(); i++)
         {
             StandInHost.Frame();
             Thread.Sleep(10);
@@ -281,6 +285,58 @@ public class TouchTests : IDisposable
             Assert.False(FramesUntil(() => PhoneStateValue.PhoneStateValues.ContainsKey(6)));
             Assert.Equal(new[] { "send_threshold" }, server.Received);
             Assert.Equal(0f, ripple.ResolutionX);
+        }
+        finally
+        {
+            server.Stop();
+        }
+    }
+
+    [Fact]
+    public void AnObjectEnabledForGesturesGetsTouchDragZoomRotateAndFlickFromFrames()
+    {
+        TouchFrameServer server = new TouchFrameServer();
+        try
+        {
+            RippleEffect ripple = BootWithRipple(server);
+            GameObject canvas = StandInHost.Create("GestureCanvas", new[] { "Canvas" }, null);
+            GameObject photo = StandInHost.Create("Photo", null, "GestureCanvas");
+            ((RectTransform)photo.transform).sizeDelta = new Vector2(600, 600);
+            MultiTouch.EnableGameObjectGesture(photo);
+            EventDispatcher events = photo.GetComponent<EventDispatcher>();
+            var seen = new List<string>();
+            events.TouchDown += (g, e) => seen.Add("down");
+            events.TouchUp += (g, e) => seen.Add("up");
+            events.Drag += (g, e) => seen.Add("drag " + e.TotalVector.X);
+            events.Zoom += (g, e) => seen.Add("zoom");
+            events.Rotate += (g, e) => seen.Add("rotate");
+            events.Flick += (g, e) => seen.Add("flick");
+            Assert.True(FramesUntil(() => ripple.DeviceSerialNumber == "AB55123"));
+            Vector2 c = RectTransformUtility.WorldToScreenPoint(null, photo.transform.position);
+            int x = (int)c.x, y = Screen.height - (int)c.y;
+
+            Action<int, int, int, int> touch = (action, id, dx, dy) =>
+            {
+                int before = seen.Count;
+                server.Touch(action, id, x + dx, y + dy, 20, 20);
+                FramesUntil(() => seen.Count > before);
+            };
+            touch(0, 1, 0, 0);
+            touch(1, 1, 50, 0);
+            touch(1, 1, 100, 0);
+            touch(2, 1, 100, 0);
+            Assert.Equal(new[] { "down", "drag 50", "drag 100", "up", "flick" }, seen);
+
+            seen.Clear();
+            touch(0, 1, -100, 0);
+            touch(0, 2, 100, 0);
+            touch(1, 2, 150, 40);
+            Assert.Contains("zoom", seen);
+            Assert.Contains("rotate", seen);
+            int count = seen.Count;
+            server.Touch(0, 3, 2000, 2000, 20, 20);
+            server.Touch(1, 3, 2100, 2000, 20, 20);
+            Assert.False(FramesUntil(() => seen.Count > count, 30));
         }
         finally
         {

@@ -31,6 +31,7 @@ public class TouchFrameServer
     private Socket client;
     private bool handshaken;
     private int frameId;
+    private readonly SortedDictionary<int, int[]> fingers = new SortedDictionary<int, int[]>();
     private readonly object gate = new object();
 
     public void Start()
@@ -57,7 +58,8 @@ public class TouchFrameServer
         }
     }
 
-    // Sends one frame with one finger to the connected client once its handshake is done.
+    // Sends one frame to the connected client once its handshake is done: the typed finger with its
+    // action and every other finger still down as a move at its last place, as a touch frame does.
     public bool Touch(int action, int id, int x, int y, int w, int h)
     {
         lock (gate)
@@ -67,10 +69,30 @@ public class TouchFrameServer
                 return false;
             }
         }
-        string row = "<property id=\"" + id + "\"><array><number>" + id + "</number><number>" + action + "</number><number>"
-            + x + "</number><number>" + y + "</number><number>" + w + "</number><number>" + h + "</number></array></property>";
+        StringBuilder rows = new StringBuilder(Row(id, action, x, y, w, h));
+        foreach (KeyValuePair<int, int[]> finger in fingers)
+        {
+            if (finger.Key != id)
+            {
+                rows.Append(Row(finger.Key, 1, finger.Value[0], finger.Value[1], finger.Value[2], finger.Value[3]));
+            }
+        }
+        if (action == 2)
+        {
+            fingers.Remove(id);
+        }
+        else
+        {
+            fingers[id] = new[] { x, y, w, h };
+        }
         return SendRaw("<invoke name=\"frame\" returntype=\"xml\"><arguments><number>" + (frameId++) + "</number><number>"
-            + Environment.TickCount + "</number><object>" + row + "</object></arguments></invoke>\0");
+            + Environment.TickCount + "</number><object>" + rows + "</object></arguments></invoke>\0");
+    }
+
+    private static string Row(int id, int action, int x, int y, int w, int h)
+    {
+        return "<property id=\"" + id + "\"><array><number>" + id + "</number><number>" + action + "</number><number>"
+            + x + "</number><number>" + y + "</number><number>" + w + "</number><number>" + h + "</number></array></property>";
     }
 
     public bool SendRaw(string text)
@@ -114,6 +136,7 @@ public class TouchFrameServer
                 }
                 client = s;
                 handshaken = false;
+                fingers.Clear();
             }
             Log("client connected");
             Thread t = new Thread(() => ReadLoop(s));

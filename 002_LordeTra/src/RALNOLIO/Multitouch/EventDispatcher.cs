@@ -9,6 +9,15 @@ using UnityEngine;
 namespace RALNOLIO.Multitouch{
 	public class EventDispatcher : MonoBehaviour
 	{
+		void Update ()
+		{
+			TouchManager manager;
+			lock (MultiTouch.objTouchManagerDict.SyncRoot)
+				manager = MultiTouch.objTouchManagerDict [gameObject] as TouchManager;
+			if (manager != null)
+				manager.Run (this);
+		}
+
 		#region Touch Event Routine
 		public delegate void TouchEventHandler (GameObject g, TouchEventArgs e);
 		public event TouchEventHandler TouchDown;

@@ -113,7 +113,9 @@ namespace RALNOLIO.Multitouch
 		{
 			EventDispatcher ed = g.AddComponent<EventDispatcher> ();
 			TouchManager manager = new TouchManager ();
-			objTouchManagerDict.Add (g, manager);
+			manager.Obj = g;
+			lock (objTouchManagerDict.SyncRoot)
+				objTouchManagerDict.Add (g, manager);
 		}
 
 		public static string GetVersion ()

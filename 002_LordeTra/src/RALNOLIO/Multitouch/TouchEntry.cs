@@ -57,12 +57,13 @@ namespace RALNOLIO.Multitouch
 
         internal static void OnTouchEnterFrame()
         {            
-            TouchManager[] touchmanagers = MultiTouch.objTouchManagerDict.Values as TouchManager[];
+            TouchManager[] touchmanagers = Managers();
             if (touchmanagers != null)
             {
                 for (int i = 0; i < touchmanagers.Length; ++i)
                 {
-                    touchmanagers[i].Calculate();
+                    // Calculated on the main thread (EventDispatcher.Update), after this frame's touches.
+                    touchmanagers[i].Post(0, null);
                 }
             }            
             // The counter moves before onTouchFrameEnd, so handlers called there already see the
@@ -87,6 +88,20 @@ namespace RALNOLIO.Multitouch
 			// Any other action is dropped without raising an event.
 			default:
 				break;
+			}
+			foreach (TouchManager manager in Managers())
+			{
+				manager.Post(action, te);
+			}
+		}
+
+		private static TouchManager[] Managers ()
+		{
+			lock (MultiTouch.objTouchManagerDict.SyncRoot)
+			{
+				TouchManager[] managers = new TouchManager[MultiTouch.objTouchManagerDict.Count];
+				MultiTouch.objTouchManagerDict.Values.CopyTo(managers, 0);
+				return managers;
 			}
 		}
 

@@ -27,6 +27,7 @@ namespace RALNOLIO.Multitouch
 
 		public TouchManager ()
 		{
+			TouchIDs = new Collection<int>();
 		}
         public Collection<int> TouchIDs { get; private set; }
 
@@ -64,9 +65,9 @@ namespace RALNOLIO.Multitouch
 		#endregion
 		#region dual-touchpoints
 
-		Point lastCenter;
+		Point lastCenter = new Point (0, 0);
 		Point Center;
-		Vector _translateVelocity;
+		Vector _translateVelocity = new Vector ();
 		double _angleVelocity;
 		double _scaleVelocity;
 		public void Calculate ()
@@ -79,7 +80,6 @@ namespace RALNOLIO.Multitouch
 						_translateVelocity.Y = Center.Y - lastCenter.Y;
 					}
 
-					lastCenter = Center;
 				} else {
 					// Example: touches at (0,0) and (10,20) give a centre of (5,10).
 					double x = 0, y = 0;
@@ -90,6 +90,11 @@ namespace RALNOLIO.Multitouch
 					x /= TouchIDs.Count;
 					y /= TouchIDs.Count;
 					Center = new Point (x, y);
+					if (isTouchPointsChanged) {
+						lastCenter = Center;
+						_isTouchPointsChanged = false;
+						return;
+					}
 					
 					Vector temTransV = new Vector ();
 					double temV = 0;
@@ -110,7 +115,8 @@ namespace RALNOLIO.Multitouch
 					_angleVelocity = temV / TouchIDs.Count;
 					_scaleVelocity = temVScale / TouchIDs.Count;
 				}
-
+				lastCenter = Center;
+				_isTouchPointsChanged = false;
 			}
 		}
 
@@ -163,6 +169,107 @@ namespace RALNOLIO.Multitouch
 			_angleVelocity = positive == true ? degOfRotat : -degOfRotat;
 		}
 
+		#endregion
+
+		#region per-object events
+		// Touches and frame ends arrive on the socket thread; EventDispatcher.Update runs them on the
+		// main thread, where the object is hit-tested and its events are raised.
+		readonly Queue<KeyValuePair<TouchAction, TouchEventArgs>> posted = new Queue<KeyValuePair<TouchAction, TouchEventArgs>> ();
+		Vector _totalTranslate = new Vector ();
+		double _totalScale = 1;
+		double _totalAngle;
+
+		/// <summary>
+		/// e null marks the end of a frame.
+		/// </summary>
+		internal void Post (TouchAction action, TouchEventArgs e)
+		{
+			lock (posted) {
+				posted.Enqueue (new KeyValuePair<TouchAction, TouchEventArgs> (action, e));
+			}
+		}
+
+		internal void Run (EventDispatcher dispatcher)
+		{
+			while (true) {
+				KeyValuePair<TouchAction, TouchEventArgs> item;
+				lock (posted) {
+					if (posted.Count == 0)
+						return;
+					item = posted.Dequeue ();
+				}
+				if (item.Value == null)
+					OnFrame (dispatcher);
+				else
+					OnTouch (dispatcher, item.Key, item.Value);
+			}
+		}
+
+		void OnTouch (EventDispatcher dispatcher, TouchAction action, TouchEventArgs e)
+		{
+			if (action == TouchAction.TouchDown) {
+				if (!IsOver (e))
+					return;
+				if (TouchIDs.Count == 0) {
+					_totalTranslate = new Vector ();
+					_totalScale = 1;
+					_totalAngle = 0;
+				}
+				AddTouchPoint (e.TouchID);
+				Blob.blobs [e.TouchID] = new BlobInfo (e.TouchID, (int)e.X, (int)e.Y, e.Width, e.Height, e.FrameID);
+			} else if (!UpdateCaptureTouchInfor (e)) {
+				return;
+			}
+			e.DownObj = Obj;
+			if (action == TouchAction.TouchDown) {
+				dispatcher.onTouchDown (Obj, e);
+			} else if (action == TouchAction.TouchMove) {
+				dispatcher.onTouchMove (Obj, e);
+			} else {
+				dispatcher.onTouchUp (Obj, e);
+				RemoveTouchPoint (e.TouchID);
+				// The last finger leaving while the object still moves fast flicks it.
+				if (TouchIDs.Count == 0 && Math.Sqrt (_translateVelocity.X * _translateVelocity.X + _translateVelocity.Y * _translateVelocity.Y) > TouchOptions.TimeSpanMove_DistThreshold)
+					dispatcher.onFlick (Obj, new FlickEventArgs ("Flick", e.X, e.Y, _translateVelocity));
+			}
+		}
+
+		void OnFrame (EventDispatcher dispatcher)
+		{
+			if (TouchIDs.Count == 0)
+				return;
+			bool changed = isTouchPointsChanged;
+			Calculate ();
+			if (changed) {
+				_translateVelocity = new Vector ();
+				return;
+			}
+			if (_translateVelocity.X != 0 || _translateVelocity.Y != 0) {
+				_totalTranslate = new Vector (_totalTranslate.X + _translateVelocity.X, _totalTranslate.Y + _translateVelocity.Y);
+				dispatcher.onDrag (Obj, new DragEventArgs ("Drag", Center.X, Center.Y, _totalTranslate, _translateVelocity));
+			}
+			if (TouchIDs.Count > 1 && _scaleVelocity != 0) {
+				_totalScale *= 1 + _scaleVelocity;
+				dispatcher.onZoom (Obj, new ZoomEventArgs ("Zoom", Center.X, Center.Y, _totalScale, _scaleVelocity));
+			}
+			if (TouchIDs.Count > 1 && _angleVelocity != 0) {
+				_totalAngle += _angleVelocity;
+				dispatcher.onRotate (Obj, new RotateEventArgs ("Rotate", Center.X, Center.Y, _totalAngle, _angleVelocity));
+			}
+		}
+
+		/// <summary>
+		/// Touch coordinates have their origin at the top left, the screen's at the bottom left.
+		/// </summary>
+		bool IsOver (TouchEventArgs e)
+		{
+			RectTransform rect = Obj == null ? null : Obj.transform as RectTransform;
+			if (rect == null || !Obj.activeInHierarchy)
+				return false;
+			Canvas canvas = Obj.GetComponentInParent<Canvas> ();
+			Camera cam = canvas == null || canvas.renderMode == RenderMode.ScreenSpaceOverlay ? null : canvas.worldCamera;
+			return RectTransformUtility.RectangleContainsScreenPoint (rect, new Vector2 ((float)e.X, Screen.height - (float)e.Y), cam);
+		}
 		#endregion
 
 		#region private methods

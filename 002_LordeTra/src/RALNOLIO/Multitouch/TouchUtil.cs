@@ -119,11 +119,9 @@ namespace RALNOLIO.Multitouch
         /// </summary>
         internal static Point Interpolate(Point pt1, Point pt2, double ratio)
         {
-            pt1.X += (pt2.X - pt1.X) * ratio;
-            double x = pt1.X;
+            double x = pt1.X + (pt2.X - pt1.X) * ratio;
 
-            pt1.Y += (pt2.Y - pt1.Y) * ratio;
-            double y = pt1.Y;
+            double y = pt1.Y + (pt2.Y - pt1.Y) * ratio;
 
             return new Point(x, y);
         }
