@@ -66,7 +66,7 @@ public static class Program
         StandInHost.Create("FrameworkStart", new[] { "FrameworkStart" }, null);
     }
 
-    static bool Run(string line, ref float waitUntil, float now)
+    public static bool Run(string line, ref float waitUntil, float now)
     {
         string[] w = line.Trim().Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
         if (w.Length == 0 || w[0].StartsWith("#"))

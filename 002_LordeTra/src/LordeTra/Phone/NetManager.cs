@@ -71,7 +71,7 @@ namespace LordeTra.Phone
 
         public void InitNetwork(string ip, int port, System.Action action = null)
         {
-            Boot.me.StartCoroutine(GetPlatFormInfo(ip, port, action));
+            (Boot.me != null ? (MonoBehaviour)Boot.me : BootDesigner.me).StartCoroutine(GetPlatFormInfo(ip, port, action));
         }
 
         /// <summary>

@@ -435,7 +435,7 @@ namespace LordeTra.Phone
 					SendTableFlag();
 
 					//外置码序列号
-					if (isLocalServer == false)
+					if (isLocalServer == false && Boot.me != null)
 						Boot.me.QrCode.StartGenReleaseCode();
 				}
 			}

@@ -149,6 +149,8 @@ namespace LordeTra.Phone
                 rectTransform.anchoredPosition = pos;
                 showing = true;
                 gameObject.SetActive(true);
+                lineRenderEffects = new List<LineRenderEffect>(FindObjectsOfType<LineRenderEffect>());
+                foreach (LineRenderEffect lineRenderEffect in lineRenderEffects) { lineRenderEffect.InitPhase(); lineRenderEffect.SetColor(lineColor); lineRenderEffect.SetWidth(lineWidth); }
                 if (effect != null)
                 {
                     effect.Effect_Enter();

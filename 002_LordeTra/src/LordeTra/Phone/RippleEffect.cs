@@ -296,8 +296,8 @@ namespace LordeTra.Phone
                     JsonData data = new JsonData();
                     data["videostatus"] = 4;
                     NetManager.me.SendToClientByNet(data, PhoneStateValue.PhoneStateValues[touchId].phoneId);
+                    FaPaiMgr.me.OnPhoneUp(PhoneStateValue.PhoneStateValues[touchId].phoneId);
                     PhoneStateValue.PhoneStateValues.Remove(touchId);
-                    FaPaiMgr.me.OnPhoneUp(touchId);
                     // The ripple and spawn owner are reset only when the last phone is gone, and
                     // the effect exit waits for the next UpdateRipple through touchUpEvent.
                     if (PhoneStateValue.PhoneStateValues.Count <= 0)
@@ -559,8 +559,8 @@ namespace LordeTra.Phone
                 JsonData data = new JsonData();
                 data["videostatus"] = 4;
                 NetManager.me.SendToClientByNet(data, -999);
+                FaPaiMgr.me.OnPhoneUp(PhoneStateValue.PhoneStateValues[id].phoneId);
                 PhoneStateValue.PhoneStateValues.Remove(id);
-                FaPaiMgr.me.OnPhoneUp(id);
                 if (PhoneStateValue.PhoneStateValues.Count <= 0)
                 {
                     this.spawn = false;
