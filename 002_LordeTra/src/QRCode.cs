@@ -120,6 +120,16 @@ public class QRCode : MonoBehaviour
     //外置码---------------------
     public Texture2D icon;
     bool genEvent;
+
+    void Update()
+    {
+        if (genEvent)
+        {
+            genEvent = false;
+            rawImage = GetComponent<RawImage>();
+            StartCoroutine(GenerateQRImage(wx_appid + m_serialNum, 256, 256, icon));
+        }
+    }
     string codePath;
 
     /// <summary>

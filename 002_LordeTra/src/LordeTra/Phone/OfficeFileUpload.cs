@@ -107,11 +107,18 @@ namespace LordeTra.Phone
 							// also releases the lock.
 							working = false;
 						}
+						string savedPath = fileSaveDir + "/" + Path.GetFileName(fileWans[0]);
+						File.Copy(fileWans[0], savedPath, true);
+						callback(true, savedPath, fileWans.ToArray());
 					}
 
 
 
 
+				}
+				else
+				{
+					callback(false, string.Empty, new string[0]);
 				}
 			}
 			working = false;
