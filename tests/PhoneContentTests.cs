@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
@@ -87,6 +88,157 @@ public class PhoneContentTests
         {
             Assert.Equal(string.Empty, saved);
             Assert.Empty(files);
+        }
+    }
+
+    // The Phone Update page opened from the settings panel on the linked table, with a second file
+    // server stand-in as the remote one (HttpManager's remote URLs are its settings).
+    sealed class Page : IDisposable
+    {
+        public readonly PhoneTests.Table Table;
+        public readonly PhoneIdentifySetting Widget;
+        public readonly string Served;
+        readonly FileServer remote;
+
+        public Page(bool localServer = true)
+        {
+            Table = new PhoneTests.Table("", servers: localServer);
+            OfficeFileUpload.fileSaveDir = string.Empty;   // set once per process by the code
+            Served = Path.Combine(Table.Dir, "nginx/html/img/1123");
+            PhoneTests.Table.Until(() => Directory.Exists(Served), "served folder");
+            if (localServer)
+            {
+                remote = new FileServer(Path.Combine(Table.Dir, "remote"), l => { }, 4391, 4393);
+                remote.Start();
+            }
+            HttpManager http = Boot.me.GetComponent<HttpManager>();
+            http.remoteHttpUrl = "http://127.0.0.1:4391/fileServer/";
+            http.remoteReadUrl = "http://127.0.0.1:4393/";
+            GameObject caption = StandInHost.Create("Caption", new[] { "UnityEngine.UI.Text" }, "PhoneScene");
+            GameObject panel = StandInHost.Create("SettingPanel", new[] { "GlobalSettingMgr" }, "PhoneScene");
+            GlobalSettingMgr mgr = panel.GetComponent<GlobalSettingMgr>();
+            mgr.captionText = caption.GetComponent<Text>();
+            mgr.contaniner = panel.transform;
+            mgr.holderObj = new GameObject("Holder");
+            mgr.leftBtns = new Button[0];
+            Widget = (PhoneIdentifySetting)SettingWidget.GetOneWidgetByType(LeftClickSettingType.PhoneIdentify);
+        }
+
+        public Transform Row(int i) { return Widget.horizontalLayoutGroups[i].transform; }
+
+        public string Tip { get { return Widget.curTipText.text; } }
+
+        // Clicks the row's add button with the open-file dialog answering path.
+        public void Add(int i, string path)
+        {
+            Environment.SetEnvironmentVariable("OPEN_FILE_DIALOG_ANSWER", path);
+            Transform row = Row(i);
+            row.GetChild(row.childCount - 1).GetComponent<Button>().onClick.Invoke();
+            Environment.SetEnvironmentVariable("OPEN_FILE_DIALOG_ANSWER", null);
+        }
+
+        public void Dispose()
+        {
+            if (remote != null) remote.Stop();
+            Table.Dispose();
+        }
+    }
+
+    static string Pdf(string dir, int pages)
+    {
+        string kids = "", objects = "";
+        for (int i = 0; i < pages; i++)
+        {
+            kids += (3 + i) + " 0 R ";
+            objects += (3 + i) + " 0 obj <</Type/Page/Parent 2 0 R/MediaBox[0 0 200 100]>> endobj\n";
+        }
+        string path = Path.Combine(dir, "deck" + pages + ".pdf");
+        File.WriteAllText(path, "%PDF-1.4\n1 0 obj <</Type/Catalog/Pages 2 0 R>> endobj\n2 0 obj <</Type/Pages/Kids[" + kids
+            + "]/Count " + pages + ">> endobj\n" + objects + "trailer <</Root 1 0 R>>\n%%EOF\n");
+        return path;
+    }
+
+    [Fact]
+    public void PhoneUpdatePageListsAddsUploadsAndRemovesPictures()
+    {
+        using (Page p = new Page())
+        {
+            PhoneTests.Table.Until(() => p.Row(0).childCount == 2, "two pictures listed");
+            Assert.Equal("Phone Update", GlobalSettingMgr.instance.captionText.text);
+
+            p.Widget.editorBtn[0].onClick.Invoke();
+            Assert.Equal(3, p.Row(0).childCount);   // with the add button
+            Assert.True(p.Row(0).GetChild(0).GetComponentInChildren<Button>(true).gameObject.activeSelf);   // minus shown
+            string third = Path.Combine(p.Table.Dir, "third.png");
+            File.Copy(Path.Combine(p.Served, "0002.png"), third);
+            p.Add(0, third);
+            PhoneTests.Table.Until(() => p.Row(0).childCount == 4, "picture added");
+            p.Widget.HandleUpdateOrImport(0);
+            PhoneTests.Table.Until(() => Directory.GetFiles(p.Served).Length == 3 && p.Row(0).childCount == 3 && p.Tip == "同步资源结束", "uploaded and listed");
+            Assert.True(p.Table.Saw("-> phone -999: {\"reset\":\"\"}") > 0);
+
+            p.Widget.editorBtn[0].onClick.Invoke();
+            p.Row(0).GetChild(0).GetComponentInChildren<Button>().onClick.Invoke();
+            p.Widget.HandleUpdateOrImport(0);
+            PhoneTests.Table.Until(() => !File.Exists(Path.Combine(p.Served, "0001.png")) && p.Row(0).childCount == 2 && p.Tip == "同步资源结束", "removed");
+            Assert.Equal(2, Directory.GetFiles(p.Served).Length);
+        }
+    }
+
+    [Theory]
+    [InlineData(2, 2)]
+    [InlineData(23, 21)]
+    public void DocumentBecomesJpegPagesOnTheServer(int pages, int shown)
+    {
+        using (Page p = new Page())
+        {
+            PhoneTests.Table.Until(() => p.Row(0).childCount == 2, "list");
+            p.Widget.editorBtn[1].onClick.Invoke();
+            p.Add(2, Pdf(p.Table.Dir, pages));
+            PhoneTests.Table.Until(() => p.Row(2).childCount == shown, "pages shown");
+            byte[] jpeg = File.ReadAllBytes(Path.Combine(p.Table.Dir, "Profile/pq_pdf_" + (shown - 1) + ".jpg"));
+            Assert.Equal(new byte[] { 0xFF, 0xD8 }, new[] { jpeg[0], jpeg[1] });
+            Assert.False(File.Exists(Path.Combine(p.Table.Dir, "Profile/pq_pdf_" + shown + ".jpg")));
+            if (pages == 2)
+            {
+                p.Widget.HandleUpdateOrImport(1);
+                PhoneTests.Table.Until(() => p.Tip == "同步资源结束" && Directory.GetFiles(p.Served, "*.jpg").Length == 2, "pages uploaded");
+                Assert.Equal(2, Directory.GetFiles(p.Served).Length);   // the document replaced the pictures
+            }
+        }
+    }
+
+    [Fact]
+    public void UploadRefusesAnOversizedFileAndAFullServer()
+    {
+        using (Page p = new Page())
+        {
+            List<string> messages = new List<string>();
+            string big = Path.Combine(p.Table.Dir, "big.png");
+            File.WriteAllBytes(big, new byte[5 * 1024 * 1024 + 1]);
+            HttpManager.me.Upload(new[] { big }, "1123", (ok, msg) => messages.Add(ok + " " + msg), true);
+            PhoneTests.Table.Until(() => messages.Contains("True "), "batch end");
+            Assert.Contains("False " + big + " 文件超过10M", messages);
+            Assert.Equal(2, Directory.GetFiles(p.Served).Length);
+
+            for (int i = 0; i < 19; i++)
+            {
+                File.Copy(Path.Combine(p.Served, "0001.png"), Path.Combine(p.Served, "x" + i + ".png"));
+            }
+            messages.Clear();
+            HttpManager.me.Upload(new[] { Path.Combine(p.Served, "0001.png") }, "1123", (ok, msg) => messages.Add(ok + " " + msg), true);
+            PhoneTests.Table.Until(() => messages.Count > 0, "refusal");
+            Assert.Equal("False precheck|上传文件个数大最大限制", messages[0]);
+            Assert.False(HttpManager.me.uploading);
+        }
+    }
+
+    [Fact]
+    public void PageShowsAFailedListRequest()
+    {
+        using (Page p = new Page(false))
+        {
+            PhoneTests.Table.Until(() => p.Tip == "同步资源列表出错", "list error shown");
         }
     }
 }

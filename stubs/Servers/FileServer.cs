@@ -1,5 +1,5 @@
 // Stand-in for the content file server, on loopback only. Files live in <root>/<tableId>/
-// (the table's nginx/html/img folder).
+// (the table's nginx/html/img folder). Other ports make a second server, e.g. the remote one.
 //   API   http://127.0.0.1:3391/fileServer/
 //     GET  getPicList_<tableId>_table[_<imei>]  {"0":{"id":0,"name":"a.jpg"},"1":{"id":1,"name":"v.png","videoName":"v.mp4"}}
 //                                                 (a video and the picture of the same base name make one entry),
@@ -22,21 +22,24 @@ public class FileServer
 
     readonly string root;
     readonly Action<string> print;
+    readonly int apiPort, filesPort;
     HttpListener listener;
 
-    public FileServer(string root, Action<string> print)
+    public FileServer(string root, Action<string> print, int apiPort = 3391, int filesPort = 3393)
     {
         this.root = Path.GetFullPath(root);
         this.print = print;
+        this.apiPort = apiPort;
+        this.filesPort = filesPort;
     }
 
     public void Start()
     {
         listener = new HttpListener();
-        listener.Prefixes.Add("http://127.0.0.1:3391/");
-        listener.Prefixes.Add("http://127.0.0.1:3393/");
+        listener.Prefixes.Add("http://127.0.0.1:" + apiPort + "/");
+        listener.Prefixes.Add("http://127.0.0.1:" + filesPort + "/");
         listener.Start();
-        print("files: serving " + root + " on 127.0.0.1:3391 (API) and :3393 (files)");
+        print("files: serving " + root + " on 127.0.0.1:" + apiPort + " (API) and :" + filesPort + " (files)");
         new Thread(Serve) { IsBackground = true }.Start();
     }
 
@@ -74,7 +77,7 @@ public class FileServer
     {
         HttpListenerRequest request = context.Request;
         string path = Uri.UnescapeDataString(request.Url.AbsolutePath);
-        if (request.Url.Port == 3393)
+        if (request.Url.Port == filesPort)
         {
             string[] parts = path.Trim('/').Split('/');
             string file = parts.Length == 2 ? Path.Combine(Folder(parts[0]), Path.GetFileName(parts[1])) : null;

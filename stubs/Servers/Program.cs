@@ -1,5 +1,5 @@
 // The servers' start: `relay [port]` runs the phone relay (phones are typed on standard input),
-// `files [root]` the content file server. Both stop at `quit`; at the end of input they keep serving.
+// `files [root [apiPort filesPort]]` the content file server. Both stop at `quit`; at the end of input they keep serving.
 using System;
 
 public static class ServersProgram
@@ -25,7 +25,8 @@ public static class ServersProgram
         }
         if (kind == "files")
         {
-            var files = new FileServer(args.Length > 1 ? args[1] : "nginx/html/img", Print);
+            var files = new FileServer(args.Length > 1 ? args[1] : "nginx/html/img", Print,
+                args.Length > 2 ? int.Parse(args[2]) : 3391, args.Length > 3 ? int.Parse(args[3]) : 3393);
             files.Start();
             string line;
             while ((line = Console.ReadLine()) != null && line.Trim() != "quit")
@@ -38,7 +39,7 @@ public static class ServersProgram
             files.Stop();
             return 0;
         }
-        Console.Error.WriteLine("usage: Servers.exe relay [port] | files [root]");
+        Console.Error.WriteLine("usage: Servers.exe relay [port] | files [root [apiPort filesPort]]");
         return 2;
     }
 

@@ -17,9 +17,9 @@ namespace LordeTra.Phone
         private static HttpManager m_Me;
         private bool isUploading = false;
 
-        public const string remoteHttpUrl = "https://files.example:3391/fileServer/";
+        public string remoteHttpUrl = "https://files.example:3391/fileServer/";
         public const string localHttpUrl = "http://127.0.0.1:3391/fileServer/";
-        public const string remoteReadUrl = "https://files.example:3393/";
+        public string remoteReadUrl = "https://files.example:3393/";
         public const string localreadUrl = "http://127.0.0.1:3393/";
         bool isUpload = true;
 
@@ -217,7 +217,7 @@ namespace LordeTra.Phone
                     byte[] videoBytes = File.ReadAllBytes(files[0]);
                     if (videoBytes.LongLength <= maxUploadLength)
                     {
-                        string fileName = (DateTime.Now.Subtract(startTime)).TotalSeconds.ToString("0000");
+                        string fileName = (DateTime.Now.Subtract(startTime)).TotalSeconds.ToString("0000.000");
                         form.AddBinaryData("video", videoBytes, (fileName) + Path.GetExtension(files[0]));
                         form.AddBinaryData("thumbnail", File.ReadAllBytes(files[1]), fileName + ".png");
                     }
@@ -234,7 +234,7 @@ namespace LordeTra.Phone
                     byte[] videoBytes = File.ReadAllBytes(filePath);
                     if (videoBytes.LongLength <= 5 * 1024 * 1024)
                     {
-                        string fileName = (DateTime.Now.Subtract(startTime)).TotalSeconds.ToString("0000") + Path.GetExtension(filePath);
+                        string fileName = (DateTime.Now.Subtract(startTime)).TotalSeconds.ToString("0000.000") + Path.GetExtension(filePath);
                         form.AddBinaryData("picture", videoBytes, fileName);
                     }
                     else
