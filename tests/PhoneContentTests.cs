@@ -241,4 +241,25 @@ public class PhoneContentTests
             PhoneTests.Table.Until(() => p.Tip == "同步资源列表出错", "list error shown");
         }
     }
+
+    [Fact]
+    public void PresentationGoesThroughTheConverter()
+    {
+        using (Page p = new Page())
+        {
+            Directory.CreateDirectory(Path.Combine(p.Table.Dir, "PPT2PNG"));
+            File.Copy(typeof(PPT2PNG).Assembly.Location, Path.Combine(p.Table.Dir, "PPT2PNG/PPT2PNG.exe"));
+            string deck = Path.Combine(p.Table.Dir, "deck.pptx");
+            using (var zip = new System.IO.Compression.ZipArchive(File.Create(deck), System.IO.Compression.ZipArchiveMode.Create))
+            {
+                zip.CreateEntry("ppt/slides/slide1.xml");
+                zip.CreateEntry("ppt/slides/slide2.xml");
+            }
+            PhoneTests.Table.Until(() => p.Row(0).childCount == 2, "list");
+            p.Widget.editorBtn[1].onClick.Invoke();
+            p.Add(2, deck);
+            PhoneTests.Table.Until(() => p.Tip == "文件加载成功", "converted");
+            Assert.Equal(2, p.Row(2).childCount);
+        }
+    }
 }
