@@ -69,7 +69,7 @@ public static class Program
         StandInHost.CreateFromPrefab("Prefabs/DontDestroyedWhenLoadScene", "DontDestroyedWhenLoadScene", null);
     }
 
-    static bool Run(string line, ref float waitUntil, float now)
+    public static bool Run(string line, ref float waitUntil, float now)
     {
         string[] w = line.Trim().Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
         if (w.Length == 0 || w[0].StartsWith("#"))
