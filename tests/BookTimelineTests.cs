@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using System.Reflection;
 using System.Text;
 using LordeTra;
 using UnityEngine;
@@ -10,47 +9,9 @@ using Xunit;
 
 public class BookTimelineTests : IDisposable
 {
-    // Singletons and the boot objects' first-run flags outlive a Boot: each test starts and ends with
-    // them as in a fresh process (a stale InputManager would keep listening to the last run's TouchScript).
-    public BookTimelineTests()
-    {
-        FreshSingletons();
-    }
-
     public void Dispose()
     {
-        FreshSingletons();
-    }
-
-    static void FreshSingletons()
-    {
-        foreach (Type t in typeof(InputManager).Assembly.GetTypes())
-        {
-            Type b = t.BaseType;
-            if (b != null && b.IsGenericType && b.GetGenericTypeDefinition() == typeof(SingletonClass<>))
-            {
-                FieldInfo me = b.GetField("_me", BindingFlags.NonPublic | BindingFlags.Static);
-                if (me.GetValue(null) != null)
-                {
-                    GC.SuppressFinalize(me.GetValue(null));
-                }
-                me.SetValue(null, null);
-            }
-        }
-        FrameworkStart.is_Init = false;
-        OceanMainCamera.is_Init = false;
-    }
-
-    static string Start()
-    {
-        string dir = Path.Combine(Path.GetTempPath(), "booktl-" + Guid.NewGuid().ToString("N"));
-        Directory.CreateDirectory(dir);
-        Environment.CurrentDirectory = dir;
-        StandInHost.Boot();
-        PlayerPrefs.DeleteAll();
-        Program.BootObjects();
-        StandInHost.Frames(5);
-        return dir;
+        TableRun.Reset();
     }
 
     // As a tag does: the loading scene (its TempStaticScene) prepares the manager and loads the scene.
@@ -122,7 +83,7 @@ public class BookTimelineTests : IDisposable
     [Fact]
     public void TimelineLaysOutCardsInDateOrderAndACardOpensItsDetailPanel()
     {
-        Start();
+        TableRun.Start();
         LoadThrough(DeskTagMgr.TagType.TimelineTag, "Timeline");
         Timelime t = TimelineScene();
         StandInHost.Frames(2);
@@ -172,7 +133,7 @@ public class BookTimelineTests : IDisposable
     [Fact]
     public void ExternalTimelineReadsImagesBesideItAndRejectsADateWithoutMonth()
     {
-        string dir = Start();
+        string dir = TableRun.Start();
         Directory.CreateDirectory(Path.Combine(dir, "tl"));
         File.WriteAllBytes(Path.Combine(dir, "tl", "a.png"), new Texture2D(3, 2).EncodeToPNG());
         string xml = Path.Combine(dir, "tl", "timeline.xml");
@@ -231,7 +192,7 @@ public class BookTimelineTests : IDisposable
     [Fact]
     public void BookPairsTheBooksImagesAndASwipeTurnsAPage()
     {
-        string dir = Start();
+        string dir = TableRun.Start();
         Images(Path.Combine(dir, "LordeTraExt", "Books"), 1, 2, 3, 4);
         LoadThrough(DeskTagMgr.TagType.BookTag, "Book");
         HandlePageNumValueChanged progress;
@@ -258,7 +219,7 @@ public class BookTimelineTests : IDisposable
     [Fact]
     public void OddAndEmptyBooksFolders()
     {
-        string dir = Start();
+        string dir = TableRun.Start();
         string books = Path.Combine(dir, "LordeTraExt", "Books");
         Images(books, 5, 5, 5);
         InputManager._Instance.UpdateUsbInfo();
@@ -280,7 +241,7 @@ public class BookTimelineTests : IDisposable
     [Fact]
     public void FileBrowserOpensFoldersGoesBackAndOpensAPdfOfTwoPages()
     {
-        string dir = Start();
+        string dir = TableRun.Start();
         string books = Path.Combine(dir, "LordeTraExt", "Books");
         Images(Path.Combine(books, "Trip"), 7, 8);
         File.WriteAllBytes(Path.Combine(books, "two.pdf"), Pdf(2));

@@ -1,4 +1,3 @@
-using System;
 using System.IO;
 using LordeTra;
 using UnityEngine;
@@ -12,13 +11,7 @@ public class BootTests
     [Fact]
     public void FrameworkStartInitialisesInputMakesExtFoldersAndLoadsTempScene()
     {
-        string dir = Path.Combine(Path.GetTempPath(), "boot-" + Guid.NewGuid().ToString("N"));
-        Directory.CreateDirectory(dir);
-        Environment.CurrentDirectory = dir;
-
-        StandInHost.Boot();
-        Program.BootObjects();
-        StandInHost.Frames(5);
+        string dir = TableRun.Start();
 
         Assert.True(SingletonClass<InputManager>._Instance.hasUsb);
         Assert.Equal(dir + "/LordeTraExt", SingletonClass<InputManager>._Instance.usbPath);

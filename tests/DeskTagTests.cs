@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using System.Reflection;
 using LordeTra;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -10,44 +9,18 @@ using Xunit;
 // Desk tags from the detection file: the ring, the switch through TempScene, removal, notices.
 public class DeskTagTests : IDisposable
 {
-    readonly string dir = Path.Combine(Path.GetTempPath(), "tags-" + Guid.NewGuid().ToString("N"));
+    readonly string dir;
 
     public DeskTagTests()
     {
-        Directory.CreateDirectory(dir);
-        Environment.CurrentDirectory = dir;
-        Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", dir + "/persistent");
-        ResetStatics();
-        StandInHost.Boot();
-        Program.BootObjects();
-        StandInHost.Frames(5);
+        dir = TableRun.Start();
         StandInHost.SendMessage("FrameworkStart", "LoadSceneAsyn", "Book");
         StandInHost.Frames(5);
     }
 
     public void Dispose()
     {
-        ResetStatics();
-        Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", null);
-    }
-
-    // The project's singletons and boot flags outlive a test in this process.
-    static void ResetStatics()
-    {
-        foreach (Type t in typeof(DeskTagMgr).Assembly.GetTypes())
-        {
-            if (t.BaseType != null && t.BaseType.IsGenericType && t.BaseType.GetGenericTypeDefinition() == typeof(SingletonClass<>))
-            {
-                t.BaseType.GetField("_me", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-            }
-        }
-        FrameworkStart.is_Init = false;
-        OceanMainCamera.is_Init = false;
-    }
-
-    static void Place(string lines)
-    {
-        File.WriteAllText("detection.txt", lines + "\n");
+        TableRun.Reset();
     }
 
     static GameObject Find(string name)
@@ -63,7 +36,7 @@ public class DeskTagTests : IDisposable
     [Fact]
     public void TimelineTagSwitchesThroughTempSceneOpensItsRingThereAndALostTagIsRemoved()
     {
-        Place("tag 1 2 0 0.5 0.5 0.05 0.05");
+        TableRun.Place("tag 1 2 0 0.5 0.5 0.05 0.05");
         StandInHost.Frames(5);
         TagObject ring = Ring(DeskTagMgr.TagType.TimelineTag);
         Assert.Same(Find("TagResParent").transform, ring.transform.parent);
@@ -97,7 +70,7 @@ public class DeskTagTests : IDisposable
         Assert.True(StandInHost.Press("MidChangeBack"));
         Assert.True(changed);
 
-        Place("");
+        TableRun.Place("");
         StandInHost.Frames(30);
         Assert.Equal(0f, Find("Pair1a").GetComponent<SpriteRenderer>().material.color.a);
         StandInHost.Frames(40);
@@ -108,12 +81,12 @@ public class DeskTagTests : IDisposable
     [Fact]
     public void UnknownTypeChangesNothingAndTheCurrentScenesTagOpensWithoutReloadUntilLifted()
     {
-        Place("tag 1 5 0 0.5 0.5 0.05 0.05");
+        TableRun.Place("tag 1 5 0 0.5 0.5 0.05 0.05");
         StandInHost.Frames(3);
         Assert.Empty(DeskTagMgr._Instance.tagObjsDic);
         Assert.Equal(0, Find("TagResParent").transform.childCount);
 
-        Place("tag 2 1 0 0.3 0.3 0.05 0.05");
+        TableRun.Place("tag 2 1 0 0.3 0.3 0.05 0.05");
         StandInHost.Frames(70);
         Assert.Equal("Book", SceneManager.GetActiveScene().name);
         Assert.False(SingletonClass<FrameStateMgr>._Instance.IsLoadingScene());
@@ -126,7 +99,7 @@ public class DeskTagTests : IDisposable
         Assert.True(StandInHost.Press("OpenDir"));
         Assert.True(changed && opened);
 
-        Place("tag 2 1 2 0.3 0.3 0.05 0.05");
+        TableRun.Place("tag 2 1 2 0.3 0.3 0.05 0.05");
         StandInHost.Frames(70);
         Assert.True(ring == null);
         Assert.Empty(DeskTagMgr._Instance.tagObjsDic);
@@ -135,10 +108,8 @@ public class DeskTagTests : IDisposable
     [Fact]
     public void AppWaitsUntilTheLastTagIsLiftedAndCancelDropsTheNotices()
     {
-        string app = Path.Combine(dir, "app.sh");
-        File.WriteAllText(app, "#!/bin/sh\ntouch " + dir + "/launched\n");
-        System.Diagnostics.Process.Start("chmod", "+x " + app).WaitForExit();
-        Place("tag 2 1 0 0.3 0.3 0.05 0.05");
+        string app = TableRun.Script(Path.Combine(dir, "app.sh"), dir + "/launched");
+        TableRun.Place("tag 2 1 0 0.3 0.3 0.05 0.05");
         StandInHost.Frames(3);
         GameObject panel = Find("TagNotice");
 
@@ -152,15 +123,11 @@ public class DeskTagTests : IDisposable
         Assert.True(notice == null);
 
         DeskTagMgr._Instance.LoadTagNotice(app);
-        Place("");
+        TableRun.Place("");
         StandInHost.Frames(70);
         Assert.False(panel.activeSelf);
         Assert.False(DeskTagMgr._Instance.m_hasTagNotice);
-        for (int i = 0; i < 50 && !File.Exists(dir + "/launched"); i++)
-        {
-            System.Threading.Thread.Sleep(100);
-        }
-        Assert.True(File.Exists(dir + "/launched"));
+        Assert.True(TableRun.Ran(dir + "/launched"));
     }
 
     [Fact]
@@ -170,7 +137,7 @@ public class DeskTagTests : IDisposable
         StandInHost.SendMessage("FrameworkStart", "LoadSceneAsyn", "LordeTraProject");
         StandInHost.Frames(5);
         Directory.CreateDirectory("LordeTraExt/FlowImage/a");
-        Place("tag 1 0 0 0.5 0.5 0.05 0.05");
+        TableRun.Place("tag 1 0 0 0.5 0.5 0.05 0.05");
         StandInHost.Frames(70);
         TagObject ring = Ring(DeskTagMgr.TagType.OceanTag);
         Assert.Equal(1, ring.playNum);

@@ -4,7 +4,6 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
-using System.Reflection;
 using System.Text;
 using System.Threading;
 using LordeTra;
@@ -65,18 +64,12 @@ public class DockSettingsTests : IDisposable
 
     string Script(string path, string marker)
     {
-        File.WriteAllText(path, "#!/bin/sh\necho ran > " + dir + "/" + marker + "\n");
-        TableRun.Shell("chmod +x " + path);
-        return path;
+        return TableRun.Script(path, dir + "/" + marker);
     }
 
     bool Ran(string marker, int tries = 100)
     {
-        for (int i = 0; i < tries && !File.Exists(dir + "/" + marker); i++)
-        {
-            Thread.Sleep(50);
-        }
-        return File.Exists(dir + "/" + marker);
+        return TableRun.Ran(dir + "/" + marker, tries);
     }
 
     [Fact]
@@ -308,87 +301,5 @@ public class DockSettingsTests : IDisposable
         Wait(0.2f);
         Assert.Equal("TempScene", SceneManager.GetActiveScene().name);
         Assert.Equal(DeskTagMgr.TagType.OceanTag, SingletonClass<TempStaticSceneMgr>._Instance.tagType);
-    }
-}
-
-// A run of the program for one test: its own working and persistent folders, the boot objects, frames. The
-// process-wide singletons and first-instance flags of an earlier run are dropped first.
-static class TableRun
-{
-    public static string Start(Action beforeFrames = null, Action<string> beforeBoot = null)
-    {
-        Reset();
-        string dir = Path.Combine(Path.GetTempPath(), "table-" + Guid.NewGuid().ToString("N"));
-        Directory.CreateDirectory(dir + "/pd/BottomIcons");
-        Environment.CurrentDirectory = dir;
-        Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", dir + "/pd");
-        if (beforeBoot != null)
-        {
-            beforeBoot(dir);
-        }
-        StandInHost.Boot();
-        Program.BootObjects();
-        if (beforeFrames != null)
-        {
-            beforeFrames();
-        }
-        StandInHost.Frames(5);
-        return dir;
-    }
-
-    public static void Reset()
-    {
-        Fresh<InputManager>();
-        Fresh<FrameStateMgr>();
-        Fresh<AlertManager>();
-        Fresh<DeskTagMgr>();
-        Fresh<AssetBundleMgr>();
-        Fresh<MegaBookMgr>();
-        typeof(AppPackInfo).GetField("me", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-        FrameworkStart.is_Init = false;
-        OceanMainCamera.is_Init = false;
-        Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", null);
-        Environment.SetEnvironmentVariable("OPEN_FILE_DIALOG_ANSWER", null);
-    }
-
-    static void Fresh<T>() where T : new()
-    {
-        FieldInfo f = typeof(SingletonClass<T>).GetField("_me", BindingFlags.NonPublic | BindingFlags.Static);
-        object old = f.GetValue(null);
-        if (old != null)
-        {
-            GC.SuppressFinalize(old); // InputManager's finalizer would reach the engine from another thread
-        }
-        f.SetValue(null, null);
-    }
-
-    public static void Wait(float seconds)
-    {
-        StandInHost.Frames((int)(seconds * 60) + 1);
-    }
-
-    // Frames until cond holds (at most a few seconds): files and web requests load on their own threads.
-    public static void Until(Func<bool> cond)
-    {
-        for (int i = 0; i < 300 && !cond(); i++)
-        {
-            StandInHost.Frame();
-            Thread.Sleep(10);
-        }
-    }
-
-    public static void Send(string method, string arg)
-    {
-        Assert.True(StandInHost.SendMessage("FrameworkStart", method, arg));
-    }
-
-    public static void Press(string name)
-    {
-        Assert.True(StandInHost.Press(name), name);
-    }
-
-    public static void Shell(string command)
-    {
-        System.Diagnostics.Process.Start("sh", "-c \"" + command + "\"").WaitForExit();
     }
 }

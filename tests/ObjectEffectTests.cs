@@ -1,7 +1,5 @@
 using System;
-using System.Diagnostics;
 using System.IO;
-using System.Reflection;
 using LordeTra;
 using LordeTra.Phone;
 using UnityEngine;
@@ -11,56 +9,24 @@ using Xunit;
 // Objects on the table (issue 3): effects, car and bottle overlay, cup effect, shoe overlay.
 public class ObjectEffectTests : IDisposable
 {
-    readonly string dir = Path.Combine(Path.GetTempPath(), "objfx-" + Guid.NewGuid().ToString("N"));
+    readonly string dir;
 
+    // A data folder of our own, so ExternalCup beside it is the test's.
     public ObjectEffectTests()
     {
-        // A data folder of our own (Resources and StreamingAssets linked), so ExternalCup beside it is the test's.
-        string data = Path.Combine(dir, "002_LordeTra");
-        Directory.CreateDirectory(data);
-        string real = Path.GetDirectoryName(typeof(ObjectEffectTests).Assembly.Location);
-        while (!Directory.Exists(Path.Combine(real, "002_LordeTra/Resources")))
-        {
-            real = Path.GetDirectoryName(real);
-        }
-        foreach (string sub in new[] { "Resources", "StreamingAssets" })
-        {
-            Process.Start("ln", "-s " + Path.Combine(real, "002_LordeTra", sub) + " " + Path.Combine(data, sub)).WaitForExit();
-        }
-        Environment.SetEnvironmentVariable("UNITY_DATA_PATH", data);
-        Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", Path.Combine(dir, "persistent"));
-        Environment.CurrentDirectory = dir;
-        FreshStatics();
+        dir = TableRun.Folder();
+        TableRun.DataBeside(dir);
     }
 
     public void Dispose()
     {
-        Environment.SetEnvironmentVariable("UNITY_DATA_PATH", null);
-        Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", null);
-        FreshStatics();
-    }
-
-    // The program's singletons and first-instance flags outlive a test; a new run starts without them.
-    static void FreshStatics()
-    {
-        foreach (Type t in typeof(ResourceMgr).Assembly.GetTypes())
-        {
-            if (t.BaseType != null && t.BaseType.IsGenericType && t.BaseType.GetGenericTypeDefinition() == typeof(SingletonClass<>))
-            {
-                t.BaseType.GetField("_me", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-            }
-        }
-        typeof(ResourceMgr).GetField("_me", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-        CarTagMgr.isfullscreen = false;
-        FrameworkStart.is_Init = OceanMainCamera.is_Init = false;
+        TableRun.Reset();
     }
 
     // Boots, loads the ocean scene by name as the host does and creates the scene's phone boot object.
     static void OceanScene(bool load = true)
     {
-        StandInHost.Boot();
-        Program.BootObjects();
-        StandInHost.Frames(5);
+        TableRun.Boot();
         if (!load)
         {
             return;
@@ -83,7 +49,7 @@ public class ObjectEffectTests : IDisposable
     // Detection file lines "id type cx cy", objects 0.1 wide; frames run after writing.
     static void Detect(int frames, params string[] objects)
     {
-        File.WriteAllLines("detection.txt", Array.ConvertAll(objects, o =>
+        TableRun.Place(Array.ConvertAll(objects, o =>
         {
             string[] p = o.Split(' ');
             return "object " + p[0] + " " + p[1] + " 0 " + p[2] + " " + p[3] + " 0.1 0.1";

@@ -140,8 +140,7 @@ public class SettingsPagesTests : IDisposable
     {
         dir = TableRun.Start(null, d =>
         {
-            StandInHost.Boot();
-            TableRun.Shell("ln -s " + Application.dataPath + " " + d + "/002_LordeTra");
+            TableRun.DataBeside(d);
             dir = d;
             Picture("ExternalCup/Row0/folder.png", 3);
         });

@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using System.Reflection;
 using LordeTra;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -9,34 +8,15 @@ using Xunit;
 
 public class WorkingDeskTests : IDisposable
 {
-    // Every SingletonClass instance and the boot objects' once-flags go, so that no test sees
-    // another's managers.
     public void Dispose()
     {
-        FrameworkStart.is_Init = false;
-        OceanMainCamera.is_Init = false;
-        foreach (Type t in typeof(FormMgr).Assembly.GetTypes())
-        {
-            Type b = t.BaseType;
-            if (b != null && b.IsGenericType && b.GetGenericTypeDefinition() == typeof(SingletonClass<>) && !b.ContainsGenericParameters)
-            {
-                b.GetField("_me", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-            }
-        }
+        TableRun.Reset();
     }
 
     // Booted program with the persistent data path in a fresh folder, a fresh FormMgr, in TempScene.
-    string BootInTempScene()
+    static string BootInTempScene()
     {
-        Dispose();
-        string dir = Path.Combine(Path.GetTempPath(), "desk-" + Guid.NewGuid().ToString("N"));
-        Directory.CreateDirectory(dir);
-        Environment.CurrentDirectory = dir;
-        Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", dir + "/persistent");
-        StandInHost.Boot();
-        Program.BootObjects();
-        StandInHost.Frames(5);
-        return dir + "/persistent";
+        return TableRun.Start() + "/pd";
     }
 
     static void WritePage(string path, int width, int height)
@@ -241,7 +221,7 @@ public class WorkingDeskTests : IDisposable
     [Fact]
     public void OverlaysAndTestBehavioursDoWhatTheySay()
     {
-        Dispose();
+        TableRun.Reset();
         StandInHost.Boot();
         StringWriter output = new StringWriter();
         TextWriter console = Console.Out;
