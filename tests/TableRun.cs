@@ -65,6 +65,7 @@ static class TableRun
         FrameworkStart.is_Init = false;
         OceanMainCamera.is_Init = false;
         CarTagMgr.isfullscreen = false;
+        LordeTra.Phone.PhoneStateValue.spawnPosTouchId = LordeTra.Phone.PhoneStateValue.DEFUALTTOUCHID;
         Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", null);
         Environment.SetEnvironmentVariable("OPEN_FILE_DIALOG_ANSWER", null);
     }
