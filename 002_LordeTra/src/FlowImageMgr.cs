@@ -41,7 +41,7 @@ public class FlowImageMgr
     {
         Cur_Exsit_Num = 0;
         Flow_Images = new List<FlowImage>();
-        UpdateFileDir();
+        UpdateFileDir(LordeTra.SingletonClass<DeskTagMgr>._Instance.m_TagObjectSelectIndex - 1);
     }
     //load 
     public void StartLoad()

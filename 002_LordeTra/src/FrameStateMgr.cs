@@ -100,10 +100,13 @@ public class FrameStateMgr : SingletonClass<FrameStateMgr>
             {
                 dh.material.SetInt("_UpdateBumpUV", 1);
             }
+            FlowImageMgr._Instance.Init();
+            FlowImageMgr._Instance.StartLoad();
         }
         else
         {
             isMainOceanScene = false;
+            FlowImageMgr._Instance.Reset();
         }
         if (m_curscenename == "TempScene")
         {

@@ -804,6 +804,7 @@ public class InputManager : SingletonClass<InputManager>
                     }
                 }
                 ResourceMgr._Instance.NotifyMoveFinger(p.Id);
+                if (FlowImageMgr._Instance.Flow_Images != null) FlowImageMgr._Instance.RemoveFinger(p.Id);
             }
         }
     }

@@ -108,6 +108,7 @@ public class TagObject : MonoBehaviour
 			m3.color = new Color(1,1,1,1);
 			m4.color = new Color(1,1,1,1);
 			LordeTra.SingletonClass<DeskTagMgr>._Instance.m_TagObjectSelectIndex = index;
+			FlowImageMgr._Instance.UpdateFileDir(index - 1);
 		}
 	}
 

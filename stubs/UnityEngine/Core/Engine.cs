@@ -1157,7 +1157,7 @@ namespace UnityEngine
         }
 
         // Rendering draws nothing, but its script messages run as in Unity: each enabled camera in depth
-        // order, then OnPostRender on the scripts of that camera's object; then OnGUI on every script.
+        // order, then OnPostRender and OnRenderImage on the scripts of that camera's object; then OnGUI on every script.
         static void RunRender()
         {
             List<Camera> cameras = new List<Camera>();
@@ -1178,6 +1178,24 @@ namespace UnityEngine
                     if (c is MonoBehaviour && c.m_Started && c.m_EnableCalled && !c.m_Destroyed)
                     {
                         Call(c, "OnPostRender");
+                    }
+                }
+                // Then OnRenderImage(source, destination) on the enabled scripts that have it: the camera's
+                // frame in, its target texture (null: the screen) out.
+                foreach (Component c in cam.gameObject.m_Components.ToArray())
+                {
+                    MethodInfo m = c is MonoBehaviour && c.m_Started && c.m_EnableCalled && !c.m_Destroyed
+                        ? c.GetType().GetMethod("OnRenderImage", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, new[] { typeof(RenderTexture), typeof(RenderTexture) }, null) : null;
+                    if (m != null)
+                    {
+                        try
+                        {
+                            m.Invoke(c, new object[] { new RenderTexture(cam.pixelWidth, cam.pixelHeight, 24), cam.targetTexture });
+                        }
+                        catch (TargetInvocationException e)
+                        {
+                            Debug.LogException(e.InnerException ?? e);
+                        }
                     }
                 }
             }
