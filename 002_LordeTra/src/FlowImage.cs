@@ -193,6 +193,7 @@ public class FlowImage : MonoBehaviour
             if (Touch_List.ContainsKey(touch.fingerId))
             {
                 Touch_List[touch.fingerId] = touch;
+                if (touch.phase == TouchPhase.Ended || touch.phase == TouchPhase.Canceled) FlowImageMgr._Instance.RemoveFinger(touch.fingerId);
             }
             else
             {

@@ -106,7 +106,6 @@ public class FrameStateMgr : SingletonClass<FrameStateMgr>
         else
         {
             isMainOceanScene = false;
-            FlowImageMgr._Instance.Reset();
         }
         if (m_curscenename == "TempScene")
         {

@@ -804,7 +804,6 @@ public class InputManager : SingletonClass<InputManager>
                     }
                 }
                 ResourceMgr._Instance.NotifyMoveFinger(p.Id);
-                if (FlowImageMgr._Instance.Flow_Images != null) FlowImageMgr._Instance.RemoveFinger(p.Id);
             }
         }
     }
