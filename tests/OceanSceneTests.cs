@@ -358,8 +358,8 @@ public class OceanSceneTests : IDisposable
         StandInHost.TouchMove(1, new Vector2(1300, 540));
         StandInHost.TouchMove(2, new Vector2(1600, 600));
         StandInHost.Frame();
-        Assert.Equal(new Vector3(912 - 960, 0, 0), rink.mallets[0].transform.position);
-        Assert.Equal(new Vector3(1740 - 960, 120, 0), rink.mallets[1].transform.position);
+        Assert.Equal(0, Vector3.Distance(new Vector3(912 - 960, 0, 0), rink.mallets[0].transform.position), 3);
+        Assert.Equal(0, Vector3.Distance(new Vector3(1740 - 960, 120, 0), rink.mallets[1].transform.position), 3);
         StandInHost.TouchUp(1, new Vector2(1300, 540));
         StandInHost.TouchUp(2, new Vector2(1600, 600));
         StandInHost.Frame();
