@@ -15,6 +15,7 @@ using Object = UnityEngine.Object;
 public class OceanSceneTests : IDisposable
 {
     string dir;
+    UnityEngine.Events.UnityAction<Scene, Scene> sceneObjects;
 
     // Boots (a fresh table in its own folder), runs before, then enters the ocean scene as the host does.
     // sceneObjects creates the scene's own objects as the scene load brings them.
@@ -30,7 +31,8 @@ public class OceanSceneTests : IDisposable
         Camera.main.transform.rotation = Quaternion.Euler(90, 0, 0);
         if (sceneObjects != null)
         {
-            SceneManager.activeSceneChanged += (a, b) => sceneObjects();
+            this.sceneObjects = (a, b) => sceneObjects();
+            SceneManager.activeSceneChanged += this.sceneObjects;
         }
         TableRun.Send("LoadSceneAsyn", "LordeTraProject");
         TableRun.Wait(0.2f);
@@ -49,6 +51,7 @@ public class OceanSceneTests : IDisposable
 
     public void Dispose()
     {
+        SceneManager.activeSceneChanged -= sceneObjects;
         TableRun.Reset();
         Fresh();
     }
