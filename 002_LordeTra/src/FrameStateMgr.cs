@@ -100,6 +100,8 @@ public class FrameStateMgr : SingletonClass<FrameStateMgr>
             {
                 dh.material.SetInt("_UpdateBumpUV", 1);
             }
+            FlowImageMgr._Instance.Init();
+            FlowImageMgr._Instance.StartLoad();
         }
         else
         {
