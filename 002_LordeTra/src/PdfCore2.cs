@@ -68,6 +68,8 @@ public class PdfCore2
     [DllImport("Raw2Jpeg", EntryPoint = "?CompressRawtoJPEG@@YAXPEAEHHPEAD@Z")]
     public static extern void CompressRawtoJPEG(byte[] buffer,int width,int height,string path);
 
+    GCHandle data; // PDFium reads the loaded file's bytes until the document is closed: they must not move
+
     public PdfCore2()
     {
         FPDF_InitLibrary();
@@ -88,6 +90,7 @@ public class PdfCore2
             PdfDocument doc = new PdfDocument();
             // PDFium returns IntPtr.Zero here if it cannot parse the data. The document is
             // returned either way.
+            data = GCHandle.Alloc(buffer, GCHandleType.Pinned);
             doc.filePtr = FPDF_LoadMemDocument(buffer, len, string.Empty);
 
             return doc;
@@ -152,6 +155,7 @@ public class PdfCore2
     public void closeDocument(PdfDocument pdf)
     {
         FPDF_CloseDocument(pdf.filePtr);
+        if (data.IsAllocated) data.Free();
         // After this call the library is uninitialized, so this instance can open no further
         // documents.
         FPDF_DestroyLibrary();
