@@ -5,25 +5,11 @@ using LordeTra;
 using UnityEngine;
 using Xunit;
 
-public class OceanTests : IDisposable
+public class OceanTests
 {
     static void Start()
     {
-        string dir = Path.Combine(Path.GetTempPath(), "ocean-" + Guid.NewGuid().ToString("N"));
-        Directory.CreateDirectory(dir);
-        Environment.CurrentDirectory = dir;
-        typeof(ResourceMgr).GetField("_me", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-        StandInHost.Boot();
-        Program.BootObjects();
-        StandInHost.Frames(3);
-    }
-
-    public void Dispose()
-    {
-        typeof(SingletonClass<InputManager>).GetField("_me", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-        typeof(ResourceMgr).GetField("_me", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-        FrameworkStart.is_Init = false;
-        OceanMainCamera.is_Init = false;
+        TableRun.Start(frames: 3);
     }
 
     [Fact]

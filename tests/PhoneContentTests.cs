@@ -13,18 +13,10 @@ using ZXing.Common;
 
 public class PhoneContentTests
 {
-    static string TempDir()
-    {
-        string dir = Path.Combine(Path.GetTempPath(), "content-" + Guid.NewGuid().ToString("N"));
-        Directory.CreateDirectory(dir);
-        Environment.CurrentDirectory = dir;
-        return dir;
-    }
-
     [Fact]
     public void GenerateQRBySerialNumShowsADecodableCode()
     {
-        TempDir();
+        TableRun.Folder();
         StandInHost.Boot();
         GameObject go = StandInHost.Create("QrCode", new[] { "UnityEngine.UI.RawImage", "QRCode" }, null);
         Texture2D icon = new Texture2D(24, 24);
@@ -65,11 +57,10 @@ public class PhoneContentTests
     [InlineData(false)]
     public void SelectFileCopiesTheChosenFileIntoProfileAndCallsBack(bool choose)
     {
-        string dir = TempDir();
+        string dir = TableRun.Folder();
         StandInHost.Boot();
         File.WriteAllText(Path.Combine(dir, "deck.pdf"), "%PDF");
         Environment.SetEnvironmentVariable("OPEN_FILE_DIALOG_ANSWER", choose ? Path.Combine(dir, "deck.pdf") : null);
-        OfficeFileUpload.fileSaveDir = string.Empty;
         var called = new ManualResetEvent(false);
         bool ok = !choose;
         string saved = null;
@@ -103,17 +94,17 @@ public class PhoneContentTests
         public Page(bool localServer = true)
         {
             Table = new PhoneTests.Table("", servers: localServer);
-            OfficeFileUpload.fileSaveDir = string.Empty;   // set once per process by the code
             Served = Path.Combine(Table.Dir, "nginx/html/img/1123");
             PhoneTests.Table.Until(() => Directory.Exists(Served), "served folder");
+            int api = TableRun.FreePort(), files = TableRun.FreePort();
             if (localServer)
             {
-                remote = new FileServer(Path.Combine(Table.Dir, "remote"), l => { }, 4391, 4393);
+                remote = new FileServer(Path.Combine(Table.Dir, "remote"), l => { }, api, files);
                 remote.Start();
             }
             HttpManager http = Boot.me.GetComponent<HttpManager>();
-            http.remoteHttpUrl = "http://127.0.0.1:4391/fileServer/";
-            http.remoteReadUrl = "http://127.0.0.1:4393/";
+            http.remoteHttpUrl = "http://127.0.0.1:" + api + "/fileServer/";
+            http.remoteReadUrl = "http://127.0.0.1:" + files + "/";
             GameObject caption = StandInHost.Create("Caption", new[] { "UnityEngine.UI.Text" }, "PhoneScene");
             GameObject panel = StandInHost.Create("SettingPanel", new[] { "GlobalSettingMgr" }, "PhoneScene");
             GlobalSettingMgr mgr = panel.GetComponent<GlobalSettingMgr>();

@@ -3,6 +3,8 @@ using System.IO;
 using System.Reflection;
 using System.Threading;
 using LordeTra;
+using LordeTra.Phone;
+using RALNOLIO.Multitouch;
 using UnityEngine;
 using Xunit;
 
@@ -10,29 +12,36 @@ using Xunit;
 // process-wide singletons, first-instance flags and settings of an earlier run are dropped first.
 static class TableRun
 {
-    public static string Start(Action beforeFrames = null, Action<string> beforeBoot = null)
+    public static string Start(Action beforeFrames = null, Action<string> beforeBoot = null, int frames = 5, bool camera = false)
     {
-        string dir = Folder();
+        string dir = Folder(camera);
         if (beforeBoot != null)
         {
             beforeBoot(dir);
         }
-        Boot(beforeFrames);
+        Boot(beforeFrames, frames);
         return dir;
     }
 
-    // A fresh temp folder as the working directory, the persistent data path <dir>/pd.
-    public static string Folder()
+    // A fresh temp folder as the working directory, the persistent data path <dir>/pd. With camera, the
+    // folder is <root>/table beside the flag file the camera device (OceanMainCamera) looks for.
+    public static string Folder(bool camera = false)
     {
         Reset();
         string dir = Path.Combine(Path.GetTempPath(), "table-" + Guid.NewGuid().ToString("N"));
+        if (camera)
+        {
+            Directory.CreateDirectory(dir);
+            File.WriteAllText(Path.Combine(dir, "flag"), "");
+            dir = Path.Combine(dir, "table");
+        }
         Directory.CreateDirectory(dir + "/pd/BottomIcons");
         Environment.CurrentDirectory = dir;
         Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", dir + "/pd");
         return dir;
     }
 
-    public static void Boot(Action beforeFrames = null)
+    public static void Boot(Action beforeFrames = null, int frames = 5)
     {
         StandInHost.Boot();
         Program.BootObjects();
@@ -40,7 +49,7 @@ static class TableRun
         {
             beforeFrames();
         }
-        StandInHost.Frames(5);
+        StandInHost.Frames(frames);
     }
 
     // A data folder <dir>/002_LordeTra linked to the real one: what the code reads beside it (ExternalCup) is the test's.
@@ -52,6 +61,21 @@ static class TableRun
 
     public static void Reset()
     {
+        // An earlier run's phone link and touch frame client: their sockets and threads go with them.
+        FieldInfo net = typeof(NetManager).GetField("m_Me", BindingFlags.NonPublic | BindingFlags.Static);
+        if (net.GetValue(null) != null)
+        {
+            NetManager.me.Close();
+        }
+        FieldInfo client = typeof(MultiTouch).GetField("currClient", BindingFlags.NonPublic | BindingFlags.Static);
+        object old = client.GetValue(null);
+        if (old != null)
+        {
+            old.GetType().GetMethod("Dispose").Invoke(old, null);
+            client.SetValue(null, null);
+        }
+        typeof(MultiTouch).Assembly.GetType("RALNOLIO.Multitouch.TouchOptions").GetField("Port", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, 21555);
+        Fresh(typeof(ResourceMgr));
         foreach (Type t in typeof(FrameworkStart).Assembly.GetTypes())
         {
             Type b = t.BaseType;
@@ -59,13 +83,27 @@ static class TableRun
             {
                 Fresh(b);
             }
+            else if (!typeof(Component).IsAssignableFrom(t) && !t.IsGenericTypeDefinition)
+            {
+                // The lazy singletons (NetManager, FaPaiMgr, ...): a static field of the type's own type.
+                foreach (FieldInfo f in t.GetFields(BindingFlags.NonPublic | BindingFlags.Static))
+                {
+                    if (f.FieldType == t && !f.IsInitOnly)
+                    {
+                        f.SetValue(null, null);
+                    }
+                }
+            }
         }
-        Fresh(typeof(ResourceMgr));
         typeof(AppPackInfo).GetField("me", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+        typeof(LordeTra.Phone.Boot).GetField("m_me", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+        typeof(BootDesigner).GetField("m_me", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
         FrameworkStart.is_Init = false;
         OceanMainCamera.is_Init = false;
         CarTagMgr.isfullscreen = false;
         LordeTra.Phone.PhoneStateValue.spawnPosTouchId = LordeTra.Phone.PhoneStateValue.DEFUALTTOUCHID;
+        LordeTra.Phone.RippleEffect.hasCameraDevice = true;
+        LordeTra.Phone.OfficeFileUpload.fileSaveDir = string.Empty;
         Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", null);
         Environment.SetEnvironmentVariable("OPEN_FILE_DIALOG_ANSWER", null);
     }
@@ -79,6 +117,16 @@ static class TableRun
             GC.SuppressFinalize(old); // InputManager's finalizer would reach the engine from another thread
         }
         f.SetValue(null, null);
+    }
+
+    // A loopback port no one listens on now (fixed ports meet other test runs on this machine).
+    public static int FreePort()
+    {
+        System.Net.Sockets.TcpListener l = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+        l.Start();
+        int port = ((System.Net.IPEndPoint)l.LocalEndpoint).Port;
+        l.Stop();
+        return port;
     }
 
     public static void Wait(float seconds)

@@ -13,32 +13,12 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-public class TouchTests : IDisposable
+public class TouchTests
 {
-    // Later tests (of other topics too) get fresh project singletons.
-    public void Dispose()
-    {
-        FrameworkStart.is_Init = false;
-        OceanMainCamera.is_Init = false;
-        typeof(SingletonClass<InputManager>).GetField("_me", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-        typeof(ResourceMgr).GetField("_me", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-    }
-
-    // A fresh run in its own directory: the project's lazy singletons from earlier tests are dropped.
+    // A fresh run beside the camera device's flag file, with the detection file.
     static void Start(string detection = "")
     {
-        // The camera device's flag file lies beside the working directory.
-        string dir = Path.Combine(Path.GetTempPath(), "touch-" + Guid.NewGuid().ToString("N"), "table");
-        Directory.CreateDirectory(dir);
-        File.WriteAllText(Path.Combine(dir, "../flag"), "");
-        Environment.CurrentDirectory = dir;
-        RippleEffect.hasCameraDevice = true;
-        File.WriteAllText(Path.Combine(dir, "detection.txt"), detection);
-        typeof(SingletonClass<InputManager>).GetField("_me", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-        typeof(ResourceMgr).GetField("_me", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-        StandInHost.Boot();
-        Program.BootObjects();
-        StandInHost.Frames(3);
+        TableRun.Start(beforeBoot: dir => File.WriteAllText(Path.Combine(dir, "detection.txt"), detection), frames: 3, camera: true);
     }
 
     static GameObject Ui(string name, Transform parent, params Type[] components)
@@ -189,14 +169,9 @@ public class TouchTests : IDisposable
     {
         Start("sn AB55123\n");
         Directory.CreateDirectory("DefaultContent");
-        FieldInfo client = typeof(MultiTouch).GetField("currClient", BindingFlags.NonPublic | BindingFlags.Static);
-        object old = client.GetValue(null);
-        if (old != null)
-        {
-            old.GetType().GetMethod("Dispose").Invoke(old, null);
-            client.SetValue(null, null);
-        }
+        server.Port = 0;   // a free port, not 21555 where other test runs' touch clients would join
         server.Start();
+        typeof(MultiTouch).Assembly.GetType("RALNOLIO.Multitouch.TouchOptions").GetField("Port", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, server.Port);
         typeof(FrameStateMgr).GetField("isMainOceanScene", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(SingletonClass<FrameStateMgr>._Instance, true);
         GameObject cam = new GameObject("RippleCamera");
         cam.SetActive(false);
