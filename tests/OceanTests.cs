@@ -1,6 +1,3 @@
-using System;
-using System.IO;
-using System.Reflection;
 using LordeTra;
 using UnityEngine;
 using Xunit;
