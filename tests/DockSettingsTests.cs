@@ -195,6 +195,7 @@ public class DockSettingsTests : IDisposable
             // Quit stops the coroutines, releases the detection device and the network and quits. Without the
             // phone scene's card root Boot's Awake stops (logged) after Boot.me is set.
             StandInHost.Create("Boot", new[] { "LordeTra.Phone.Boot" }, null);
+            StandInHost.SetField("Boot", "Boot", "ip", "127.0.0.1");
             StandInHost.Create("HttpManager", new[] { "LordeTra.Phone.HttpManager" }, null);
             Press("AppIcon");
             Press("GeneralTab");

@@ -182,6 +182,7 @@ public class TouchTests
         GameObject boot = new GameObject("Boot");
         boot.SetActive(false);
         Boot b = boot.AddComponent<Boot>();
+        b.ip = "127.0.0.1";
         b.rippleEffect = ripple;
         b.paiRoot = StandInHost.Create("PaiRoot", null, "PaiCanvas").transform;
         cam.SetActive(true);
