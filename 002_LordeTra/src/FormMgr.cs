@@ -162,17 +162,16 @@ public class FormMgr : LordeTra.SingletonClass<FormMgr>
         if (string.IsNullOrEmpty(selectFormPath))
         {
             m_curSelectPathIndex = 0;
-            m_curShowDirs = new string[0];
-            if (Directory.Exists(formRootPath) && Directory.GetDirectories(formRootPath).Length > 0)
+            m_curShowDirs = Directory.Exists(formRootPath) ? Directory.GetDirectories(formRootPath) : new string[0];
+            Array.Sort(m_curShowDirs, StringComparer.OrdinalIgnoreCase);
+            if (m_curShowDirs.Length > 0)
             {
-                // Index 0 is whichever folder GetDirectories returns first, and this same array
-                // backs the names and indexes of the set list.
-                m_curShowDirs = Directory.GetDirectories(formRootPath);
-                Array.Sort(m_curShowDirs, StringComparer.OrdinalIgnoreCase);
+                // Index 0 is the first folder by name, and this same array backs the names and
+                // indexes of the set list.
                 selectFormPath = m_curShowDirs[m_curSelectPathIndex];
 
-                // Each file becomes one page in the order GetFiles returns, and each load adds its
-                // height to m_TotalHeight.
+                // Each file becomes one page in name order, and each load adds its height to
+                // m_TotalHeight.
                 string[] imgPaths = Directory.GetFiles(selectFormPath);
                 Array.Sort(imgPaths, StringComparer.OrdinalIgnoreCase);
                 for (int i = 0; i < imgPaths.Length; i++)
