@@ -1112,47 +1112,10 @@ namespace UnityEngine
             {
                 return;
             }
-            Ray ray = cam.ScreenPointToRay(Input.mousePosition);
-            GameObject hit = null;
-            float nearest = float.MaxValue;
-            foreach (Component c in s_Components.ToArray())
+            RaycastHit hit;
+            if (Physics.Raycast(cam.ScreenPointToRay(Input.mousePosition), out hit, float.MaxValue))
             {
-                BoxCollider box = c as BoxCollider;
-                if (box == null || box.m_Destroyed || !box.enabled || !box.gameObject.activeInHierarchy)
-                {
-                    continue;
-                }
-                // The ray in the box's own space, where the box is centre +- size / 2; t stays the world distance.
-                Vector3 o = box.transform.InverseTransformPoint(ray.origin);
-                Vector3 d = box.transform.InverseTransformPoint(ray.origin + ray.direction) - o;
-                float tMin = 0f;
-                float tMax = float.MaxValue;
-                for (int i = 0; i < 3 && tMin <= tMax; i++)
-                {
-                    float lo = box.center[i] - box.size[i] / 2f;
-                    float hi = box.center[i] + box.size[i] / 2f;
-                    if (Mathf.Abs(d[i]) < 1e-9f)
-                    {
-                        if (o[i] < lo || o[i] > hi)
-                        {
-                            tMax = -1f;
-                        }
-                        continue;
-                    }
-                    float t1 = (lo - o[i]) / d[i];
-                    float t2 = (hi - o[i]) / d[i];
-                    tMin = Math.Max(tMin, Math.Min(t1, t2));
-                    tMax = Math.Min(tMax, Math.Max(t1, t2));
-                }
-                if (tMin <= tMax && tMin < nearest)
-                {
-                    nearest = tMin;
-                    hit = box.gameObject;
-                }
-            }
-            if (hit != null)
-            {
-                SendMessage(hit, "OnMouseDown", null, false, SendMessageOptions.DontRequireReceiver);
+                SendMessage(hit.collider.gameObject, "OnMouseDown", null, false, SendMessageOptions.DontRequireReceiver);
             }
         }
 

@@ -120,13 +120,6 @@ namespace UnityEngine
             m_Vectors[name] = value;
         }
 
-        public Vector4 GetVector(string name)
-        {
-            Vector4 value;
-            m_Vectors.TryGetValue(name, out value);
-            return value;
-        }
-
         public void SetTexture(string name, Texture value)
         {
             m_Textures[name] = value;
