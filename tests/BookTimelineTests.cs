@@ -201,8 +201,7 @@ public class BookTimelineTests : IDisposable
 
         Assert.Equal(2, book.NumPages);
         int[] widths = { book.pages[0].front.width, book.pages[0].back.width, book.pages[1].front.width, book.pages[1].back.width };
-        Array.Sort(widths);
-        Assert.Equal(new[] { 1, 2, 3, 4 }, widths);
+        Assert.Equal(new[] { 1, 2, 3, 4 }, widths);   // in name order
         Swipe(-300);   // right to left: the next page
         Assert.Equal(1f, book.page);
         Assert.Equal("50%", progress.m_TipText.text);
@@ -221,10 +220,11 @@ public class BookTimelineTests : IDisposable
     {
         string dir = TableRun.Start();
         string books = Path.Combine(dir, "LordeTraExt", "Books");
-        Images(books, 5, 5, 5);
+        Images(books, 5, 5, 5, 5);
+        File.WriteAllText(Path.Combine(books, "p1.txt"), "");
         InputManager._Instance.UpdateUsbInfo();
         MegaBookMgr._Instance.Init();
-        Assert.Single(MegaBookMgr._Instance.getParams());   // the odd file is left out
+        Assert.Single(MegaBookMgr._Instance.getParams());   // the pair with the text file and the odd file are left out
 
         foreach (string f in Directory.GetFiles(books))
         {

@@ -118,6 +118,12 @@ public class DockSettingsTests : IDisposable
         Wait(1.6f);
         Assert.Empty(Object.FindObjectsOfType<StrengthenNotice>());
         input.SetOneMessageToToast(AlertManager.AlertType.Strengthen_No_Btn, "Hint", "", anchor);
+        Vector2 inside = Object.FindObjectsOfType<StrengthenNotice>().Single().m_RectTransform.position;
+        StandInHost.TouchDown(2, inside);
+        StandInHost.Frame();
+        StandInHost.TouchUp(2, inside);
+        StandInHost.Frame();
+        Assert.Single(Object.FindObjectsOfType<StrengthenNotice>());   // a finger on it keeps it
         StandInHost.TouchDown(1, new Vector2(100, 100));
         StandInHost.Frame();
         StandInHost.TouchUp(1, new Vector2(100, 100));

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using LordeTra;
 using LordeTra.Phone;
 using UnityEngine;
@@ -161,6 +162,11 @@ public class ObjectEffectTests : IDisposable
         Assert.Equal(Screen(0.3f, 0.5f) + new Vector2(200, 0), mgr.carTagBtnsRect.anchoredPosition);
         Assert.Equal(2, mgr.carTagBtnsRect.childCount);
         Assert.Equal("Video", mgr.carTagBtnsRect.GetChild(1).GetComponentInChildren<Text>().text);
+        Transform[] arrows = mgr.carTagParent.GetComponentsInChildren<Transform>().Where(t => t.name == "Arrow(Clone)").ToArray();
+        for (int i = 0; i < 2; i++)
+        {
+            Assert.Equal(mgr.carTagBtnsRect.GetChild(i).position.y, arrows[i].position.y, 2);   // each arrow at its button's height
+        }
         Assert.Equal(0, mgr.carTagSelectBtn.index);
         ScrollRect gallery = mgr.carTagUIContainer.GetComponentInChildren<ScrollRect>();
         Assert.NotNull(gallery.content.GetChild(0).GetComponent<Image>().sprite);

@@ -153,10 +153,11 @@ public class OceanSceneTests : IDisposable
     {
         Ocean(d =>
         {
-            Directory.CreateDirectory(d + "/LordeTraExt/FlowImage/One");
-            Directory.CreateDirectory(d + "/LordeTraExt/FlowImage/Two");
+            Directory.CreateDirectory(d + "/LordeTraExt/FlowImage/setA");
+            Directory.CreateDirectory(d + "/LordeTraExt/FlowImage/setB");
         });
         string[] sets = Directory.GetDirectories(dir + "/LordeTraExt/FlowImage");
+        Array.Sort(sets, StringComparer.OrdinalIgnoreCase);
         Assert.Equal(sets[0], FlowImageMgr._Instance.GetLoadImageDir());
         File.WriteAllText("detection.txt", "tag 1 0 0 0.5 0.5 0.05 0.05\n");
         StandInHost.Frames(70);

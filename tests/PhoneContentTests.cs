@@ -160,19 +160,25 @@ public class PhoneContentTests
             p.Widget.editorBtn[0].onClick.Invoke();
             Assert.Equal(3, p.Row(0).childCount);   // with the add button
             Assert.True(p.Row(0).GetChild(0).GetComponentInChildren<Button>(true).gameObject.activeSelf);   // minus shown
-            string third = Path.Combine(p.Table.Dir, "third.png");
-            File.Copy(Path.Combine(p.Served, "0002.png"), third);
-            p.Add(0, third);
-            PhoneTests.Table.Until(() => p.Row(0).childCount == 4, "picture added");
-            p.Widget.HandleUpdateOrImport(0);
-            PhoneTests.Table.Until(() => Directory.GetFiles(p.Served).Length == 3 && p.Row(0).childCount == 3 && p.Tip == "同步资源结束", "uploaded and listed");
+            Directory.CreateDirectory(Path.Combine(p.Table.Dir, "new"));
+            File.Copy(Path.Combine(p.Served, "0002.png"), Path.Combine(p.Table.Dir, "new/third.png"));
+            File.Copy(Path.Combine(p.Served, "0002.png"), Path.Combine(p.Table.Dir, "new/fourth.png"));
+            p.Add(0, "new/third.png\nnew/fourth.png");
+            PhoneTests.Table.Until(() => p.Row(0).childCount == 5, "pictures added");
+            TableRun.Press("CommitPhotosAndVideos");
+            PhoneTests.Table.Until(() => Directory.GetFiles(p.Served).Length == 4 && p.Row(0).childCount == 4 && p.Tip == "同步资源结束", "uploaded and listed");
             Assert.True(p.Table.Saw("-> phone -999: {\"reset\":\"\"}") > 0);
+            TableRun.Press("SetDefault");
 
             p.Widget.editorBtn[0].onClick.Invoke();
             p.Row(0).GetChild(0).GetComponentInChildren<Button>().onClick.Invoke();
-            p.Widget.HandleUpdateOrImport(0);
-            PhoneTests.Table.Until(() => !File.Exists(Path.Combine(p.Served, "0001.png")) && p.Row(0).childCount == 2 && p.Tip == "同步资源结束", "removed");
-            Assert.Equal(2, Directory.GetFiles(p.Served).Length);
+            TableRun.Press("CommitPhotosAndVideos");
+            PhoneTests.Table.Until(() => !File.Exists(Path.Combine(p.Served, "0001.png")) && p.Row(0).childCount == 3 && p.Tip == "同步资源结束", "removed");
+            Assert.Equal(3, Directory.GetFiles(p.Served).Length);
+
+            TableRun.Press("Reset");   // back to the defaults set above
+            PhoneTests.Table.Until(() => File.Exists(Path.Combine(p.Served, "0001.png")) && p.Row(0).childCount == 4, "reset");
+            Assert.Equal(4, Directory.GetFiles(p.Served).Length);
         }
     }
 
@@ -192,7 +198,7 @@ public class PhoneContentTests
             Assert.False(File.Exists(Path.Combine(p.Table.Dir, "Profile/pq_pdf_" + shown + ".jpg")));
             if (pages == 2)
             {
-                p.Widget.HandleUpdateOrImport(1);
+                TableRun.Press("CommitPages");
                 PhoneTests.Table.Until(() => p.Tip == "同步资源结束" && Directory.GetFiles(p.Served, "*.jpg").Length == 2, "pages uploaded");
                 Assert.Equal(2, Directory.GetFiles(p.Served).Length);   // the document replaced the pictures
             }

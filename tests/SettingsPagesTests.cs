@@ -188,7 +188,8 @@ public class SettingsPagesTests : IDisposable
         Choose(Picture("cups/five.png", 5));
         Press("ObjDetectAddBtn(Clone)");
         Assert.Equal(new[] { "5" }, Row(1, 1));
-        Choose(Picture("cups/six.png", 6));
+        Picture("cups/six.png", 6);
+        Choose("pd/../cups/six.png"); // the dialog answers with the full path
         Press("ObjDetectAddBtn(Clone)");
         Assert.Equal(new[] { "5", "6" }, Row(1, 2));
         PressMinusOf(1, 0);

@@ -93,13 +93,14 @@ public class WorkingDeskTests : IDisposable
         return ink.GetPixel((int)(local.x - page.rect.xMin), (int)(local.y - page.rect.yMin));
     }
 
+    // A finger: the player moves the mouse with it.
     static void Stroke(RectTransform page, Vector2 from, Vector2 to)
     {
-        StandInHost.MouseDown(0, ScreenPoint(page, from));
+        StandInHost.TouchDown(1, ScreenPoint(page, from));
         StandInHost.Frames(2);
-        StandInHost.MouseMove(ScreenPoint(page, to));
+        StandInHost.TouchMove(1, ScreenPoint(page, to));
         StandInHost.Frames(1);
-        StandInHost.MouseUp(0, ScreenPoint(page, to));
+        StandInHost.TouchUp(1, ScreenPoint(page, to));
         StandInHost.Frames(1);
     }
 
@@ -163,7 +164,7 @@ public class WorkingDeskTests : IDisposable
     }
 
     [Fact]
-    public void MouseStrokeMarksThePageInThePensColourAndTheEraserClearsIt()
+    public void FingerStrokeMarksThePageInThePensColourAndTheEraserClearsIt()
     {
         string persistent = BootInTempScene();
         WritePage(persistent + "/Forms/Only/p1.png", 400, 300);

@@ -183,6 +183,7 @@ public class FlowImageMgr
             if (Directory.Exists(flowimagesdir))
             {
                 string[] dirs = Directory.GetDirectories(flowimagesdir);
+                System.Array.Sort(dirs, System.StringComparer.OrdinalIgnoreCase);
                 // An out-of-range index clears the source, which makes loads use the built-in
                 // textures.
                 if (dirs.Length > 0 && index < dirs.Length)

@@ -50,6 +50,7 @@ public class MegaBookMgr : SingletonClass<MegaBookMgr>
         {
             string[] files = Directory.GetFiles(dirPath);
             if (files.Length == 0) return;
+            Array.Sort(files, StringComparer.OrdinalIgnoreCase);
 
             if (Application.isPlaying)
             {
@@ -72,13 +73,11 @@ public class MegaBookMgr : SingletonClass<MegaBookMgr>
     private void MakeImageCor(string[] files)
     {
         // Page i uses files[2i] as its front and files[2i+1] as its back; e.g. page 1 uses files 2
-        // and 3. Directory.GetFiles does not promise an order, so the pairing follows whatever
-        // order it returns. The extension test is case-sensitive, so ".JPG" does not match and
+        // and 3, in name order. The extension test is case-sensitive, so ".JPG" does not match and
         // that page is skipped.
         for (int i = 0; i < numPages; ++i)
         {
-            string ext = Path.GetExtension(files[i]);
-            if (ext == ".jpg" || ext == ".png" || ext == ".jpeg")
+            if (IsPicture(files[i * 2]) && IsPicture(files[i * 2 + 1]))
             {
                 MegaBookPageParams param = new MegaBookPageParams();
                 // These start as 1x1 placeholders; LoadImage resizes each texture to the decoded
@@ -96,6 +95,12 @@ public class MegaBookMgr : SingletonClass<MegaBookMgr>
                 m_params.Add(param);
             }
         }
+    }
+
+    private bool IsPicture(string path)
+    {
+        string ext = Path.GetExtension(path);
+        return ext == ".jpg" || ext == ".png" || ext == ".jpeg";
     }
 
     private byte[] ReadJpg(string path)

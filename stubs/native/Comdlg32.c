@@ -2,7 +2,8 @@
 /*
  * No window: the user's choice comes from the environment variable OPEN_FILE_DIALOG_ANSWER,
  * one path per line. Unset or empty = the user cancels (returns 0). A relative path is taken
- * from the dialog's initial folder (lpstrInitialDir, else the working directory).
+ * from the dialog's initial folder (lpstrInitialDir, else the working directory); each path is
+ * returned full and normalised (realpath).
  * - Without OFN_ALLOWMULTISELECT only the first path is chosen.
  * - With OFN_ALLOWMULTISELECT and several paths (all in one folder, as a dialog picks them), the
  *   answer is the folder followed by the file names, as the Explorer-style dialog gives it.
@@ -85,10 +86,17 @@ int GetOpenFileName(OPENFILENAME *ofn)
         line[strcspn(line, "\r")] = '\0';
         if (line[0] == '\0')
             continue;
+        char *joined = NULL;
         if (line[0] == '/')
-            paths[count] = strdup(line);
-        else if (asprintf(&paths[count], "%s/%s", base, line) < 0)
-            paths[count] = NULL;
+            joined = strdup(line);
+        else if (asprintf(&joined, "%s/%s", base, line) < 0)
+            joined = NULL;
+        /* The dialog hands back full paths, with no "." or ".." in them. */
+        paths[count] = joined != NULL ? realpath(joined, NULL) : NULL;
+        if (paths[count] == NULL)
+            paths[count] = joined;
+        else
+            free(joined);
         if (paths[count] != NULL)
             count++;
         if (!(ofn->Flags & OFN_ALLOWMULTISELECT))

@@ -1,7 +1,8 @@
 // Stand-in for UnityEngine's Input, Touch and KeyCode (part of the engine stand-in, see README).
 // State is fed by StandInHost (touch, mouse and key calls between frames); "Down"/"Up" and touch
 // phases hold for the next frame and change after it. A press and release fed before one frame
-// shows as pressed in that frame and released in the next.
+// shows as pressed in that frame and released in the next. As the player simulates the mouse with
+// touches, the first finger down is also the mouse: its position and mouse button 0.
 using System;
 using System.Collections.Generic;
 
@@ -102,6 +103,7 @@ namespace UnityEngine
         static readonly HashSet<KeyCode> s_Up = new HashSet<KeyCode>();
         static readonly HashSet<KeyCode> s_UpPending = new HashSet<KeyCode>();
         static Vector3 s_MousePosition;
+        static int s_MouseFinger = -1;
 
         public static bool multiTouchEnabled { get; set; } = true;
 
@@ -222,6 +224,7 @@ namespace UnityEngine
             s_Up.Clear();
             s_UpPending.Clear();
             s_MousePosition = Vector3.zero;
+            s_MouseFinger = -1;
             multiTouchEnabled = true;
         }
 
@@ -265,6 +268,12 @@ namespace UnityEngine
             s.Touch.tapCount = 1;
             s.Touch.phase = TouchPhase.Began;
             s_Touches.Add(s);
+            if (s_MouseFinger < 0)
+            {
+                s_MouseFinger = id;
+                SetMousePosition(pos);
+                Press(KeyCode.Mouse0);
+            }
         }
 
         internal static void TouchMove(int id, Vector2 pos)
@@ -276,6 +285,10 @@ namespace UnityEngine
             }
             s.Touch.deltaPosition += pos - s.Touch.position;
             s.Touch.position = pos;
+            if (id == s_MouseFinger)
+            {
+                SetMousePosition(pos);
+            }
             if (s.Touch.phase != TouchPhase.Began)
             {
                 s.Touch.phase = TouchPhase.Moved;
@@ -288,6 +301,12 @@ namespace UnityEngine
             if (s == null)
             {
                 return;
+            }
+            if (id == s_MouseFinger)
+            {
+                s_MouseFinger = -1;
+                SetMousePosition(pos);
+                Release(KeyCode.Mouse0);
             }
             if (s.Touch.phase == TouchPhase.Began)
             {

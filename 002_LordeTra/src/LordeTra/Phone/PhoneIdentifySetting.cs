@@ -338,7 +338,7 @@ namespace LordeTra.Phone
                     string[] srcFiles = new string[result.Count - 1];
                     for (int i = 0; i < srcFiles.Length; i++)
                     {
-                        srcFiles[i] = result[0] + "\\" + result[i + 1];
+                        srcFiles[i] = Path.Combine(result[0], result[i + 1]);
                     }
 
                     StartCoroutine(LoadItemExt(srcFiles, index));
@@ -587,14 +587,16 @@ namespace LordeTra.Phone
             //去掉result中结尾的'\n'
             status = status.TrimEnd(new[] { '\n' });
 
+            string[] pages = Directory.GetFiles(OfficeFileUpload.fileSaveDir);
+            Array.Sort(pages, StringComparer.OrdinalIgnoreCase);
             if (status.StartsWith("success"))
             {
                 // Every file in the save folder is passed on, not only the pages made by this run.
-                HandlePPTCallback(true, status, Directory.GetFiles(OfficeFileUpload.fileSaveDir));
+                HandlePPTCallback(true, status, pages);
             }
             else
             {
-                HandlePPTCallback(false, status, Directory.GetFiles(OfficeFileUpload.fileSaveDir));
+                HandlePPTCallback(false, status, pages);
             }
         }
 
