@@ -273,7 +273,7 @@ public class DockSettingsTests : IDisposable
         Press("RotateBtn");
 
         // A long press on the dock enters edit mode; add starts the add-app helper.
-        Vector2 onDock = new Vector2(1920 - 240, 152);
+        Vector2 onDock = StandInHost.FindObject("Dock/Logo").transform.position;
         StandInHost.MouseDown(0, onDock);
         Wait(1.1f);
         StandInHost.MouseUp(0, onDock);

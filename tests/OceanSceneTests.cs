@@ -319,11 +319,14 @@ public class OceanSceneTests : IDisposable
         return ice;
     }
 
+    // A finger on the raised dock's second icon, where the layout puts it on the 3840x2160 screen.
     static void PressHockey()
     {
-        AppIconClick icon = Object.FindObjectsOfType<AppIconClick>().Single(a => a.m_AppName.text == "Hockey");
-        icon.AppIconbtn.name = "HockeyIcon";
-        TableRun.Press("HockeyIcon");
+        TableRun.Press("DockUpBtn");
+        TableRun.Wait(0.5f);
+        StandInHost.TouchDown(9, new Vector2(1792, 152));
+        StandInHost.Frame();
+        StandInHost.TouchUp(9, new Vector2(1792, 152));
     }
 
     [Fact]
@@ -399,6 +402,8 @@ public class OceanSceneTests : IDisposable
     {
         Fresh();
         dir = TableRun.Start();
+        TableRun.Send("LoadSceneAsyn", "Book");
+        TableRun.Wait(0.2f);
         PressHockey();
         Assert.Contains("Please use in the ocean scene.", Object.FindObjectsOfType<WeakNotice>().Select(n => n.m_Title.text));
         Assert.Equal(3840, Screen.width);

@@ -3,7 +3,6 @@ using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
 {
-    // Layout components keep their settings only: children are not moved or resized by them.
     public abstract class LayoutGroup : UIBehaviour
     {
         protected LayoutGroup()
@@ -11,19 +10,35 @@ namespace UnityEngine.UI
         }
     }
 
+    // Horizontal and vertical groups place their active children after each frame's updates, as the
+    // player's layout pass does with its defaults (upper left, no padding, children kept at their
+    // sizes): in a row from the group's left edge or a column from its top edge, spacing apart.
     public abstract class HorizontalOrVerticalLayoutGroup : LayoutGroup
     {
         [SerializeField] protected float m_Spacing;
-        [SerializeField] protected bool m_ChildForceExpandWidth = true;
-        [SerializeField] protected bool m_ChildForceExpandHeight = true;
-        [SerializeField] protected bool m_ChildControlWidth = true;
-        [SerializeField] protected bool m_ChildControlHeight = true;
 
         public float spacing { get { return m_Spacing; } set { m_Spacing = value; } }
-        public bool childForceExpandWidth { get { return m_ChildForceExpandWidth; } set { m_ChildForceExpandWidth = value; } }
-        public bool childForceExpandHeight { get { return m_ChildForceExpandHeight; } set { m_ChildForceExpandHeight = value; } }
-        public bool childControlWidth { get { return m_ChildControlWidth; } set { m_ChildControlWidth = value; } }
-        public bool childControlHeight { get { return m_ChildControlHeight; } set { m_ChildControlHeight = value; } }
+
+        private void LateUpdate()
+        {
+            bool vertical = this is VerticalLayoutGroup;
+            float at = 0f;
+            foreach (Transform t in transform)
+            {
+                RectTransform child = t as RectTransform;
+                if (child == null || !child.gameObject.activeSelf)
+                {
+                    continue;
+                }
+                Vector2 size = child.rect.size;
+                child.anchorMin = new Vector2(0f, 1f);
+                child.anchorMax = new Vector2(0f, 1f);
+                child.sizeDelta = size;
+                Vector2 offset = vertical ? new Vector2(0f, at) : new Vector2(at, 0f);
+                child.anchoredPosition = new Vector2(offset.x + child.pivot.x * size.x, -offset.y - (1f - child.pivot.y) * size.y);
+                at += (vertical ? size.y : size.x) + m_Spacing;
+            }
+        }
     }
 
     public class HorizontalLayoutGroup : HorizontalOrVerticalLayoutGroup
