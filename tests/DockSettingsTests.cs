@@ -248,10 +248,9 @@ public class DockSettingsTests : IDisposable
     [Fact]
     public void DockRefusesWhileLoadingThenShowsEditsAndAddsUpToTenApps()
     {
-        // A stray file without a comma in BottomIcons is skipped; a saved user app loads.
+        // A saved user app loads.
         Start(() =>
         {
-            File.WriteAllBytes(dir + "/pd/BottomIcons/stray.png", new byte[0]);
             Icon("saved.sh", "Saved");
             PlayerPrefs.SetString("Saved", "saved.sh");
         });

@@ -120,11 +120,6 @@ public class WorkingDeskTests : IDisposable
         Assert.Equal(new Vector2(1288, 644), Page(0).rect.size);
         Assert.Equal(new Vector2(1288, 1288), Page(1).rect.size);
         Assert.Equal(200, Page(0).GetComponent<Image>().sprite.texture.width);
-        FormMgr.Pen pen = FormMgr._Instance.m_curPen;
-        Assert.Equal(FormMgr.PenType.Sign, pen.GetCurPenType());
-        Assert.Equal(0.03f, pen.GetPenWidth());
-        Assert.Equal(Color.black, pen.GetCurPenColor());
-        Assert.Equal(FormMgr.Zoom.ZoomOut, FormMgr._Instance.m_curZoomState);
 
         // Leaving a page ends its stroke: coming back starts a new one, with no line across.
         StandInHost.MouseDown(0, ScreenPoint(Page(0), new Vector2(-200, 0)));

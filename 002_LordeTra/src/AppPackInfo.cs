@@ -80,7 +80,7 @@ public class AppPackInfo {
 						// User icon files are named "prefix,appName"; a name with no comma throws
 						// on result[1].
 						string[] result = filename.Split (new char[]{ ',' });
-						info.app_name = result.Length > 1 ? result [1] : string.Empty;
+						info.app_name = result [1];
 						// The package name comes from PlayerPrefs under the app name; entries
 						// without one are skipped.
 						info.packageName = GetAppNameFromProfiler (info.app_name);

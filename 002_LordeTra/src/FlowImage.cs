@@ -193,7 +193,10 @@ public class FlowImage : MonoBehaviour
             if (Touch_List.ContainsKey(touch.fingerId))
             {
                 Touch_List[touch.fingerId] = touch;
-                if (touch.phase == TouchPhase.Ended || touch.phase == TouchPhase.Canceled) FlowImageMgr._Instance.RemoveFinger(touch.fingerId);
+                if (touch.phase == TouchPhase.Ended || touch.phase == TouchPhase.Canceled)
+                {
+                    FlowImageMgr._Instance.RemoveFinger(touch.fingerId);
+                }
             }
             else
             {

@@ -93,11 +93,13 @@ public class ObjectDetectionSetting : SettingWidget
             }
         }
 
-        // Rows not handled above still get edit handlers; this assumes saved rows are the lowest
-        // indices.
+        // Rows not handled above still get edit handlers; saved rows already have theirs.
         for (int j = 0; j < editorBtn.Length; j++)
         {
-            if (hasProfile && profileDic.ContainsKey(j)) continue;
+            if (hasProfile && profileDic.ContainsKey(j))
+            {
+                continue;
+            }
             int tmpIndex = j;
             Button editorButton = editorBtn[tmpIndex];
             editorButton.onClick.AddListener(() => HandleEditBtn(editorButton, tmpIndex));

@@ -1,5 +1,6 @@
-// The servers' start: `relay [port]` runs the phone relay (phones are typed on standard input),
-// `files [root [apiPort filesPort]]` the content file server. Both stop at `quit`; at the end of input they keep serving.
+// Start of the server stand-ins (see README), on loopback only: `relay [port]` runs the phone
+// relay (phones are typed on standard input), `files [root [apiPort filesPort]]` the content file
+// server. Both stop at `quit`; at the end of input they keep serving.
 using System;
 
 public static class ServersProgram

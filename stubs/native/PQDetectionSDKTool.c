@@ -13,8 +13,8 @@
  *
  *   id       tracking id (int)
  *   type     tag: DeskTagMgr.TagType (0 OceanTag, 1 BookTag, 2 TimelineTag);
- *            object: ObjectType (0 SHOE_0 .. 10 SMARTPHONE, 32 UNKNOWN, 33 NHUA_CAR_TYPE2,
- *            34 SHOE_IXROVEL; -1 undefined is read as UNKNOWN by the project)
+ *            object: ObjectType (0 SHOE_0 .. 10 SMARTPHONE, 32 UNKNOWN; NHUA_CAR_TYPE2 is 4
+ *            and SHOE_IXROVEL 0; -1 undefined is read as UNKNOWN by the project)
  *   status   as the SDK reports it; 2 = leaving (the project drops the entry and removes its effect)
  *   cx cy    centre as fractions of the table surface, 0..1, origin top left (y down)
  *   w h      size as fractions of the table surface

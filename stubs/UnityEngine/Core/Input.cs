@@ -1,9 +1,8 @@
 // Stand-in for UnityEngine's Input, Touch and KeyCode (part of the engine stand-in, see README).
-// State is fed by StandInHost (touch, mouse and key calls between frames); "Down"/"Up" and touch
+// State is fed by StandInHost (touch, mouse and key calls between frames); "Down" and touch
 // phases hold for the next frame and change after it. A press and release fed before one frame
 // shows as pressed in that frame and released in the next. As the player simulates the mouse with
 // touches, the first finger down is also the mouse: its position and mouse button 0.
-using System;
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -17,75 +16,21 @@ namespace UnityEngine
         Canceled = 4
     }
 
-    public enum TouchType
-    {
-        Direct = 0,
-        Indirect = 1,
-        Stylus = 2
-    }
-
     public struct Touch
     {
         public int fingerId { get; set; }
         public Vector2 position { get; set; }
-        public Vector2 rawPosition { get; set; }
         public Vector2 deltaPosition { get; set; }
-        public float deltaTime { get; set; }
-        public int tapCount { get; set; }
         public TouchPhase phase { get; set; }
-        public TouchType type { get; set; }
     }
 
     public enum KeyCode
     {
-        None = 0,
-        Backspace = 8,
-        Tab = 9,
-        Clear = 12,
-        Return = 13,
-        Pause = 19,
         Escape = 27,
-        Space = 32,
-        Quote = 39,
-        Comma = 44,
-        Minus = 45,
-        Period = 46,
-        Slash = 47,
-        Alpha0 = 48, Alpha1 = 49, Alpha2 = 50, Alpha3 = 51, Alpha4 = 52,
-        Alpha5 = 53, Alpha6 = 54, Alpha7 = 55, Alpha8 = 56, Alpha9 = 57,
-        Semicolon = 59,
-        Equals = 61,
-        LeftBracket = 91,
-        Backslash = 92,
-        RightBracket = 93,
-        BackQuote = 96,
-        A = 97, B = 98, C = 99, D = 100, E = 101, F = 102, G = 103, H = 104, I = 105, J = 106, K = 107, L = 108, M = 109,
-        N = 110, O = 111, P = 112, Q = 113, R = 114, S = 115, T = 116, U = 117, V = 118, W = 119, X = 120, Y = 121, Z = 122,
-        Delete = 127,
-        Keypad0 = 256, Keypad1 = 257, Keypad2 = 258, Keypad3 = 259, Keypad4 = 260,
-        Keypad5 = 261, Keypad6 = 262, Keypad7 = 263, Keypad8 = 264, Keypad9 = 265,
-        KeypadPeriod = 266,
-        KeypadEnter = 271,
-        UpArrow = 273,
-        DownArrow = 274,
-        RightArrow = 275,
-        LeftArrow = 276,
-        Insert = 277,
-        Home = 278,
-        End = 279,
-        PageUp = 280,
-        PageDown = 281,
-        F1 = 282, F2 = 283, F3 = 284, F4 = 285, F5 = 286, F6 = 287,
-        F7 = 288, F8 = 289, F9 = 290, F10 = 291, F11 = 292, F12 = 293,
-        RightShift = 303,
-        LeftShift = 304,
-        RightControl = 305,
-        LeftControl = 306,
-        RightAlt = 307,
-        LeftAlt = 308,
-        Mouse0 = 323,
-        Mouse1 = 324,
-        Mouse2 = 325
+        V = 118,
+        X = 120,
+        Z = 122,
+        Mouse0 = 323
     }
 
     public static class Input
@@ -100,12 +45,9 @@ namespace UnityEngine
         static readonly List<TouchState> s_Touches = new List<TouchState>();
         static readonly HashSet<KeyCode> s_Held = new HashSet<KeyCode>();
         static readonly HashSet<KeyCode> s_Down = new HashSet<KeyCode>();
-        static readonly HashSet<KeyCode> s_Up = new HashSet<KeyCode>();
         static readonly HashSet<KeyCode> s_UpPending = new HashSet<KeyCode>();
         static Vector3 s_MousePosition;
         static int s_MouseFinger = -1;
-
-        public static bool multiTouchEnabled { get; set; } = true;
 
         public static Vector3 mousePosition
         {
@@ -127,16 +69,6 @@ namespace UnityEngine
             return s_Touches[index].Touch;
         }
 
-        public static bool anyKey
-        {
-            get { return s_Held.Count > 0; }
-        }
-
-        public static bool anyKeyDown
-        {
-            get { return s_Down.Count > 0; }
-        }
-
         public static bool GetKey(KeyCode key)
         {
             return s_Held.Contains(key);
@@ -145,26 +77,6 @@ namespace UnityEngine
         public static bool GetKeyDown(KeyCode key)
         {
             return s_Down.Contains(key);
-        }
-
-        public static bool GetKeyUp(KeyCode key)
-        {
-            return s_Up.Contains(key);
-        }
-
-        public static bool GetKey(string name)
-        {
-            return GetKey(KeyFromName(name));
-        }
-
-        public static bool GetKeyDown(string name)
-        {
-            return GetKeyDown(KeyFromName(name));
-        }
-
-        public static bool GetKeyUp(string name)
-        {
-            return GetKeyUp(KeyFromName(name));
         }
 
         public static bool GetMouseButton(int button)
@@ -177,43 +89,6 @@ namespace UnityEngine
             return GetKeyDown(KeyCode.Mouse0 + button);
         }
 
-        public static bool GetMouseButtonUp(int button)
-        {
-            return GetKeyUp(KeyCode.Mouse0 + button);
-        }
-
-        // Unity's key names: "a", "1", "[1]", "up", "space", "left shift", "f1"...
-        static KeyCode KeyFromName(string name)
-        {
-            string n = name.ToLowerInvariant();
-            if (n.Length == 1 && char.IsDigit(n[0]))
-            {
-                return KeyCode.Alpha0 + (n[0] - '0');
-            }
-            if (n.Length == 3 && n[0] == '[' && char.IsDigit(n[1]))
-            {
-                return KeyCode.Keypad0 + (n[1] - '0');
-            }
-            switch (n)
-            {
-                case "up": return KeyCode.UpArrow;
-                case "down": return KeyCode.DownArrow;
-                case "left": return KeyCode.LeftArrow;
-                case "right": return KeyCode.RightArrow;
-                case "enter": return KeyCode.KeypadEnter;
-                case "left ctrl": return KeyCode.LeftControl;
-                case "right ctrl": return KeyCode.RightControl;
-            }
-            try
-            {
-                return (KeyCode)Enum.Parse(typeof(KeyCode), n.Replace(" ", ""), true);
-            }
-            catch (ArgumentException)
-            {
-                throw new ArgumentException("Input Key named: " + name + " is unknown");
-            }
-        }
-
         // ---------- fed by StandInHost ----------
 
         internal static void Reset()
@@ -221,11 +96,9 @@ namespace UnityEngine
             s_Touches.Clear();
             s_Held.Clear();
             s_Down.Clear();
-            s_Up.Clear();
             s_UpPending.Clear();
             s_MousePosition = Vector3.zero;
             s_MouseFinger = -1;
-            multiTouchEnabled = true;
         }
 
         internal static void Press(KeyCode key)
@@ -242,10 +115,7 @@ namespace UnityEngine
                 s_UpPending.Add(key);
                 return;
             }
-            if (s_Held.Remove(key))
-            {
-                s_Up.Add(key);
-            }
+            s_Held.Remove(key);
         }
 
         internal static void SetMousePosition(Vector2 pos)
@@ -264,8 +134,6 @@ namespace UnityEngine
             TouchState s = new TouchState();
             s.Touch.fingerId = id;
             s.Touch.position = pos;
-            s.Touch.rawPosition = pos;
-            s.Touch.tapCount = 1;
             s.Touch.phase = TouchPhase.Began;
             s_Touches.Add(s);
             if (s_MouseFinger < 0)
@@ -322,18 +190,15 @@ namespace UnityEngine
         internal static void EndFrame()
         {
             s_Down.Clear();
-            s_Up.Clear();
             foreach (KeyCode k in s_UpPending)
             {
                 s_Held.Remove(k);
-                s_Up.Add(k);
             }
             s_UpPending.Clear();
             s_Touches.RemoveAll(t => t.Touch.phase == TouchPhase.Ended || t.Touch.phase == TouchPhase.Canceled);
             foreach (TouchState s in s_Touches)
             {
                 s.Touch.deltaPosition = Vector2.zero;
-                s.Touch.deltaTime = Time.deltaTime;
                 if (s.EndPending)
                 {
                     s.EndPending = false;

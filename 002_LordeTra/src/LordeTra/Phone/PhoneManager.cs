@@ -150,7 +150,12 @@ namespace LordeTra.Phone
                 showing = true;
                 gameObject.SetActive(true);
                 lineRenderEffects = new List<LineRenderEffect>(FindObjectsOfType<LineRenderEffect>());
-                foreach (LineRenderEffect lineRenderEffect in lineRenderEffects) { lineRenderEffect.InitPhase(); lineRenderEffect.SetColor(lineColor); lineRenderEffect.SetWidth(lineWidth); }
+                foreach (LineRenderEffect lineRenderEffect in lineRenderEffects)
+                {
+                    lineRenderEffect.InitPhase();
+                    lineRenderEffect.SetColor(lineColor);
+                    lineRenderEffect.SetWidth(lineWidth);
+                }
                 if (effect != null)
                 {
                     effect.Effect_Enter();

@@ -11,33 +11,18 @@ namespace UnityEngine.Events
     public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
     public delegate void UnityAction<T0, T1, T2>(T0 arg0, T1 arg1, T2 arg2);
 
+    // The modes the plain data wires: a method without arguments, or one with a fixed int.
     public enum PersistentListenerMode
     {
-        EventDefined,
-        Void,
-        Object,
-        Int,
-        Float,
-        String,
-        Bool
-    }
-
-    public enum UnityEventCallState
-    {
-        Off,
-        EditorAndRuntime,
-        RuntimeOnly
+        Void = 1,
+        Int = 3
     }
 
     // The fixed argument of a listener wired in a scene or prefab.
     [Serializable]
     internal class ArgumentCache
     {
-        [SerializeField] internal Object m_ObjectArgument;
         [SerializeField] internal int m_IntArgument;
-        [SerializeField] internal float m_FloatArgument;
-        [SerializeField] internal string m_StringArgument;
-        [SerializeField] internal bool m_BoolArgument;
     }
 
     // A listener wired in a scene or prefab: a method of a target object, called by name.
@@ -48,45 +33,14 @@ namespace UnityEngine.Events
         [SerializeField] internal string m_MethodName;
         [SerializeField] internal PersistentListenerMode m_Mode;
         [SerializeField] internal ArgumentCache m_Arguments = new ArgumentCache();
-        [SerializeField] internal UnityEventCallState m_CallState = UnityEventCallState.RuntimeOnly;
 
-        internal void Invoke(object[] eventArgs, Type[] eventTypes)
+        internal void Invoke()
         {
-            if (m_CallState == UnityEventCallState.Off || m_Target == null || string.IsNullOrEmpty(m_MethodName))
+            if (m_Target == null || string.IsNullOrEmpty(m_MethodName))
             {
                 return;
             }
-            object arg = null;
-            Type[] types;
-            switch (m_Mode)
-            {
-                case PersistentListenerMode.EventDefined:
-                    types = eventTypes;
-                    break;
-                case PersistentListenerMode.Void:
-                    types = Type.EmptyTypes;
-                    break;
-                case PersistentListenerMode.Object:
-                    arg = m_Arguments.m_ObjectArgument;
-                    types = null;
-                    break;
-                case PersistentListenerMode.Int:
-                    arg = m_Arguments.m_IntArgument;
-                    types = new[] { typeof(int) };
-                    break;
-                case PersistentListenerMode.Float:
-                    arg = m_Arguments.m_FloatArgument;
-                    types = new[] { typeof(float) };
-                    break;
-                case PersistentListenerMode.String:
-                    arg = m_Arguments.m_StringArgument;
-                    types = new[] { typeof(string) };
-                    break;
-                default:
-                    arg = m_Arguments.m_BoolArgument;
-                    types = new[] { typeof(bool) };
-                    break;
-            }
+            Type[] types = m_Mode == PersistentListenerMode.Int ? new[] { typeof(int) } : Type.EmptyTypes;
             Object target = m_Target;
             MethodInfo method = FindMethod(target.GetType(), types);
             // The plain forms name a GameObject ("@Path"): the call goes to its first component with the method.
@@ -105,19 +59,7 @@ namespace UnityEngine.Events
             {
                 return;
             }
-            object[] args;
-            if (m_Mode == PersistentListenerMode.EventDefined)
-            {
-                args = eventArgs;
-            }
-            else if (m_Mode == PersistentListenerMode.Void)
-            {
-                args = new object[0];
-            }
-            else
-            {
-                args = new[] { arg };
-            }
+            object[] args = m_Mode == PersistentListenerMode.Int ? new object[] { m_Arguments.m_IntArgument } : new object[0];
             try
             {
                 method.Invoke(target, args);
@@ -128,7 +70,7 @@ namespace UnityEngine.Events
             }
         }
 
-        // A public instance method (or property setter) of that name; types null means one Object-typed parameter.
+        // A public instance method (or property setter) of that name.
         private MethodInfo FindMethod(Type type, Type[] types)
         {
             foreach (MethodInfo m in type.GetMethods(BindingFlags.Instance | BindingFlags.Public))
@@ -138,14 +80,6 @@ namespace UnityEngine.Events
                     continue;
                 }
                 ParameterInfo[] ps = m.GetParameters();
-                if (types == null)
-                {
-                    if (ps.Length == 1 && typeof(Object).IsAssignableFrom(ps[0].ParameterType))
-                    {
-                        return m;
-                    }
-                    continue;
-                }
                 if (ps.Length != types.Length)
                 {
                     continue;
@@ -186,36 +120,6 @@ namespace UnityEngine.Events
             m_Runtime.Clear();
         }
 
-        // For the plain prefab/asset loader: wires target.methodName as Unity's inspector would.
-        internal void AddPersistentCall(Object target, string methodName, PersistentListenerMode mode, object argument)
-        {
-            PersistentCall call = new PersistentCall();
-            call.m_Target = target;
-            call.m_MethodName = methodName;
-            call.m_Mode = mode;
-            if (argument is Object)
-            {
-                call.m_Arguments.m_ObjectArgument = (Object)argument;
-            }
-            else if (argument is int)
-            {
-                call.m_Arguments.m_IntArgument = (int)argument;
-            }
-            else if (argument is float)
-            {
-                call.m_Arguments.m_FloatArgument = (float)argument;
-            }
-            else if (argument is string)
-            {
-                call.m_Arguments.m_StringArgument = (string)argument;
-            }
-            else if (argument is bool)
-            {
-                call.m_Arguments.m_BoolArgument = (bool)argument;
-            }
-            m_PersistentCalls.m_Calls.Add(call);
-        }
-
         internal void AddDelegate(Delegate call)
         {
             if (call != null)
@@ -234,11 +138,11 @@ namespace UnityEngine.Events
             return m_Runtime.ToArray();
         }
 
-        internal void InvokePersistent(object[] args, Type[] types)
+        internal void InvokePersistent()
         {
             foreach (PersistentCall call in m_PersistentCalls.m_Calls.ToArray())
             {
-                call.Invoke(args, types);
+                call.Invoke();
             }
         }
     }
@@ -252,7 +156,7 @@ namespace UnityEngine.Events
 
         public void Invoke()
         {
-            InvokePersistent(new object[0], Type.EmptyTypes);
+            InvokePersistent();
             foreach (Delegate d in RuntimeCalls())
             {
                 ((UnityAction)d)();
@@ -269,27 +173,10 @@ namespace UnityEngine.Events
 
         public void Invoke(T0 arg0)
         {
-            InvokePersistent(new object[] { arg0 }, new[] { typeof(T0) });
+            InvokePersistent();
             foreach (Delegate d in RuntimeCalls())
             {
                 ((UnityAction<T0>)d)(arg0);
-            }
-        }
-    }
-
-    [Serializable]
-    public abstract class UnityEvent<T0, T1> : UnityEventBase
-    {
-        public void AddListener(UnityAction<T0, T1> call) { AddDelegate(call); }
-
-        public void RemoveListener(UnityAction<T0, T1> call) { RemoveDelegate(call); }
-
-        public void Invoke(T0 arg0, T1 arg1)
-        {
-            InvokePersistent(new object[] { arg0, arg1 }, new[] { typeof(T0), typeof(T1) });
-            foreach (Delegate d in RuntimeCalls())
-            {
-                ((UnityAction<T0, T1>)d)(arg0, arg1);
             }
         }
     }
@@ -303,7 +190,7 @@ namespace UnityEngine.Events
 
         public void Invoke(T0 arg0, T1 arg1, T2 arg2)
         {
-            InvokePersistent(new object[] { arg0, arg1, arg2 }, new[] { typeof(T0), typeof(T1), typeof(T2) });
+            InvokePersistent();
             foreach (Delegate d in RuntimeCalls())
             {
                 ((UnityAction<T0, T1, T2>)d)(arg0, arg1, arg2);
