@@ -200,7 +200,7 @@ public class OceanSceneTests : IDisposable
         TableRun.Wait(4.5f);
         Vector3 p = dolphin.transform.position;
         Assert.Equal(20, Vector3.Distance(p, anchor.position), 2);
-        Assert.Equal(-90, Vector3.SignedAngle(Vector3.right, p - anchor.position, Vector3.up), 0);
+        Assert.Equal(0, Vector3.Angle(Vector3.forward, p - anchor.position), 0);
     }
 
     // The hockey layer as the ocean scene holds it: a camera looking at it from 100 in front (screen

@@ -159,7 +159,7 @@ public class PhoneContentTests
 
             p.Widget.editorBtn[0].onClick.Invoke();
             Assert.Equal(3, p.Row(0).childCount);   // with the add button
-            Assert.True(p.Row(0).GetChild(0).GetComponentInChildren<Button>(true).gameObject.activeSelf);   // minus shown
+            Assert.True(p.Row(0).GetChild(0).gameObject.GetComponentInChildren<Button>(true).gameObject.activeSelf);   // minus shown
             string third = Path.Combine(p.Table.Dir, "third.png");
             File.Copy(Path.Combine(p.Served, "0002.png"), third);
             p.Add(0, third);

@@ -169,7 +169,7 @@ public class SettingsPagesTests : IDisposable
 
     static void PressMinusOf(int row, int item)
     {
-        StandInHost.FindObject("Row" + row + "/Items").transform.GetChild(item).GetComponentInChildren<Button>(true).name = "CupMinus";
+        StandInHost.FindObject("Row" + row + "/Items").transform.GetChild(item).gameObject.GetComponentInChildren<Button>(true).name = "CupMinus";
         Press("CupMinus");
         StandInHost.FindObject("CupMinus").name = "Gone";
     }

@@ -8,27 +8,17 @@ namespace RenderHeads.Media.AVProVideo
 {
     public interface IMediaControl
     {
-        bool OpenVideoFromFile(string path);
-        void CloseVideo();
-        void SetLooping(bool looping);
-        bool HasMetaData();
-        bool CanPlay();
         bool IsPlaying();
         bool IsPaused();
         bool IsFinished();
-        void Play();
         void Pause();
-        void Stop();
         void Seek(float timeMs);
         float GetCurrentTimeMs();
-        ErrorCode GetLastError();
     }
 
     public interface IMediaInfo
     {
         float GetDurationMs();
-        int GetVideoWidth();
-        int GetVideoHeight();
     }
 
     [Serializable]

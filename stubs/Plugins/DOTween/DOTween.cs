@@ -9,8 +9,7 @@ namespace DG.Tweening
     public enum Ease
     {
         Unset,
-        Linear,
-        OutQuad
+        Linear
     }
 
     /// <summary>

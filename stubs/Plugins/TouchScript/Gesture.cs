@@ -9,14 +9,6 @@ namespace TouchScript.Gestures
 {
     public class GestureStateChangeEventArgs : EventArgs
     {
-        public Gesture.GestureState PreviousState { get; private set; }
-        public Gesture.GestureState State { get; private set; }
-
-        public GestureStateChangeEventArgs(Gesture.GestureState state, Gesture.GestureState previousState)
-        {
-            State = state;
-            PreviousState = previousState;
-        }
     }
 
     /// <summary>
@@ -54,11 +46,6 @@ namespace TouchScript.Gestures
         public GestureState State
         {
             get { return state; }
-        }
-
-        public IList<Pointer> ActivePointers
-        {
-            get { return activePointers.AsReadOnly(); }
         }
 
         public int NumPointers
@@ -167,7 +154,7 @@ namespace TouchScript.Gestures
             onStateChanged(newState, previous);
             if (StateChanged != null)
             {
-                StateChanged(this, new GestureStateChangeEventArgs(newState, previous));
+                StateChanged(this, new GestureStateChangeEventArgs());
             }
         }
 

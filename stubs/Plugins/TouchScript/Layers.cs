@@ -8,29 +8,15 @@ namespace TouchScript.Hit
     public struct HitData
     {
         private Transform target;
-        private TouchScript.Layers.TouchLayer layer;
-        private RaycastHitUI raycastHitUI;
 
         public Transform Target
         {
             get { return target; }
         }
 
-        public TouchScript.Layers.TouchLayer Layer
-        {
-            get { return layer; }
-        }
-
-        public RaycastHitUI RaycastHitUI
-        {
-            get { return raycastHitUI; }
-        }
-
-        public HitData(RaycastHitUI value, TouchScript.Layers.TouchLayer layer)
+        public HitData(RaycastHitUI value)
         {
             target = value.Target;
-            this.layer = layer;
-            raycastHitUI = value;
         }
     }
 }
@@ -39,8 +25,6 @@ namespace TouchScript.Layers
 {
     public abstract class TouchLayer : MonoBehaviour
     {
-        public string Name;
-
         /// <summary>
         /// Finds what the pointer is over in this layer.
         /// </summary>
@@ -67,7 +51,7 @@ namespace TouchScript.Layers
             TouchScript.Hit.RaycastHitUI ui;
             if (UIRaycaster.Raycast(pointer.Position, out ui))
             {
-                hit = new TouchScript.Hit.HitData(ui, this);
+                hit = new TouchScript.Hit.HitData(ui);
                 return TouchScript.Hit.HitResult.Hit;
             }
             return TouchScript.Hit.HitResult.Miss;

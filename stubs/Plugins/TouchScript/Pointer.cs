@@ -11,11 +11,8 @@ namespace TouchScript.Pointers
     {
         public enum PointerType
         {
-            Unknown,
-            Touch,
-            Mouse,
-            Pen,
-            Object
+            Touch = 1,
+            Mouse = 2
         }
 
         [Flags]

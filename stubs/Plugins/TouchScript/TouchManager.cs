@@ -2,7 +2,6 @@
 using System;
 using System.Collections.Generic;
 using TouchScript.Core;
-using TouchScript.Devices.Display;
 using TouchScript.Pointers;
 using UnityEngine;
 
@@ -23,17 +22,8 @@ namespace TouchScript
     {
         event EventHandler<PointerEventArgs> PointersAdded;
         event EventHandler<PointerEventArgs> PointersUpdated;
-        event EventHandler<PointerEventArgs> PointersPressed;
-        event EventHandler<PointerEventArgs> PointersReleased;
         event EventHandler<PointerEventArgs> PointersRemoved;
         event EventHandler<PointerEventArgs> PointersCancelled;
-
-        IDisplayDevice DisplayDevice { get; }
-        float DPI { get; }
-        float DotsPerCentimeter { get; }
-        IList<Pointer> Pointers { get; }
-
-        void UpdateResolution();
     }
 
     public class PointerEventArgs : EventArgs

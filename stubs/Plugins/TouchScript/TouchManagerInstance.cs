@@ -58,24 +58,9 @@ namespace TouchScript.Core
         private readonly List<Pointer> frameRemoved = new List<Pointer>();
         private readonly List<Pointer> frameCancelled = new List<Pointer>();
 
-        public IDisplayDevice DisplayDevice
-        {
-            get { return displayDevice; }
-        }
-
-        public float DPI
-        {
-            get { return displayDevice.DPI; }
-        }
-
         public float DotsPerCentimeter
         {
             get { return dotsPerCentimeter; }
-        }
-
-        public IList<Pointer> Pointers
-        {
-            get { return new List<Pointer>(pointers); }
         }
 
         /// <summary>

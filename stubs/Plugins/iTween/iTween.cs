@@ -24,8 +24,7 @@ public class iTween : MonoBehaviour
     public enum LoopType
     {
         none,
-        loop,
-        pingPong
+        pingPong = 2
     }
 
     private Hashtable args;

@@ -15,7 +15,7 @@
 //   .txt .xml .json .bytes .csv .html .htm .yaml .fnt   a TextAsset (text, bytes).
 //   anything else    an asset made with its parameterless constructor and named after the file; its type is
 //                    the "type" in its JSON, else given by the extension (.mat Material, .anim AnimationClip,
-//                    .controller RuntimeAnimatorController, .shader Shader, .ttf/.otf/.fontsettings Font,
+//                    .controller RuntimeAnimatorController, .shader Shader,
 //                    .wav/.mp3/.ogg AudioClip, .mp4/.avi/.mov/.webm VideoClip, .mesh Mesh, .manifest
 //                    AssetBundleManifest), else the type asked for. The file is empty or a JSON object of fields.
 //                    A text file holding a JSON object also serves as such an asset when a non-text type
@@ -55,11 +55,6 @@ namespace UnityEngine
         {
         }
 
-        public TextAsset(string text)
-        {
-            m_Bytes = Encoding.UTF8.GetBytes(text);
-        }
-
         internal TextAsset(byte[] bytes)
         {
             m_Bytes = bytes;
@@ -68,11 +63,6 @@ namespace UnityEngine
         public string text
         {
             get { return new UTF8Encoding(false).GetString(m_Bytes).TrimStart('\uFEFF'); }
-        }
-
-        public byte[] bytes
-        {
-            get { return m_Bytes; }
         }
 
         public override string ToString()
@@ -122,11 +112,6 @@ namespace UnityEngine
             return null;
         }
 
-        public static Object[] LoadAll(string path)
-        {
-            return LoadAll(path, typeof(Object));
-        }
-
         public static T[] LoadAll<T>(string path) where T : Object
         {
             return Array.ConvertAll(LoadAll(path, typeof(T)), o => (T)o);
@@ -150,11 +135,6 @@ namespace UnityEngine
         }
 
         // The asset is loaded at once; the request completes at the end of the frame.
-        public static ResourceRequest LoadAsync(string path)
-        {
-            return LoadAsync(path, typeof(Object));
-        }
-
         public static ResourceRequest LoadAsync<T>(string path) where T : Object
         {
             return LoadAsync(path, typeof(T));
@@ -163,7 +143,7 @@ namespace UnityEngine
         public static ResourceRequest LoadAsync(string path, Type type)
         {
             ResourceRequest r = new ResourceRequest();
-            r.m_Asset = Load(path, type);
+            Load(path, type);
             r.CompleteAtEndOfFrame();
             return r;
         }
@@ -173,17 +153,6 @@ namespace UnityEngine
             AsyncOperation op = new AsyncOperation();
             op.CompleteAtEndOfFrame();
             return op;
-        }
-
-        public static void UnloadAsset(Object assetToUnload)
-        {
-            foreach (string key in new List<string>(s_Cache.Keys))
-            {
-                if (ReferenceEquals(s_Cache[key], assetToUnload))
-                {
-                    s_Cache.Remove(key);
-                }
-            }
         }
     }
 
@@ -219,14 +188,6 @@ namespace UnityEngine
             return bundle;
         }
 
-        public static AssetBundleCreateRequest LoadFromFileAsync(string path)
-        {
-            AssetBundleCreateRequest r = new AssetBundleCreateRequest();
-            r.m_Bundle = LoadFromFile(path);
-            r.CompleteAtEndOfFrame();
-            return r;
-        }
-
         List<string> Files()
         {
             return AssetLoader.AllFiles(m_Folder);
@@ -241,11 +202,6 @@ namespace UnityEngine
                 || string.Equals(Path.GetFileName(file), n, StringComparison.OrdinalIgnoreCase)
                 || rel.EndsWith(n, StringComparison.OrdinalIgnoreCase)
                 || Path.ChangeExtension(rel, null).EndsWith(n, StringComparison.OrdinalIgnoreCase);
-        }
-
-        public Object LoadAsset(string name)
-        {
-            return LoadAsset(name, typeof(Object));
         }
 
         public T LoadAsset<T>(string name) where T : Object
@@ -278,11 +234,6 @@ namespace UnityEngine
             return LoadAllAssets(typeof(Object));
         }
 
-        public T[] LoadAllAssets<T>() where T : Object
-        {
-            return Array.ConvertAll(LoadAllAssets(typeof(T)), o => (T)o);
-        }
-
         public Object[] LoadAllAssets(Type type)
         {
             List<Object> found = new List<Object>();
@@ -306,11 +257,6 @@ namespace UnityEngine
             r.m_Assets = LoadAllAssets();
             r.CompleteAtEndOfFrame();
             return r;
-        }
-
-        public string[] GetAllAssetNames()
-        {
-            return Files().ConvertAll(f => f.Substring(m_Folder.Length + 1).ToLowerInvariant()).ToArray();
         }
 
         // With true, the assets loaded from the bundle are destroyed too.
@@ -340,11 +286,6 @@ namespace UnityEngine
 
         [SerializeField]
         Entry[] bundles = new Entry[0];
-
-        public string[] GetAllAssetBundles()
-        {
-            return Array.ConvertAll(bundles, b => b.name);
-        }
 
         // Direct and indirect dependencies.
         public string[] GetAllDependencies(string assetBundleName)
@@ -391,9 +332,6 @@ namespace UnityEngine
             { ".anim", "UnityEngine.AnimationClip" },
             { ".controller", "UnityEngine.RuntimeAnimatorController" },
             { ".shader", "UnityEngine.Shader" },
-            { ".ttf", "UnityEngine.Font" },
-            { ".otf", "UnityEngine.Font" },
-            { ".fontsettings", "UnityEngine.Font" },
             { ".wav", "UnityEngine.AudioClip" },
             { ".mp3", "UnityEngine.AudioClip" },
             { ".ogg", "UnityEngine.AudioClip" },
@@ -737,7 +675,7 @@ namespace UnityEngine
         {
             foreach (RequireComponent r in t.GetCustomAttributes(typeof(RequireComponent), true))
             {
-                if (r.m_Type0 == typeof(RectTransform) || r.m_Type1 == typeof(RectTransform) || r.m_Type2 == typeof(RectTransform))
+                if (r.m_Type0 == typeof(RectTransform))
                 {
                     return true;
                 }

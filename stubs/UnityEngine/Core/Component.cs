@@ -1,5 +1,4 @@
 // Stand-in for UnityEngine's Component, Behaviour and MonoBehaviour (part of the engine stand-in, see README).
-using System;
 using System.Collections;
 
 namespace UnityEngine
@@ -27,12 +26,6 @@ namespace UnityEngine
             get { return m_GameObject.m_Transform; }
         }
 
-        public string tag
-        {
-            get { return m_GameObject.tag; }
-            set { m_GameObject.tag = value; }
-        }
-
         internal override string GetName()
         {
             return m_GameObject.name;
@@ -53,24 +46,9 @@ namespace UnityEngine
             return m_GameObject.GetComponent<T>();
         }
 
-        public Component GetComponent(Type type)
-        {
-            return m_GameObject.GetComponent(type);
-        }
-
-        public Component GetComponent(string type)
-        {
-            return m_GameObject.GetComponent(type);
-        }
-
         public T[] GetComponents<T>()
         {
             return m_GameObject.GetComponents<T>();
-        }
-
-        public Component[] GetComponents(Type type)
-        {
-            return m_GameObject.GetComponents(type);
         }
 
         public T GetComponentInChildren<T>()
@@ -78,39 +56,9 @@ namespace UnityEngine
             return m_GameObject.GetComponentInChildren<T>(false);
         }
 
-        public T GetComponentInChildren<T>(bool includeInactive)
-        {
-            return m_GameObject.GetComponentInChildren<T>(includeInactive);
-        }
-
-        public Component GetComponentInChildren(Type t)
-        {
-            return m_GameObject.GetComponentInChildren(t, false);
-        }
-
-        public Component GetComponentInChildren(Type t, bool includeInactive)
-        {
-            return m_GameObject.GetComponentInChildren(t, includeInactive);
-        }
-
         public T[] GetComponentsInChildren<T>()
         {
             return m_GameObject.GetComponentsInChildren<T>(false);
-        }
-
-        public T[] GetComponentsInChildren<T>(bool includeInactive)
-        {
-            return m_GameObject.GetComponentsInChildren<T>(includeInactive);
-        }
-
-        public Component[] GetComponentsInChildren(Type t, bool includeInactive = false)
-        {
-            return m_GameObject.GetComponentsInChildren(t, includeInactive);
-        }
-
-        public Component GetComponentInParent(Type t)
-        {
-            return m_GameObject.GetComponentInParent(t);
         }
 
         public T GetComponentInParent<T>()
@@ -123,34 +71,9 @@ namespace UnityEngine
             return m_GameObject.GetComponentsInParent<T>(false);
         }
 
-        public T[] GetComponentsInParent<T>(bool includeInactive)
-        {
-            return m_GameObject.GetComponentsInParent<T>(includeInactive);
-        }
-
         public void SendMessage(string methodName)
         {
             m_GameObject.SendMessage(methodName);
-        }
-
-        public void SendMessage(string methodName, object value)
-        {
-            m_GameObject.SendMessage(methodName, value);
-        }
-
-        public void SendMessage(string methodName, object value, SendMessageOptions options)
-        {
-            m_GameObject.SendMessage(methodName, value, options);
-        }
-
-        public void BroadcastMessage(string methodName)
-        {
-            m_GameObject.BroadcastMessage(methodName);
-        }
-
-        public void BroadcastMessage(string methodName, object parameter)
-        {
-            m_GameObject.BroadcastMessage(methodName, parameter);
         }
     }
 
@@ -174,76 +97,25 @@ namespace UnityEngine
     {
         public Coroutine StartCoroutine(IEnumerator routine)
         {
-            return Engine.StartCoroutine(this, routine, null);
+            return Engine.StartCoroutine(this, routine);
         }
 
         public Coroutine StartCoroutine(string methodName)
         {
-            return Engine.StartCoroutine(this, methodName, null, false);
-        }
-
-        public Coroutine StartCoroutine(string methodName, object value)
-        {
-            return Engine.StartCoroutine(this, methodName, value, true);
+            return Engine.StartCoroutine(this, methodName);
         }
 
         public void StopCoroutine(Coroutine routine)
         {
             if (routine != null)
             {
-                Engine.StopCoroutines(this, routine, null, null);
-            }
-        }
-
-        public void StopCoroutine(IEnumerator routine)
-        {
-            if (routine != null)
-            {
-                Engine.StopCoroutines(this, null, routine, null);
-            }
-        }
-
-        public void StopCoroutine(string methodName)
-        {
-            if (methodName != null)
-            {
-                Engine.StopCoroutines(this, null, null, methodName);
+                Engine.StopCoroutines(this, routine);
             }
         }
 
         public void StopAllCoroutines()
         {
-            Engine.StopCoroutines(this, null, null, null);
-        }
-
-        public void Invoke(string methodName, float time)
-        {
-            Engine.AddInvoke(this, methodName, time, -1f);
-        }
-
-        public void InvokeRepeating(string methodName, float time, float repeatRate)
-        {
-            Engine.AddInvoke(this, methodName, time, repeatRate);
-        }
-
-        public void CancelInvoke()
-        {
-            Engine.CancelInvoke(this, null);
-        }
-
-        public void CancelInvoke(string methodName)
-        {
-            Engine.CancelInvoke(this, methodName);
-        }
-
-        public bool IsInvoking()
-        {
-            return Engine.IsInvoking(this, null);
-        }
-
-        public bool IsInvoking(string methodName)
-        {
-            return Engine.IsInvoking(this, methodName);
+            Engine.StopCoroutines(this, null);
         }
 
         public static void print(object message)

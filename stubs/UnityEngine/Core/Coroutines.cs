@@ -21,8 +21,6 @@ namespace UnityEngine
         }
 
         internal MonoBehaviour m_Owner;
-        internal IEnumerator m_Routine;
-        internal string m_MethodName;
         internal readonly List<IEnumerator> m_Stack = new List<IEnumerator>();   // nested enumerators, innermost last
         internal bool m_Done;
         internal Wait m_Wait;
@@ -72,51 +70,6 @@ namespace UnityEngine
         }
     }
 
-    public class WaitForSecondsRealtime : CustomYieldInstruction
-    {
-        public float waitTime { get; set; }
-
-        public WaitForSecondsRealtime(float time)
-        {
-            waitTime = Time.realtimeSinceStartup + time;
-        }
-
-        public override bool keepWaiting
-        {
-            get { return Time.realtimeSinceStartup < waitTime; }
-        }
-    }
-
-    public sealed class WaitUntil : CustomYieldInstruction
-    {
-        readonly Func<bool> m_Predicate;
-
-        public WaitUntil(Func<bool> predicate)
-        {
-            m_Predicate = predicate;
-        }
-
-        public override bool keepWaiting
-        {
-            get { return !m_Predicate(); }
-        }
-    }
-
-    public sealed class WaitWhile : CustomYieldInstruction
-    {
-        readonly Func<bool> m_Predicate;
-
-        public WaitWhile(Func<bool> predicate)
-        {
-            m_Predicate = predicate;
-        }
-
-        public override bool keepWaiting
-        {
-            get { return m_Predicate(); }
-        }
-    }
-
     // Finished by the engine (Complete) or, for work done elsewhere, when m_Poll first returns true.
     public class AsyncOperation : YieldInstruction
     {
@@ -141,11 +94,6 @@ namespace UnityEngine
             }
         }
 
-        public float progress
-        {
-            get { return isDone ? 1f : m_Progress; }
-        }
-
         public bool allowSceneActivation { get; set; }
 
         internal void Complete()
@@ -167,36 +115,15 @@ namespace UnityEngine
 
     public class ResourceRequest : AsyncOperation
     {
-        internal Object m_Asset;
-
-        public Object asset
-        {
-            get { return m_Asset; }
-        }
     }
 
     public class AssetBundleRequest : AsyncOperation
     {
         internal Object[] m_Assets = new Object[0];
 
-        public Object asset
-        {
-            get { return m_Assets.Length > 0 ? m_Assets[0] : null; }
-        }
-
         public Object[] allAssets
         {
             get { return m_Assets; }
-        }
-    }
-
-    public class AssetBundleCreateRequest : AsyncOperation
-    {
-        internal AssetBundle m_Bundle;
-
-        public AssetBundle assetBundle
-        {
-            get { return m_Bundle; }
         }
     }
 }

@@ -1,5 +1,5 @@
 // Internal core of the engine stand-in: live objects, the MonoBehaviour lifecycle, the frame loop,
-// coroutines, Invoke, the destroy queue and pending asynchronous work (part of the engine stand-in, see README).
+// coroutines, the destroy queue and pending asynchronous work (part of the engine stand-in, see README).
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -13,20 +13,10 @@ namespace UnityEngine
         // Live components in creation order (Update order). Destroyed ones are dropped at frame start.
         static readonly List<Component> s_Components = new List<Component>();
         static readonly List<Coroutine> s_Coroutines = new List<Coroutine>();
-        static readonly List<InvokeEntry> s_Invokes = new List<InvokeEntry>();
         static readonly List<KeyValuePair<Object, float>> s_DestroyQueue = new List<KeyValuePair<Object, float>>();
         static readonly List<Func<bool>> s_Pending = new List<Func<bool>>();
         static readonly Dictionary<Type, Dictionary<string, MethodInfo>> s_Messages = new Dictionary<Type, Dictionary<string, MethodInfo>>();
         static bool s_FirstSceneRaised;
-
-        class InvokeEntry
-        {
-            public MonoBehaviour Owner;
-            public string Method;
-            public float Due;
-            public float Rate;
-            public bool Cancelled;
-        }
 
         // ---------- reset ----------
 
@@ -42,7 +32,6 @@ namespace UnityEngine
             }
             s_Components.Clear();
             s_Coroutines.Clear();
-            s_Invokes.Clear();
             s_DestroyQueue.Clear();
             s_Pending.Clear();
             s_FirstSceneRaised = false;
@@ -138,16 +127,14 @@ namespace UnityEngine
             }
             foreach (RequireComponent r in type.GetCustomAttributes(typeof(RequireComponent), true))
             {
-                foreach (Type rt in new[] { r.m_Type0, r.m_Type1, r.m_Type2 })
+                Type rt = r.m_Type0;
+                if (rt == typeof(RectTransform))
                 {
-                    if (rt == typeof(RectTransform))
-                    {
-                        EnsureRect(go);
-                    }
-                    else if (rt != null && rt != typeof(Transform) && !rt.IsAbstract && go.GetComponent(rt) == null)
-                    {
-                        AddComponent(go, rt);
-                    }
+                    EnsureRect(go);
+                }
+                else if (rt != null && rt != typeof(Transform) && !rt.IsAbstract && go.GetComponent(rt) == null)
+                {
+                    AddComponent(go, rt);
                 }
             }
             Component c;
@@ -514,7 +501,7 @@ namespace UnityEngine
         {
             if (c is MonoBehaviour)
             {
-                StopCoroutines((MonoBehaviour)c, null, null, null);
+                StopCoroutines((MonoBehaviour)c, null);
             }
             if (c.m_EnableCalled)
             {
@@ -653,8 +640,7 @@ namespace UnityEngine
             c.m_Destroyed = true;
             if (c is MonoBehaviour)
             {
-                StopCoroutines((MonoBehaviour)c, null, null, null);
-                CancelInvoke((MonoBehaviour)c, null);
+                StopCoroutines((MonoBehaviour)c, null);
             }
         }
 
@@ -679,20 +665,6 @@ namespace UnityEngine
             if (!any && options == SendMessageOptions.RequireReceiver)
             {
                 Debug.LogError("SendMessage " + methodName + " has no receiver!");
-            }
-            return any;
-        }
-
-        internal static bool BroadcastMessage(GameObject go, string methodName, object value, bool hasValue, SendMessageOptions options)
-        {
-            bool any = false;
-            foreach (Transform t in Collect<Transform>(go, true, false))
-            {
-                any |= Deliver(t.gameObject, methodName, value, hasValue);
-            }
-            if (!any && options == SendMessageOptions.RequireReceiver)
-            {
-                Debug.LogError("BroadcastMessage " + methodName + " has no receiver!");
             }
             return any;
         }
@@ -761,7 +733,7 @@ namespace UnityEngine
 
         // ---------- coroutines ----------
 
-        internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine, string methodName)
+        internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine)
         {
             if (routine == null)
             {
@@ -775,34 +747,31 @@ namespace UnityEngine
             }
             Coroutine co = new Coroutine();
             co.m_Owner = owner;
-            co.m_Routine = routine;
-            co.m_MethodName = methodName;
             co.m_Stack.Add(routine);
             s_Coroutines.Add(co);
             Step(co);
             return co;
         }
 
-        internal static Coroutine StartCoroutine(MonoBehaviour owner, string methodName, object value, bool hasValue)
+        internal static Coroutine StartCoroutine(MonoBehaviour owner, string methodName)
         {
             for (Type t = owner.GetType(); t != null && t != typeof(MonoBehaviour); t = t.BaseType)
             {
                 foreach (MethodInfo m in t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
-                    int n = m.GetParameters().Length;
-                    if (m.Name == methodName && typeof(IEnumerator).IsAssignableFrom(m.ReturnType) && (n == 0 || (n == 1 && hasValue)))
+                    if (m.Name == methodName && typeof(IEnumerator).IsAssignableFrom(m.ReturnType) && m.GetParameters().Length == 0)
                     {
                         IEnumerator e;
                         try
                         {
-                            e = (IEnumerator)m.Invoke(owner, n == 0 ? null : new[] { value });
+                            e = (IEnumerator)m.Invoke(owner, null);
                         }
                         catch (TargetInvocationException ex)
                         {
                             Debug.LogException(ex.InnerException ?? ex);
                             return null;
                         }
-                        return StartCoroutine(owner, e, methodName);
+                        return StartCoroutine(owner, e);
                     }
                 }
             }
@@ -810,14 +779,11 @@ namespace UnityEngine
             return null;
         }
 
-        internal static void StopCoroutines(MonoBehaviour owner, Coroutine co, IEnumerator routine, string methodName)
+        internal static void StopCoroutines(MonoBehaviour owner, Coroutine co)
         {
             foreach (Coroutine c in s_Coroutines)
             {
-                if (c.m_Owner == (object)owner && !c.m_Done
-                    && (co == null || c == (object)co)
-                    && (routine == null || c.m_Routine == routine)
-                    && (methodName == null || c.m_MethodName == methodName))
+                if (c.m_Owner == (object)owner && !c.m_Done && (co == null || c == (object)co))
                 {
                     c.m_Done = true;
                 }
@@ -974,67 +940,6 @@ namespace UnityEngine
             }
         }
 
-        // ---------- Invoke ----------
-
-        internal static void AddInvoke(MonoBehaviour owner, string methodName, float time, float rate)
-        {
-            s_Invokes.Add(new InvokeEntry { Owner = owner, Method = methodName, Due = Time.time + time, Rate = rate });
-        }
-
-        internal static void CancelInvoke(MonoBehaviour owner, string methodName)
-        {
-            foreach (InvokeEntry e in s_Invokes)
-            {
-                if (e.Owner == (object)owner && (methodName == null || e.Method == methodName))
-                {
-                    e.Cancelled = true;
-                }
-            }
-        }
-
-        internal static bool IsInvoking(MonoBehaviour owner, string methodName)
-        {
-            foreach (InvokeEntry e in s_Invokes)
-            {
-                if (!e.Cancelled && e.Owner == (object)owner && (methodName == null || e.Method == methodName))
-                {
-                    return true;
-                }
-            }
-            return false;
-        }
-
-        static void RunInvokes()
-        {
-            foreach (InvokeEntry e in s_Invokes.ToArray())
-            {
-                if (e.Cancelled || e.Due > Time.time)
-                {
-                    continue;
-                }
-                if (e.Owner.m_Destroyed)
-                {
-                    e.Cancelled = true;
-                    continue;
-                }
-                if (e.Rate > 0f)
-                {
-                    e.Due += e.Rate;
-                }
-                else
-                {
-                    e.Cancelled = true;
-                }
-                if (FindMessage(e.Owner.GetType(), e.Method) == null)
-                {
-                    Debug.LogError("Trying to Invoke method: " + e.Owner.GetType().Name + "." + e.Method + " couldn't be called.");
-                    continue;
-                }
-                Call(e.Owner, e.Method);
-            }
-            s_Invokes.RemoveAll(e => e.Cancelled);
-        }
-
         // ---------- pending work (asset requests, scene loads) ----------
 
         // The step runs once at the end of every frame until it returns true.
@@ -1082,7 +987,7 @@ namespace UnityEngine
                     IEnumerator e = Call(c, "Start") as IEnumerator;
                     if (e != null && c is MonoBehaviour)
                     {
-                        StartCoroutine((MonoBehaviour)c, e, null);
+                        StartCoroutine((MonoBehaviour)c, e);
                     }
                 }
                 if (!any)
@@ -1185,7 +1090,6 @@ namespace UnityEngine
             RunMouseDown();
             RunMessage("Update");
             RunCoroutines(Coroutine.Wait.NextFrame);
-            RunInvokes();
             RunMessage("LateUpdate");
             RunRender();
             RunCoroutines(Coroutine.Wait.EndOfFrame);

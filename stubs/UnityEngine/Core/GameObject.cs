@@ -79,19 +79,6 @@ namespace UnityEngine
 
         public int layer { get; set; }
 
-        public Scene scene
-        {
-            get
-            {
-                Transform t = m_Transform;
-                while (t.m_Parent != null)
-                {
-                    t = t.m_Parent;
-                }
-                return new Scene(t.gameObject.m_Scene);
-            }
-        }
-
         public void SetActive(bool value)
         {
             Engine.SetActive(this, value);
@@ -130,26 +117,9 @@ namespace UnityEngine
             return null;
         }
 
-        public Component GetComponent(string type)
-        {
-            foreach (Component c in m_Components)
-            {
-                if (!c.m_Destroyed && (c.GetType().Name == type || c.GetType().FullName == type))
-                {
-                    return c;
-                }
-            }
-            return null;
-        }
-
         public T[] GetComponents<T>()
         {
             return Engine.Collect<T>(this, false, true);
-        }
-
-        public Component[] GetComponents(Type type)
-        {
-            return Array.ConvertAll(Engine.Collect<object>(this, false, true, type), o => (Component)o);
         }
 
         public T GetComponentInChildren<T>()
@@ -163,17 +133,6 @@ namespace UnityEngine
             return all.Length > 0 ? all[0] : default(T);
         }
 
-        public Component GetComponentInChildren(Type type)
-        {
-            return GetComponentInChildren(type, false);
-        }
-
-        public Component GetComponentInChildren(Type type, bool includeInactive)
-        {
-            object[] all = Engine.Collect<object>(this, true, includeInactive, type);
-            return all.Length > 0 ? (Component)all[0] : null;
-        }
-
         public T[] GetComponentsInChildren<T>()
         {
             return Engine.Collect<T>(this, true, false);
@@ -184,32 +143,10 @@ namespace UnityEngine
             return Engine.Collect<T>(this, true, includeInactive);
         }
 
-        public Component[] GetComponentsInChildren(Type type, bool includeInactive = false)
-        {
-            return Array.ConvertAll(Engine.Collect<object>(this, true, includeInactive, type), o => (Component)o);
-        }
-
-        public Component GetComponentInParent(Type type)
-        {
-            foreach (Component c in Engine.CollectParents<Component>(this, false))
-            {
-                if (type.IsInstanceOfType(c))
-                {
-                    return c;
-                }
-            }
-            return null;
-        }
-
         public T GetComponentInParent<T>()
         {
             T[] all = Engine.CollectParents<T>(this, false);
             return all.Length > 0 ? all[0] : default(T);
-        }
-
-        public T[] GetComponentsInParent<T>()
-        {
-            return Engine.CollectParents<T>(this, false);
         }
 
         public T[] GetComponentsInParent<T>(bool includeInactive)
@@ -222,45 +159,15 @@ namespace UnityEngine
             Engine.SendMessage(this, methodName, null, false, SendMessageOptions.RequireReceiver);
         }
 
-        public void SendMessage(string methodName, object value)
-        {
-            Engine.SendMessage(this, methodName, value, true, SendMessageOptions.RequireReceiver);
-        }
-
         public void SendMessage(string methodName, object value, SendMessageOptions options)
         {
             Engine.SendMessage(this, methodName, value, true, options);
-        }
-
-        public void SendMessage(string methodName, SendMessageOptions options)
-        {
-            Engine.SendMessage(this, methodName, null, false, options);
-        }
-
-        public void BroadcastMessage(string methodName)
-        {
-            Engine.BroadcastMessage(this, methodName, null, false, SendMessageOptions.RequireReceiver);
-        }
-
-        public void BroadcastMessage(string methodName, object parameter)
-        {
-            Engine.BroadcastMessage(this, methodName, parameter, true, SendMessageOptions.RequireReceiver);
-        }
-
-        public void BroadcastMessage(string methodName, object parameter, SendMessageOptions options)
-        {
-            Engine.BroadcastMessage(this, methodName, parameter, true, options);
         }
 
         // Active objects only; "A/B" is a path (a leading "/" anchors it at a root).
         public static GameObject Find(string name)
         {
             return Engine.FindByNameOrPath(name, false);
-        }
-
-        public static GameObject FindWithTag(string tag)
-        {
-            return FindGameObjectWithTag(tag);
         }
 
         public static GameObject FindGameObjectWithTag(string tag)

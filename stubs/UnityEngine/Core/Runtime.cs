@@ -86,33 +86,10 @@ namespace UnityEngine
         }
     }
 
-    public enum ScreenOrientation
-    {
-        Unknown = 0,
-        Portrait = 1,
-        PortraitUpsideDown = 2,
-        LandscapeLeft = 3,
-        Landscape = 3,
-        LandscapeRight = 4,
-        AutoRotation = 5
-    }
-
     public sealed class SleepTimeout
     {
         public const int NeverSleep = -1;
         public const int SystemSetting = -2;
-    }
-
-    public struct Resolution
-    {
-        public int width { get; set; }
-        public int height { get; set; }
-        public int refreshRate { get; set; }
-
-        public override string ToString()
-        {
-            return width + " x " + height + " @ " + refreshRate + "Hz";
-        }
     }
 
     public static class Screen
@@ -131,16 +108,10 @@ namespace UnityEngine
 
         public static bool fullScreen { get; set; }
         public static int sleepTimeout { get; set; }
-        public static ScreenOrientation orientation { get; set; }
 
         public static float dpi
         {
             get { return 96f; }
-        }
-
-        public static Resolution currentResolution
-        {
-            get { return new Resolution { width = s_Width, height = s_Height, refreshRate = 60 }; }
         }
 
         static Screen()
@@ -154,7 +125,6 @@ namespace UnityEngine
             s_Height = 1080;
             fullScreen = true;
             sleepTimeout = SleepTimeout.SystemSetting;
-            orientation = ScreenOrientation.LandscapeLeft;
         }
 
         public static void SetResolution(int width, int height, bool fullscreen)
@@ -162,11 +132,6 @@ namespace UnityEngine
             s_Width = width;
             s_Height = height;
             fullScreen = fullscreen;
-        }
-
-        public static void SetResolution(int width, int height, bool fullscreen, int preferredRefreshRate)
-        {
-            SetResolution(width, height, fullscreen);
         }
     }
 
@@ -184,22 +149,9 @@ namespace UnityEngine
         }
     }
 
-    public enum RuntimePlatform
-    {
-        OSXEditor = 0,
-        OSXPlayer = 1,
-        WindowsPlayer = 2,
-        WindowsEditor = 7,
-        IPhonePlayer = 8,
-        Android = 11,
-        LinuxPlayer = 13,
-        LinuxEditor = 16,
-        WebGLPlayer = 17
-    }
-
     public static class Application
     {
-        static string s_DataPath, s_PersistentDataPath, s_TemporaryCachePath;
+        static string s_DataPath, s_PersistentDataPath;
         internal static bool s_QuitRequested;
 
         // UNITY_DATA_PATH, else the folder 002_LordeTra found upwards from the current directory or this assembly.
@@ -239,41 +191,10 @@ namespace UnityEngine
             }
         }
 
-        public static string temporaryCachePath
-        {
-            get
-            {
-                if (s_TemporaryCachePath == null)
-                {
-                    s_TemporaryCachePath = Path.Combine(Path.GetTempPath(), "unity3d/LordeTra");
-                    Directory.CreateDirectory(s_TemporaryCachePath);
-                }
-                return s_TemporaryCachePath;
-            }
-        }
-
         public static bool isPlaying
         {
             get { return true; }
         }
-
-        public static RuntimePlatform platform
-        {
-            get { return RuntimePlatform.LinuxPlayer; }
-        }
-
-        public static string version
-        {
-            get { return "1.0"; }
-        }
-
-        public static string productName
-        {
-            get { return "LordeTra"; }
-        }
-
-        public static int targetFrameRate { get; set; }
-        public static bool runInBackground { get; set; }
 
         static string FindDataPath()
         {
@@ -298,9 +219,8 @@ namespace UnityEngine
 
         internal static void Reset()
         {
-            s_DataPath = s_PersistentDataPath = s_TemporaryCachePath = null;
+            s_DataPath = s_PersistentDataPath = null;
             s_QuitRequested = false;
-            targetFrameRate = -1;
         }
 
         // The host reads StandInHost.QuitRequested and ends the run.
@@ -376,11 +296,6 @@ namespace UnityEngine
             Values.Remove(key);
         }
 
-        public static void DeleteAll()
-        {
-            Values.Clear();
-        }
-
         static T Get<T>(string key, T defaultValue)
         {
             object v;
@@ -392,19 +307,9 @@ namespace UnityEngine
             return Get(key, "");
         }
 
-        public static string GetString(string key, string defaultValue)
-        {
-            return Get(key, defaultValue);
-        }
-
         public static void SetString(string key, string value)
         {
             Values[key] = value ?? "";
-        }
-
-        public static int GetInt(string key)
-        {
-            return Get(key, 0);
         }
 
         public static int GetInt(string key, int defaultValue)
@@ -413,21 +318,6 @@ namespace UnityEngine
         }
 
         public static void SetInt(string key, int value)
-        {
-            Values[key] = value;
-        }
-
-        public static float GetFloat(string key)
-        {
-            return Get(key, 0f);
-        }
-
-        public static float GetFloat(string key, float defaultValue)
-        {
-            return Get(key, defaultValue);
-        }
-
-        public static void SetFloat(string key, float value)
         {
             Values[key] = value;
         }
@@ -460,29 +350,9 @@ namespace UnityEngine
             Write("", message);
         }
 
-        public static void Log(object message, Object context)
-        {
-            Write("", message);
-        }
-
-        public static void LogFormat(string format, params object[] args)
-        {
-            Write("", string.Format(format, args));
-        }
-
         public static void LogWarning(object message)
         {
             Write("Warning: ", message);
-        }
-
-        public static void LogWarning(object message, Object context)
-        {
-            Write("Warning: ", message);
-        }
-
-        public static void LogWarningFormat(string format, params object[] args)
-        {
-            Write("Warning: ", string.Format(format, args));
         }
 
         public static void LogError(object message)
@@ -490,48 +360,13 @@ namespace UnityEngine
             Write("Error: ", message);
         }
 
-        public static void LogError(object message, Object context)
-        {
-            Write("Error: ", message);
-        }
-
-        public static void LogErrorFormat(string format, params object[] args)
-        {
-            Write("Error: ", string.Format(format, args));
-        }
-
         public static void LogException(Exception exception)
         {
             Write("Exception: ", exception);
         }
 
-        public static void LogException(Exception exception, Object context)
-        {
-            Write("Exception: ", exception);
-        }
-
         // Lines are drawn only in the editor's scene view: nothing to do here.
-        public static void DrawLine(Vector3 start, Vector3 end)
-        {
-        }
-
         public static void DrawLine(Vector3 start, Vector3 end, Color color)
-        {
-        }
-
-        public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration)
-        {
-        }
-
-        public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration, bool depthTest)
-        {
-        }
-
-        public static void DrawRay(Vector3 start, Vector3 dir)
-        {
-        }
-
-        public static void DrawRay(Vector3 start, Vector3 dir, Color color)
         {
         }
     }

@@ -9,8 +9,7 @@ namespace UnityEngine.SceneManagement
 {
     public enum LoadSceneMode
     {
-        Single = 0,
-        Additive = 1
+        Single = 0
     }
 
     internal sealed class SceneData
@@ -19,7 +18,6 @@ namespace UnityEngine.SceneManagement
         public readonly int handle = ++s_NextHandle;
         public string name;
         public int buildIndex;
-        public bool loaded = true;
         public readonly List<GameObject> roots = new List<GameObject>();
     }
 
@@ -42,34 +40,9 @@ namespace UnityEngine.SceneManagement
             get { return m_Data == null ? -1 : m_Data.buildIndex; }
         }
 
-        public bool isLoaded
-        {
-            get { return m_Data != null && m_Data.loaded; }
-        }
-
-        public string path
-        {
-            get { return m_Data == null ? "" : "Assets/Scenes/" + m_Data.name + ".unity"; }
-        }
-
-        public int rootCount
-        {
-            get { return m_Data == null ? 0 : m_Data.roots.Count; }
-        }
-
         public int handle
         {
             get { return m_Data == null ? 0 : m_Data.handle; }
-        }
-
-        public bool IsValid()
-        {
-            return m_Data != null;
-        }
-
-        public GameObject[] GetRootGameObjects()
-        {
-            return m_Data == null ? new GameObject[0] : m_Data.roots.ToArray();
         }
 
         public static bool operator ==(Scene a, Scene b)
@@ -138,74 +111,18 @@ namespace UnityEngine.SceneManagement
             return all;
         }
 
-        public static int sceneCount
-        {
-            get { return s_Loaded.Count; }
-        }
-
-        public static int sceneCountInBuildSettings
-        {
-            get { return s_Build.Count; }
-        }
-
         public static Scene GetActiveScene()
         {
             return new Scene(s_Active);
         }
 
-        public static Scene GetSceneByName(string name)
-        {
-            return new Scene(s_Loaded.Find(s => s.name == name));
-        }
-
-        public static Scene GetSceneAt(int index)
-        {
-            return new Scene(s_Loaded[index]);
-        }
-
-        // Loads at the end of the current frame (the next frame when called between frames).
-        public static void LoadScene(string sceneName)
-        {
-            LoadScene(sceneName, LoadSceneMode.Single);
-        }
-
-        public static void LoadScene(int sceneBuildIndex)
-        {
-            LoadScene(sceneBuildIndex, LoadSceneMode.Single);
-        }
-
-        public static void LoadScene(string sceneName, LoadSceneMode mode)
-        {
-            Queue(s_Build.IndexOf(sceneName), sceneName, mode, false);
-        }
-
-        public static void LoadScene(int sceneBuildIndex, LoadSceneMode mode)
-        {
-            Queue(sceneBuildIndex, sceneBuildIndex.ToString(), mode, false);
-        }
-
-        // progress goes 0.45, 0.9 over two frames; the scene activates on the next frame that allows it.
+        // The operation's progress goes 0.45, 0.9 over two frames; the scene activates on the next frame that allows it.
         public static AsyncOperation LoadSceneAsync(string sceneName)
         {
-            return Queue(s_Build.IndexOf(sceneName), sceneName, LoadSceneMode.Single, true);
+            return Queue(s_Build.IndexOf(sceneName), sceneName);
         }
 
-        public static AsyncOperation LoadSceneAsync(int sceneBuildIndex)
-        {
-            return Queue(sceneBuildIndex, sceneBuildIndex.ToString(), LoadSceneMode.Single, true);
-        }
-
-        public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode)
-        {
-            return Queue(s_Build.IndexOf(sceneName), sceneName, mode, true);
-        }
-
-        public static AsyncOperation LoadSceneAsync(int sceneBuildIndex, LoadSceneMode mode)
-        {
-            return Queue(sceneBuildIndex, sceneBuildIndex.ToString(), mode, true);
-        }
-
-        static AsyncOperation Queue(int index, string what, LoadSceneMode mode, bool async)
+        static AsyncOperation Queue(int index, string what)
         {
             if (index < 0 || index >= s_Build.Count)
             {
@@ -215,7 +132,7 @@ namespace UnityEngine.SceneManagement
             AsyncOperation op = new AsyncOperation();
             Engine.AddPending(() =>
             {
-                if (async && op.m_Progress < 0.9f)
+                if (op.m_Progress < 0.9f)
                 {
                     op.m_Progress = System.Math.Min(0.9f, op.m_Progress + 0.45f);
                     return false;
@@ -224,22 +141,16 @@ namespace UnityEngine.SceneManagement
                 {
                     return false;
                 }
-                Load(index, mode);
+                Load(index);
                 op.Complete();
                 return true;
             });
             return op;
         }
 
-        static void Load(int index, LoadSceneMode mode)
+        static void Load(int index)
         {
             SceneData scene = new SceneData { name = s_Build[index], buildIndex = index };
-            if (mode == LoadSceneMode.Additive)
-            {
-                s_Loaded.Add(scene);
-                RaiseLoaded(scene, mode);
-                return;
-            }
             SceneData old = s_Active;
             foreach (SceneData s in s_Loaded.ToArray())
             {
@@ -247,14 +158,13 @@ namespace UnityEngine.SceneManagement
                 {
                     Object.DestroyImmediate(root);
                 }
-                s.loaded = false;
             }
             s_Loaded.Clear();
             s_Loaded.Add(scene);
             s_Active = scene;
             Raise(sceneUnloaded, new Scene(old));
             Raise(activeSceneChanged, new Scene(old), new Scene(scene));
-            RaiseLoaded(scene, mode);
+            RaiseLoaded(scene, LoadSceneMode.Single);
         }
 
         internal static void RaiseLoaded(SceneData scene, LoadSceneMode mode)

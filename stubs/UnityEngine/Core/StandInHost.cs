@@ -24,7 +24,7 @@ namespace UnityEngine
             UnityEngine.UI.UIInput.Reset();
         }
 
-        // One frame: time advances; Start for new components; FixedUpdate; Update; coroutines and Invoke;
+        // One frame: time advances; Start for new components; FixedUpdate; Update; coroutines;
         // LateUpdate; end-of-frame coroutines; the destroy queue; asset requests and scene loads; input clears.
         public static void Frame(float deltaTime = 1f / 60f)
         {
@@ -155,7 +155,7 @@ namespace UnityEngine
                 }
                 foreach (RequireComponent r in types[i].GetCustomAttributes(typeof(RequireComponent), true))
                 {
-                    rect |= r.m_Type0 == typeof(RectTransform) || r.m_Type1 == typeof(RectTransform) || r.m_Type2 == typeof(RectTransform);
+                    rect |= r.m_Type0 == typeof(RectTransform);
                 }
             }
             GameObject go = new GameObject(name, rect, true);

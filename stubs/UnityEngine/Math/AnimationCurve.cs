@@ -34,16 +34,6 @@ namespace UnityEngine
             }
         }
 
-        public Keyframe this[int index]
-        {
-            get { return m_Keys[index]; }
-        }
-
-        public int length
-        {
-            get { return m_Keys.Count; }
-        }
-
         void Sort()
         {
             // Stable, so keys at equal times keep their order.
@@ -99,91 +89,6 @@ namespace UnityEngine
             float h01 = -2f * s3 + 3f * s2;
             float h11 = s3 - s2;
             return h00 * k0.value + h10 * dt * k0.outTangent + h01 * k1.value + h11 * dt * k1.inTangent;
-        }
-
-        // Returns the new key's index, or -1 when a key already sits at that time.
-        public int AddKey(Keyframe key)
-        {
-            for (int j = 0; j < m_Keys.Count; j++)
-            {
-                if (m_Keys[j].time == key.time)
-                {
-                    return -1;
-                }
-            }
-            int i = 0;
-            while (i < m_Keys.Count && m_Keys[i].time < key.time)
-            {
-                i++;
-            }
-            m_Keys.Insert(i, key);
-            return i;
-        }
-
-        // The new key gets a smooth tangent: the slope between its neighbours (flat at the ends).
-        public int AddKey(float time, float value)
-        {
-            int i = AddKey(new Keyframe(time, value));
-            if (i >= 0)
-            {
-                SmoothTangents(i, 0f);
-            }
-            return i;
-        }
-
-        public int MoveKey(int index, Keyframe key)
-        {
-            m_Keys.RemoveAt(index);
-            int i = AddKey(key);
-            return i >= 0 ? i : index;
-        }
-
-        public void RemoveKey(int index)
-        {
-            m_Keys.RemoveAt(index);
-        }
-
-        public void SmoothTangents(int index, float weight)
-        {
-            if (index <= 0 || index >= m_Keys.Count - 1)
-            {
-                Keyframe e = m_Keys[index];
-                e.inTangent = 0f;
-                e.outTangent = 0f;
-                m_Keys[index] = e;
-                return;
-            }
-            Keyframe prev = m_Keys[index - 1];
-            Keyframe next = m_Keys[index + 1];
-            Keyframe k = m_Keys[index];
-            float slope = (next.value - prev.value) / (next.time - prev.time);
-            k.inTangent = slope;
-            k.outTangent = slope;
-            m_Keys[index] = k;
-        }
-
-        public static AnimationCurve Linear(float timeStart, float valueStart, float timeEnd, float valueEnd)
-        {
-            if (timeStart == timeEnd)
-            {
-                return new AnimationCurve(new Keyframe(timeStart, valueStart));
-            }
-            float slope = (valueEnd - valueStart) / (timeEnd - timeStart);
-            return new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, slope), new Keyframe(timeEnd, valueEnd, slope, 0f));
-        }
-
-        public static AnimationCurve EaseInOut(float timeStart, float valueStart, float timeEnd, float valueEnd)
-        {
-            if (timeStart == timeEnd)
-            {
-                return new AnimationCurve(new Keyframe(timeStart, valueStart));
-            }
-            return new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, 0f), new Keyframe(timeEnd, valueEnd, 0f, 0f));
-        }
-
-        public static AnimationCurve Constant(float timeStart, float timeEnd, float value)
-        {
-            return Linear(timeStart, value, timeEnd, value);
         }
 
         public override bool Equals(object o)

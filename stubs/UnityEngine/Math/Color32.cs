@@ -34,20 +34,6 @@ namespace UnityEngine
             return (byte)Mathf.Round(Mathf.Clamp01(f) * 255f);
         }
 
-        public static Color32 Lerp(Color32 a, Color32 b, float t)
-        {
-            return LerpUnclamped(a, b, Mathf.Clamp01(t));
-        }
-
-        public static Color32 LerpUnclamped(Color32 a, Color32 b, float t)
-        {
-            return new Color32(
-                (byte)(a.r + (b.r - a.r) * t),
-                (byte)(a.g + (b.g - a.g) * t),
-                (byte)(a.b + (b.b - a.b) * t),
-                (byte)(a.a + (b.a - a.a) * t));
-        }
-
         public override string ToString()
         {
             return "RGBA(" + r + ", " + g + ", " + b + ", " + a + ")";

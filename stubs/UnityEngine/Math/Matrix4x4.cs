@@ -89,8 +89,6 @@ namespace UnityEngine
             }
         }
 
-        public static Matrix4x4 zero { get { return new Matrix4x4(); } }
-
         public static Matrix4x4 identity
         {
             get
@@ -99,50 +97,9 @@ namespace UnityEngine
             }
         }
 
-        public bool isIdentity { get { return this == identity; } }
-
         public Vector4 GetColumn(int index)
         {
             return new Vector4(this[0, index], this[1, index], this[2, index], this[3, index]);
-        }
-
-        public Vector4 GetRow(int index)
-        {
-            return new Vector4(this[index, 0], this[index, 1], this[index, 2], this[index, 3]);
-        }
-
-        public void SetColumn(int index, Vector4 column)
-        {
-            this[0, index] = column.x;
-            this[1, index] = column.y;
-            this[2, index] = column.z;
-            this[3, index] = column.w;
-        }
-
-        public void SetRow(int index, Vector4 row)
-        {
-            this[index, 0] = row.x;
-            this[index, 1] = row.y;
-            this[index, 2] = row.z;
-            this[index, 3] = row.w;
-        }
-
-        public static Matrix4x4 Translate(Vector3 vector)
-        {
-            Matrix4x4 m = identity;
-            m.m03 = vector.x;
-            m.m13 = vector.y;
-            m.m23 = vector.z;
-            return m;
-        }
-
-        public static Matrix4x4 Scale(Vector3 vector)
-        {
-            Matrix4x4 m = identity;
-            m.m00 = vector.x;
-            m.m11 = vector.y;
-            m.m22 = vector.z;
-            return m;
         }
 
         public static Matrix4x4 Rotate(Quaternion q)
@@ -170,132 +127,6 @@ namespace UnityEngine
             return m;
         }
 
-        public void SetTRS(Vector3 pos, Quaternion q, Vector3 s)
-        {
-            this = TRS(pos, q, s);
-        }
-
-        public Matrix4x4 transpose { get { return Transpose(this); } }
-        public Matrix4x4 inverse { get { return Inverse(this); } }
-        public float determinant { get { return Determinant(this); } }
-
-        public static Matrix4x4 Transpose(Matrix4x4 m)
-        {
-            Matrix4x4 r = new Matrix4x4();
-            for (int row = 0; row < 4; row++)
-            {
-                for (int col = 0; col < 4; col++)
-                {
-                    r[row, col] = m[col, row];
-                }
-            }
-            return r;
-        }
-
-        public static float Determinant(Matrix4x4 m)
-        {
-            Matrix4x4 inv;
-            return (float)Eliminate(m, out inv);
-        }
-
-        // Full inverse; a singular matrix gives the zero matrix, as in Unity.
-        public static Matrix4x4 Inverse(Matrix4x4 m)
-        {
-            Matrix4x4 inv;
-            Eliminate(m, out inv);
-            return inv;
-        }
-
-        // Gauss-Jordan elimination with partial pivoting, in doubles. Returns the determinant.
-        static double Eliminate(Matrix4x4 m, out Matrix4x4 inverse)
-        {
-            double[,] a = new double[4, 8];
-            for (int row = 0; row < 4; row++)
-            {
-                for (int col = 0; col < 4; col++)
-                {
-                    a[row, col] = m[row, col];
-                }
-                a[row, 4 + row] = 1.0;
-            }
-            double det = 1.0;
-            inverse = new Matrix4x4();
-            for (int col = 0; col < 4; col++)
-            {
-                int pivot = col;
-                for (int row = col + 1; row < 4; row++)
-                {
-                    if (Math.Abs(a[row, col]) > Math.Abs(a[pivot, col]))
-                    {
-                        pivot = row;
-                    }
-                }
-                if (a[pivot, col] == 0.0)
-                {
-                    return 0.0;
-                }
-                if (pivot != col)
-                {
-                    for (int k = 0; k < 8; k++)
-                    {
-                        double t = a[col, k];
-                        a[col, k] = a[pivot, k];
-                        a[pivot, k] = t;
-                    }
-                    det = -det;
-                }
-                double p = a[col, col];
-                det *= p;
-                for (int k = 0; k < 8; k++)
-                {
-                    a[col, k] /= p;
-                }
-                for (int row = 0; row < 4; row++)
-                {
-                    if (row != col && a[row, col] != 0.0)
-                    {
-                        double f = a[row, col];
-                        for (int k = 0; k < 8; k++)
-                        {
-                            a[row, k] -= f * a[col, k];
-                        }
-                    }
-                }
-            }
-            for (int row = 0; row < 4; row++)
-            {
-                for (int col = 0; col < 4; col++)
-                {
-                    inverse[row, col] = (float)a[row, 4 + col];
-                }
-            }
-            return det;
-        }
-
-        public Vector3 MultiplyPoint(Vector3 point)
-        {
-            Vector3 r = MultiplyPoint3x4(point);
-            float w = m30 * point.x + m31 * point.y + m32 * point.z + m33;
-            w = 1f / w;
-            return new Vector3(r.x * w, r.y * w, r.z * w);
-        }
-
-        public Vector3 MultiplyPoint3x4(Vector3 point)
-        {
-            return new Vector3(
-                m00 * point.x + m01 * point.y + m02 * point.z + m03,
-                m10 * point.x + m11 * point.y + m12 * point.z + m13,
-                m20 * point.x + m21 * point.y + m22 * point.z + m23);
-        }
-
-        public Vector3 MultiplyVector(Vector3 vector)
-        {
-            return new Vector3(
-                m00 * vector.x + m01 * vector.y + m02 * vector.z,
-                m10 * vector.x + m11 * vector.y + m12 * vector.z,
-                m20 * vector.x + m21 * vector.y + m22 * vector.z);
-        }
-
         public static Matrix4x4 operator *(Matrix4x4 lhs, Matrix4x4 rhs)
         {
             Matrix4x4 r = new Matrix4x4();
@@ -307,26 +138,6 @@ namespace UnityEngine
                 }
             }
             return r;
-        }
-
-        public static Vector4 operator *(Matrix4x4 lhs, Vector4 vector)
-        {
-            return new Vector4(
-                lhs.m00 * vector.x + lhs.m01 * vector.y + lhs.m02 * vector.z + lhs.m03 * vector.w,
-                lhs.m10 * vector.x + lhs.m11 * vector.y + lhs.m12 * vector.z + lhs.m13 * vector.w,
-                lhs.m20 * vector.x + lhs.m21 * vector.y + lhs.m22 * vector.z + lhs.m23 * vector.w,
-                lhs.m30 * vector.x + lhs.m31 * vector.y + lhs.m32 * vector.z + lhs.m33 * vector.w);
-        }
-
-        public static bool operator ==(Matrix4x4 lhs, Matrix4x4 rhs)
-        {
-            return lhs.GetColumn(0) == rhs.GetColumn(0) && lhs.GetColumn(1) == rhs.GetColumn(1)
-                && lhs.GetColumn(2) == rhs.GetColumn(2) && lhs.GetColumn(3) == rhs.GetColumn(3);
-        }
-
-        public static bool operator !=(Matrix4x4 lhs, Matrix4x4 rhs)
-        {
-            return !(lhs == rhs);
         }
 
         public override bool Equals(object other)

@@ -103,11 +103,9 @@ namespace UnityEngine
 
         public AnimationClip()
         {
-            frameRate = 60f;
         }
 
         public float length { get { return m_Length; } }
-        public float frameRate { get; set; }
         public WrapMode wrapMode { get; set; }
         public bool isLooping { get { return wrapMode == WrapMode.Loop || wrapMode == WrapMode.PingPong; } }
 
@@ -183,18 +181,15 @@ namespace UnityEngine
     {
         private string m_Name;
         private float m_NormalizedTime;
-        private float m_Length;
 
-        internal AnimatorStateInfo(string name, float normalizedTime, float length)
+        internal AnimatorStateInfo(string name, float normalizedTime)
         {
             m_Name = name;
             m_NormalizedTime = normalizedTime;
-            m_Length = length;
         }
 
         // Integer part: completed loops; fraction: progress in the current loop.
         public float normalizedTime { get { return m_NormalizedTime; } }
-        public float length { get { return m_Length; } }
 
         public bool IsName(string name)
         {
@@ -239,11 +234,6 @@ namespace UnityEngine
             Play(stateName, -1, float.NegativeInfinity);
         }
 
-        public void Play(string stateName, int layer)
-        {
-            Play(stateName, layer, float.NegativeInfinity);
-        }
-
         // Without a normalizedTime, a state already playing keeps its time and another starts at 0.
         public void Play(string stateName, int layer, float normalizedTime)
         {
@@ -254,16 +244,6 @@ namespace UnityEngine
                     m_Time = normalizedTime * StateLength();
                 }
             }
-        }
-
-        public void PlayInFixedTime(string stateName)
-        {
-            PlayInFixedTime(stateName, -1, float.NegativeInfinity);
-        }
-
-        public void PlayInFixedTime(string stateName, int layer)
-        {
-            PlayInFixedTime(stateName, layer, float.NegativeInfinity);
         }
 
         public void PlayInFixedTime(string stateName, int layer, float fixedTime)
@@ -285,17 +265,14 @@ namespace UnityEngine
                 return new AnimatorStateInfo();
             }
             float length = StateLength();
-            return new AnimatorStateInfo(m_State, m_Time / length, length);
+            return new AnimatorStateInfo(m_State, m_Time / length);
         }
 
         public void SetBool(string name, bool value) { m_Bools[name] = value; }
         public bool GetBool(string name) { bool v; m_Bools.TryGetValue(name, out v); return v; }
         public void SetInteger(string name, int value) { m_Ints[name] = value; }
         public int GetInteger(string name) { int v; m_Ints.TryGetValue(name, out v); return v; }
-        public void SetFloat(string name, float value) { m_Floats[name] = value; }
         public float GetFloat(string name) { float v; m_Floats.TryGetValue(name, out v); return v; }
-        public void SetTrigger(string name) { m_Triggers.Add(name); }
-        public void ResetTrigger(string name) { m_Triggers.Remove(name); }
 
         // Recording is an editor feature; nothing to stop here.
         public void StopRecording()
@@ -441,12 +418,6 @@ namespace UnityEngine
             m_Time = 0f;
             isPlaying = true;
             return true;
-        }
-
-        public void Stop()
-        {
-            isPlaying = false;
-            m_Time = 0f;
         }
 
         private void LateUpdate()

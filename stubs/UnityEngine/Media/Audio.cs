@@ -19,12 +19,10 @@ namespace UnityEngine
 
         public AudioSource()
         {
-            volume = 1f;
             playOnAwake = true;
         }
 
         public AudioClip clip { get; set; }
-        public float volume { get; set; }
         public bool loop { get; set; }
         public bool playOnAwake { get; set; }
         [field: System.NonSerialized] public bool isPlaying { get; private set; }
@@ -42,11 +40,6 @@ namespace UnityEngine
             {
                 isPlaying = true;
             }
-        }
-
-        public void Pause()
-        {
-            isPlaying = false;
         }
 
         public void Stop()

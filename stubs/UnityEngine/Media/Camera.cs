@@ -1,15 +1,6 @@
 // Stand-in for UnityEngine's Camera (part of the engine stand-in, see README): real projection maths, no drawing.
 namespace UnityEngine
 {
-    public enum CameraClearFlags
-    {
-        Skybox = 1,
-        Color = 2,
-        SolidColor = 2,
-        Depth = 3,
-        Nothing = 4
-    }
-
     public class Camera : Behaviour
     {
         private float m_FieldOfView = 60f;
@@ -24,9 +15,6 @@ namespace UnityEngine
         public Camera()
         {
             depth = 0f;
-            cullingMask = -1;
-            clearFlags = CameraClearFlags.Skybox;
-            backgroundColor = new Color(49f / 255f, 77f / 255f, 121f / 255f, 5f / 255f);
         }
 
         // The enabled camera tagged "MainCamera" on an active GameObject, or null.
@@ -46,18 +34,11 @@ namespace UnityEngine
         }
 
         public float fieldOfView { get { return m_FieldOfView; } set { m_FieldOfView = value; } }
-        public float nearClipPlane { get { return m_NearClipPlane; } set { m_NearClipPlane = value; } }
         public float farClipPlane { get { return m_FarClipPlane; } set { m_FarClipPlane = value; } }
         public float orthographicSize { get { return m_OrthographicSize; } set { m_OrthographicSize = value; } }
         public bool orthographic { get { return m_Orthographic; } set { m_Orthographic = value; } }
         public float depth { get; set; }
-        public int cullingMask { get; set; }
-        public CameraClearFlags clearFlags { get; set; }
-        public Color backgroundColor { get; set; }
         public RenderTexture targetTexture { get; set; }
-
-        // Normalized viewport rectangle on the screen (or on targetTexture).
-        public Rect rect { get { return m_Rect; } set { m_Rect = value; } }
 
         public Rect pixelRect
         {
@@ -72,7 +53,7 @@ namespace UnityEngine
         public int pixelWidth { get { return (int)pixelRect.width; } }
         public int pixelHeight { get { return (int)pixelRect.height; } }
 
-        // Width over height of the pixel rectangle unless set explicitly (then fixed until ResetAspect).
+        // Width over height of the pixel rectangle unless set explicitly (then fixed).
         public float aspect
         {
             get
@@ -89,11 +70,6 @@ namespace UnityEngine
                 m_Aspect = value;
                 m_AspectSet = true;
             }
-        }
-
-        public void ResetAspect()
-        {
-            m_AspectSet = false;
         }
 
         // Renders nothing: there is no device. Kept so callers can run.

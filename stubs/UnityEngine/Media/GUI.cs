@@ -9,13 +9,11 @@ namespace UnityEngine
         {
             color = Color.white;
             contentColor = Color.white;
-            backgroundColor = Color.white;
         }
 
         public static Matrix4x4 matrix { get { return s_Matrix; } set { s_Matrix = value; } }
         public static Color color { get; set; }
         public static Color contentColor { get; set; }
-        public static Color backgroundColor { get; set; }
 
         public static void DrawTexture(Rect position, Texture image)
         {

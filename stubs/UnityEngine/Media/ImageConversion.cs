@@ -65,31 +65,6 @@ namespace UnityEngine
             }
         }
 
-        public static byte[] EncodeToJPG(this Texture2D tex)
-        {
-            return EncodeToJPG(tex, 75);
-        }
-
-        public static byte[] EncodeToJPG(this Texture2D tex, int quality)
-        {
-            ImageCodecInfo codec = null;
-            foreach (ImageCodecInfo info in ImageCodecInfo.GetImageEncoders())
-            {
-                if (info.FormatID == ImageFormat.Jpeg.Guid)
-                {
-                    codec = info;
-                }
-            }
-            using (Bitmap bitmap = WriteBitmap(tex, PixelFormat.Format24bppRgb))
-            using (MemoryStream stream = new MemoryStream())
-            using (EncoderParameters parameters = new EncoderParameters(1))
-            {
-                parameters.Param[0] = new EncoderParameter(System.Drawing.Imaging.Encoder.Quality, (long)Mathf.Clamp(quality, 1, 100));
-                bitmap.Save(stream, codec, parameters);
-                return stream.ToArray();
-            }
-        }
-
         // Bitmap rows run top-down; texture rows run bottom-up.
         private static Color32[] ReadBitmap(Bitmap bitmap)
         {

@@ -4,7 +4,6 @@ namespace UnityEngine
     public struct RaycastHit
     {
         public Collider collider { get; internal set; }
-        public Vector3 point { get; internal set; }
         public float distance { get; internal set; }
     }
 
@@ -45,7 +44,6 @@ namespace UnityEngine
                 {
                     hitInfo.collider = box;
                     hitInfo.distance = tMin;
-                    hitInfo.point = ray.GetPoint(tMin);
                 }
             }
             return hitInfo.collider != null;
@@ -60,7 +58,6 @@ namespace UnityEngine
         }
 
         public bool enabled { get; set; }
-        public bool isTrigger { get; set; }
     }
 
     public class BoxCollider : Collider
@@ -76,8 +73,6 @@ namespace UnityEngine
 
     public class Collider2D : Behaviour
     {
-        public bool isTrigger { get; set; }
-        public Vector2 offset { get; set; }
     }
 
     public class BoxCollider2D : Collider2D

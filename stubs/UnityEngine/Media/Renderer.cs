@@ -61,11 +61,9 @@ namespace UnityEngine
                 s_DefaultMaterial.color = Color.white;
             }
             sharedMaterial = s_DefaultMaterial;
-            color = Color.white;
         }
 
         public Sprite sprite { get; set; }
-        public Color color { get; set; }
     }
 
     public class MeshRenderer : Renderer
@@ -124,16 +122,6 @@ namespace UnityEngine
     {
         private Mesh m_Mesh;
         [System.NonSerialized] private bool m_MeshIsInstance;
-
-        public Mesh sharedMesh
-        {
-            get { return m_Mesh; }
-            set
-            {
-                m_Mesh = value;
-                m_MeshIsInstance = false;
-            }
-        }
 
         // The first read copies the shared mesh (or makes an empty one), as in Unity.
         public Mesh mesh

@@ -6,37 +6,22 @@ namespace UnityEngine
     public enum TextureFormat
     {
         Alpha8 = 1,
-        ARGB4444 = 2,
         RGB24 = 3,
         RGBA32 = 4,
         ARGB32 = 5,
-        RGB565 = 7,
-        R16 = 9,
-        DXT1 = 10,
-        DXT5 = 12,
-        RGBA4444 = 13,
         BGRA32 = 14,
-        RHalf = 15,
-        RGHalf = 16,
-        RGBAHalf = 17,
-        RFloat = 18,
-        RGFloat = 19,
-        RGBAFloat = 20
+        RGBAHalf = 17
     }
 
     public enum FilterMode
     {
-        Point = 0,
-        Bilinear = 1,
-        Trilinear = 2
+        Bilinear = 1
     }
 
     public enum TextureWrapMode
     {
         Repeat = 0,
-        Clamp = 1,
-        Mirror = 2,
-        MirrorOnce = 3
+        Clamp = 1
     }
 
     public class Texture : Object
@@ -58,7 +43,7 @@ namespace UnityEngine
 
         private int m_Width;
         private int m_Height;
-        // Row-major, row 0 at the bottom, as Unity orders GetPixels.
+        // Row-major, row 0 at the bottom, as Unity orders GetPixels32.
         private Color[] m_Pixels;
 
         // For the asset loader: a placeholder texture like one built with new Texture2D(1, 1).
@@ -73,7 +58,6 @@ namespace UnityEngine
         public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain)
         {
             format = textureFormat;
-            mipmapCount = mipChain ? MipCount(width, height) : 1;
             Allocate(width, height);
         }
 
@@ -99,7 +83,6 @@ namespace UnityEngine
         public override int width { get { return m_Width; } set { throw new NotSupportedException(); } }
         public override int height { get { return m_Height; } set { throw new NotSupportedException(); } }
         public TextureFormat format { get; private set; }
-        public int mipmapCount { get; private set; }
 
         public void SetPixel(int x, int y, Color color)
         {
@@ -114,11 +97,6 @@ namespace UnityEngine
         public Color GetPixel(int x, int y)
         {
             return m_Pixels[Wrap(y, m_Height) * m_Width + Wrap(x, m_Width)];
-        }
-
-        public Color[] GetPixels()
-        {
-            return (Color[])m_Pixels.Clone();
         }
 
         public void SetPixels(Color[] colors)
@@ -154,12 +132,6 @@ namespace UnityEngine
 
         public void Compress(bool highQuality)
         {
-        }
-
-        public bool Resize(int width, int height)
-        {
-            Allocate(width, height);
-            return true;
         }
 
         internal void Resize(int width, int height, TextureFormat textureFormat)
@@ -206,18 +178,6 @@ namespace UnityEngine
             int m = v % size;
             return m < 0 ? m + size : m;
         }
-
-        private static int MipCount(int width, int height)
-        {
-            int count = 1;
-            int size = Math.Max(width, height);
-            while (size > 1)
-            {
-                size >>= 1;
-                count++;
-            }
-            return count;
-        }
     }
 
     public class RenderTexture : Texture
@@ -237,11 +197,9 @@ namespace UnityEngine
         {
             m_Width = width;
             m_Height = height;
-            this.depth = depth;
         }
 
         public override int width { get { return m_Width; } set { m_Width = value; } }
         public override int height { get { return m_Height; } set { m_Height = value; } }
-        public int depth { get; set; }
     }
 }

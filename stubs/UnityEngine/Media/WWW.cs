@@ -24,11 +24,6 @@ namespace UnityEngine
             m_Boundary = boundary.ToString();
         }
 
-        public void AddBinaryData(string fieldName, byte[] contents)
-        {
-            AddBinaryData(fieldName, contents, null, null);
-        }
-
         public void AddBinaryData(string fieldName, byte[] contents, string fileName)
         {
             AddBinaryData(fieldName, contents, fileName, null);
@@ -100,14 +95,11 @@ namespace UnityEngine
 
         private WWW(string url, string method, byte[] body, Dictionary<string, string> headers)
         {
-            this.url = url;
             m_Transfer = new WebTransfer(url, method, body, headers);
             m_Transfer.Start(null);
         }
 
-        public string url { get; private set; }
         public bool isDone { get { return m_Transfer.IsDone; } }
-        public float progress { get { return m_Transfer.Progress; } }
         public override bool keepWaiting { get { return !m_Transfer.IsDone; } }
 
         // null on success; the network failure or the HTTP status line (e.g. "404 Not Found") otherwise.

@@ -14,7 +14,6 @@ namespace UnityEngine
         private readonly byte[] m_Body;
         private readonly Dictionary<string, string> m_Headers;
         private volatile bool m_Done;
-        private volatile float m_Progress;
         private HttpWebRequest m_Request;
         private Action m_OnResult;
 
@@ -28,7 +27,6 @@ namespace UnityEngine
         }
 
         public bool IsDone { get { return m_Done; } }
-        public float Progress { get { return m_Progress; } }
         public byte[] Data { get; private set; }
         public string Error { get; private set; }
         public long ResponseCode { get; private set; }
@@ -76,7 +74,6 @@ namespace UnityEngine
             {
                 m_OnResult();
             }
-            m_Progress = 1f;
             m_Done = true;
         }
 
@@ -162,7 +159,6 @@ namespace UnityEngine
 
         private byte[] ReadAll(HttpWebResponse response)
         {
-            long total = response.ContentLength;
             using (Stream stream = response.GetResponseStream())
             using (MemoryStream memory = new MemoryStream())
             {
@@ -171,10 +167,6 @@ namespace UnityEngine
                 while ((read = stream.Read(buffer, 0, buffer.Length)) > 0)
                 {
                     memory.Write(buffer, 0, read);
-                    if (total > 0)
-                    {
-                        m_Progress = Math.Min(1f, (float)memory.Length / total);
-                    }
                 }
                 return memory.ToArray();
             }

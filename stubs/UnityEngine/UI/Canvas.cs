@@ -45,26 +45,6 @@ namespace UnityEngine
             }
         }
 
-        public float planeDistance
-        {
-            get { return m_PlaneDistance; }
-            set
-            {
-                m_PlaneDistance = value;
-                UpdateRootRect();
-            }
-        }
-
-        public float scaleFactor
-        {
-            get { return isRootCanvas ? m_ScaleFactor : rootCanvas.scaleFactor; }
-            set
-            {
-                m_ScaleFactor = value;
-                UpdateRootRect();
-            }
-        }
-
         public float referencePixelsPerUnit
         {
             get { return m_ReferencePixelsPerUnit; }

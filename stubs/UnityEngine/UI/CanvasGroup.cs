@@ -1,20 +1,13 @@
 // Stand-in for UnityEngine's CanvasGroup (part of the engine stand-in, see README).
 namespace UnityEngine
 {
-    // alpha is kept for drawing; interactable and blocksRaycasts are honoured by Selectable and by
+    // interactable and blocksRaycasts are honoured by Selectable and by
     // pointer routing (UIInput) for everything below the group, up to a group that ignores its parents.
     public sealed class CanvasGroup : Behaviour
     {
-        [SerializeField] private float m_Alpha = 1f;
         [SerializeField] private bool m_Interactable = true;
         [SerializeField] private bool m_BlocksRaycasts = true;
         [SerializeField] private bool m_IgnoreParentGroups;
-
-        public float alpha
-        {
-            get { return m_Alpha; }
-            set { m_Alpha = value; }
-        }
 
         public bool interactable
         {

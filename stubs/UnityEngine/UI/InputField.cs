@@ -14,22 +14,16 @@ namespace UnityEngine.UI
         public enum ContentType
         {
             Standard,
-            Autocorrected,
-            IntegerNumber,
-            DecimalNumber,
-            Alphanumeric,
-            Name,
-            EmailAddress,
-            Password,
-            Pin,
-            Custom
+            IntegerNumber = 2,
+            DecimalNumber = 3,
+            Alphanumeric = 4,
+            Password = 7,
+            Pin = 8
         }
 
         public enum LineType
         {
-            SingleLine,
-            MultiLineSubmit,
-            MultiLineNewline
+            SingleLine
         }
 
         [Serializable]
@@ -66,42 +60,6 @@ namespace UnityEngine.UI
             }
         }
 
-        public Graphic placeholder
-        {
-            get { return m_Placeholder; }
-            set
-            {
-                m_Placeholder = value;
-                UpdateLabel();
-            }
-        }
-
-        public ContentType contentType
-        {
-            get { return m_ContentType; }
-            set
-            {
-                m_ContentType = value;
-                text = m_Text;
-            }
-        }
-
-        public LineType lineType
-        {
-            get { return m_LineType; }
-            set { m_LineType = value; }
-        }
-
-        public int characterLimit
-        {
-            get { return m_CharacterLimit; }
-            set
-            {
-                m_CharacterLimit = Math.Max(0, value);
-                text = m_Text;
-            }
-        }
-
         public bool readOnly
         {
             get { return m_ReadOnly; }
@@ -112,12 +70,6 @@ namespace UnityEngine.UI
         {
             get { return m_OnEndEdit; }
             set { m_OnEndEdit = value; }
-        }
-
-        public OnChangeEvent onValueChanged
-        {
-            get { return m_OnValueChanged; }
-            set { m_OnValueChanged = value; }
         }
 
         public string text

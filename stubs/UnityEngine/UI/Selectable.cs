@@ -61,10 +61,7 @@ namespace UnityEngine.UI
         public enum Mode
         {
             None = 0,
-            Horizontal = 1,
-            Vertical = 2,
-            Automatic = 3,
-            Explicit = 4
+            Automatic = 3
         }
 
         [SerializeField] private Mode m_Mode;
@@ -83,16 +80,14 @@ namespace UnityEngine.UI
     }
 
     // Tracks pointer-inside, pointer-down and selection, and shows the resulting state on
-    // targetGraphic (colour tint or sprite swap; the Animation transition keeps its state only).
+    // targetGraphic (colour tint or sprite swap).
     // interactable is also false under a CanvasGroup that is not interactable.
     public class Selectable : UIBehaviour, IPointerDownHandler, IPointerUpHandler, IPointerEnterHandler, IPointerExitHandler, ISelectHandler, IDeselectHandler
     {
         public enum Transition
         {
-            None,
-            ColorTint,
-            SpriteSwap,
-            Animation
+            ColorTint = 1,
+            SpriteSwap = 2
         }
 
         protected enum SelectionState
@@ -125,32 +120,12 @@ namespace UnityEngine.UI
             set { m_Navigation = value; }
         }
 
-        public Transition transition
-        {
-            get { return m_Transition; }
-            set
-            {
-                m_Transition = value;
-                OnSetProperty();
-            }
-        }
-
         public ColorBlock colors
         {
             get { return m_Colors; }
             set
             {
                 m_Colors = value;
-                OnSetProperty();
-            }
-        }
-
-        public SpriteState spriteState
-        {
-            get { return m_SpriteState; }
-            set
-            {
-                m_SpriteState = value;
                 OnSetProperty();
             }
         }

@@ -7,7 +7,7 @@ namespace UnityEngine.UI
 {
     // isOn raises onValueChanged when it changes; in a group, turning one on turns the others off, and
     // without allowSwitchOff the last one on stays on. graphic (the check mark) fades with the state.
-    public class Toggle : Selectable, IPointerClickHandler, ISubmitHandler
+    public class Toggle : Selectable, IPointerClickHandler
     {
         public enum ToggleTransition
         {
@@ -138,11 +138,6 @@ namespace UnityEngine.UI
             {
                 return;
             }
-            InternalToggle();
-        }
-
-        public virtual void OnSubmit(BaseEventData eventData)
-        {
             InternalToggle();
         }
     }

@@ -68,21 +68,5 @@ namespace UnityEngine.UI
         {
             return m_Toggles.Any(t => t.isOn);
         }
-
-        public IEnumerable<Toggle> ActiveToggles()
-        {
-            return m_Toggles.Where(t => t.isOn);
-        }
-
-        public void SetAllTogglesOff()
-        {
-            bool oldAllowSwitchOff = m_AllowSwitchOff;
-            m_AllowSwitchOff = true;
-            foreach (Toggle t in m_Toggles.ToArray())
-            {
-                t.isOn = false;
-            }
-            m_AllowSwitchOff = oldAllowSwitchOff;
-        }
     }
 }

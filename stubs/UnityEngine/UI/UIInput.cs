@@ -66,12 +66,10 @@ namespace UnityEngine.UI
             RectTransform rt = target.transform as RectTransform;
             Vector3 world = rt != null ? rt.TransformPoint(rt.rect.center) : target.transform.position;
             PointerEventData data = new PointerEventData(EventSystem.current);
-            data.pointerId = -1;
             data.position = RectTransformUtility.WorldToScreenPoint(cam, world);
             RaycastResult hit = new RaycastResult();
             hit.gameObject = target;
             hit.module = RaycasterOf(target);
-            hit.screenPosition = data.position;
             data.pointerCurrentRaycast = hit;
             data.m_EnterCamera = cam;
             HandleEnterExit(data, target);
@@ -98,12 +96,6 @@ namespace UnityEngine.UI
             field.text = text;
             field.EndEdit();
             return true;
-        }
-
-        internal static bool IsOver(int pointerId)
-        {
-            PointerEventData data;
-            return s_Pointers.TryGetValue(pointerId, out data) && data.pointerEnter != null;
         }
 
         // UI graphics under the point and hits of other raycasters, topmost first.
@@ -191,8 +183,6 @@ namespace UnityEngine.UI
                 hit.index = results.Count;
                 hit.depth = depth;
                 hit.sortingOrder = SortingOrder(own);
-                hit.screenPosition = screenPos;
-                hit.worldNormal = -facing;
                 results.Add(hit);
             }
             for (int i = 0; i < t.childCount; i++)
@@ -282,11 +272,9 @@ namespace UnityEngine.UI
             if (!s_Pointers.TryGetValue(pointerId, out data))
             {
                 data = new PointerEventData(EventSystem.current);
-                data.pointerId = pointerId;
                 data.position = screenPos;
                 s_Pointers[pointerId] = data;
             }
-            data.Reset();
             data.delta = screenPos - data.position;
             data.position = screenPos;
             data.button = PointerEventData.InputButton.Left;
@@ -331,7 +319,6 @@ namespace UnityEngine.UI
                 data.clickCount = 1;
             }
             data.pointerPress = pressed;
-            data.rawPointerPress = over;
             data.clickTime = time;
 
             data.pointerDrag = ExecuteEvents.GetEventHandler<IDragHandler>(over);
@@ -364,7 +351,6 @@ namespace UnityEngine.UI
                     ExecuteEvents.Execute(data.pointerPress, data, ExecuteEvents.pointerUpHandler);
                     data.eligibleForClick = false;
                     data.pointerPress = null;
-                    data.rawPointerPress = null;
                 }
                 ExecuteEvents.Execute(data.pointerDrag, data, ExecuteEvents.dragHandler);
             }
@@ -384,7 +370,6 @@ namespace UnityEngine.UI
             }
             data.eligibleForClick = false;
             data.pointerPress = null;
-            data.rawPointerPress = null;
             if (data.pointerDrag != null && data.dragging)
             {
                 ExecuteEvents.Execute(data.pointerDrag, data, ExecuteEvents.endDragHandler);

@@ -9,10 +9,6 @@ namespace UnityEngine.Networking
     {
         private byte[] m_Data;
 
-        public bool isDone { get; internal set; }
-
-        public byte[] data { get { return m_Data; } }
-
         public string text
         {
             get
@@ -29,7 +25,6 @@ namespace UnityEngine.Networking
         internal virtual void Receive(byte[] received)
         {
             m_Data = received ?? new byte[0];
-            isDone = true;
         }
 
         public void Dispose()
@@ -39,39 +34,6 @@ namespace UnityEngine.Networking
 
     public sealed class DownloadHandlerBuffer : DownloadHandler
     {
-    }
-
-    public sealed class DownloadHandlerTexture : DownloadHandler
-    {
-        private Texture2D m_Texture;
-
-        public DownloadHandlerTexture()
-        {
-        }
-
-        public DownloadHandlerTexture(bool readable)
-        {
-        }
-
-        // Decoded on first read, on the caller's thread.
-        public Texture2D texture
-        {
-            get
-            {
-                if (m_Texture == null && data != null)
-                {
-                    m_Texture = new Texture2D(2, 2);
-                    m_Texture.LoadImage(data);
-                }
-                return m_Texture;
-            }
-        }
-
-        public static Texture2D GetContent(UnityWebRequest www)
-        {
-            DownloadHandlerTexture handler = www.downloadHandler as DownloadHandlerTexture;
-            return handler != null ? handler.texture : null;
-        }
     }
 
     public class UploadHandler : IDisposable
@@ -84,24 +46,14 @@ namespace UnityEngine.Networking
         }
     }
 
-    public sealed class UploadHandlerRaw : UploadHandler
-    {
-        public UploadHandlerRaw(byte[] data)
-        {
-            this.data = data;
-        }
-    }
-
     // Yielded from a coroutine it waits until the request is done.
     public class UnityWebRequestAsyncOperation : AsyncOperation
     {
-        public UnityWebRequest webRequest { get; internal set; }
     }
 
     public class UnityWebRequest : IDisposable
     {
         public const string kHttpVerbGET = "GET";
-        public const string kHttpVerbPOST = "POST";
 
         private readonly Dictionary<string, string> m_Headers = new Dictionary<string, string>();
         private WebTransfer m_Transfer;
@@ -109,11 +61,6 @@ namespace UnityEngine.Networking
         public UnityWebRequest()
         {
             method = kHttpVerbGET;
-        }
-
-        public UnityWebRequest(string url) : this()
-        {
-            this.url = url;
         }
 
         public UnityWebRequest(string url, string method, DownloadHandler downloadHandler, UploadHandler uploadHandler)
@@ -129,23 +76,12 @@ namespace UnityEngine.Networking
             return new UnityWebRequest(uri, kHttpVerbGET, new DownloadHandlerBuffer(), null);
         }
 
-        public static UnityWebRequest Post(string uri, WWWForm formData)
-        {
-            UnityWebRequest request = new UnityWebRequest(uri, kHttpVerbPOST, new DownloadHandlerBuffer(), new UploadHandlerRaw(formData.data));
-            foreach (KeyValuePair<string, string> header in formData.headers)
-            {
-                request.SetRequestHeader(header.Key, header.Value);
-            }
-            return request;
-        }
-
         public string url { get; set; }
         public string method { get; set; }
         public DownloadHandler downloadHandler { get; set; }
         public UploadHandler uploadHandler { get; set; }
 
         public bool isDone { get { return m_Transfer != null && m_Transfer.IsDone; } }
-        public long responseCode { get { return isDone ? m_Transfer.ResponseCode : 0; } }
         public bool isNetworkError { get { return isDone && m_Transfer.NetworkError; } }
         public bool isHttpError { get { return isDone && !m_Transfer.NetworkError && m_Transfer.ResponseCode >= 400; } }
 
@@ -162,15 +98,9 @@ namespace UnityEngine.Networking
             }
         }
 
-        public void SetRequestHeader(string name, string value)
-        {
-            m_Headers[name] = value;
-        }
-
         public UnityWebRequestAsyncOperation SendWebRequest()
         {
             UnityWebRequestAsyncOperation operation = new UnityWebRequestAsyncOperation();
-            operation.webRequest = this;
             Dictionary<string, string> headers = new Dictionary<string, string>(m_Headers);
             byte[] body = uploadHandler != null ? uploadHandler.data : null;
             if (uploadHandler != null && uploadHandler.contentType != null && !headers.ContainsKey("Content-Type"))
@@ -190,14 +120,6 @@ namespace UnityEngine.Networking
             // The engine completes the operation on its own thread once the transfer is done.
             operation.m_Poll = () => transfer.IsDone;
             return operation;
-        }
-
-        public void Abort()
-        {
-            if (m_Transfer != null)
-            {
-                m_Transfer.Abort();
-            }
         }
 
         public void Dispose()

@@ -4,7 +4,6 @@ namespace UnityEngine.Video
     public sealed class VideoClip : Object
     {
         [SerializeField] private double m_Length;
-        [SerializeField] private double m_FrameRate = 30.0;
 
         // For the asset loader.
         internal VideoClip()
@@ -12,7 +11,6 @@ namespace UnityEngine.Video
         }
 
         public double length { get { return m_Length; } }
-        public double frameRate { get { return m_FrameRate; } }
     }
 
     public sealed class VideoPlayer : Behaviour
@@ -50,11 +48,6 @@ namespace UnityEngine.Video
         [field: System.NonSerialized] public bool isPlaying { get; private set; }
         [field: System.NonSerialized] public bool isPrepared { get; private set; }
         [field: System.NonSerialized] public double time { get; set; }
-
-        public long frame
-        {
-            get { return clip != null ? (long)(time * clip.frameRate) : (long)(time * 30.0); }
-        }
 
         // Preparation finishes on the next frame. Without a clip or url there is nothing to prepare.
         public void Prepare()

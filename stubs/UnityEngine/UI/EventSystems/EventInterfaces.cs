@@ -67,6 +67,5 @@ namespace UnityEngine.EventSystems
 
     public interface ISubmitHandler : IEventSystemHandler
     {
-        void OnSubmit(BaseEventData eventData);
     }
 }

@@ -68,24 +68,6 @@ namespace UnityEngine.EventSystems
             m_SelectionGuard = false;
         }
 
-        // Whether the mouse (or the given pointer) is over a UI object.
-        public bool IsPointerOverGameObject()
-        {
-            return IsPointerOverGameObject(-1);
-        }
-
-        public bool IsPointerOverGameObject(int pointerId)
-        {
-            return UnityEngine.UI.UIInput.IsOver(pointerId);
-        }
-
-        // UI graphics under the pointer and hits of any other raycaster, topmost first.
-        public void RaycastAll(PointerEventData eventData, List<RaycastResult> raycastResults)
-        {
-            raycastResults.Clear();
-            UnityEngine.UI.UIInput.RaycastAll(eventData, raycastResults);
-        }
-
         protected override void OnEnable()
         {
             base.OnEnable();
