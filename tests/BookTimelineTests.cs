@@ -54,14 +54,6 @@ public class BookTimelineTests : IDisposable
         StandInHost.Frames(2);
     }
 
-    static void Tap(Vector2 at)
-    {
-        StandInHost.TouchDown(2, at);
-        StandInHost.Frame();
-        StandInHost.TouchUp(2, at);
-        StandInHost.Frame();
-    }
-
     // The Timeline scene's objects: a camera canvas holding the Timelime root, its title,
     // background and the scroll view's content.
     static Timelime TimelineScene()
@@ -113,11 +105,11 @@ public class BookTimelineTests : IDisposable
         Assert.Equal("1/2", panel.m_PageInfoText.text);
         StandInHost.Frames(30);
 
-        Tap(Centre);   // a still tap hides the captions, a double tap shows them
+        TableRun.Tap(Centre);   // a still tap hides the captions, a double tap shows them
         StandInHost.Frames(30);
         Assert.False(panel.m_showInfoParent.gameObject.activeSelf);
-        Tap(Centre);
-        Tap(Centre);
+        TableRun.Tap(Centre);
+        TableRun.Tap(Centre);
         StandInHost.Frames(30);
         Assert.True(panel.m_showInfoParent.gameObject.activeSelf);
 

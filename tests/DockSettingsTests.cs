@@ -119,15 +119,9 @@ public class DockSettingsTests : IDisposable
         Assert.Empty(Object.FindObjectsOfType<StrengthenNotice>());
         input.SetOneMessageToToast(AlertManager.AlertType.Strengthen_No_Btn, "Hint", "", anchor);
         Vector2 inside = Object.FindObjectsOfType<StrengthenNotice>().Single().m_RectTransform.position;
-        StandInHost.TouchDown(2, inside);
-        StandInHost.Frame();
-        StandInHost.TouchUp(2, inside);
-        StandInHost.Frame();
+        TableRun.Tap(inside);
         Assert.Single(Object.FindObjectsOfType<StrengthenNotice>());   // a finger on it keeps it
-        StandInHost.TouchDown(1, new Vector2(100, 100));
-        StandInHost.Frame();
-        StandInHost.TouchUp(1, new Vector2(100, 100));
-        StandInHost.Frame();
+        TableRun.Tap(new Vector2(100, 100));
         Assert.Empty(Object.FindObjectsOfType<StrengthenNotice>());
     }
 

@@ -324,9 +324,7 @@ public class OceanSceneTests : IDisposable
     {
         TableRun.Press("DockUpBtn");
         TableRun.Wait(0.5f);
-        StandInHost.TouchDown(9, new Vector2(1792, 152));
-        StandInHost.Frame();
-        StandInHost.TouchUp(9, new Vector2(1792, 152));
+        TableRun.Tap(new Vector2(1792, 152));
     }
 
     [Fact]

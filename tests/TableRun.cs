@@ -155,6 +155,15 @@ static class TableRun
         Assert.True(StandInHost.SendMessage("FrameworkStart", method, arg));
     }
 
+    // A finger down for one frame, then up for one.
+    public static void Tap(Vector2 at)
+    {
+        StandInHost.TouchDown(2, at);
+        StandInHost.Frame();
+        StandInHost.TouchUp(2, at);
+        StandInHost.Frame();
+    }
+
     public static void Press(string name)
     {
         Assert.True(StandInHost.Press(name), name);
