@@ -130,9 +130,12 @@ public class DockSettingsTests : IDisposable
     {
         Start();
         Image sleep = StandInHost.FindObject("SleepImage").GetComponent<Image>();
+        Send("SendMsgToUnity", "Copied");
+        Wait(3);
+        Assert.Empty(Toasts());
         Assert.True(StandInHost.SendMessage("OceanMainCamera", "SetScreenSplash", "false"));
         Wait(2.5f);
-        Assert.True(sleep.gameObject.activeSelf);
+        Assert.True(sleep.gameObject.activeInHierarchy);
         Assert.Equal(1f, sleep.canvasRenderer.GetAlpha(), 2);
         Assert.True(StandInHost.SendMessage("OceanMainCamera", "SetScreenSplash", "true"));
         Wait(4);

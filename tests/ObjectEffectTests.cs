@@ -32,6 +32,8 @@ public class ObjectEffectTests : IDisposable
         {
             return;
         }
+        // The scene's main camera looks down on the sea.
+        Camera.main.transform.rotation = Quaternion.Euler(90, 0, 0);
         StandInHost.SendMessage("FrameworkStart", "LoadSceneAsyn", "LordeTraProject");
         StandInHost.Frames(5);
         GameObject phone = new GameObject("PhoneRoot");
@@ -165,7 +167,8 @@ public class ObjectEffectTests : IDisposable
         Transform[] arrows = mgr.carTagParent.GetComponentsInChildren<Transform>().Where(t => t.name == "Arrow(Clone)").ToArray();
         for (int i = 0; i < 2; i++)
         {
-            Assert.Equal(mgr.carTagBtnsRect.GetChild(i).position.y, arrows[i].position.y, 2);   // each arrow at its button's height
+            // each arrow at its button's height on the screen
+            Assert.Equal(mgr.carTagCarmara.WorldToScreenPoint(mgr.carTagBtnsRect.GetChild(i).position).y, mgr.carTagCarmara.WorldToScreenPoint(arrows[i].position).y, 0);
         }
         Assert.Equal(0, mgr.carTagSelectBtn.index);
         ScrollRect gallery = mgr.carTagUIContainer.GetComponentInChildren<ScrollRect>();
@@ -218,6 +221,7 @@ public class ObjectEffectTests : IDisposable
         Directory.CreateDirectory(row);
         JpegWithComment(Path.Combine(row, "a.jpg"), "Sunrise");
         File.WriteAllBytes(Path.Combine(row, "b.mp4"), new byte[0]);
+        Directory.CreateDirectory(Path.Combine(dir, "ExternalCup", "B"));   // listed before A here
         string saved = Path.Combine(dir, "saved.png");
         File.WriteAllBytes(saved, new byte[0]);
         OceanScene();

@@ -143,6 +143,7 @@ public class SettingsPagesTests : IDisposable
             TableRun.DataBeside(d);
             dir = d;
             Picture("ExternalCup/Row0/folder.png", 3);
+            Directory.CreateDirectory(d + "/ExternalCup/Row1");   // listed before Row0 here
         });
         Assert.Equal(dir + "/002_LordeTra", Application.dataPath);
     }

@@ -83,12 +83,14 @@ public class ObjectDetectionSetting : SettingWidget
         }
         else
         {
-            // With no saved profile each subfolder of ExternalCup fills one row in folder order.
+            // With no saved profile each subfolder of ExternalCup fills one row in name order.
             System.IO.DirectoryInfo root = new System.IO.DirectoryInfo(System.Environment.CurrentDirectory + "/ExternalCup");
             System.IO.DirectoryInfo[] dict = root.GetDirectories();
+            System.Array.Sort(dict, (a, b) => System.StringComparer.OrdinalIgnoreCase.Compare(a.Name, b.Name));
             for (int i = 0; i < dict.Length; i++)
             {
                 fileInfos = dict[i].GetFiles();
+                System.Array.Sort(fileInfos, (a, b) => System.StringComparer.OrdinalIgnoreCase.Compare(a.Name, b.Name));
                 StartCoroutine(LoadCupItems(fileInfos, horizontalLayoutGroups[i].transform, i, false));
             }
         }
@@ -376,6 +378,7 @@ public class ObjectDetectionSetting : SettingWidget
         System.IO.FileInfo[] fileInfos = null;
         System.IO.DirectoryInfo root = new System.IO.DirectoryInfo(RenderHeads.Media.AVProVideo.MediaPlayer.GetPath(RenderHeads.Media.AVProVideo.MediaPlayer.FileLocation.RelativeToProjectFolder) + "/ExternalCup");
         System.IO.DirectoryInfo[] dict = root.GetDirectories();
+        System.Array.Sort(dict, (a, b) => System.StringComparer.OrdinalIgnoreCase.Compare(a.Name, b.Name));
 
         int count = editorBtn.Length;
         for (int j = 0; j < editorBtn.Length; j++)
@@ -392,6 +395,7 @@ public class ObjectDetectionSetting : SettingWidget
             if (tmpIndex <= dict.Length - 1)
             {
                 fileInfos = dict[i].GetFiles();
+                System.Array.Sort(fileInfos, (a, b) => System.StringComparer.OrdinalIgnoreCase.Compare(a.Name, b.Name));
                 StartCoroutine(LoadCupItems(fileInfos, horizontalLayoutGroups[tmpIndex].transform, tmpIndex, false));
             }
             Button editorButton = editorBtn[tmpIndex];

@@ -218,11 +218,13 @@ public class PQNormalCupEffect : PQNormalBaseEffect
 		{
 			var dirInfo = new DirectoryInfo(RenderHeads.Media.AVProVideo.MediaPlayer.GetPath(RenderHeads.Media.AVProVideo.MediaPlayer.FileLocation.RelativeToProjectFolder) + "/ExternalCup");
 			DirectoryInfo[] directoryInfos = dirInfo.GetDirectories();
+			System.Array.Sort(directoryInfos, (a, b) => System.StringComparer.OrdinalIgnoreCase.Compare(a.Name, b.Name));
 			//如果index大于目前的纸杯数则不加载
 			if (directoryInfos.Length - 1 >= index)
 			{
 				// With two subfolders, slots 0 and 1 load files and a third cup gets no pictures.
 				m_FileInfos = directoryInfos[index].GetFiles();
+				System.Array.Sort(m_FileInfos, (a, b) => System.StringComparer.OrdinalIgnoreCase.Compare(a.Name, b.Name));
 			}
 
 		}

@@ -91,7 +91,6 @@ int GetOpenFileName(OPENFILENAME *ofn)
             joined = strdup(line);
         else if (asprintf(&joined, "%s/%s", base, line) < 0)
             joined = NULL;
-        /* The dialog hands back full paths, with no "." or ".." in them. */
         paths[count] = joined != NULL ? realpath(joined, NULL) : NULL;
         if (paths[count] == NULL)
             paths[count] = joined;

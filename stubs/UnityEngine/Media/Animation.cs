@@ -207,8 +207,6 @@ namespace UnityEngine
         [NonSerialized] private float m_Time;
         private readonly Dictionary<string, bool> m_Bools = new Dictionary<string, bool>();
         private readonly Dictionary<string, int> m_Ints = new Dictionary<string, int>();
-        private readonly Dictionary<string, float> m_Floats = new Dictionary<string, float>();
-        private readonly HashSet<string> m_Triggers = new HashSet<string>();
 
         public Animator()
         {
@@ -272,7 +270,6 @@ namespace UnityEngine
         public bool GetBool(string name) { bool v; m_Bools.TryGetValue(name, out v); return v; }
         public void SetInteger(string name, int value) { m_Ints[name] = value; }
         public int GetInteger(string name) { int v; m_Ints.TryGetValue(name, out v); return v; }
-        public float GetFloat(string name) { float v; m_Floats.TryGetValue(name, out v); return v; }
 
         // Recording is an editor feature; nothing to stop here.
         public void StopRecording()
@@ -297,8 +294,6 @@ namespace UnityEngine
             m_State = null;
             m_Bools.Clear();
             m_Ints.Clear();
-            m_Floats.Clear();
-            m_Triggers.Clear();
         }
 
         private void Step(float deltaTime)
@@ -372,7 +367,6 @@ namespace UnityEngine
                 {
                     continue;
                 }
-                m_Triggers.Remove(t.parameter);
                 GoTo(t.to, false);
                 return;
             }
@@ -380,11 +374,11 @@ namespace UnityEngine
 
         private bool Holds(AnimatorTransitionData t)
         {
-            float value = m_Ints.ContainsKey(t.parameter) ? GetInteger(t.parameter) : GetFloat(t.parameter);
+            float value = GetInteger(t.parameter);
             switch (t.mode)
             {
                 case "If":
-                    return GetBool(t.parameter) || m_Triggers.Contains(t.parameter);
+                    return GetBool(t.parameter);
                 case "IfNot":
                     return !GetBool(t.parameter);
                 case "Greater":

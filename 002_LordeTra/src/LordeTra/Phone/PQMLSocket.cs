@@ -168,12 +168,12 @@ namespace LordeTra.Phone
 			{
 				IPAddress ip = IPAddress.Parse(m_ip);
 				IPEndPoint iPEndPoint = new IPEndPoint(ip, m_port);
-				tcpClient.Client.BeginConnect(iPEndPoint, new AsyncCallback(EndConnect), tcpClient.Client);
 				// Clearing sendFlag makes Update send the table ID again once this new connection
 				// comes up.
 				sendFlag = false;
 				// While isConnecting is set, Update does not start another reconnect.
 				isConnecting = true;
+				tcpClient.Client.BeginConnect(iPEndPoint, new AsyncCallback(EndConnect), tcpClient.Client);
 			}
 			catch (Exception ex)
 			{

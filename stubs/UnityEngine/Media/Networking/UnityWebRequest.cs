@@ -1,11 +1,9 @@
 // Stand-in for UnityEngine.Networking's UnityWebRequest family (part of the engine stand-in, see README): real HTTP and file:// reads on a background thread.
-using System;
-using System.Collections.Generic;
 using System.Text;
 
 namespace UnityEngine.Networking
 {
-    public class DownloadHandler : IDisposable
+    public class DownloadHandler
     {
         private byte[] m_Data;
 
@@ -26,24 +24,10 @@ namespace UnityEngine.Networking
         {
             m_Data = received ?? new byte[0];
         }
-
-        public void Dispose()
-        {
-        }
     }
 
     public sealed class DownloadHandlerBuffer : DownloadHandler
     {
-    }
-
-    public class UploadHandler : IDisposable
-    {
-        public byte[] data { get; protected set; }
-        public string contentType { get; set; }
-
-        public void Dispose()
-        {
-        }
     }
 
     // Yielded from a coroutine it waits until the request is done.
@@ -51,35 +35,27 @@ namespace UnityEngine.Networking
     {
     }
 
-    public class UnityWebRequest : IDisposable
+    public class UnityWebRequest
     {
         public const string kHttpVerbGET = "GET";
 
-        private readonly Dictionary<string, string> m_Headers = new Dictionary<string, string>();
         private WebTransfer m_Transfer;
 
-        public UnityWebRequest()
-        {
-            method = kHttpVerbGET;
-        }
-
-        public UnityWebRequest(string url, string method, DownloadHandler downloadHandler, UploadHandler uploadHandler)
+        public UnityWebRequest(string url, string method, DownloadHandler downloadHandler)
         {
             this.url = url;
             this.method = method;
             this.downloadHandler = downloadHandler;
-            this.uploadHandler = uploadHandler;
         }
 
         public static UnityWebRequest Get(string uri)
         {
-            return new UnityWebRequest(uri, kHttpVerbGET, new DownloadHandlerBuffer(), null);
+            return new UnityWebRequest(uri, kHttpVerbGET, new DownloadHandlerBuffer());
         }
 
         public string url { get; set; }
         public string method { get; set; }
         public DownloadHandler downloadHandler { get; set; }
-        public UploadHandler uploadHandler { get; set; }
 
         public bool isDone { get { return m_Transfer != null && m_Transfer.IsDone; } }
         public bool isNetworkError { get { return isDone && m_Transfer.NetworkError; } }
@@ -101,13 +77,7 @@ namespace UnityEngine.Networking
         public UnityWebRequestAsyncOperation SendWebRequest()
         {
             UnityWebRequestAsyncOperation operation = new UnityWebRequestAsyncOperation();
-            Dictionary<string, string> headers = new Dictionary<string, string>(m_Headers);
-            byte[] body = uploadHandler != null ? uploadHandler.data : null;
-            if (uploadHandler != null && uploadHandler.contentType != null && !headers.ContainsKey("Content-Type"))
-            {
-                headers["Content-Type"] = uploadHandler.contentType;
-            }
-            m_Transfer = new WebTransfer(url, method, body, headers);
+            m_Transfer = new WebTransfer(url, method, null, null);
             WebTransfer transfer = m_Transfer;
             DownloadHandler handler = downloadHandler;
             m_Transfer.Start(delegate
@@ -120,18 +90,6 @@ namespace UnityEngine.Networking
             // The engine completes the operation on its own thread once the transfer is done.
             operation.m_Poll = () => transfer.IsDone;
             return operation;
-        }
-
-        public void Dispose()
-        {
-            if (downloadHandler != null)
-            {
-                downloadHandler.Dispose();
-            }
-            if (uploadHandler != null)
-            {
-                uploadHandler.Dispose();
-            }
         }
     }
 }
