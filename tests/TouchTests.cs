@@ -249,7 +249,26 @@ public class TouchTests
     }
 
     [Fact]
-    public void AnOldServerGetsNoRequestAndSendsNoFingers()
+    public void AnEmptyMessageHoldsBackNoLaterFrame()
+    {
+        TouchFrameServer server = new TouchFrameServer();
+        try
+        {
+            RippleEffect ripple = BootWithRipple(server);
+            Assert.True(FramesUntil(() => ripple.DeviceSerialNumber == "AB55123" && NetManager.me.PqmlSockets != null));
+            server.SendRaw("\0");
+            server.Touch(0, 7, 1000, 500, 300, 400);
+            server.Touch(1, 7, 1000, 500, 300, 400);
+            Assert.True(FramesUntil(() => PhoneStateValue.PhoneStateValues.ContainsKey(7)));
+        }
+        finally
+        {
+            server.Stop();
+        }
+    }
+
+    [Fact]
+    public void AnOldServerGetsNoRequestButItsFingersArrive()
     {
         TouchFrameServer server = new TouchFrameServer();
         server.Minor = 5;
@@ -257,10 +276,30 @@ public class TouchTests
         {
             RippleEffect ripple = BootWithRipple(server);
             Assert.True(FramesUntil(() => server.Received.Count > 0 && NetManager.me.PqmlSockets != null));
+            Assert.True(server.Touch(0, 6, 1000, 500, 300, 400));
             Assert.True(server.Touch(1, 6, 1000, 500, 300, 400));
-            Assert.False(FramesUntil(() => PhoneStateValue.PhoneStateValues.ContainsKey(6)));
+            Assert.True(FramesUntil(() => PhoneStateValue.PhoneStateValues.ContainsKey(6)));
             Assert.Equal(new[] { "send_threshold" }, server.Received);
             Assert.Equal(0f, ripple.ResolutionX);
+        }
+        finally
+        {
+            server.Stop();
+        }
+    }
+
+    [Fact]
+    public void AVersion2ServerIsNewAndGetsTheRequest()
+    {
+        TouchFrameServer server = new TouchFrameServer();
+        server.Major = 2;
+        server.Minor = 0;
+        try
+        {
+            RippleEffect ripple = BootWithRipple(server);
+            Assert.True(FramesUntil(() => ripple.DeviceSerialNumber == "AB55123"));
+            Assert.Equal(new[] { "send_threshold", "send_request", "get_resolution" }, server.Received);
+            Assert.Equal(3840f, ripple.ResolutionX);
         }
         finally
         {

@@ -134,8 +134,8 @@ namespace RALNOLIO.Multitouch.Client
             SOCKET.OnDataReceived += new DataReceivedEventHandler(SOCKET_OnTouchDataReceived);
 
             // Newer servers get the raw data request plus either a resolution setting or a
-            // resolution query. Older servers get nothing more, and no further Receive is started
-            // for them.
+            // resolution query. Older servers get nothing more; for both the next Receive reads
+            // touch data.
             if (!MTSocketServer.Instance.isOldVersion)
             {
                 //for new format server infomation request.
@@ -155,7 +155,7 @@ namespace RALNOLIO.Multitouch.Client
             else
             {
                 //for old format server infomation request.
-
+                SOCKET.Receive();
             }
         }
         #endregion
@@ -172,9 +172,8 @@ namespace RALNOLIO.Multitouch.Client
             if (!string.IsNullOrEmpty(DataStr))
             {
                 int pos = DataStr.IndexOf('\0');
-                // The loop stops when pos is 0 as well as -1, so a message that starts with '\0'
-                // is never removed and holds back everything behind it.
-                while (pos > 0)
+                // An empty message (a '\0' at pos 0) fails to parse and is removed like any other.
+                while (pos >= 0)
                 {
                     string sub = DataStr.Substring(0, pos);
                     if (ConvertStringToXML(sub))

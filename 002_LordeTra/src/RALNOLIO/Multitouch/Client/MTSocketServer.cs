@@ -59,9 +59,9 @@ namespace RALNOLIO.Multitouch.Client
             fullVersion = _major + "." + _minor + "." + _build + "." + _release;
 
             isOldVersion = false;
-            // Only the new format is used when the major is at least 1 and the minor is above 8,
-            // whatever the major. So 1.9 and 2.9 qualify, while 2.0 counts as old.
-            if (_major >= 1 && (_minor > 8))
+            // The new format is used from version 1.9 on: 1.9 and 2.0 qualify, while 1.8 counts
+            // as old.
+            if (_major > 1 || (_major == 1 && _minor > 8))
             {
                 protocolFormat = SocketProtocolFormat.Format0x0102;
             }
