@@ -66,6 +66,10 @@ namespace RALNOLIO.Multitouch.Client
             }
             catch (Exception)
             {
+                if (OnConnectError != null)
+                {
+                    OnConnectError(this, new SocketEventArgs(this.Sock));
+                }
             }
         }
 
@@ -126,7 +130,7 @@ namespace RALNOLIO.Multitouch.Client
                 // Read received data
                 int bytesRead = s.EndReceive(ar);
 
-                // Zero bytes means the peer closed the connection; nothing is raised and no
+                // Zero bytes means the peer closed the connection; OnClose is raised and no
                 // further receive is started.
                 if (bytesRead > 0)
                 {
@@ -138,9 +142,17 @@ namespace RALNOLIO.Multitouch.Client
                         OnDataReceived.Invoke(this, new DataReceivedEventArgs(content, Sock));
                     }
                 }
+                else if (OnClose != null)
+                {
+                    OnClose(this, new SocketEventArgs(s));
+                }
             }
             catch (Exception)
             {
+                if (OnClose != null)
+                {
+                    OnClose(this, new SocketEventArgs(s));
+                }
             }
         }
 
@@ -151,7 +163,7 @@ namespace RALNOLIO.Multitouch.Client
         public bool Send(string str)
         {
             // Returns false only when there is no socket or BeginSend throws. A later failure
-            // inside the send is not reported.
+            // inside the send raises no OnDataSended.
             if (Sock != null)
             {
                 try
@@ -170,10 +182,18 @@ namespace RALNOLIO.Multitouch.Client
             return false;
         }
         /// <summary>
-        /// EndSend is never called, so a failed send still raises OnDataSended.
+        /// Only a send that completes raises OnDataSended.
         /// </summary>
         private void SendCallback(IAsyncResult ar)      
         {
+            try
+            {
+                ((Socket)ar.AsyncState).EndSend(ar);
+            }
+            catch (Exception)
+            {
+                return;
+            }
             if (OnDataSended != null)
             {
                 OnDataSended.Invoke(this, new SocketEventArgs(this.Sock));
