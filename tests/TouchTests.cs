@@ -308,6 +308,33 @@ public class TouchTests
     }
 
     [Fact]
+    public void ReconnectingClosesTheOldConnection()
+    {
+        TableRun.Folder();
+        System.Net.Sockets.TcpListener listener = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+        listener.Start();
+        try
+        {
+            typeof(MultiTouch).Assembly.GetType("RALNOLIO.Multitouch.TouchOptions").GetField("Port", BindingFlags.NonPublic | BindingFlags.Static)
+                .SetValue(null, ((System.Net.IPEndPoint)listener.LocalEndpoint).Port);
+            MultiTouch.Init(null);
+            System.Net.Sockets.Socket first = listener.AcceptSocket();
+            MultiTouch.ReConnect();
+            listener.AcceptSocket().Close();
+            // The first connection carries the move threshold, then ends (left open, the read times out and throws).
+            first.ReceiveTimeout = 3000;
+            byte[] buffer = new byte[4096];
+            while (first.Receive(buffer) > 0)
+            {
+            }
+        }
+        finally
+        {
+            listener.Stop();
+        }
+    }
+
+    [Fact]
     public void AnObjectEnabledForGesturesGetsTouchDragZoomRotateAndFlickFromFrames()
     {
         TouchFrameServer server = new TouchFrameServer();

@@ -34,11 +34,13 @@ namespace RALNOLIO.Multitouch
 		}
 
 		/// <summary>
-		/// Always creates and initialises a new socket client, whatever client is current.
+		/// Disposes the current client, then creates and initialises a new socket client.
 		/// </summary>
 		public static void ReConnect ()
 		{
 			TouchEntry.Init(m_touchEventManager);
+			if (currClient != null)
+				currClient.Dispose ();
 			currClient = Activator.CreateInstance (typeof(MTSocketClient)) as MTDataClient;
 			currClient.Init ();
 		}
