@@ -207,10 +207,10 @@ public unsafe class PQDetectionSDKTool
         m_baHostIP = new byte[hostIP.Length + 1];
 
         // Converts UTF-16 to ASCII, which turns characters outside ASCII into '?', so a plain
-        // numeric host string passes through unchanged.
+        // numeric host string passes through unchanged, ended by the zero the native side reads to.
         Encoding ansi = Encoding.ASCII;
         Encoding utf16 = Encoding.Unicode;
-        pHostIP_UTF8 = utf16.GetBytes(hostIP);
+        pHostIP_UTF8 = utf16.GetBytes(hostIP + "\0");
         m_baHostIP = Encoding.Convert(utf16, ansi, pHostIP_UTF8);
 
         if (port < 1 || port > 65535)
