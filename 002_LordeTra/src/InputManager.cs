@@ -61,9 +61,9 @@ public class MagicTableInterface
     /// <returns></returns>
         public int Init()
     {
-        // The SDK tool is created and started only on the first call. Later calls return the
-        // stored result of that attempt without retrying, even if it failed.
-        if (m_pqDetectionSDKTool == null)
+        // The SDK tool is created and started on the first call, and again on each later call
+        // while the last attempt failed; once started, the stored result is returned.
+        if (m_pqDetectionSDKTool == null || initRet != 0)
         {
             m_pqDetectionSDKTool = new PQDetectionSDKTool();
             // Connects to the detection service on the local loopback address, port 53607, in the
@@ -328,13 +328,13 @@ public class InputManager : SingletonClass<InputManager>
     /// </summary>
     public void Update()
     {
-        // The SDK is opened on the first Update. If InitAndRunEx failed, later polls still go
-        // through this same instance.
+        // The SDK is opened on the first Update. If InitAndRunEx failed (the detection service is
+        // not running yet), the frame is skipped and the next Update tries again.
         if (m_magicTableInterface == null) //open
         {
             m_magicTableInterface = new MagicTableInterface();
-            m_magicTableInterface.Init();
         }
+        if (m_magicTableInterface.Init() != 0) return;
         int ret = m_magicTableInterface.GetObjects(ref m_lTags, ref m_lBigPoints, ref m_obj);
         // On a failed poll the whole frame is skipped, so no grass, tag or car effect is added or
         // removed and the last good frame's effects stay.
