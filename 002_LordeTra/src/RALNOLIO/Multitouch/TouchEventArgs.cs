@@ -126,7 +126,7 @@ namespace RALNOLIO.Multitouch
         /// <summary>
         /// gesture name.
         /// </summary>
-        public double GestureName { get; private set; }
+        public new string GestureName { get { return base.GestureName; } }
         /// <summary>
         /// the delta scale of the manipulate gesture.
         /// </summary>
