@@ -107,7 +107,8 @@ namespace RALNOLIO.Multitouch
 
 		private static GameObject MatchGameObject (GameObject g)
 		{
-			GameObject[] keyArr = MultiTouch.objTouchManagerDict.Keys as GameObject[];
+			GameObject[] keyArr = new GameObject[MultiTouch.objTouchManagerDict.Count];
+			MultiTouch.objTouchManagerDict.Keys.CopyTo(keyArr, 0);
 			return keyArr [0];
 		}
 

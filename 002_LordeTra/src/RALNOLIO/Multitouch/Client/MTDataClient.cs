@@ -210,8 +210,7 @@ namespace RALNOLIO.Multitouch.Client
                 {
                     Int32[] data = touchDatas[i];
                     Int32 id = data[(Int32)BlobAttr.ID];
-                    // Always false here, so every row's ID is used as an index into RawTouchBlobs
-                    // without a range check.
+                    // A row whose ID has no slot in RawTouchBlobs is skipped.
                     if (this.IsBeyondMaxTouchCount(id))
                     {
                         continue;
@@ -236,8 +235,8 @@ namespace RALNOLIO.Multitouch.Client
                     blob.lastAction = action;
 
                 }
-                // Any exception, including a bad index or short row, is swallowed, and that frame
-                // is then never advanced.
+                // Any exception, such as a short row, is swallowed, and that frame is then never
+                // advanced.
                 TouchEntry.OnTouchEnterFrame();
 
             }
@@ -270,7 +269,7 @@ namespace RALNOLIO.Multitouch.Client
         /// <returns></returns>
         private Boolean IsBeyondMaxTouchCount(Int32 id)
         {
-            return false;
+            return id < 0 || id >= TouchOptions.MaxTouchCount;
         }
 
 
