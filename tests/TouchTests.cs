@@ -249,7 +249,26 @@ public class TouchTests
     }
 
     [Fact]
-    public void AnOldServerGetsNoRequestAndSendsNoFingers()
+    public void AnEmptyMessageHoldsBackNoLaterFrame()
+    {
+        TouchFrameServer server = new TouchFrameServer();
+        try
+        {
+            RippleEffect ripple = BootWithRipple(server);
+            Assert.True(FramesUntil(() => ripple.DeviceSerialNumber == "AB55123" && NetManager.me.PqmlSockets != null));
+            server.SendRaw("\0");
+            server.Touch(0, 7, 1000, 500, 300, 400);
+            server.Touch(1, 7, 1000, 500, 300, 400);
+            Assert.True(FramesUntil(() => PhoneStateValue.PhoneStateValues.ContainsKey(7)));
+        }
+        finally
+        {
+            server.Stop();
+        }
+    }
+
+    [Fact]
+    public void AnOldServerGetsNoRequestButItsFingersArrive()
     {
         TouchFrameServer server = new TouchFrameServer();
         server.Minor = 5;
@@ -257,14 +276,61 @@ public class TouchTests
         {
             RippleEffect ripple = BootWithRipple(server);
             Assert.True(FramesUntil(() => server.Received.Count > 0 && NetManager.me.PqmlSockets != null));
+            Assert.True(server.Touch(0, 6, 1000, 500, 300, 400));
             Assert.True(server.Touch(1, 6, 1000, 500, 300, 400));
-            Assert.False(FramesUntil(() => PhoneStateValue.PhoneStateValues.ContainsKey(6)));
+            Assert.True(FramesUntil(() => PhoneStateValue.PhoneStateValues.ContainsKey(6)));
             Assert.Equal(new[] { "send_threshold" }, server.Received);
             Assert.Equal(0f, ripple.ResolutionX);
         }
         finally
         {
             server.Stop();
+        }
+    }
+
+    [Fact]
+    public void AVersion2ServerIsNewAndGetsTheRequest()
+    {
+        TouchFrameServer server = new TouchFrameServer();
+        server.Major = 2;
+        server.Minor = 0;
+        try
+        {
+            RippleEffect ripple = BootWithRipple(server);
+            Assert.True(FramesUntil(() => ripple.DeviceSerialNumber == "AB55123"));
+            Assert.Equal(new[] { "send_threshold", "send_request", "get_resolution" }, server.Received);
+            Assert.Equal(3840f, ripple.ResolutionX);
+        }
+        finally
+        {
+            server.Stop();
+        }
+    }
+
+    [Fact]
+    public void ReconnectingClosesTheOldConnection()
+    {
+        TableRun.Folder();
+        System.Net.Sockets.TcpListener listener = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+        listener.Start();
+        try
+        {
+            typeof(MultiTouch).Assembly.GetType("RALNOLIO.Multitouch.TouchOptions").GetField("Port", BindingFlags.NonPublic | BindingFlags.Static)
+                .SetValue(null, ((System.Net.IPEndPoint)listener.LocalEndpoint).Port);
+            MultiTouch.Init(null);
+            System.Net.Sockets.Socket first = listener.AcceptSocket();
+            MultiTouch.ReConnect();
+            listener.AcceptSocket().Close();
+            // The first connection carries the move threshold, then ends (left open, the read times out and throws).
+            first.ReceiveTimeout = 3000;
+            byte[] buffer = new byte[4096];
+            while (first.Receive(buffer) > 0)
+            {
+            }
+        }
+        finally
+        {
+            listener.Stop();
         }
     }
 
