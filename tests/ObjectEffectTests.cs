@@ -196,6 +196,33 @@ public class ObjectEffectTests : IDisposable
     }
 
     [Fact]
+    public void CarBackDuringTheCountdownLeavesFullScreenClosableAndItsNextLiftCountsDownInFull()
+    {
+        OceanScene();
+        GameObject canvas = Find("OceanMainCamera/CarTagCanvas");
+        CarTagMgr mgr = canvas.GetComponent<CarTagMgr>();
+        Detect(150, "7 4 0.25 0.5");
+        StandInHost.Press(mgr.carTagUIContainer.GetComponentInChildren<ScrollRect>().name);
+        StandInHost.Frames(10);
+        Assert.True(CarTagMgr.isfullscreen);
+
+        // An outside tap while the lifted car counts down keeps fullscreen; with the car back, the next one closes it.
+        Detect(2);
+        TouchClickedMeHandler.HandleClickEvent(new Vector2(5, 5));
+        Assert.True(CarTagMgr.isfullscreen);
+        Detect(2, "7 4 0.25 0.5");
+        TouchClickedMeHandler.HandleClickEvent(new Vector2(5, 5));
+        Assert.False(CarTagMgr.isfullscreen);
+
+        // Lifted a second later: the first lift's countdown is over by now, this one runs its 2.56 s in full.
+        Detect(60, "7 4 0.25 0.5");
+        Detect(100);
+        Assert.True(canvas.activeSelf);
+        StandInHost.Frames(70);
+        Assert.False(canvas.activeSelf);
+    }
+
+    [Fact]
     public void BottleIsTheSpecialModelAndNoCarOrCupWhileAPhoneOwnsTheRipple()
     {
         OceanScene();

@@ -11,6 +11,8 @@ public class CarQuitAnimationEvent : MonoBehaviour
 
     public SpriteRenderer sr;
 
+    private int playCount = 0;
+
     /// <summary>
     /// Runs only when an animator is assigned; the callback fires 2.56 seconds later.
     /// </summary>
@@ -24,8 +26,9 @@ public class CarQuitAnimationEvent : MonoBehaviour
                 countDownAnimator.Play("CountDownAni", 0, 0);
             }
             animationCompleteEvent = callback;
+            playCount++;
             // The delay runs on the camera's coroutine runner, so StopAllCoroutines in Stop does
-            // not cancel it.
+            // not cancel it; a later Play makes it do nothing.
             OceanMainCamera._instace.ExtCoroutine(PlayCompleteEvent);
         }
     }
@@ -33,7 +36,12 @@ public class CarQuitAnimationEvent : MonoBehaviour
 
     IEnumerator PlayCompleteEvent()
     {
+        int count = playCount;
         yield return new WaitForSeconds(2.56f);
+        if (count != playCount)
+        {
+            yield break;
+        }
 
         if (animationCompleteEvent != null)
         {

@@ -30,13 +30,14 @@ public class CarTagBtn : MonoBehaviour
     }
 
     /// <summary>
-    /// A listener is added on every call as well as in Awake, so repeated calls make one click run
-    /// OnMouseDown several times.
+    /// The listener added in Awake is removed before it is added again, so one click runs
+    /// OnMouseDown once.
     /// </summary>
     public void PlayAnim()
     {
         sr = GetComponent<Image>();
         m_btn = GetComponent<Button>();
+        m_btn.onClick.RemoveListener(OnMouseDown);
         m_btn.onClick.AddListener(OnMouseDown);
 
         iTween.ValueTo(gameObject, iTween.Hash("from", rt.anchoredPosition,"to",rawPos,"time",1.17f,"easeType",iTween.EaseType.easeOutExpo,"onupdatetarget",gameObject, "onupdate", "TweenValue"));

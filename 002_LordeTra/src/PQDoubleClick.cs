@@ -42,8 +42,8 @@ public class PQDoubleClick : MonoBehaviour, IPointerDownHandler, IPointerUpHandl
             // axis, and only while no car tag is already fullscreen.
             if (Time.time - checkTime < 1 && Mathf.Abs(posDiff.x) <= 10 && Mathf.Abs(posDiff.y) <= 10 && carTagMgr && !CarTagMgr.isfullscreen)
             {
-                // Subscribed only after a tap opens fullscreen and removed on the first outside
-                // tap, so each opening gets one close listener.
+                // Subscribed only after a tap opens fullscreen and removed when an outside tap
+                // closes it or this rect is destroyed, so each opening gets one close listener.
                 TouchClickedMeHandler.clickMeEvent += HandleClickMeEvent;
                 carTagMgr.FullScreen();
             }
@@ -57,13 +57,18 @@ public class PQDoubleClick : MonoBehaviour, IPointerDownHandler, IPointerUpHandl
         // against the car tag camera, not the canvas camera.
         if (carTagMgr && !RectTransformUtility.RectangleContainsScreenPoint(rectTransform, pos, carTagMgr.carTagCarmara))
         {
-            // Unsubscribes before the exit condition is checked, so an outside tap that cannot
-            // exit still ends listening until the next tap opens fullscreen again.
-            TouchClickedMeHandler.clickMeEvent -= HandleClickMeEvent;
+            // Unsubscribes only when it exits, so an outside tap during the exit animation leaves
+            // the listener for a later tap.
             if (CarTagMgr.isfullscreen && carTagMgr.hasCarEffect && !carTagMgr.carAnimationPlayed)
             {
+                TouchClickedMeHandler.clickMeEvent -= HandleClickMeEvent;
                 carTagMgr.ExitFullScreen();
             }
         }
+    }
+
+    void OnDestroy()
+    {
+        TouchClickedMeHandler.clickMeEvent -= HandleClickMeEvent;
     }
 }
