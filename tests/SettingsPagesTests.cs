@@ -128,6 +128,14 @@ public class SettingsPagesTests : IDisposable
         TableRun.Until(() => preview.texture != null && preview.texture.width == 4);
         Assert.Equal(4, preview.texture.width);
 
+        // A file without events is not taken: the chosen timeline stays and is shown again.
+        File.WriteAllText(dir + "/tl/none.xml", "<timeline><title text=\"None\"/></timeline>");
+        Choose("tl/none.xml");
+        Press("ImportTimelineBtn");
+        TableRun.Until(() => preview.texture != null && preview.texture.width == 4);
+        Assert.Equal(4, preview.texture.width);
+        Assert.Equal(dir + "/tl/mine.xml", PlayerPrefs.GetString("TimelineSelectPath"));
+
         File.Delete(dir + "/tl/mine.xml");
         Page("TabletopTab");
         Page("TimelineTab");
@@ -144,6 +152,7 @@ public class SettingsPagesTests : IDisposable
             dir = d;
             Picture("ExternalCup/Row0/folder.png", 3);
             Directory.CreateDirectory(d + "/ExternalCup/Row1");   // listed before Row0 here
+            Directory.CreateDirectory(d + "/ExternalCup/Row2");   // more folders than rows: this one has none
         });
         Assert.Equal(dir + "/002_LordeTra", Application.dataPath);
     }

@@ -83,11 +83,12 @@ public class ObjectDetectionSetting : SettingWidget
         }
         else
         {
-            // With no saved profile each subfolder of ExternalCup fills one row in name order.
+            // With no saved profile each subfolder of ExternalCup fills one row in name order;
+            // folders beyond the rows are not shown.
             System.IO.DirectoryInfo root = new System.IO.DirectoryInfo(System.Environment.CurrentDirectory + "/ExternalCup");
             System.IO.DirectoryInfo[] dict = root.GetDirectories();
             System.Array.Sort(dict, (a, b) => System.StringComparer.OrdinalIgnoreCase.Compare(a.Name, b.Name));
-            for (int i = 0; i < dict.Length; i++)
+            for (int i = 0; i < dict.Length && i < horizontalLayoutGroups.Length; i++)
             {
                 fileInfos = dict[i].GetFiles();
                 System.Array.Sort(fileInfos, (a, b) => System.StringComparer.OrdinalIgnoreCase.Compare(a.Name, b.Name));
@@ -158,8 +159,16 @@ public class ObjectDetectionSetting : SettingWidget
             i++;
         }
 
-        // Runs after all loads finish, so minus buttons are not reachable in the map until then.
-        minusBtnTrans.Add(minusIndex, minusTrans);
+        // Runs after all loads finish, so minus buttons are not reachable in the map until then;
+        // a row the user added to meanwhile keeps its list and gets these appended.
+        if (minusBtnTrans.ContainsKey(minusIndex))
+        {
+            minusBtnTrans[minusIndex].AddRange(minusTrans);
+        }
+        else
+        {
+            minusBtnTrans.Add(minusIndex, minusTrans);
+        }
         prefab = null;
     }
 
@@ -371,7 +380,9 @@ public class ObjectDetectionSetting : SettingWidget
             }
         }
 
-        // Clearing the saved profile makes the reload below rebuild it from ExternalCup.
+        // Clearing the saved profile makes the reload below rebuild it from ExternalCup; loads
+        // still running are stopped so they add nothing to the emptied rows.
+        StopAllCoroutines();
         PlayerPrefs.DeleteKey("PQNormalCupFiles");
         PlayerPrefs.Save();
         minusBtnTrans.Clear();

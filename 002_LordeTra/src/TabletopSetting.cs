@@ -139,8 +139,8 @@ public class TabletopSetting : SettingWidget
                                     if (bottomMedia)
                                     {
                                         bottomMedia.enabled = false;
-                                        bottomMaterial.mainTexture = rawImage.texture;
                                     }
+                                    bottomMaterial.mainTexture = rawImage.texture;
                                 }
 
                             }

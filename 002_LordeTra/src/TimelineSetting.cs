@@ -72,7 +72,10 @@ public class TimelineSetting : SettingWidget
         }
     }
 
-    void InitOutPath(string path)
+    /// <summary>
+    /// False when the file has no events, so there is nothing to preview.
+    /// </summary>
+    bool InitOutPath(string path)
     {
         StreamReader file = new StreamReader(path);
         FileInfo info = new FileInfo(path);
@@ -88,6 +91,10 @@ public class TimelineSetting : SettingWidget
         SecurityElement root = doc.ToXml();
 
         SecurityElement section = root.SearchForChildByTag("TimelineEvents");
+        if (section == null || section.Children == null)
+        {
+            return false;
+        }
 
         foreach (SecurityElement e in section.Children)//随便随一个宣传图展示
         {
@@ -97,7 +104,7 @@ public class TimelineSetting : SettingWidget
             StartCoroutine(LoadImageShowTexture(smallImgPath));
             break;
         }
-        
+        return true;
     }
 
     IEnumerator LoadImageShowTexture(string path)
@@ -167,9 +174,16 @@ public class TimelineSetting : SettingWidget
             }//返回多选时的地址
             showInfoImage.texture = null;
             // Only the first string is used as the timeline path; the preview is cleared first so
-            // the old image is not shown while the new one loads.
-            InitOutPath(pathList[0]);
-            PlayerPrefs.SetString("TimelineSelectPath", pathList[0]);
+            // the old image is not shown while the new one loads. A file without events is not
+            // taken, and the current timeline is shown again.
+            if (InitOutPath(pathList[0]))
+            {
+                PlayerPrefs.SetString("TimelineSelectPath", pathList[0]);
+            }
+            else
+            {
+                Init();
+            }
         }
     }
 }
