@@ -11,7 +11,7 @@ using System;
 public class DeskTagMgr : SingletonClass<DeskTagMgr>
 {
     /// <summary>
-    /// Values 0 to 2 match the order used by the `&lt;= 2` check in LoadOneTag and the `== 0` ocean
+    /// Values 0 to 2 match the order used by the `&gt;= 0` and `&lt;= 2` checks in LoadOneTag and the `== 0` ocean
     /// checks in UpdateRingNum; None marks a scene name with no tag.
     /// </summary>
     public enum TagType
@@ -60,7 +60,7 @@ public class DeskTagMgr : SingletonClass<DeskTagMgr>
     /// </summary>
     public void LoadOneTag(TagType tagType,Vector2 pos,float angle = 0)
     {
-        if((int)tagType <= 2 && !(CarTagMgr.me && CarTagMgr.me.hasCarEffect) && PhoneStateValue.spawnPosTouchId == -876)
+        if((int)tagType >= 0 && (int)tagType <= 2 && !(CarTagMgr.me && CarTagMgr.me.hasCarEffect) && PhoneStateValue.spawnPosTouchId == -876)
         {
             if(!tagObjsDic.ContainsKey(tagType))
             {

@@ -25,6 +25,7 @@ public class FireObject : MonoBehaviour {
     // Update is called once per frame
     void Update () {
         Vector2 currentPoint = Camera.main.WorldToScreenPoint(transform.position);
+        showFlyObject = false;
         foreach (var touch in Input.touches)
         {
             pointDir = touch.position - (Vector2)currentPoint;

@@ -300,6 +300,8 @@ public class PQMagicCup : MaskableGraphic
                     break;
                 }
             }
+            // Releases the file and its graphics handle.
+            img.Dispose();
         }
     }
 

@@ -50,7 +50,7 @@ public abstract class ShipTarget
 
     public virtual void Start()
     {
-        _ExecType = ExecType.END;
+        _ExecType = ExecType.START;
     }
 
     public virtual void End()

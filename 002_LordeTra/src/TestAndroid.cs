@@ -15,6 +15,9 @@ public class TestAndroid : MonoBehaviour
     public Text _Text;
     // Update is called once per frame
     void Update () {
+        // The last frame's wrappers are released before new ones are made.
+        if (jo != null) jo.Dispose();
+        if (jc != null) jc.Dispose();
         jc = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
         jo = jc.GetStatic<AndroidJavaObject>("currentActivity");
         // Arguments are 3 and a random integer from 1 to 99.
