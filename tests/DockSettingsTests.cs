@@ -128,7 +128,7 @@ public class DockSettingsTests : IDisposable
     [Fact]
     public void SleepSplashDarkensAndFadesBackAndResolutionReachesTouchOneFrameLater()
     {
-        Start();
+        dir = TableRun.Start(camera: true);
         Image sleep = StandInHost.FindObject("SleepImage").GetComponent<Image>();
         Send("SendMsgToUnity", "Copied");
         Wait(3);
@@ -140,6 +140,12 @@ public class DockSettingsTests : IDisposable
         Assert.True(StandInHost.SendMessage("OceanMainCamera", "SetScreenSplash", "true"));
         Wait(4);
         Assert.False(sleep.gameObject.activeSelf);
+
+        // The camera-device check still runs: the device gone (its flag file), its tip shows.
+        Assert.False(OceanMainCamera._instace.cameraDeviceTextTip.activeSelf);
+        File.Delete(dir + "/../flag");
+        Wait(1);
+        Assert.True(OceanMainCamera._instace.cameraDeviceTextTip.activeSelf);
 
         FrameworkStart framework = Object.FindObjectOfType<FrameworkStart>();
         SingletonClass<FrameStateMgr>._Instance.LowResF();

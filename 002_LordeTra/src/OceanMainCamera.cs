@@ -70,6 +70,7 @@ public class OceanMainCamera : MonoBehaviour
     private string diviceExsitPath = "/../flag";
 
     private SplashType splashType = SplashType.Bright;
+    private Coroutine splashDark;
     public float m_DarkWaitTime = 3f;
     public int m_DarkStage = 3;
     public static bool is_Init = false;
@@ -230,9 +231,12 @@ public class OceanMainCamera : MonoBehaviour
     {
         if (state.Equals("true"))
         {
-            // Stopping coroutines cancels any running SplashDark, so it cannot compete with the
-            // fade-out that Update starts.
-            StopAllCoroutines();
+            // Stopping it cancels any running SplashDark, so it cannot compete with the fade-out
+            // that Update starts; the camera-device poll keeps running.
+            if (splashDark != null)
+            {
+                StopCoroutine(splashDark);
+            }
             m_isShowSleepImage = true;
             changing = false;
         }
@@ -244,8 +248,11 @@ public class OceanMainCamera : MonoBehaviour
                 m_SleepImage.canvasRenderer.SetAlpha(0);
             }
             splashType = SplashType.Dark;
-            StopAllCoroutines();
-            StartCoroutine(SplashDark());
+            if (splashDark != null)
+            {
+                StopCoroutine(splashDark);
+            }
+            splashDark = StartCoroutine(SplashDark());
         }
     }
 
@@ -258,7 +265,7 @@ public class OceanMainCamera : MonoBehaviour
         {
             m_SleepImage.CrossFadeAlpha(1, 1.0f, true);
             yield return new WaitForSeconds(1.1f);
-            StartCoroutine(SplashDark());
+            splashDark = StartCoroutine(SplashDark());
         }
         else
         {
