@@ -156,6 +156,20 @@ public class DockSettingsTests : IDisposable
     }
 
     [Fact]
+    public void DockRisesToItsPlaceScaledToA2560x1440Screen()
+    {
+        Start();
+        Send("LoadSceneAsyn", "Book");
+        Wait(0.2f);
+        Screen.SetResolution(2560, 1440, true);
+        Press("DockUpBtn");
+        Wait(0.2f);
+        AppContainerControl dock = Object.FindObjectOfType<AppContainerControl>();
+        Assert.True(dock.isUp);
+        Assert.Equal(152f * 1440 / 2160, dock.transform.position.y, 2);
+    }
+
+    [Fact]
     public void SettingIconOpensThePanelOnTabletopAndGeneralSavesAndAnnouncesTheTableName()
     {
         TcpListener phoneServer = new TcpListener(IPAddress.Loopback, 0);

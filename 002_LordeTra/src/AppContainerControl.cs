@@ -39,10 +39,9 @@ public class AppContainerControl : MonoBehaviour
     public Vector2 PositionAni = new Vector2(152, -152);
 	public Vector2 CurPositionAni{
 		get{
-			// Integer division: on a 1920x1080 screen the divisors are 2 and 2, giving (76, -76);
-			// on widths that do not divide 3840 the divisor is truncated, and above 3840 it
-			// becomes 0.
-			return new Vector2(PositionAni.x / (3840 / Screen.width) , PositionAni.y / (2160 / Screen.height));
+			// Scaled to the screen: on a 1920x1080 screen the divisors are 2 and 2, giving (76, -76);
+			// on 2560x1440 they are 1.5 and 1.5, giving (101.3, -101.3).
+			return new Vector2(PositionAni.x / (3840f / Screen.width) , PositionAni.y / (2160f / Screen.height));
 		}
 	}
 	private float Internal = 10;
