@@ -396,6 +396,30 @@ public class OceanSceneTests : IDisposable
     }
 
     [Fact]
+    public void ACarPlacedDuringHockeyStartsNoEffectAndTheExitStillEndsHockey()
+    {
+        Ocean();
+        Rink rink = new Rink();
+        ShipCamera(rink);
+        TableRun.Wait(0.5f);
+        PressHockey();
+        StandInHost.Frame();
+        Assert.True(ResourceMgr._Instance.IsHockeyShow);
+
+        TableRun.Place("object 7 4 0 0.25 0.5 0.1 0.1");
+        StandInHost.Frames(3);
+        Assert.False(StandInHost.FindObject("OceanMainCamera/CarTagCanvas").activeSelf);
+        TableRun.Place();
+        StandInHost.Frames(3);
+
+        rink.exit.OnExitBtnClick();
+        rink.exit.OnYesBtnClick();
+        Assert.False(ResourceMgr._Instance.IsHockeyShow);
+        Assert.True(ResourceMgr._Instance.m_UpdateOcean);
+        Assert.False(rink.game.gameObject.activeSelf);
+    }
+
+    [Fact]
     public void HockeyIsRefusedWhileAnObjectEffectRunsAndOutsideTheOceanScene()
     {
         Fresh();

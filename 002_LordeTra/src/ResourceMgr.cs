@@ -136,6 +136,7 @@ public class ResourceMgr
         curShipNum = 0;
         _CurRayAnimationNum = 0;
         _loadDolphin = false;
+        _DolphinList.Clear();
         _IsInited = true;
     }
 
@@ -443,7 +444,8 @@ public class ResourceMgr
             case ObjectType.CAR_1:
             case ObjectType.BOTTLE_0:
             case ObjectType.BOTTLE_1:
-                if (carTagMgr)
+                // No car or bottle effect starts while hockey shows: hockey holds the blocking flag.
+                if (carTagMgr && !isHockeyShowing)
                 {
                     if (!m_isBlockingEffect)
                     {
@@ -463,7 +465,7 @@ public class ResourceMgr
                 {
                     m_isBlockingEffect = true;
                 }
-                if (PhoneStateValue.spawnPosTouchId == -876)
+                if (PhoneStateValue.spawnPosTouchId == -876 && !isHockeyShowing)
                 {
                     PQNormalEffectMgr._Instance.LoadEffect(PQNormalEffectMgr.NormalEffectType.NormalCup, fingerId, targetPos);
                 }
@@ -608,9 +610,10 @@ public class ResourceMgr
     {
         if (carTagMgr)
         {
-            // Clearing the flag lets hockey and new car or cup effects start again. Setting
-            // carTagMgr to null makes the next car tag look the manager up again.
-            if (m_isBlockingEffect)
+            // Clearing the flag lets hockey and new car or cup effects start again; while hockey
+            // shows, the flag is hockey's and stays. Setting carTagMgr to null makes the next car
+            // tag look the manager up again.
+            if (m_isBlockingEffect && !isHockeyShowing)
             {
                 m_isBlockingEffect = false;
             }
