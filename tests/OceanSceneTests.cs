@@ -111,6 +111,12 @@ public class OceanSceneTests : IDisposable
         Assert.Empty(a.Touch_List);
         Assert.Equal(at.x + 15, a.transform.position.x, 0);
 
+        // Hidden and shown again, it drifts on.
+        a.gameObject.SetActive(false);
+        a.gameObject.SetActive(true);
+        TableRun.Wait(1);
+        Assert.Equal(at.x + 30, a.transform.position.x, 0);
+
         // A quick tap zooms it to the largest size.
         p = ScreenOf(a);
         StandInHost.TouchDown(2, p);
@@ -118,6 +124,14 @@ public class OceanSceneTests : IDisposable
         StandInHost.TouchUp(2, p);
         TableRun.Wait(1);
         Assert.Equal(new Vector3(10, 1, 5), a.transform.localScale);
+
+        // Respawned with a new picture, the one loaded before is freed.
+        Texture first = a.GetComponent<Renderer>().material.mainTexture;
+        a.SendMessage("Reset");
+        TableRun.Until(() => a.isLoadImage);
+        StandInHost.Frame();
+        Assert.True(first == null);
+        Assert.Equal(270, a.GetComponent<Renderer>().material.mainTexture.width);
     }
 
     [Fact]

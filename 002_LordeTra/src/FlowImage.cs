@@ -43,6 +43,12 @@ public class FlowImage : MonoBehaviour
     private bool isInterpret = false;
 
     public bool isLoadImage = false;
+    /// <summary>
+    /// The picture last loaded from the USB folder. FlowImageMgr frees it when the next one
+    /// replaces it.
+    /// </summary>
+    [System.NonSerialized]
+    public Texture usbTexture;
     private bool isMovedImage = false;
     private Vector3 PreMovedPos;
     private Vector2 PreTouchPos;
@@ -53,7 +59,7 @@ public class FlowImage : MonoBehaviour
     // Start is called before the first frame update
     private void Start()
     {
-        // Rebuilt here because OnDisable nulls the dictionary.
+        // Starts with no fingers held.
         Touch_List = new Dictionary<int, Touch>();
         interal = 2f;
         startTime = Time.realtimeSinceStartup;
@@ -346,9 +352,8 @@ public class FlowImage : MonoBehaviour
     }
     void OnDisable()
     {
+        // Fingers held when the photo is hidden are dropped; the list stays for its next Update.
         Touch_List.Clear();
-        // Start recreates the list, so re-enabling the photo does not leave it null.
-        Touch_List = null;
     }
 
     public void UpdateScaleByDistance(float distance, bool allowToNormal = false)

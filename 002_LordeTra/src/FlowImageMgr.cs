@@ -108,7 +108,10 @@ public class FlowImageMgr
                 {
                     if (www.isDone)
                     {
+                        // Each load makes a new texture, so the one loaded before is freed.
+                        GameObject.Destroy(flowImage.usbTexture);
                         mat.mainTexture = www.texture;
+                        flowImage.usbTexture = mat.mainTexture;
                         // Integer division by 54 happens before clamping. For example, a 1920 px
                         // wide image gives 35, which is clamped to 10, and depth becomes 10 /
                         // aspect.
@@ -128,6 +131,7 @@ public class FlowImageMgr
                         flowImage.isLoadImage = true;
                     }
                 }
+                www.Dispose();
             }
             else
             {
