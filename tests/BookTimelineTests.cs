@@ -201,6 +201,13 @@ public class BookTimelineTests : IDisposable
 
         MegaBookMgr._Instance.HandleChangeBackGround();
         Assert.Same(buttons.m_bgSprites[1], buttons.m_BackgroundImage.sprite);
+
+        // Hidden and shown again, the progress still follows the pages and the buttons still work.
+        buttons.gameObject.SetActive(false);
+        buttons.gameObject.SetActive(true);
+        StandInHost.Frames(60);   // the page turn settles
+        Swipe(-300);
+        Assert.Equal("100%", progress.m_TipText.text);
         Assert.True(StandInHost.Press("Book/Back"));
         StandInHost.Frames(3);
         Assert.Equal("TempScene", SceneManager.GetActiveScene().name);

@@ -19,8 +19,8 @@ public class BookBtnHandle : MonoBehaviour
     private int         curBackIndex;
 
     /// <summary>
-    /// Listeners are added here and removed in OnDisable, so they are not added again if the object
-    /// is re-enabled.
+    /// Listeners are added here and removed in OnDestroy, so they stay while the object is hidden
+    /// and shown again.
     /// </summary>
     void Start()
     {
@@ -82,7 +82,7 @@ public class BookBtnHandle : MonoBehaviour
     {
     }
 
-    private void OnDisable()
+    private void OnDestroy()
     {
         Go_Back_Btn.onClick.RemoveListener(HandleBack);
         Open_Btn.onClick.RemoveListener(HandleOpen);

@@ -32,10 +32,10 @@ public class HandlePageNumValueChanged : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Unsubscribes on disable but subscribes only in Start, so after a re-enable the slider no
-	/// longer follows page changes.
+	/// Subscribed in Start and unsubscribed only here, so the slider still follows page changes
+	/// after the panel is hidden and shown again.
 	/// </summary>
-	void OnDisable() {
+	void OnDestroy() {
 		m_Builder.pageChangeEvent -= PageChange;
 	}
 }
