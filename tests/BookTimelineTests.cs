@@ -278,6 +278,19 @@ public class BookTimelineTests : IDisposable
         Assert.Equal(new Color(1, 0, 0, 1), front.GetPixel(5, 5));
         Assert.Equal(new Color(0, 0, 1, 1), book.pages[0].back.GetPixel(200, 99));
 
+        // A PDF chosen, then a folder entered: open opens that folder's images.
+        Assert.True(StandInHost.Press("Book/Open"));
+        StandInHost.Frame();
+        browser = UnityEngine.Object.FindObjectOfType<FileBrowser>();
+        Array.Find(browser.m_ContentTransform.GetComponentsInChildren<FileContentItem>(), i => i.curName.text == "two.pdf").button.onClick.Invoke();
+        Array.Find(browser.m_ContentTransform.GetComponentsInChildren<FileContentItem>(), i => i.curName.text == "Trip").button.onClick.Invoke();
+        StandInHost.Frame();
+        Assert.Equal("Open images in this folder", browser.m_OpenFileTip.text);
+        Assert.True(StandInHost.Press("FileBrowser(Clone)/Open"));
+        StandInHost.Frame();
+        Assert.Equal(1, book.NumPages);
+        Assert.Equal(new[] { 7, 8 }, new[] { book.pages[0].front.width, book.pages[0].back.width });
+
         MegaBookMgr._Instance.OpenFileBrowser();   // the tag's open-folder button
         StandInHost.Frame();
         browser = UnityEngine.Object.FindObjectOfType<FileBrowser>();
@@ -285,6 +298,21 @@ public class BookTimelineTests : IDisposable
         Assert.True(browser == null);
         Assert.False(MegaBookMgr._Instance.m_isOpenFileBrowser);
         Assert.Equal(1, book.NumPages);
+    }
+
+    [Fact]
+    public void PdfPageComesInPdfiumsRowLength()
+    {
+        string dir = TableRun.Start();
+        File.WriteAllBytes(Path.Combine(dir, "one.pdf"), Pdf(1));
+        PdfCore2 core = new PdfCore2();
+        PdfDocument doc = core.newDocument(Path.Combine(dir, "one.pdf"));
+        int width, height;
+        byte[] pixels = core.getPage(doc, 0, out width, out height);
+        core.closeDocument(doc);
+        // 201 pixels of 3 bytes, each row padded to 604 bytes.
+        Assert.Equal(604 * 100, pixels.Length);
+        Assert.Equal(new byte[] { 0, 0, 255 }, new[] { pixels[604], pixels[605], pixels[606] });
     }
 
     static string[] Sorted(string[] a)

@@ -213,6 +213,8 @@ public class FileBrowser : MonoBehaviour
     private void UpdateWithDir()
     {
         RemoveAllContentItem();
+        // A PDF chosen in the folder left behind is forgotten: open now opens this folder.
+        m_curSelectPdfPath = null;
         if (Directory.Exists(m_OpenDir))
         {
             string[] files = Directory.GetFileSystemEntries(m_OpenDir);

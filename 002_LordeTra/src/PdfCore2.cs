@@ -127,9 +127,9 @@ public class PdfCore2
         width = (int)FPDF_GetPageWidth(pagePtr);
         height = (int)FPDF_GetPageHeight(pagePtr);
 
-        // Rounds the width up to a multiple of 4, then multiplies by 3 bytes. For example, width
-        // 595 gives (598 / 4) * 4 * 3 = 1788.
-        int stride = ((width + 3) / 4) * 4 * 3;
+        // PDFium's row length: 3 bytes a pixel, rounded up to a multiple of 4 bytes. For example,
+        // width 595 gives (1785 + 3) / 4 * 4 = 1788, and width 201 gives 604.
+        int stride = (width * 3 + 3) / 4 * 4;
 
         // A null buffer and a stride of 0 make PDFium allocate the pixel memory itself.
         IntPtr bitmap = FPDFBitmap_CreateEx(width, height, FPDFBitmap_BGR, System.IntPtr.Zero, 0);
