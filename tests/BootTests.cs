@@ -23,4 +23,16 @@ public class BootTests
         Assert.True(SingletonClass<FrameStateMgr>._Instance.IsTempScene);
         Assert.NotNull(UnityEngine.Object.FindObjectOfType<FrameworkStart>());
     }
+
+    [Fact]
+    public void TheFirstScenesNoticePanelIsKeptOnceWhenThatSceneLoadsAgain()
+    {
+        TableRun.Start();
+        // The first scene's objects again, as loading that scene brings them.
+        StandInHost.CreateFromPrefab("Prefabs/DontDestroyedWhenLoadScene", "DontDestroyedWhenLoadScene", null);
+        StandInHost.Frames(2);
+        TableRun.Send("LoadSceneAsyn", "Book");
+        StandInHost.Frames(10);
+        Assert.Single(UnityEngine.Object.FindObjectsOfType<DontDestroyedWhenLoadScene>());
+    }
 }

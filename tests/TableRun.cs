@@ -100,6 +100,7 @@ static class TableRun
         typeof(BootDesigner).GetField("m_me", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
         FrameworkStart.is_Init = false;
         OceanMainCamera.is_Init = false;
+        typeof(DontDestroyedWhenLoadScene).GetField("Init", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
         CarTagMgr.isfullscreen = false;
         LordeTra.Phone.PhoneStateValue.spawnPosTouchId = LordeTra.Phone.PhoneStateValue.DEFUALTTOUCHID;
         LordeTra.Phone.RippleEffect.hasCameraDevice = true;

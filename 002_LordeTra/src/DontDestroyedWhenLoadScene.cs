@@ -7,7 +7,7 @@ using UnityEngine.UI;
 
 public class DontDestroyedWhenLoadScene : MonoBehaviour
 {
-    bool Init;
+    static bool Init;
     public RectTransform m_tagNoticeTrans;
     public RectTransform m_tagResParentTrans;
     public Text m_tagNoticeInfoText;
@@ -15,6 +15,7 @@ public class DontDestroyedWhenLoadScene : MonoBehaviour
 
     void Start()
     {
+        // Only the first instance is kept across scene loads.
         if (!Init)
         {
             DontDestroyOnLoad(this.gameObject);
