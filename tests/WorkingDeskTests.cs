@@ -236,6 +236,11 @@ public class WorkingDeskTests : IDisposable
             writer.width = writer.height = 64;
             GameObject clickable = new GameObject("Clickable", typeof(BoxCollider), typeof(TestMouseClick));
             clickable.transform.position = new Vector3(0, 0, 10);
+            // A mesh whose first corner is the furthest right and up on the screen.
+            Vector3[] corners = { new Vector3(2, 2, 10), new Vector3(-2, -2, 10), new Vector3(0, 0, 10) };
+            GameObject mesh = new GameObject("Mesh");
+            mesh.AddComponent<MeshFilter>().mesh.vertices = corners;
+            mesh.AddComponent<TestTransformWidth>();
 
             StandInHost.Frames(2);
             StandInHost.MouseDown(0, new Vector2(Screen.width / 2, Screen.height / 2));
@@ -244,6 +249,8 @@ public class WorkingDeskTests : IDisposable
             StandInHost.Frames(70);
 
             Assert.Contains("mouse down", output.ToString());
+            Vector2 right = Camera.main.WorldToScreenPoint(corners[0]), left = Camera.main.WorldToScreenPoint(corners[1]);
+            Assert.Contains("宽度：" + (right.x - left.x) + "  高度： " + (right.y - left.y), output.ToString());
             Texture2D tex = (Texture2D)board.GetComponent<MeshRenderer>().sharedMaterial.mainTexture;
             Assert.Equal((Color32)writer.m_WriteColor, (Color32)tex.GetPixel(10, 20));
             Assert.Equal((Color32)writer.m_Back, (Color32)tex.GetPixel(11, 20));

@@ -37,5 +37,6 @@ public class ABInfo
 			return;
 		// Unloads the bundle together with every asset loaded from it.
 		m_AssetBundle.Unload (true);
+		m_Disposed = true;
 	}
 }

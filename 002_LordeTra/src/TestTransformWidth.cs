@@ -56,13 +56,15 @@ public class TestTransformWidth : MonoBehaviour
                 Vector3 worldPoint = this.transform.TransformPoint(localPoint);
                 // Needs a camera tagged MainCamera.
                 Vector2 cameraViewPoint = Camera.main.WorldToScreenPoint(worldPoint);
-                // The first vertex seeds the minimums and later vertices widen the range. For
-                // screen x values of 100, 500 and 300, the width is 500 - 100 = 400.
+                // The first vertex seeds the range and later vertices widen it. For screen x values
+                // of 100, 500 and 300, the width is 500 - 100 = 400.
                 if (i == 0)
                 {
                     //记录初始值
                     min_x = cameraViewPoint.x;
                     min_y = cameraViewPoint.y;
+                    max_x = cameraViewPoint.x;
+                    max_y = cameraViewPoint.y;
                 }
                 else
                 {
