@@ -128,7 +128,7 @@ public class DockSettingsTests : IDisposable
     [Fact]
     public void SleepSplashDarkensAndFadesBackAndResolutionReachesTouchOneFrameLater()
     {
-        Start();
+        dir = TableRun.Start(camera: true);
         Image sleep = StandInHost.FindObject("SleepImage").GetComponent<Image>();
         Send("SendMsgToUnity", "Copied");
         Wait(3);
@@ -141,12 +141,32 @@ public class DockSettingsTests : IDisposable
         Wait(4);
         Assert.False(sleep.gameObject.activeSelf);
 
+        // The camera-device check still runs: the device gone (its flag file), its tip shows.
+        Assert.False(OceanMainCamera._instace.cameraDeviceTextTip.activeSelf);
+        File.Delete(dir + "/../flag");
+        Wait(1);
+        Assert.True(OceanMainCamera._instace.cameraDeviceTextTip.activeSelf);
+
         FrameworkStart framework = Object.FindObjectOfType<FrameworkStart>();
         SingletonClass<FrameStateMgr>._Instance.LowResF();
         Assert.True(framework.needUpdateRes);
         StandInHost.Frame();
         Assert.False(framework.needUpdateRes);
         Assert.Equal(1920, Screen.width);
+    }
+
+    [Fact]
+    public void DockRisesToItsPlaceScaledToA2560x1440Screen()
+    {
+        Start();
+        Send("LoadSceneAsyn", "Book");
+        Wait(0.2f);
+        Screen.SetResolution(2560, 1440, true);
+        Press("DockUpBtn");
+        Wait(0.2f);
+        AppContainerControl dock = Object.FindObjectOfType<AppContainerControl>();
+        Assert.True(dock.isUp);
+        Assert.Equal(152f * 1440 / 2160, dock.transform.position.y, 2);
     }
 
     [Fact]

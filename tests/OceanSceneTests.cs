@@ -111,6 +111,12 @@ public class OceanSceneTests : IDisposable
         Assert.Empty(a.Touch_List);
         Assert.Equal(at.x + 15, a.transform.position.x, 0);
 
+        // Hidden and shown again, it drifts on.
+        a.gameObject.SetActive(false);
+        a.gameObject.SetActive(true);
+        TableRun.Wait(1);
+        Assert.Equal(at.x + 30, a.transform.position.x, 0);
+
         // A quick tap zooms it to the largest size.
         p = ScreenOf(a);
         StandInHost.TouchDown(2, p);
@@ -118,6 +124,14 @@ public class OceanSceneTests : IDisposable
         StandInHost.TouchUp(2, p);
         TableRun.Wait(1);
         Assert.Equal(new Vector3(10, 1, 5), a.transform.localScale);
+
+        // Respawned with a new picture, the one loaded before is freed.
+        Texture first = a.GetComponent<Renderer>().material.mainTexture;
+        a.SendMessage("Reset");
+        TableRun.Until(() => a.isLoadImage);
+        StandInHost.Frame();
+        Assert.True(first == null);
+        Assert.Equal(270, a.GetComponent<Renderer>().material.mainTexture.width);
     }
 
     [Fact]
@@ -393,6 +407,30 @@ public class OceanSceneTests : IDisposable
         StandInHost.Frame();
         Assert.NotEqual(ShipTarget.ExecType.PAUSE, ship.shipTarget._ExecType);
         Assert.False(ResourceMgr._Instance.IsHockeyShow);
+    }
+
+    [Fact]
+    public void ACarPlacedDuringHockeyStartsNoEffectAndTheExitStillEndsHockey()
+    {
+        Ocean();
+        Rink rink = new Rink();
+        ShipCamera(rink);
+        TableRun.Wait(0.5f);
+        PressHockey();
+        StandInHost.Frame();
+        Assert.True(ResourceMgr._Instance.IsHockeyShow);
+
+        TableRun.Place("object 7 4 0 0.25 0.5 0.1 0.1");
+        StandInHost.Frames(3);
+        Assert.False(StandInHost.FindObject("OceanMainCamera/CarTagCanvas").activeSelf);
+        TableRun.Place();
+        StandInHost.Frames(3);
+
+        rink.exit.OnExitBtnClick();
+        rink.exit.OnYesBtnClick();
+        Assert.False(ResourceMgr._Instance.IsHockeyShow);
+        Assert.True(ResourceMgr._Instance.m_UpdateOcean);
+        Assert.False(rink.game.gameObject.activeSelf);
     }
 
     [Fact]
