@@ -94,7 +94,7 @@ public class OceanSceneTests : IDisposable
         Assert.NotNull(Photo(1));
         Assert.True(a.IsInView(a.transform.position));
         Vector3 at = a.transform.position;
-        Assert.Equal(-250 + 15 * 12.2f, at.x, 0);
+        Assert.Equal(-250 + 15 * 12.2f, at.x, 0.5f);
 
         Vector2 p = ScreenOf(a);
         StandInHost.TouchDown(1, p);
@@ -109,13 +109,13 @@ public class OceanSceneTests : IDisposable
         StandInHost.TouchUp(1, p + new Vector2(0, 300));
         TableRun.Wait(1);
         Assert.Empty(a.Touch_List);
-        Assert.Equal(at.x + 15, a.transform.position.x, 0);
+        Assert.Equal(at.x + 15, a.transform.position.x, 0.5f);
 
         // Hidden and shown again, it drifts on.
         a.gameObject.SetActive(false);
         a.gameObject.SetActive(true);
         TableRun.Wait(1);
-        Assert.Equal(at.x + 30, a.transform.position.x, 0);
+        Assert.Equal(at.x + 30, a.transform.position.x, 0.5f);
 
         // A quick tap zooms it to the largest size.
         p = ScreenOf(a);
