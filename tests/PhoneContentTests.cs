@@ -213,9 +213,12 @@ public class PhoneContentTests
             List<string> messages = new List<string>();
             string big = Path.Combine(p.Table.Dir, "big.png");
             File.WriteAllBytes(big, new byte[5 * 1024 * 1024 + 1]);
-            HttpManager.me.Upload(new[] { big }, "1123", (ok, msg) => messages.Add(ok + " " + msg), true);
+            string missing = Path.Combine(p.Table.Dir, "gone.png");
+            HttpManager.me.Upload(new[] { big, missing }, "1123", (ok, msg) => messages.Add(ok + " " + msg), true);
             PhoneTests.Table.Until(() => messages.Contains("True "), "batch end");
             Assert.Contains("False " + big + " 文件超过10M", messages);
+            Assert.Contains(messages, m => m.StartsWith("False " + missing + " 文件读取出错"));
+            Assert.DoesNotContain(messages, m => m.Contains("上传"));   // nothing posted for either
             Assert.Equal(2, Directory.GetFiles(p.Served).Length);
 
             for (int i = 0; i < 19; i++)
@@ -231,11 +234,38 @@ public class PhoneContentTests
     }
 
     [Fact]
+    public void UploadRefusesCallsWhileABatchRuns()
+    {
+        using (Page p = new Page())
+        {
+            List<string> first = new List<string>(), second = new List<string>(), third = new List<string>();
+            string[] picture = { Path.Combine(p.Served, "0001.png") };
+            HttpManager.me.Upload(picture, "1123", (ok, msg) => first.Add(ok + " " + msg), true);
+            HttpManager.me.Upload(picture, "1123", (ok, msg) => second.Add(ok + " " + msg), true);
+            HttpManager.me.Upload(picture, "1123", (ok, msg) => third.Add(ok + " " + msg), true);
+            PhoneTests.Table.Until(() => first.Contains("True "), "first batch end");
+            Assert.Equal(new[] { "False precheck|正在上传，请稍后..." }, second);
+            Assert.Equal(new[] { "False precheck|正在上传，请稍后..." }, third);
+            Assert.Equal(3, Directory.GetFiles(p.Served).Length);
+        }
+    }
+
+    [Fact]
     public void PageShowsAFailedListRequest()
     {
         using (Page p = new Page(false))
         {
             PhoneTests.Table.Until(() => p.Tip == "同步资源列表出错", "list error shown");
+
+            // an upload ends at the failed list request and frees the page
+            p.Widget.editorBtn[0].onClick.Invoke();
+            p.Add(0, Path.Combine(p.Served, "0001.png"));
+            PhoneTests.Table.Until(() => p.Row(0).childCount == 2, "picture added");
+            TableRun.Press("CommitPhotosAndVideos");
+            PhoneTests.Table.Until(() => p.Tip == "获取文件列表失败", "upload error shown");
+            Assert.False(HttpManager.me.uploading);
+            p.Widget.editorBtn[0].onClick.Invoke();
+            Assert.Equal("获取文件列表失败", p.Tip);   // not asked to wait for the upload
         }
     }
 

@@ -69,9 +69,9 @@ namespace LordeTra.Phone
         /// <param name="serialNum">上传格式</param>
         public void Upload(string[] files, string serialNum = "2",Action<bool,string> callback=null ,bool m_isUpload=true)
         {
-            upload_Image = callback;
-            if (Check(files, serialNum))
+            if (Check(files, serialNum, callback))
             {
+                upload_Image = callback;
                 isUploading = true;
                 curUploadServerCount = 0;
                 uploadingOneFile = false;
@@ -108,6 +108,15 @@ namespace LordeTra.Phone
                 fileClass.isUpload = isUpload;
                 UploadFileList( fileClass);
             }
+            else
+            {
+                // Without the server's list the batch ends as a precheck failure.
+                isUploading = false;
+                if (upload_Image != null)
+                {
+                    upload_Image(false, "precheck|获取文件列表失败");
+                }
+            }
         }
         void UploadFileList(object fileClass)
         {
@@ -122,27 +131,25 @@ namespace LordeTra.Phone
             public bool isUpload;
         }
 
-        bool Check(string[] files, string serialNum)
+        bool Check(string[] files, string serialNum, Action<bool, string> callback)
         {
-            // A second call while busy is rejected, but this also sets isUploading to false, so a
-            // third call can start alongside the first.
+            // A call while busy is rejected and told so; the running batch goes on.
             if (isUploading)
             {
                 Debug.Log("precheck|正在上传，请稍后。。。");
-                if (upload_Image != null)
+                if (callback != null)
                 {
-                    upload_Image(false, "precheck|正在上传，请稍后...");
+                    callback(false, "precheck|正在上传，请稍后...");
                 }
-                isUploading = false;
                 return false;
             }
 
             if (files == null || files.Length == 0)
             {
                 Debug.Log("precheck|上传文件出错");
-                if (upload_Image != null)
+                if (callback != null)
                 {
-                    upload_Image(false, "precheck|上传文件出错");
+                    callback(false, "precheck|上传文件出错");
                 }
                 isUploading = false;
                 return false;
@@ -212,38 +219,52 @@ namespace LordeTra.Phone
                 // "video|thumbnail" pairs upload both files under one timestamp name. Anything
                 // else is treated as a single picture.
                 string[] files=filePath.Split('|');
-                if (files!=null&& files.Length==2)
+                try
                 {
-                    byte[] videoBytes = File.ReadAllBytes(files[0]);
-                    if (videoBytes.LongLength <= maxUploadLength)
+                    if (files!=null&& files.Length==2)
                     {
-                        string fileName = (DateTime.Now.Subtract(startTime)).TotalSeconds.ToString("0000.000");
-                        form.AddBinaryData("video", videoBytes, (fileName) + Path.GetExtension(files[0]));
-                        form.AddBinaryData("thumbnail", File.ReadAllBytes(files[1]), fileName + ".png");
+                        byte[] videoBytes = File.ReadAllBytes(files[0]);
+                        if (videoBytes.LongLength <= maxUploadLength)
+                        {
+                            string fileName = (DateTime.Now.Subtract(startTime)).TotalSeconds.ToString("0000.000");
+                            form.AddBinaryData("video", videoBytes, (fileName) + Path.GetExtension(files[0]));
+                            form.AddBinaryData("thumbnail", File.ReadAllBytes(files[1]), fileName + ".png");
+                        }
+                        else
+                        {
+                            if (upload_Image != null)
+                            {
+                                upload_Image(false, $"{filePath} 文件超过100M");
+                            }
+                            yield break;
+                        }
                     }
                     else
                     {
-                        if (upload_Image != null)
+                        byte[] videoBytes = File.ReadAllBytes(filePath);
+                        if (videoBytes.LongLength <= 5 * 1024 * 1024)
                         {
-                            upload_Image(false, $"{filePath} 文件超过100M");
+                            string fileName = (DateTime.Now.Subtract(startTime)).TotalSeconds.ToString("0000.000") + Path.GetExtension(filePath);
+                            form.AddBinaryData("picture", videoBytes, fileName);
+                        }
+                        else
+                        {
+                            if (upload_Image != null)
+                            {
+                                upload_Image(false, $"{filePath} 文件超过10M");
+                            }
+                            yield break;
                         }
                     }
                 }
-                else
+                catch (Exception e)
                 {
-                    byte[] videoBytes = File.ReadAllBytes(filePath);
-                    if (videoBytes.LongLength <= 5 * 1024 * 1024)
+                    // A listed file that is missing or cannot be read is reported and skipped.
+                    if (upload_Image != null)
                     {
-                        string fileName = (DateTime.Now.Subtract(startTime)).TotalSeconds.ToString("0000.000") + Path.GetExtension(filePath);
-                        form.AddBinaryData("picture", videoBytes, fileName);
+                        upload_Image(false, $"{filePath} 文件读取出错{e.Message}");
                     }
-                    else
-                    {
-                        if (upload_Image != null)
-                        {
-                            upload_Image(false, $"{filePath} 文件超过10M");
-                        }
-                    }
+                    yield break;
                 }
                 // The form is posted only when url is the local server. For the remote pass no
                 // request is made, yet the batch still completes.
