@@ -149,6 +149,21 @@ public class PhoneContentTests
         return path;
     }
 
+    // An MP4 header: moov with mvhd (10 s) and a 64x48 video track (trak/tkhd).
+    static byte[] Mp4()
+    {
+        byte[] mp4 = new byte[136];
+        int[] at = { 0, 8, 36, 44 }, size = { 136, 28, 100, 92 };
+        for (int i = 0; i < 4; i++)
+        {
+            mp4[at[i] + 3] = (byte)size[i];
+            System.Text.Encoding.ASCII.GetBytes("moovmvhdtraktkhd", i * 4, 4, mp4, at[i] + 4);
+        }
+        mp4[30] = 3; mp4[31] = 232; mp4[34] = 39; mp4[35] = 16;   // timescale 1000, duration 10000
+        mp4[129] = 64; mp4[133] = 48;   // tkhd width and height, 16.16 fixed point
+        return mp4;
+    }
+
     [Fact]
     public void PhoneUpdatePageListsAddsUploadsAndRemovesPictures()
     {
@@ -266,6 +281,69 @@ public class PhoneContentTests
             Assert.False(HttpManager.me.uploading);
             p.Widget.editorBtn[0].onClick.Invoke();
             Assert.Equal("获取文件列表失败", p.Tip);   // not asked to wait for the upload
+        }
+    }
+
+    [Fact]
+    public void PhoneUpdatePageKeepsQueuedItemsWhenOthersAreRemoved()
+    {
+        using (Page p = new Page())
+        {
+            PhoneTests.Table.Until(() => p.Row(0).childCount == 2, "list");
+            string dir = Path.Combine(p.Table.Dir, "new");
+            Directory.CreateDirectory(dir);
+            foreach (string name in new[] { "a", "b", "c" })
+            {
+                File.Copy(Path.Combine(p.Served, "0002.png"), Path.Combine(dir, name + ".png"));
+            }
+            foreach (string name in new[] { "v1", "v2" })
+            {
+                File.WriteAllBytes(Path.Combine(dir, name + ".mp4"), Mp4());
+            }
+            p.Widget.editorBtn[0].onClick.Invoke();
+            p.Add(0, Path.Combine(dir, "a.png"));
+            PhoneTests.Table.Until(() => p.Row(0).childCount == 4, "a added");
+            p.Add(0, Path.Combine(dir, "b.png"));
+            PhoneTests.Table.Until(() => p.Row(0).childCount == 5, "b added");
+            p.Add(1, Path.Combine(dir, "v1.mp4"));
+            p.Add(1, Path.Combine(dir, "v2.mp4"));
+            PhoneTests.Table.Until(() => p.Row(1).childCount == 3 && p.Row(1).GetChild(1).GetComponent<RawImage>().texture != null, "videos added");
+
+            // the first picture (on the server) and the first video (new) go; then one more picture
+            p.Row(0).GetChild(0).GetComponentInChildren<Button>().onClick.Invoke();
+            p.Row(1).GetChild(0).GetComponentInChildren<Button>().onClick.Invoke();
+            p.Add(0, Path.Combine(dir, "c.png"));
+            PhoneTests.Table.Until(() => p.Row(0).childCount == 5, "c added");
+            TableRun.Press("CommitPhotosAndVideos");
+            PhoneTests.Table.Until(() => p.Tip == "同步资源结束" && p.Row(1).childCount == 1, "uploaded and listed");
+            Assert.Equal(4, p.Row(0).childCount);   // 0002, a, b, c
+            Assert.False(File.Exists(Path.Combine(p.Served, "0001.png")));
+            Assert.Single(Directory.GetFiles(p.Served, "*.mp4"));
+            Assert.Equal(6, Directory.GetFiles(p.Served).Length);   // and v2's picture
+        }
+    }
+
+    [Fact]
+    public void ResetEndsTheEditSessionAndDropsConvertedPages()
+    {
+        using (Page p = new Page())
+        {
+            PhoneTests.Table.Until(() => p.Row(0).childCount == 2, "list");
+            p.Widget.editorBtn[0].onClick.Invoke();
+            TableRun.Press("Reset");
+            PhoneTests.Table.Until(() => p.Row(0).childCount == 2 && p.Tip == "同步资源结束", "reset");
+            TableRun.Press("CommitPhotosAndVideos");   // the session ended with the reset: nothing to take out
+            Assert.Equal(2, p.Row(0).childCount);
+
+            p.Widget.editorBtn[1].onClick.Invoke();
+            p.Add(2, Pdf(p.Table.Dir, 2));
+            PhoneTests.Table.Until(() => p.Row(2).childCount == 2, "pages shown");
+            TableRun.Press("Reset");
+            PhoneTests.Table.Until(() => p.Row(0).childCount == 2 && p.Tip == "同步资源结束", "second reset");
+            p.Widget.editorBtn[1].onClick.Invoke();
+            TableRun.Press("CommitPages");   // no changes: no upload
+            Assert.False(HttpManager.me.uploading);
+            Assert.Equal(0, p.Row(2).childCount);
         }
     }
 

@@ -235,9 +235,9 @@ namespace LordeTra.Phone
                 return;
             }
             // The key is read before the object is destroyed, because the sibling index is gone
-            // once it is. Keys in uploadList are sibling indices, so a removal shifts the
-            // positions of the items after it.
-            int picDicIndex1 = minusBtn.transform.parent.GetSiblingIndex();
+            // once it is. Keys in uploadList are sibling indices (videos offset by 10000), so a
+            // removal shifts the positions of the items after it and their keys move with them.
+            int picDicIndex1 = minusBtn.transform.parent.GetSiblingIndex() + group * 10000;
             minusBtnTrans[group].Remove(minusBtn.transform);
 
             RectTransform delBtnTel = minusBtn.transform.parent as RectTransform;
@@ -257,6 +257,16 @@ namespace LordeTra.Phone
             if (uploadList.ContainsKey(picDicIndex1))
             {
                 uploadList.Remove(picDicIndex1);
+            }
+            List<int> keys = new List<int>(uploadList.Keys);
+            keys.Sort();
+            foreach (int key in keys)
+            {
+                if (key > picDicIndex1 && key < group * 10000 + 10000)
+                {
+                    uploadList.Add(key - 1, uploadList[key]);
+                    uploadList.Remove(key);
+                }
             }
             // Items added locally use -1, which is never a key in picDics, so only server items
             // are queued for deletion.
@@ -509,7 +519,7 @@ namespace LordeTra.Phone
                         // document overwrites the pages of an earlier one with the same index.
                         string path = OfficeFileUpload.fileSaveDir + "/pq_pdf_" + index + ".jpg";
                         core.SaveJpg(bgra, width, height, path);
-                        WWW www = new WWW(path);
+                        WWW www = new WWW("file:///" + path);
                         yield return www;
                         if (string.IsNullOrEmpty(www.error) && www.isDone)
                         {
@@ -626,7 +636,7 @@ namespace LordeTra.Phone
                 // This is capped like the PDF path, at 21 images.
                 for (int i = 0; i < files.Length && i <= 20; i++)
                 {
-                    WWW image_www = new WWW(files[i]);
+                    WWW image_www = new WWW("file:///" + files[i]);
                     yield return image_www;
                     if (string.IsNullOrEmpty(image_www.error) && image_www.isDone)
                     {
@@ -728,6 +738,10 @@ namespace LordeTra.Phone
                 Debug.Log("上传 ppt or pdf");
                 HttpManager.me.Upload(docSavedList.ToArray(), NetManager.me.tableId.ToString(), HandleUploadTip, true);//更新上传,这是最后上传一次
             }
+            else if (!status)
+            {
+                curTipText.text = msg;
+            }
         }
 
 
@@ -792,6 +806,10 @@ namespace LordeTra.Phone
                 {
                     HandleUploadTip(true, string.Empty);
                 }
+            }
+            else if (!status)
+            {
+                curTipText.text = msg;
             }
         }
 
@@ -927,7 +945,7 @@ namespace LordeTra.Phone
                     }
                 }
                 // The active button is disabled so it cannot open a second session.
-                // HandleUpdateOrImport turns it back on.
+                // HandleUpdateOrImport or a reset turns it back on.
                 curEditBtn = btn;
                 curEditBtn.interactable = false;
             }
@@ -1059,6 +1077,12 @@ namespace LordeTra.Phone
                 curTipText.text = "请等待上传结束...";
                 return;
             }
+            // An open edit session ends with the rows it edited.
+            if (curEditBtn != null)
+            {
+                curEditBtn.interactable = true;
+                curEditBtn = null;
+            }
             // The rows are cleared at once. reset_clicked makes LoadPhoneItems notify the clients
             // after the reload.
             for (int j = 0; j < horizontalLayoutGroups.Length; j++)
@@ -1080,9 +1104,9 @@ namespace LordeTra.Phone
 
         private void ResetCallback()
         {
-            // docSavedList is not cleared here, so converted pages stay queued.
             uploadList.Clear();
             deleteList.Clear();
+            docSavedList.Clear();
             Start();
             isUploading = false;
         }
