@@ -226,14 +226,23 @@ namespace LordeTra.Phone
 					// Only a non-empty body is parsed; frames with an empty body are dropped.
 					if (recievedBuffer.Length > 0)
 					{
-						ParseJsonCommand(headId, recievedBuffer.ToString());
-
+						// A message that does not parse is dropped; the link goes on reading.
+						try
+						{
+							ParseJsonCommand(headId, recievedBuffer.ToString());
+						}
+						catch (JsonException ex)
+						{
+							Debug.LogError(string.Format("接收异常：:{0}\n{1}", recievedBuffer, ex.Message));
+						}
 					}
 				}
 			}
-			catch (Exception)
+			catch (Exception ex)
 			{
-				throw;
+				// A refused or lost connection ends this receive loop; Update then finds the link
+				// offline and reconnects.
+				Debug.LogError(string.Format("接收异常：:{0}\n{1}", string.Empty, ex.Message));
 			}
 		}
 
@@ -249,6 +258,9 @@ namespace LordeTra.Phone
 			// Received bytes go at offset total - left, so partial reads build the header up in
 			// order.
 			uint count = (ushort)tcpClient.Client.Receive(headerBuffer, total - left, left, SocketFlags.None);
+			// Zero bytes means the peer closed the connection; nothing more will arrive.
+			if (count == 0)
+				throw new SocketException((int)SocketError.ConnectionReset);
 
 			left -= (int)count;
 
@@ -261,6 +273,8 @@ namespace LordeTra.Phone
 			byte[] tempBuffers = new byte[left];
 
 			int count = tcpClient.Client.Receive(tempBuffers, 0, left, SocketFlags.None);
+			if (count == 0)
+				throw new SocketException((int)SocketError.ConnectionReset);
 			// Each part is decoded on its own, so a multi-byte UTF-8 character split across two
 			// reads turns into replacement characters.
 			string str = Encoding.UTF8.GetString(tempBuffers, 0, count);
