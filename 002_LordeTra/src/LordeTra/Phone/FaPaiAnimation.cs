@@ -339,9 +339,6 @@ namespace LordeTra.Phone
                                     displayUgui._defaultTexture = tex;
                                     displayUgui.material = mat;
                                     displayUgui._mediaPlayer = videoPlayer;
-
-                                    Object.Destroy(mat);
-                                    Object.Destroy(tex);
                                 }
 
                                 //默认隐藏暂停按钮，点击啥视频，展示暂停按钮
