@@ -134,7 +134,7 @@ namespace LordeTra.Phone
                     if (keyValue.Value.entry_show_effect == PhoneStateValue.Command.PTT_Stay_Standard)
                     {
                         checkEffectShowState = true;
-                        RemoveAllImages($"{phoneStateValues[0].Value.phoneId}|{phoneStateValues[0].Value.IMEI}");
+                        RemoveAllImages($"{keyValue.Value.phoneId}|{keyValue.Value.IMEI}");
                     }
                     else if (keyValue.Value.entry_show_effect == PhoneStateValue.Command.PTT_Entry_No_Video)
                     {
@@ -162,8 +162,8 @@ namespace LordeTra.Phone
         }
             /// <summary>
             /// phoneInfo is either "all" or "phoneId|IMEI", for example "3|8612...". Cards whose
-            /// IMEI matches are destroyed. If any card's phoneId matches, the list is cleared and
-            /// the shared video player is stopped and released.
+            /// IMEI matches are destroyed. If any card's phoneId matches, the dragged card is
+            /// forgotten and the shared video player is stopped and released.
             /// </summary>
             void RemoveAllImages(string phoneInfo)
         {
@@ -177,6 +177,7 @@ namespace LordeTra.Phone
                         faPaiAnimations.RemoveAt(i);
                     }
                 }
+                curAnimation = null;
             }
             else
             {
@@ -208,9 +209,6 @@ namespace LordeTra.Phone
                     if (delelteP2TW)
                     {
                         curAnimation = null;
-                        // Clear only drops references. Cards that did not match the IMEI are not
-                        // passed to OnDestory.
-                        faPaiAnimations.Clear();
                         if (FaPaiAnimation.s_GpuVideoPlayer != null)
                         {
                             FaPaiAnimation.s_GpuVideoPlayer.Stop();
