@@ -298,8 +298,13 @@ namespace LordeTra.Phone
                     NetManager.me.SendToClientByNet(data, PhoneStateValue.PhoneStateValues[touchId].phoneId);
                     FaPaiMgr.me.OnPhoneUp(PhoneStateValue.PhoneStateValues[touchId].phoneId);
                     PhoneStateValue.PhoneStateValues.Remove(touchId);
-                    // The ripple and spawn owner are reset only when the last phone is gone, and
-                    // the effect exit waits for the next UpdateRipple through touchUpEvent.
+                    // When the spawn owner leaves, the next report of a remaining phone takes the
+                    // ripple over. The ripple is reset only when the last phone is gone, and the
+                    // effect exit waits for the next UpdateRipple through touchUpEvent.
+                    if (touchId == PhoneStateValue.spawnPosTouchId)
+                    {
+                        PhoneStateValue.spawnPosTouchId = -876;
+                    }
                     if (PhoneStateValue.PhoneStateValues.Count <= 0)
                     {
                         this.spawn = false;
@@ -561,6 +566,10 @@ namespace LordeTra.Phone
                 NetManager.me.SendToClientByNet(data, -999);
                 FaPaiMgr.me.OnPhoneUp(PhoneStateValue.PhoneStateValues[id].phoneId);
                 PhoneStateValue.PhoneStateValues.Remove(id);
+                if (id == PhoneStateValue.spawnPosTouchId)
+                {
+                    PhoneStateValue.spawnPosTouchId = -876;
+                }
                 if (PhoneStateValue.PhoneStateValues.Count <= 0)
                 {
                     this.spawn = false;
