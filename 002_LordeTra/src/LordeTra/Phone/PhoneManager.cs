@@ -186,6 +186,11 @@ namespace LordeTra.Phone
                 gameObject.SetActive(false);
                 startShowing = false;
             }
+            else if (!playing)
+            {
+                // Lifted before the hold delay passed: the next placement waits the whole delay.
+                delayChecked = false;
+            }
         }
     }
 }
