@@ -43,7 +43,7 @@ namespace LordeTra.Phone
         public override void OnAfterDeserialize()
         {
             this.Clear();
-            var count = Math.Min(keys.Count, values.Count);
+            var count = useIndex ? values.Count : Math.Min(keys.Count, values.Count);
             if (useIndex) {
                 for (var i = 0; i < count; ++i)
                 {
