@@ -154,7 +154,7 @@ public class SettingsPagesTests : IDisposable
             Directory.CreateDirectory(d + "/ExternalCup/Row1");   // listed before Row0 here
             Directory.CreateDirectory(d + "/ExternalCup/Row2");   // more folders than rows: this one has none
         });
-        Assert.Equal(dir + "/002_LordeTra", Application.dataPath);
+        Assert.Equal(dir + "/Assets", Application.dataPath);
     }
 
     // n: the number of pictures to wait for.

@@ -52,11 +52,11 @@ static class TableRun
         StandInHost.Frames(frames);
     }
 
-    // A data folder <dir>/002_LordeTra linked to the real one: what the code reads beside it (ExternalCup) is the test's.
+    // A data folder <dir>/Assets linked to the real one: what the code reads beside it (ExternalCup) is the test's.
     public static void DataBeside(string dir)
     {
         StandInHost.Boot(); // forgets an earlier run's data folder
-        Shell("ln -s " + Application.dataPath + " " + dir + "/002_LordeTra");
+        Shell("ln -s " + Application.dataPath + " " + dir + "/Assets");
     }
 
     public static void Reset()

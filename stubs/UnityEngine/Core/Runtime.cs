@@ -154,7 +154,7 @@ namespace UnityEngine
         static string s_DataPath, s_PersistentDataPath;
         internal static bool s_QuitRequested;
 
-        // UNITY_DATA_PATH, else the folder 002_LordeTra found upwards from the current directory or this assembly.
+        // UNITY_DATA_PATH, else the folder Assets found upwards from the current directory or this assembly.
         public static string dataPath
         {
             get
@@ -207,14 +207,14 @@ namespace UnityEngine
             {
                 for (string dir = start; !string.IsNullOrEmpty(dir); dir = Path.GetDirectoryName(dir))
                 {
-                    string candidate = Path.Combine(dir, "002_LordeTra");
+                    string candidate = Path.Combine(dir, "Assets");
                     if (Directory.Exists(candidate))
                     {
                         return candidate;
                     }
                 }
             }
-            return Path.Combine(Environment.CurrentDirectory, "002_LordeTra");
+            return Path.Combine(Environment.CurrentDirectory, "Assets");
         }
 
         internal static void Reset()
