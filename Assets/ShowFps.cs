@@ -1,6 +1,5 @@
 using UnityEngine;
 using System;
-using Boo.Lang.Runtime;
 
 [Serializable]
 public class ShowFps : MonoBehaviour {
@@ -21,38 +20,36 @@ public class ShowFps : MonoBehaviour {
 	}
 	public virtual void OnDisable () {
 		{
-			if (((UnityEngine.Object)gui) != default(UnityEngine.Object)) {
-				UnityEngine.Object.DestroyImmediate(((Component)gui).gameObject);
+			if (gui != null) {
+				UnityEngine.Object.DestroyImmediate(gui.gameObject);
 			}
 		}
 	}
 	public virtual void Update () {
 		{
 			frames++;
-			float interval = Time.realtimeSinceStartup;
+			float now = Time.realtimeSinceStartup;
 			// Uses real time rather than scaled game time, so the readout stays correct when
 			// Time.timeScale is changed or zero.
-			if (!(((double)interval) <= (lastInterval + updateInterval))) {
-				Type[] components = new Type[]{typeof(GUIText)};
-				GameObject go;
-				if (!(((UnityEngine.Object)gui) != default(UnityEngine.Object))) {
-					go = new GameObject("FPS Display", components);
-					go.transform.position = new Vector3((float)0, (float)0, (float)0);
+			if (now > lastInterval + updateInterval) {
+				if (gui == null) {
+					GameObject go = new GameObject("FPS Display", typeof(GUIText));
+					go.transform.position = new Vector3(0, 0, 0);
 					gui = go.GetComponent<GUIText>();
 					gui.fontSize = 30;
-					gui.pixelOffset = new Vector2((float)100, (float)100);
+					gui.pixelOffset = new Vector2(100, 100);
 				}
 				// Frames divided by elapsed real seconds; for example 58 frames over 1.02 s gives
 				// about 56.86 fps.
-				float fps = ((float)(frames / (interval - lastInterval)));
+				float fps = (float)(frames / (now - lastInterval));
 				// The floor on fps keeps the division finite when no frames were counted.
-				float ms = (((float)1000) / Mathf.Max(fps, 0.00001F));
+				float ms = 1000 / Mathf.Max(fps, 0.00001F);
 				framesavtick++;
 				framesav += fps;
 				float fpsav = (framesav / framesavtick);
-				gui.text = RuntimeServices.op_Addition(RuntimeServices.op_Addition(ms.ToString("f1"), "ms "), fps.ToString("f2"));
+				gui.text = ms.ToString("f1") + "ms " + fps.ToString("f2");
 				frames = 0;
-				lastInterval = interval;
+				lastInterval = now;
 			}
 		}
 	}
