@@ -183,14 +183,14 @@ namespace LordeTra.Phone
             {
                 if (faPaiAnimations != null && faPaiAnimations.Count > 0)
                 {
-                    bool delelteP2TW=false;
-                    string[] faPaiIndex = phoneInfo.Split('|');
+                    bool phoneHadCards=false;
+                    string[] phoneInfoParts = phoneInfo.Split('|');
                     int phoneId = -1;
                     // If the id part does not parse, IMEI stays " " and phoneId stays -1. That
                     // normally matches no card, so nothing is removed.
                     string IMEI = " ";
-                    if (int.TryParse(faPaiIndex[0], out phoneId))
-                        IMEI = faPaiIndex[1];
+                    if (int.TryParse(phoneInfoParts[0], out phoneId))
+                        IMEI = phoneInfoParts[1];
                     for (int i = faPaiAnimations.Count - 1; i >= 0; --i)
                     {
                         PhoneStateValue phoneStateValue = faPaiAnimations[i].phoneStateValue;
@@ -203,10 +203,10 @@ namespace LordeTra.Phone
                         }
                         if (phoneStateValue.phoneId==phoneId)
                         {
-                            delelteP2TW = true;
+                            phoneHadCards = true;
                         }
                     }
-                    if (delelteP2TW)
+                    if (phoneHadCards)
                     {
                         curAnimation = null;
                         if (FaPaiAnimation.s_GpuVideoPlayer != null)
@@ -306,13 +306,13 @@ namespace LordeTra.Phone
             }
             if (curSynImage != null&&!curSynImage.m_IsVideo)
             {
-                float value = curSynImage.rectTransform.localScale.x * curSynImage.rectTransform.sizeDelta.x / 80.11f;
+                float value = curSynImage.rectTransform.localScale.x * curSynImage.rectTransform.sizeDelta.x / PhoneStateValue.TableDPI;
                 curSynImageData["width"] = value.ToString("f3");
-                value = curSynImage.rectTransform.localScale.y * curSynImage.rectTransform.sizeDelta.y / 80.11f;
+                value = curSynImage.rectTransform.localScale.y * curSynImage.rectTransform.sizeDelta.y / PhoneStateValue.TableDPI;
                 curSynImageData["height"] = value.ToString("f3");
-                value = (curSynImage.rectTransform.anchoredPosition.x + Screen.width / 2 - phoneManager.rectTransform.anchoredPosition.x) / 80.11f;
+                value = (curSynImage.rectTransform.anchoredPosition.x + Screen.width / 2 - phoneManager.rectTransform.anchoredPosition.x) / PhoneStateValue.TableDPI;
                 curSynImageData["offset_x"] = value.ToString("f3");
-                value = (-(curSynImage.rectTransform.anchoredPosition.y + Screen.height / 2 - phoneManager.rectTransform.anchoredPosition.y)) / 80.11f;
+                value = (-(curSynImage.rectTransform.anchoredPosition.y + Screen.height / 2 - phoneManager.rectTransform.anchoredPosition.y)) / PhoneStateValue.TableDPI;
                 curSynImageData["offset_y"] = value.ToString("f3");
                 curSynImageData["imageid"] = curSynImage.imageId;
                 curSynImageData["image_state"] = (int)imageShowState;
@@ -333,13 +333,13 @@ namespace LordeTra.Phone
                 if (faPaiAnimation.fired&& !faPaiAnimation.m_IsVideo)
                 {
                     JsonData imageSynData = new JsonData();
-                    float value = faPaiAnimation.rectTransform.localScale.x * faPaiAnimation.rectTransform.sizeDelta.x / 80.11f;
+                    float value = faPaiAnimation.rectTransform.localScale.x * faPaiAnimation.rectTransform.sizeDelta.x / PhoneStateValue.TableDPI;
                     imageSynData["width"] = value.ToString("f3");
-                    value = faPaiAnimation.rectTransform.localScale.y * faPaiAnimation.rectTransform.sizeDelta.y / 80.11f;
+                    value = faPaiAnimation.rectTransform.localScale.y * faPaiAnimation.rectTransform.sizeDelta.y / PhoneStateValue.TableDPI;
                     imageSynData["height"] = value.ToString("f3");
-                    value = (faPaiAnimation.rectTransform.anchoredPosition.x + Screen.width / 2 - phoneManager.rectTransform.anchoredPosition.x) / 80.11f;
+                    value = (faPaiAnimation.rectTransform.anchoredPosition.x + Screen.width / 2 - phoneManager.rectTransform.anchoredPosition.x) / PhoneStateValue.TableDPI;
                     imageSynData["offset_x"] = value.ToString("f3");
-                    value = (-(faPaiAnimation.rectTransform.anchoredPosition.y + Screen.height / 2 - phoneManager.rectTransform.anchoredPosition.y)) / 80.11f;
+                    value = (-(faPaiAnimation.rectTransform.anchoredPosition.y + Screen.height / 2 - phoneManager.rectTransform.anchoredPosition.y)) / PhoneStateValue.TableDPI;
                     imageSynData["offset_y"] = value.ToString("f3");
                     imageSynData["imageid"] = faPaiAnimation.imageId;
                     imageSynData["image_state"] = (int)imageShowState;
@@ -364,12 +364,12 @@ namespace LordeTra.Phone
             JsonData imageSynData = new JsonData();
             if (rect != null)
             {
-                float value = rect.localScale.x * rect.sizeDelta.x / 80.11f;
+                float value = rect.localScale.x * rect.sizeDelta.x / PhoneStateValue.TableDPI;
                 imageSynData["width"] = value.ToString("f3");
                 imageSynData["height"] = value.ToString("f3");
-                value = (rect.anchoredPosition.x + Screen.width / 2 - phoneManager.rectTransform.anchoredPosition.x) / 80.11f;
+                value = (rect.anchoredPosition.x + Screen.width / 2 - phoneManager.rectTransform.anchoredPosition.x) / PhoneStateValue.TableDPI;
                 imageSynData["offset_x"] = value.ToString("f3");
-                value = (-(rect.anchoredPosition.y + Screen.height / 2 - phoneManager.rectTransform.anchoredPosition.y)) / 80.11f;
+                value = (-(rect.anchoredPosition.y + Screen.height / 2 - phoneManager.rectTransform.anchoredPosition.y)) / PhoneStateValue.TableDPI;
                 imageSynData["offset_y"] = value.ToString("f3");
                 imageSynData["imageid"] = id;
                 imageSynData["image_state"] = (int)imageShowState;
@@ -379,12 +379,9 @@ namespace LordeTra.Phone
         void SendImageSynSpecial( int id,float width,float offset_x ,float offset_y , ImageShowState imageShowState= ImageShowState.DontChange)
         {
             JsonData imageSynData = new JsonData();
-                float value = width;
-                imageSynData["width"] = value.ToString("f3");
-                value = offset_x;
-                imageSynData["offset_x"] = value.ToString("f3");
-                value = offset_y;
-                imageSynData["offset_y"] = value.ToString("f3");
+                imageSynData["width"] = width.ToString("f3");
+                imageSynData["offset_x"] = offset_x.ToString("f3");
+                imageSynData["offset_y"] = offset_y.ToString("f3");
                 imageSynData["imageid"] = id;
                 imageSynData["image_state"] = (int)imageShowState;
             NetManager.me.SynSendToClientByNet(imageSynData);
@@ -417,10 +414,10 @@ namespace LordeTra.Phone
         {
 
             FaPaiData curData = faPaiData;
-            Vector2 vector2 = new Vector2(faPaiData.x_dir, -faPaiData.y_dir);
+            Vector2 flickDirection = new Vector2(faPaiData.x_dir, -faPaiData.y_dir);
             // The flick direction's Y is inverted and scaled by a random 1.2 to 1.8, so repeated
             // deals spread out.
-            curData.speed_t = vector2 * UnityEngine.Random.Range(1.2f, 1.8f);
+            curData.speed_t = flickDirection * UnityEngine.Random.Range(1.2f, 1.8f);
             curData.speedFactor = 1.5f;
             if (curAnimation != null)
             {
@@ -435,7 +432,7 @@ namespace LordeTra.Phone
                 else
                     prefabs = Resources.Load<GameObject>("Prefabs/PaiWithVideo");
 
-                GameObject g = GameObject.Instantiate(prefabs, paiRoot) as GameObject;
+                GameObject g = GameObject.Instantiate(prefabs, paiRoot);
                
                 RectTransform rectTransform = g.GetComponent<RectTransform>();
                 rectTransform.anchoredPosition = phoneManager.rectTransform.anchoredPosition - new Vector2(Screen.width / 2, Screen.height / 2 + curData.offset * phoneManager.phoneSize.y);
@@ -478,11 +475,11 @@ namespace LordeTra.Phone
                     prefabs = Resources.Load<GameObject>("Prefabs/PaiWithVideo");
 
                 FaPai_Internal_L curData = faPai_Internal_L;
-                GameObject g = GameObject.Instantiate(prefabs, paiRoot) as GameObject;
+                GameObject g = GameObject.Instantiate(prefabs, paiRoot);
                 RectTransform rectTransform = g.GetComponent<RectTransform>();
                 // The spawn offset comes from the phone's screen height in inches, times half,
                 // times 80.11 px per unit.
-                rectTransform.anchoredPosition = phoneManager.rectTransform.anchoredPosition - new Vector2(Screen.width / 2,Screen.height / 2+ curData.offset*curData.phonestate.screen_height_inch/2f*80.11f);
+                rectTransform.anchoredPosition = phoneManager.rectTransform.anchoredPosition - new Vector2(Screen.width / 2,Screen.height / 2+ curData.offset*curData.phonestate.screen_height_inch/2f*PhoneStateValue.TableDPI);
                 FaPaiAnimation faPaiAnimation = new FaPaiAnimation(g.GetComponent<RectTransform>(), null, curData);
                 this.curAnimation = faPaiAnimation;
                 faPaiAnimation.imageId = curData.id;
@@ -509,7 +506,6 @@ namespace LordeTra.Phone
                     ()=> {
                         SendImageSynSpecial(scanLineImage.rectTransform, -9999,ImageShowState.DontChange);
                     } ).OnComplete(()=>{
-                        scanLineImage.image.enabled = false;
                         scanLineImage.image.enabled = false;
                         scanLineImage.gameObject.SetActive(false);
                     });
