@@ -31,7 +31,7 @@ namespace LordeTra.Phone
 
         public bool fired;
 
-        private Vector2 orginPos;
+        private Vector2 originPos;
 
         private Vector2 curSpeed;
 
@@ -53,7 +53,7 @@ namespace LordeTra.Phone
         /// Set by TweenScale so the scale-up tween starts only once per flight, on the first Update
         /// with data.
         /// </summary>
-        bool nottween=false;
+        bool scaleTweened=false;
 
         /// <summary>
         /// Per-card copy of the display's material, created lazily in Update so shader values set
@@ -103,7 +103,7 @@ namespace LordeTra.Phone
             fired = false;
 
             // The starting anchored position is the origin until UpdateOriginPos replaces it.
-            orginPos = t.anchoredPosition;
+            originPos = t.anchoredPosition;
 
             displayUgui = rectTransform.GetComponent<PQVideoGUI>();
             display = rectTransform.GetComponent<RawImage>();
@@ -182,9 +182,9 @@ namespace LordeTra.Phone
         {
             if (pai_Internal_L != null)
             {
-                orginPos = pos - new Vector2(Screen.width / 2, Screen.height / 2);
+                originPos = pos - new Vector2(Screen.width / 2, Screen.height / 2);
 
-                orginPos.y -= pai_Internal_L.offset * phoneStateValue.screen_height_inch / 2 * 80.11f;
+                originPos.y -= pai_Internal_L.offset * phoneStateValue.screen_height_inch / 2 * PhoneStateValue.TableDPI;
             }
         }
 
@@ -265,7 +265,7 @@ namespace LordeTra.Phone
                 // horizontalMove instead.
                 material.SetFloat("_Threshold", 1);
 
-                if (!nottween)
+                if (!scaleTweened)
                 {
                     TweenScale();
                 }
@@ -347,9 +347,9 @@ namespace LordeTra.Phone
                                 // The video URL is built like the picture URL: phone server URL,
                                 // table id, then the video name. The last argument of
                                 // OpenVideoFromFile starts playback as soon as the video opens.
-                                string m_VideoPath = string.Format("{0}{1}/{2}", HttpManager.me.GetUrlById(phoneStateValue.phoneId), NetManager.me.tableId.ToString(), videoName);
+                                string videoPath = string.Format("{0}{1}/{2}", HttpManager.me.GetUrlById(phoneStateValue.phoneId), NetManager.me.tableId.ToString(), videoName);
                                 videoPlayer.Events.AddListener(OnVideoEvent);
-                                videoPlayer.OpenVideoFromFile(MediaPlayer.FileLocation.AbsolutePathOrURL, m_VideoPath, true);
+                                videoPlayer.OpenVideoFromFile(MediaPlayer.FileLocation.AbsolutePathOrURL, videoPath, true);
                             }
 
                             // Clearing data ends the flight branch. Since pai_Internal_L was
@@ -366,10 +366,10 @@ namespace LordeTra.Phone
                 transformer.enabled = false;
 
                // The Transformer is locked above. The card is then positioned each frame from
-               // horizontalMove relative to orginPos.
+               // horizontalMove relative to originPos.
                material.SetFloat("_Threshold", pai_Internal_L.horizontalMove);
 
-                Vector2 pos = orginPos;
+                Vector2 pos = originPos;
 
                 // Positive moves are measured from the phone's right edge, others from its left.
                 // For horizontalMove = 1, x = origin + half screen width + half image width, both
@@ -377,13 +377,13 @@ namespace LordeTra.Phone
                 // mirrors that on the left.
                 if (pai_Internal_L.horizontalMove > 0)
                 {
-                    pos.x += phoneStateValue.screen_width_inch / 2f * 80.11f;
-                    pos.x += (pai_Internal_L.horizontalMove - 0.5f) * phoneStateValue.image_width_inch * 80.11f;
+                    pos.x += phoneStateValue.screen_width_inch / 2f * PhoneStateValue.TableDPI;
+                    pos.x += (pai_Internal_L.horizontalMove - 0.5f) * phoneStateValue.image_width_inch * PhoneStateValue.TableDPI;
                 }
                 else
                 {
-                    pos.x -= phoneStateValue.screen_width_inch / 2f * 80.11f;
-                    pos.x += (pai_Internal_L.horizontalMove + 0.5f) * phoneStateValue.image_width_inch * 80.11f;
+                    pos.x -= phoneStateValue.screen_width_inch / 2f * PhoneStateValue.TableDPI;
+                    pos.x += (pai_Internal_L.horizontalMove + 0.5f) * phoneStateValue.image_width_inch * PhoneStateValue.TableDPI;
                 }
 
                 rectTransform.anchoredPosition = pos;
@@ -441,7 +441,7 @@ namespace LordeTra.Phone
         /// </summary>
         public void TweenScale()
         {
-            nottween = true;
+            scaleTweened = true;
             m_transform.DOScale(4f, 0.4f);
         }
 
@@ -496,8 +496,8 @@ namespace LordeTra.Phone
         {
             float horizontal_inch = float.Parse(p2T_SynImage.x_offset);
             float vertical_inch = float.Parse(p2T_SynImage.y_offset);
-            var dis = new Vector2(horizontal_inch * 80.11f, vertical_inch * 80.11f);
-            rectTransform.anchoredPosition += dis;
+            var offset = new Vector2(horizontal_inch * PhoneStateValue.TableDPI, vertical_inch * PhoneStateValue.TableDPI);
+            rectTransform.anchoredPosition += offset;
         }
 
         #endregion
@@ -510,9 +510,9 @@ namespace LordeTra.Phone
         /// </summary>
         public void ShowImage()
         {
-            float ar = 1920f / 1080f;
-            float d = 2.31f * 80.11f;
-            rectTransform.sizeDelta = new Vector2(d, d / ar);
+            float aspect = 1920f / 1080f;
+            float width = 2.31f * PhoneStateValue.TableDPI;
+            rectTransform.sizeDelta = new Vector2(width, width / aspect);
 
             showImageCoroutine = Boot.me.StartCoroutine(Cor_ShowImage());
         }
@@ -544,16 +544,16 @@ namespace LordeTra.Phone
                     displayUgui._defaultTexture = www.texture;
                     // Height follows the texture's aspect ratio at the configured image width. An
                     // 800×600 picture at 3 inches gives 240.33 wide and 180.25 high.
-                    float ar = (displayUgui._defaultTexture.width * 1f / displayUgui._defaultTexture.height);
-                    float d = phoneStateValue.image_width_inch * 80.11f;
-                    rectTransform.sizeDelta = new Vector2(d, d / ar );
+                    float aspect = (displayUgui._defaultTexture.width * 1f / displayUgui._defaultTexture.height);
+                    float width = phoneStateValue.image_width_inch * PhoneStateValue.TableDPI;
+                    rectTransform.sizeDelta = new Vector2(width, width / aspect );
                 }
                 else if (display != null)
                 {
                     display.texture = www.texture;
-                    float ar = (display.texture.width * 1f / display.texture.height);
-                    float d = phoneStateValue.image_width_inch * 80.11f;
-                    rectTransform.sizeDelta = new Vector2(d, d / ar);
+                    float aspect = (display.texture.width * 1f / display.texture.height);
+                    float width = phoneStateValue.image_width_inch * PhoneStateValue.TableDPI;
+                    rectTransform.sizeDelta = new Vector2(width, width / aspect);
                 }
             }
         }
