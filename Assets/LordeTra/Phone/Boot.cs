@@ -55,8 +55,8 @@ namespace LordeTra.Phone
             if (File.Exists(path))
             {
                 // Any running instance is killed first, so only the newly started process remains.
-                Process[] pqtable_Process = Process.GetProcessesByName("pqtable_server_release");
-                foreach (Process process in pqtable_Process)
+                Process[] serverProcesses = Process.GetProcessesByName("pqtable_server_release");
+                foreach (Process process in serverProcesses)
                 {
                     process.Kill();
                 }
@@ -81,7 +81,7 @@ namespace LordeTra.Phone
             if (PhoneStateValue.PhoneStateValues != null)
                 PhoneStateValue.PhoneStateValues.Clear();
 
-            PhoneStateValue.spawnPosTouchId = -876;
+            PhoneStateValue.spawnPosTouchId = PhoneStateValue.DEFUALTTOUCHID;
             PhoneStateValue.PhoneStateValues = new Dictionary<int, PhoneStateValue>();
 
             FaPaiMgr.me.SetPaiRoot(paiRoot, phoneManager);

@@ -245,16 +245,16 @@ namespace LordeTra.Phone
                         }
                         PhoneStateValue.PhoneStateValues[touchId].showEffect = PhoneStateValue.Command.TTP_Play_Video;
 
-                        // -876 is the value the code resets to when no phones remain. The first
+                        // DEFUALTTOUCHID is the value the code resets to when no phones remain. The first
                         // active touch after that owns the ripple, and other touches only update
                         // their own state.
-                        if (PhoneStateValue.spawnPosTouchId == -876)
+                        if (PhoneStateValue.spawnPosTouchId == PhoneStateValue.DEFUALTTOUCHID)
                         {
                             PhoneStateValue.spawnPosTouchId = touchId;
                         }
                         if (touchId == PhoneStateValue.spawnPosTouchId)
                         {
-                            Vector2 p = RippleEffect.remaptouch((double)x, (double)y);
+                            Vector2 p = RippleEffect.remaptouch(x, y);
                             Debug.Log("坐标点：" + p);
                             // Queues an image sync only when the position changed, so a resting
                             // phone does not trigger one on every report.
@@ -303,12 +303,12 @@ namespace LordeTra.Phone
                     // effect exit waits for the next UpdateRipple through touchUpEvent.
                     if (touchId == PhoneStateValue.spawnPosTouchId)
                     {
-                        PhoneStateValue.spawnPosTouchId = -876;
+                        PhoneStateValue.spawnPosTouchId = PhoneStateValue.DEFUALTTOUCHID;
                     }
                     if (PhoneStateValue.PhoneStateValues.Count <= 0)
                     {
                         this.spawn = false;
-                        PhoneStateValue.spawnPosTouchId = -876;
+                        PhoneStateValue.spawnPosTouchId = PhoneStateValue.DEFUALTTOUCHID;
                         this.updatedByScript = false;
                         touchUpEvent = new TouchUp(ExitPhoneEffect);
                     }
@@ -425,7 +425,7 @@ namespace LordeTra.Phone
         public float ResolutionY
         {
             get { return m_ResolutionY; }
-            set { m_ResolutionY = value; ; }
+            set { m_ResolutionY = value; }
         }
         public float PhysicalScreenWidth
         {
@@ -463,22 +463,16 @@ namespace LordeTra.Phone
         /// </summary>
         private static Vector2 remaptouch(TouchEventArgs e)
         {
-            float x = (float)e.X;
-            float y = (float)e.Y;
-            Vector2 p = new Vector2(x, y);
-            Vector2 p_out = p;
-            p_out.y = 2160 - p_out.y;
-            return p_out;
+            Vector2 p = new Vector2((float)e.X, (float)e.Y);
+            p.y = 2160 - p.y;
+            return p;
         }
 
         private static Vector2 remaptouch(double x, double y)
         {
-            float floatX = (float)x;
-            float floatY = (float)y;
-            Vector2 p = new Vector2(floatX, floatY);
-            Vector2 p_out = p;
-            p_out.y = 2160 - p_out.y;
-            return p_out;
+            Vector2 p = new Vector2((float)x, (float)y);
+            p.y = 2160 - p.y;
+            return p;
         }
         #region xml中发送过来的触摸坐标
         /// <summary>
@@ -508,18 +502,17 @@ namespace LordeTra.Phone
                     }
                     PhoneStateValue.PhoneStateValues[id].showEffect = PhoneStateValue.Command.TTP_Play_Video;
 
-                    if (PhoneStateValue.spawnPosTouchId == -876)
+                    if (PhoneStateValue.spawnPosTouchId == PhoneStateValue.DEFUALTTOUCHID)
                     {
                         PhoneStateValue.spawnPosTouchId = id;
                     }
                     if (id == PhoneStateValue.spawnPosTouchId)
                     {
-                        Vector2 newVector = p;
-                        if (this.phonePoint.x != newVector.x || this.phonePoint.y != newVector.y)
+                        if (this.phonePoint.x != p.x || this.phonePoint.y != p.y)
                         {
                             this.synAllImagesEvent = new SynAllImage_DeleGate(FaPaiMgr.me.ImagesSynAll);
                         }
-                        this.phonePoint = newVector;
+                        this.phonePoint = p;
                         this.spawnPos = new Vector2(phonePoint.x / 3840f, phonePoint.y / 2160f);
                         this.spawn = true;
 
@@ -568,12 +561,12 @@ namespace LordeTra.Phone
                 PhoneStateValue.PhoneStateValues.Remove(id);
                 if (id == PhoneStateValue.spawnPosTouchId)
                 {
-                    PhoneStateValue.spawnPosTouchId = -876;
+                    PhoneStateValue.spawnPosTouchId = PhoneStateValue.DEFUALTTOUCHID;
                 }
                 if (PhoneStateValue.PhoneStateValues.Count <= 0)
                 {
                     this.spawn = false;
-                    PhoneStateValue.spawnPosTouchId = -876;
+                    PhoneStateValue.spawnPosTouchId = PhoneStateValue.DEFUALTTOUCHID;
                     this.updatedByScript = false;
                     touchUpEvent = new TouchUp(ExitPhoneEffect);
                 }
@@ -601,7 +594,7 @@ namespace LordeTra.Phone
             Vector2 p = remaptouch(e);
             lock (socketTouches)
             {
-                socketTouches.Add(() => onTouchMove(e.TouchID, (float)e.Width, (float)e.Height, p));
+                socketTouches.Add(() => onTouchMove(e.TouchID, e.Width, e.Height, p));
             }
         }
 
