@@ -108,7 +108,7 @@ namespace LordeTra.Phone
             {
                 NetManager.me.Update(Time.deltaTime);
 
-                NetManager.me.ParseCommansByBoot();
+                NetManager.me.ParseCommandsByBoot();
 
                 if (rippleEffect)
                     rippleEffect.UpdateRipple(phoneManager);

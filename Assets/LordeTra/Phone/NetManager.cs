@@ -47,14 +47,14 @@ namespace LordeTra.Phone
             }
         }
 
-        public void ParseCommansByBoot()
+        public void ParseCommandsByBoot()
         {   
             if (PqmlSockets != null)
             {
                 
                 foreach (PQMLSocket pQMLSocket in PqmlSockets)
                 {
-                    pQMLSocket.ParseCommansByBoot();
+                    pQMLSocket.ParseCommandsByBoot();
                 }
             }
         }
@@ -216,10 +216,10 @@ namespace LordeTra.Phone
             }
         }
 
-        public void BrocastVideoState(JsonData jsonData)
+        public void BroadcastVideoState(JsonData jsonData)
         {
-            PqmlSockets[0].BrocastVideoState(jsonData);
-            PqmlSockets[1].BrocastVideoState(jsonData);
+            PqmlSockets[0].BroadcastVideoState(jsonData);
+            PqmlSockets[1].BroadcastVideoState(jsonData);
         }
 
         public void SendTableFlag()

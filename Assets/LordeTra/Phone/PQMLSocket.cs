@@ -377,7 +377,7 @@ namespace LordeTra.Phone
 		/// 广播视频状态
 		/// </summary>
 		/// <param name="jsonData"></param>
-		public void BrocastVideoState(JsonData jsonData)
+		public void BroadcastVideoState(JsonData jsonData)
 		{
 			JsonData root = new JsonData();
 			root["table_brocast"] = jsonData;
@@ -459,7 +459,7 @@ namespace LordeTra.Phone
 		/// <summary>
 		/// 必须在主线程中解析指令
 		/// </summary>
-		public void ParseCommansByBoot()
+		public void ParseCommandsByBoot()
 		{
 			ParseCommandsInMain();
 		}

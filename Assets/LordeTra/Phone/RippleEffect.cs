@@ -274,7 +274,7 @@ namespace LordeTra.Phone
                         //已经反馈状态了，系统错误了
                         JsonData data = new JsonData();
                         data["videostatus"] = "2+" + touchId;
-                        NetManager.me.BrocastVideoState(data);
+                        NetManager.me.BroadcastVideoState(data);
                     }
                 }
                 else
@@ -283,7 +283,7 @@ namespace LordeTra.Phone
                     data["videostatus"] = "2+" + touchId;
                     PhoneStateValue phoneValues = new PhoneStateValue();
                     PhoneStateValue.PhoneStateValues.Add(touchId, phoneValues);
-                    NetManager.me.BrocastVideoState(data);
+                    NetManager.me.BroadcastVideoState(data);
                 }
             }
             else
@@ -523,7 +523,7 @@ namespace LordeTra.Phone
                     //已经反馈状态了，系统错误了
                     JsonData data = new JsonData();
                     data["videostatus"] = "2+" + id;
-                    NetManager.me.BrocastVideoState(data);
+                    NetManager.me.BroadcastVideoState(data);
                 }
             }
             else
@@ -539,7 +539,7 @@ namespace LordeTra.Phone
                     ResourceMgr._Instance.UpdateGrassRemove(id);
                     PhoneStateValue phoneValues = new PhoneStateValue();
                     PhoneStateValue.PhoneStateValues.Add(id, phoneValues);
-                    NetManager.me.BrocastVideoState(data);
+                    NetManager.me.BroadcastVideoState(data);
                 }
 
             }
