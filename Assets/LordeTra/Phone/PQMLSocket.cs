@@ -22,20 +22,20 @@ namespace LordeTra.Phone
 
 		bool isConnecting;
 
-		StringBuilder recievedBuffer;
+		StringBuilder receivedBuffer;
 	
 		float time;
 
 		bool sendFlag;
 
 		int maxCacheLength = 1024;
-		byte[] recievedCacheBuffer;
+		byte[] receivedCacheBuffer;
 		int curCacheIndex;
 		int parseCommandStart;
 		int lastCacheSize;
 		int lastCacheLength;
 
-		float timeInternal = 4f;
+		float reconnectInterval = 4f;
 
 		private string m_ip;
 		private int m_port;
@@ -107,10 +107,10 @@ namespace LordeTra.Phone
 			time = 0f;
 
 			// 缓冲容器
-			recievedCacheBuffer = new byte[maxCacheLength];
+			receivedCacheBuffer = new byte[maxCacheLength];
 			curCacheIndex = 0;
 			
-			recievedBuffer = new StringBuilder();
+			receivedBuffer = new StringBuilder();
 			// Replacing the command dictionary drops any queued commands that the main thread has
 			// not yet parsed.
 			commands = new Dictionary<int, Queue<JsonData>>();
@@ -210,7 +210,7 @@ namespace LordeTra.Phone
 				while (m_IsOnline)
 				{
 					Array.Clear(headerBuffer, 0, headerSize);
-					recievedBuffer.Remove(0, recievedBuffer.Length);
+					receivedBuffer.Remove(0, receivedBuffer.Length);
 					//首先接收序列号和body的字节数
 					int left_header = headerSize;
 					while (ParseHeader(headerSize, ref left_header) != 0) ;
@@ -224,16 +224,16 @@ namespace LordeTra.Phone
 					while (bodyLen > 0 && ParseBody(bodyLen, ref left) != 0) ;
 
 					// Only a non-empty body is parsed; frames with an empty body are dropped.
-					if (recievedBuffer.Length > 0)
+					if (receivedBuffer.Length > 0)
 					{
 						// A message that does not parse is dropped; the link goes on reading.
 						try
 						{
-							ParseJsonCommand(headId, recievedBuffer.ToString());
+							ParseJsonCommand(headId, receivedBuffer.ToString());
 						}
 						catch (JsonException ex)
 						{
-							Debug.LogError(string.Format("接收异常：:{0}\n{1}", recievedBuffer, ex.Message));
+							Debug.LogError(string.Format("接收异常：:{0}\n{1}", receivedBuffer, ex.Message));
 						}
 					}
 				}
@@ -257,12 +257,12 @@ namespace LordeTra.Phone
 		{
 			// Received bytes go at offset total - left, so partial reads build the header up in
 			// order.
-			uint count = (ushort)tcpClient.Client.Receive(headerBuffer, total - left, left, SocketFlags.None);
+			int count = tcpClient.Client.Receive(headerBuffer, total - left, left, SocketFlags.None);
 			// Zero bytes means the peer closed the connection; nothing more will arrive.
 			if (count == 0)
 				throw new SocketException((int)SocketError.ConnectionReset);
 
-			left -= (int)count;
+			left -= count;
 
 			return left;
 		}
@@ -278,7 +278,7 @@ namespace LordeTra.Phone
 			// Each part is decoded on its own, so a multi-byte UTF-8 character split across two
 			// reads turns into replacement characters.
 			string str = Encoding.UTF8.GetString(tempBuffers, 0, count);
-			recievedBuffer.Append(str);
+			receivedBuffer.Append(str);
 			left -= count;
 
 			return left;
@@ -396,9 +396,7 @@ namespace LordeTra.Phone
 				return;
 			}
 
-			string str = jsonData.ToJson();
-			
-			SendStr(str);
+			SendStr(jsonData.ToJson());
 		}
 
 		void SendStr(string str)
@@ -418,7 +416,7 @@ namespace LordeTra.Phone
 
 		/// <summary>
 		/// Call once per frame from the main thread. While offline, a reconnect is tried every 4
-		/// seconds (timeInternal) when no attempt is pending. On the first frame online, the table
+		/// seconds (reconnectInterval) when no attempt is pending. On the first frame online, the table
 		/// ID is sent once.
 		/// </summary>
 		public void Update(float dt)
@@ -427,7 +425,7 @@ namespace LordeTra.Phone
 			{
 				time += dt;
 				//间隔time执行
-				if(time > timeInternal)
+				if(time > reconnectInterval)
 				{
 					time = 0;
 					//不在连接中
@@ -472,15 +470,15 @@ namespace LordeTra.Phone
 		{
 			lock (commands)
 			{
-				foreach (KeyValuePair<int, Queue<JsonData>> dics in commands)
+				foreach (KeyValuePair<int, Queue<JsonData>> senderCommands in commands)
 				{
-					while (dics.Value.Count > 0)
+					while (senderCommands.Value.Count > 0)
 					{
-						JsonData data = dics.Value.Dequeue();
+						JsonData data = senderCommands.Value.Dequeue();
 						PhoneStateValue phoneStatus;
 						// Gesture and sync commands are only handled when their sender ID already
 						// maps to a registered phone.
-						if (PhoneStateValue.HasPhoneId(dics.Key, out phoneStatus))
+						if (PhoneStateValue.HasPhoneId(senderCommands.Key, out phoneStatus))
 						{
 							if (data.ContainsKey("fapai_horizontalMove"))
 							{
@@ -506,9 +504,9 @@ namespace LordeTra.Phone
 								data["fapai"]["offset"] = float.Parse((string)data["fapai"]["offset"]);
 								data["fapai"]["x_dir"] = float.Parse((string)data["fapai"]["x_dir"]);
 								data["fapai"]["y_dir"] = float.Parse((string)data["fapai"]["y_dir"]);
-								FaPaiData fama = JsonMapper.ToObject<FaPaiData>(data["fapai"].ToJson());
-								fama.phonestate = phoneStatus;
-								FaPaiMgr.me.SetData(fama);
+								FaPaiData faPaiData = JsonMapper.ToObject<FaPaiData>(data["fapai"].ToJson());
+								faPaiData.phonestate = phoneStatus;
+								FaPaiMgr.me.SetData(faPaiData);
 								FaPaiMgr.me.Update(Time.deltaTime);
 								continue;
 							}
@@ -517,8 +515,8 @@ namespace LordeTra.Phone
 						else if(data.ContainsKey("FaPai_Android_Info"))
 						{
 							//旧版android手机。功能只有登陆第一次
-							FaPai_Android_Info aInfo = JsonMapper.ToObject<FaPai_Android_Info>(data["FaPai_Android_Info"].ToJson());
-							int touchid = aInfo.touchid;
+							FaPai_Android_Info androidInfo = JsonMapper.ToObject<FaPai_Android_Info>(data["FaPai_Android_Info"].ToJson());
+							int touchid = androidInfo.touchid;
 							// Returns from the whole method, leaving commands from other senders
 							// queued until the next call.
 							if (PhoneStateValue.PhoneStateValues.ContainsKey(touchid) == false)
@@ -526,20 +524,20 @@ namespace LordeTra.Phone
 							phoneStatus = PhoneStateValue.PhoneStateValues[touchid];
 							// A phone is bound to this sender only while its touch slot is in the
 							// TTP_Phone_Up state.
-							if (PhoneStateValue.PhoneStateValues.ContainsKey(aInfo.touchid) &&
-							PhoneStateValue.PhoneStateValues[aInfo.touchid].showEffect == PhoneStateValue.Command.TTP_Phone_Up)
+							if (PhoneStateValue.PhoneStateValues.ContainsKey(androidInfo.touchid) &&
+							PhoneStateValue.PhoneStateValues[androidInfo.touchid].showEffect == PhoneStateValue.Command.TTP_Phone_Up)
 							{
-								Debug.LogError("touchid " + aInfo.touchid + "    修改了videostate    phoneid" + dics.Key);
-								phoneStatus.phoneId = dics.Key;
-                                phoneStatus.image_width_inch = float.Parse(aInfo.image_width_inch);
-                                phoneStatus.image_height_inch = float.Parse(aInfo.image_height_inch);
-                                phoneStatus.screen_width_inch = float.Parse(aInfo.screen_width_inch);
-                                phoneStatus.screen_height_inch = float.Parse(aInfo.screen_height_inch);
-								phoneStatus.IMEI = aInfo.imei;
+								Debug.LogError("touchid " + androidInfo.touchid + "    修改了videostate    phoneid" + senderCommands.Key);
+								phoneStatus.phoneId = senderCommands.Key;
+                                phoneStatus.image_width_inch = float.Parse(androidInfo.image_width_inch);
+                                phoneStatus.image_height_inch = float.Parse(androidInfo.image_height_inch);
+                                phoneStatus.screen_width_inch = float.Parse(androidInfo.screen_width_inch);
+                                phoneStatus.screen_height_inch = float.Parse(androidInfo.screen_height_inch);
+								phoneStatus.IMEI = androidInfo.imei;
 								phoneStatus.loadPicState = PhoneStateValue.LoadPictureState.Start;
-								phoneStatus.showEffect = (PhoneStateValue.Command)aInfo.videostatus;
+								phoneStatus.showEffect = (PhoneStateValue.Command)androidInfo.videostatus;
 								//进行网络获取照片
-								HttpManager.me.GetPicList(dics.Key, NetManager.me.tableId.ToString(), phoneStatus.IMEI, phoneStatus.GetPicList);//此处必须获取
+								HttpManager.me.GetPicList(senderCommands.Key, NetManager.me.tableId.ToString(), phoneStatus.IMEI, phoneStatus.GetPicList);//此处必须获取
 								continue;
 							}
 						}
@@ -548,13 +546,13 @@ namespace LordeTra.Phone
 						//手机滑动指令最后一条
 						if (data.ContainsKey("fapai_end"))
 						{
-							FaPaiMgr.me.pai_touch_move_end = dics.Key;
+							FaPaiMgr.me.pai_touch_move_end = senderCommands.Key;
 							FaPaiMgr.me.Update(Time.deltaTime);
 						}
 						//复原手机
 						else if (data.ContainsKey("reset"))
 						{
-							FaPaiMgr.me.reset_image_event = dics.Key + "|" + (string)data["reset"];
+							FaPaiMgr.me.reset_image_event = senderCommands.Key + "|" + (string)data["reset"];
 							FaPaiMgr.me.Update(Time.deltaTime);
 						}
 						
