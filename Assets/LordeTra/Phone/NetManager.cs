@@ -80,14 +80,14 @@ namespace LordeTra.Phone
         IEnumerator GetPlatFormInfo(string ip, int port, System.Action action = null)
         {
             string tableSerialNum = null;
-            DEVICE_PLATFORM_INFO dEVICE_PLATFORM_INFO = new DEVICE_PLATFORM_INFO();
+            DEVICE_PLATFORM_INFO platformInfo = new DEVICE_PLATFORM_INFO();
             while (Application.isPlaying)
             {
                 
-                if (InputManager._Instance.magictableInterface != null && InputManager._Instance.magictableInterface.GetPlatFormInfo(ref dEVICE_PLATFORM_INFO))
+                if (InputManager._Instance.magictableInterface != null && InputManager._Instance.magictableInterface.GetPlatFormInfo(ref platformInfo))
                 {
                     
-                    tableSerialNum = dEVICE_PLATFORM_INFO.SN;
+                    tableSerialNum = platformInfo.SN;
                     Debug.Log("完整触摸框序列号： " + tableSerialNum);
                     Debug.Log("    长度： " + tableSerialNum.Length);
                     break;
@@ -126,16 +126,16 @@ namespace LordeTra.Phone
                 // old ones open.
                 Close();
                 PqmlSockets = new List<PQMLSocket>();
-                PQMLSocket pqMLSocket = new PQMLSocket();
-                pqMLSocket.isLocalServer = true;
+                PQMLSocket localSocket = new PQMLSocket();
+                localSocket.isLocalServer = true;
                 // Insertion order matters: routing code treats index 0 as local and index 1 as
                 // remote.
-                pqMLSocket.InitNetwork("127.0.0.1", port);
-                PqmlSockets.Add(pqMLSocket);
-                PQMLSocket pqMLSocket2 = new PQMLSocket();
-                pqMLSocket2.isLocalServer = false;
-                pqMLSocket2.InitNetwork(ip, port);
-                PqmlSockets.Add(pqMLSocket2);
+                localSocket.InitNetwork("127.0.0.1", port);
+                PqmlSockets.Add(localSocket);
+                PQMLSocket remoteSocket = new PQMLSocket();
+                remoteSocket.isLocalServer = false;
+                remoteSocket.InitNetwork(ip, port);
+                PqmlSockets.Add(remoteSocket);
                 if (action != null)
                 {
                     action();
@@ -143,7 +143,7 @@ namespace LordeTra.Phone
             }
         }
 
-        const string defualtContentDir = "/DefaultContent";
+        const string defaultContentDir = "/DefaultContent";
         /// <summary>
         /// A missing table folder is filled from DefaultContent. Otherwise, and only when
         /// needSetDefaultFiles is set, a null newFiles resets the table folder from the defaults,
@@ -151,13 +151,13 @@ namespace LordeTra.Phone
         /// only on that path.
         /// </summary>
         public void SetDefaultFiles(string newFiles = null, bool needSetDefaultFiles = false, System.Action call = null) {
-            string defaultPath = Environment.CurrentDirectory + defualtContentDir;
+            string defaultPath = Environment.CurrentDirectory + defaultContentDir;
             string targetPath = Environment.CurrentDirectory + "/nginx/html/img/" + tableId;
             if (!Directory.Exists(targetPath))
             {
                 Directory.CreateDirectory(targetPath);
-                string[] filess = Directory.GetFiles(defaultPath);
-                foreach (string target in filess) {
+                string[] defaultFiles = Directory.GetFiles(defaultPath);
+                foreach (string target in defaultFiles) {
                     string fileName = Path.GetFileName(target);
                     File.Copy(target , targetPath + "/" + fileName , true);
                 }
@@ -236,8 +236,8 @@ namespace LordeTra.Phone
             {
                 // Phone ids above 5000 go through the remote socket and the rest through the local
                 // one. -999, the unassigned id, is sent to both.
-                var j = phoneId > 5000 ? 1 : 0;
-                PqmlSockets[j].SendToClientByNet(data, phoneId);
+                var socketIndex = phoneId > 5000 ? 1 : 0;
+                PqmlSockets[socketIndex].SendToClientByNet(data, phoneId);
             }
             else
             {
@@ -248,11 +248,11 @@ namespace LordeTra.Phone
 
         public void SynSendToClientByNet(JsonData data, int phoneId)
         {
-            var j = phoneId > 5000 ? 1 : 0;
+            var socketIndex = phoneId > 5000 ? 1 : 0;
             // Only local-server phones get the synchronous send; ids above 5000 are dropped here.
-            if (j == 0)
+            if (socketIndex == 0)
             {
-                PqmlSockets[j].SynSendToClientByNet(data, phoneId);
+                PqmlSockets[socketIndex].SynSendToClientByNet(data, phoneId);
             }
 
 
