@@ -39,7 +39,7 @@ namespace LordeTra.Phone
 
         DateTime startTime;
 
-        Action<bool, string> upload_Image;
+        Action<bool, string> uploadCallback;
         public static HttpManager me
         {
             get
@@ -71,7 +71,7 @@ namespace LordeTra.Phone
         {
             if (Check(files, serialNum, callback))
             {
-                upload_Image = callback;
+                uploadCallback = callback;
                 isUploading = true;
                 curUploadServerCount = 0;
                 uploadingOneFile = false;
@@ -93,9 +93,9 @@ namespace LordeTra.Phone
                     JsonData jsonData = JsonMapper.ToObject<JsonData>(ret);
                     // Refuses the batch when the server already holds more than 20 files. This
                     // only applies when uploading and a callback is set.
-                    if (jsonData.Count > maxUploadFileCount && isUpload && upload_Image != null)
+                    if (jsonData.Count > maxUploadFileCount && isUpload && uploadCallback != null)
                     {
-                        upload_Image(false, $"precheck|上传文件个数大最大限制");
+                        uploadCallback(false, $"precheck|上传文件个数大最大限制");
                         isUploading = false;
                         return;
                     }
@@ -112,9 +112,9 @@ namespace LordeTra.Phone
             {
                 // Without the server's list the batch ends as a precheck failure.
                 isUploading = false;
-                if (upload_Image != null)
+                if (uploadCallback != null)
                 {
-                    upload_Image(false, "precheck|获取文件列表失败");
+                    uploadCallback(false, "precheck|获取文件列表失败");
                 }
             }
         }
@@ -194,9 +194,9 @@ namespace LordeTra.Phone
             {
                 Debug.Log("上传结束");
                 isUploading = false;
-                if (upload_Image != null)
+                if (uploadCallback != null)
                 {
-                    upload_Image(true, string.Empty);
+                    uploadCallback(true, string.Empty);
                 }
             }
             else
@@ -227,31 +227,31 @@ namespace LordeTra.Phone
                         if (videoBytes.LongLength <= maxUploadLength)
                         {
                             string fileName = (DateTime.Now.Subtract(startTime)).TotalSeconds.ToString("0000.000");
-                            form.AddBinaryData("video", videoBytes, (fileName) + Path.GetExtension(files[0]));
+                            form.AddBinaryData("video", videoBytes, fileName + Path.GetExtension(files[0]));
                             form.AddBinaryData("thumbnail", File.ReadAllBytes(files[1]), fileName + ".png");
                         }
                         else
                         {
-                            if (upload_Image != null)
+                            if (uploadCallback != null)
                             {
-                                upload_Image(false, $"{filePath} 文件超过100M");
+                                uploadCallback(false, $"{filePath} 文件超过100M");
                             }
                             yield break;
                         }
                     }
                     else
                     {
-                        byte[] videoBytes = File.ReadAllBytes(filePath);
-                        if (videoBytes.LongLength <= 5 * 1024 * 1024)
+                        byte[] pictureBytes = File.ReadAllBytes(filePath);
+                        if (pictureBytes.LongLength <= 5 * 1024 * 1024)
                         {
                             string fileName = (DateTime.Now.Subtract(startTime)).TotalSeconds.ToString("0000.000") + Path.GetExtension(filePath);
-                            form.AddBinaryData("picture", videoBytes, fileName);
+                            form.AddBinaryData("picture", pictureBytes, fileName);
                         }
                         else
                         {
-                            if (upload_Image != null)
+                            if (uploadCallback != null)
                             {
-                                upload_Image(false, $"{filePath} 文件超过10M");
+                                uploadCallback(false, $"{filePath} 文件超过10M");
                             }
                             yield break;
                         }
@@ -260,9 +260,9 @@ namespace LordeTra.Phone
                 catch (Exception e)
                 {
                     // A listed file that is missing or cannot be read is reported and skipped.
-                    if (upload_Image != null)
+                    if (uploadCallback != null)
                     {
-                        upload_Image(false, $"{filePath} 文件读取出错{e.Message}");
+                        uploadCallback(false, $"{filePath} 文件读取出错{e.Message}");
                     }
                     yield break;
                 }
@@ -278,16 +278,16 @@ namespace LordeTra.Phone
                     {
                         if (string.IsNullOrEmpty(www.error))
                         {
-                            if (upload_Image != null)
+                            if (uploadCallback != null)
                             {
-                                upload_Image(true, $"{filePath}上传成功");
+                                uploadCallback(true, $"{filePath}上传成功");
                             }
                         }
                         else
                         {
-                            if (upload_Image != null)
+                            if (uploadCallback != null)
                             {
-                                upload_Image(false, $"{filePath} 文件上传出错{www.error}");
+                                uploadCallback(false, $"{filePath} 文件上传出错{www.error}");
                             }
                         }
                     }
@@ -317,16 +317,16 @@ namespace LordeTra.Phone
                 {
                     if (string.IsNullOrEmpty(www.error))
                     {
-                        if (upload_Image != null)
+                        if (uploadCallback != null)
                         {
-                            upload_Image(true, $"{filePath}删除成功");
+                            uploadCallback(true, $"{filePath}删除成功");
                         }
                     }
                     else
                     {
-                        if (upload_Image != null)
+                        if (uploadCallback != null)
                         {
-                            upload_Image(false, $"{filePath} 文件删除出错");
+                            uploadCallback(false, $"{filePath} 文件删除出错");
                         }
                     }
                 }
@@ -339,13 +339,13 @@ namespace LordeTra.Phone
         IEnumerator GetPicList(string url, bool isUpload, string relativePath, Action<bool, string, string, bool> get_PicList = null)
         {
             string path = $"{url}getPicList_{ relativePath }";
-            UnityWebRequest get = UnityWebRequest.Get(path);
-            yield return get.SendWebRequest();
-            if (get.isDone)
+            UnityWebRequest request = UnityWebRequest.Get(path);
+            yield return request.SendWebRequest();
+            if (request.isDone)
             {
-                if (!string.IsNullOrEmpty(get.error))
+                if (!string.IsNullOrEmpty(request.error))
                 {
-                    Debug.Log($"获取文件列表失败： {get.error}   ip:{path}");
+                    Debug.Log($"获取文件列表失败： {request.error}   ip:{path}");
                     if (get_PicList != null)
                     {
                         get_PicList(false, string.Empty, url, isUpload);
@@ -353,10 +353,10 @@ namespace LordeTra.Phone
                 }
                 else
                 {
-                    Debug.Log($"获取文件列表成功： {get.downloadHandler.text}    ip:{path}");
+                    Debug.Log($"获取文件列表成功： {request.downloadHandler.text}    ip:{path}");
                     if (get_PicList != null)
                     {
-                        get_PicList(true, get.downloadHandler.text, url, isUpload);
+                        get_PicList(true, request.downloadHandler.text, url, isUpload);
                     }
                 }
             }
@@ -395,9 +395,9 @@ namespace LordeTra.Phone
             }
             else
             {
-                JsonData jsonData = JsonMapper.ToObject<JsonData>(save_Profile);
-                JsonData jsonData1 = JsonMapper.ToObject<JsonData>(str);
-                if (jsonData.ToJson() == jsonData1.ToJson())
+                JsonData savedJson = JsonMapper.ToObject<JsonData>(save_Profile);
+                JsonData newJson = JsonMapper.ToObject<JsonData>(str);
+                if (savedJson.ToJson() == newJson.ToJson())
                 {
                     return true;
                 }
