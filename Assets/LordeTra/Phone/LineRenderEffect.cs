@@ -23,7 +23,7 @@ namespace LordeTra.Phone
 		private int curveCount = 0;
 		private int layerOrder;
 		private float curTime = 0;
-		private float orginScale=-1;
+		private float originScale=-1;
 
 		public void InitPhase()
 		{
@@ -55,20 +55,20 @@ namespace LordeTra.Phone
 
 			// Only the first call records the scale to return to, so later pulses always bounce
 			// back to that first value.
-			if (orginScale < 0)
+			if (originScale < 0)
 			{
-				orginScale = scale;
+				originScale = scale;
 			}
-			Tweener cc = rectTransform.DOScale(scale, t);
+			Tweener tweener = rectTransform.DOScale(scale, t);
 			if (needBack)
 			{
-				cc.OnComplete(TweenOrgin);
+				tweener.OnComplete(TweenOrigin);
 			}
 
 		}
-		void TweenOrgin()
+		void TweenOrigin()
 		{
-			rectTransform.DOScale(orginScale, 0.2f);
+			rectTransform.DOScale(originScale, 0.2f);
 		}
 		
 		void TweenPos()
@@ -81,7 +81,7 @@ namespace LordeTra.Phone
 		{
 			// Consecutive curves share an end point, so n curves need 3n+1 points; with 4 points
 			// this gives one curve, while 6 points would give 2 curves and index past the array.
-			curveCount = (int)(controlPoints.Length / 3);
+			curveCount = controlPoints.Length / 3;
 			DrawCurve();
 		}
 
@@ -113,7 +113,7 @@ namespace LordeTra.Phone
 				curTime = 0;
 
 				float tween = Random.Range(0.01f,0.05f);
-				TweenScale(orginScale + tween, 0.1f, true);
+				TweenScale(originScale + tween, 0.1f, true);
 
 				moveSpeed = Random.Range(0.3f,0.5f);
 			}
