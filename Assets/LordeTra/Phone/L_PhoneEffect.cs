@@ -20,10 +20,10 @@ namespace LordeTra.Phone
             backgroundTopBot.SetActive(false);
             background.gameObject.SetActive(false);
 
-            // The cast assumes this component sits on a UI object; on a plain Transform re would
+            // The cast assumes this component sits on a UI object; on a plain Transform rect would
             // be null and the next line would throw.
-            RectTransform re = transform as RectTransform;
-            re.sizeDelta = new Vector2(1080, 1080);
+            RectTransform rect = transform as RectTransform;
+            rect.sizeDelta = new Vector2(1080, 1080);
 
             Debug.Log("进入特效 L");
             // Sets the animator parameters before restarting the glow state at time zero, so the
@@ -67,7 +67,7 @@ namespace LordeTra.Phone
         }
         /// <summary>
         /// Starts the dark-line sync at once and the highlight-line sync lineSynTime seconds later
-        /// through CossPlay.
+        /// through DelayHighLineSyn.
         /// </summary>
         public void ShowVideo()
         {
@@ -76,7 +76,7 @@ namespace LordeTra.Phone
             synDarkLine = false;
             Debug.Log("可以同步暗线和亮线");
             FaPaiMgr.me.DODarkLineSyn();
-            StartCoroutine(CossPlay());
+            StartCoroutine(DelayHighLineSyn());
         }
         public Image background;
         public GameObject backgroundTopBot;
@@ -88,9 +88,9 @@ namespace LordeTra.Phone
         {
             Debug.Log("可以同步暗线和亮线");
             FaPaiMgr.me.DODarkLineSyn();
-            StartCoroutine(CossPlay());
+            StartCoroutine(DelayHighLineSyn());
         }
-        private IEnumerator CossPlay()
+        private IEnumerator DelayHighLineSyn()
         {
             // With the default lineSynTime of 4.125 the highlight line starts 4.125 s after the
             // dark line.
