@@ -82,34 +82,34 @@ namespace LordeTra.Phone
 				if (OpenFileDialog.GetOpenFileName(ofn))
 				{
 
-					List<string> fileWans = new List<string>();
+					List<string> selectedFiles = new List<string>();
 					// Walks the returned null-separated wide strings: each step moves past
-					// st.Length UTF-16 chars plus the terminator (2 bytes each) until an empty
+					// path.Length UTF-16 chars plus the terminator (2 bytes each) until an empty
 					// string ends the list.
-					long fileNums = (long)ofn.file;
-					string st = System.Runtime.InteropServices.Marshal.PtrToStringAuto(ofn.file);
-					while (st.Length > 0)
+					long address = (long)ofn.file;
+					string path = System.Runtime.InteropServices.Marshal.PtrToStringAuto(ofn.file);
+					while (path.Length > 0)
 					{
-						fileWans.Add(st);
-						fileNums += (st.Length * 2 + 2);
-						ofn.file = (System.IntPtr)fileNums;
-						st = System.Runtime.InteropServices.Marshal.PtrToStringAuto(ofn.file);
+						selectedFiles.Add(path);
+						address += (path.Length * 2 + 2);
+						ofn.file = (System.IntPtr)address;
+						path = System.Runtime.InteropServices.Marshal.PtrToStringAuto(ofn.file);
 					}
 
 
-					if (fileWans.Count == 1)
+					if (selectedFiles.Count == 1)
 					{
 						string newPath = InputManager._Instance.usbPath + "/PQOfficeFile";
-						string extensions = Path.GetExtension(fileWans[0]);
-						if (extensions == ".pptx" || extensions == ".ppt")
+						string extension = Path.GetExtension(selectedFiles[0]);
+						if (extension == ".pptx" || extension == ".ppt")
 						{
 							// Cleared again at the end in every case, so the callback-null path
 							// also releases the lock.
 							working = false;
 						}
-						string savedPath = fileSaveDir + "/" + Path.GetFileName(fileWans[0]);
-						File.Copy(fileWans[0], savedPath, true);
-						callback(true, savedPath, fileWans.ToArray());
+						string savedPath = fileSaveDir + "/" + Path.GetFileName(selectedFiles[0]);
+						File.Copy(selectedFiles[0], savedPath, true);
+						callback(true, savedPath, selectedFiles.ToArray());
 					}
 
 
