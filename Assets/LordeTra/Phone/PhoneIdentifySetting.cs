@@ -188,7 +188,7 @@ namespace LordeTra.Phone
                 if (string.IsNullOrEmpty(www.error) && www.isDone)
                 {
                     GameObject obj = Instantiate<GameObject>(prefab, horizontalLayoutGroups[group].transform);
-                    RectTransform delyBtnTrans = obj.transform as RectTransform;
+                    RectTransform itemTrans = obj.transform as RectTransform;
 
                     RectTransform parentRect = horizontalLayoutGroups[group].transform as RectTransform;
 
@@ -197,7 +197,7 @@ namespace LordeTra.Phone
                     // wide and the second 210.
                     float spacing = horizontalLayoutGroups[group].transform.childCount > 1 ? horizontalLayoutGroups[group].spacing : 0;
 
-                    parentRect.sizeDelta += new Vector2(delyBtnTrans.sizeDelta.x + spacing, 0);
+                    parentRect.sizeDelta += new Vector2(itemTrans.sizeDelta.x + spacing, 0);
 
                     RawImage rawImage = obj.GetComponent<RawImage>();
                     rawImage.texture = www.texture;
@@ -237,32 +237,32 @@ namespace LordeTra.Phone
             // The key is read before the object is destroyed, because the sibling index is gone
             // once it is. Keys in uploadList are sibling indices (videos offset by 10000), so a
             // removal shifts the positions of the items after it and their keys move with them.
-            int picDicIndex1 = minusBtn.transform.parent.GetSiblingIndex() + group * 10000;
+            int uploadKey = minusBtn.transform.parent.GetSiblingIndex() + group * 10000;
             minusBtnTrans[group].Remove(minusBtn.transform);
 
-            RectTransform delBtnTel = minusBtn.transform.parent as RectTransform;
-            RectTransform parentTel = horizontalLayoutGroups[group].transform as RectTransform;
+            RectTransform itemRect = minusBtn.transform.parent as RectTransform;
+            RectTransform parentRect = horizontalLayoutGroups[group].transform as RectTransform;
             // This mirrors the add path: the first child carries no gap, the later ones each carry
             // one spacing.
             if (horizontalLayoutGroups[group].transform.childCount > 1)
             {
-                parentTel.sizeDelta = new Vector2(parentTel.sizeDelta.x - delBtnTel.sizeDelta.x - horizontalLayoutGroups[group].spacing, parentTel.sizeDelta.y);
+                parentRect.sizeDelta = new Vector2(parentRect.sizeDelta.x - itemRect.sizeDelta.x - horizontalLayoutGroups[group].spacing, parentRect.sizeDelta.y);
             }
             else
             {
-                parentTel.sizeDelta = new Vector2(0, parentTel.sizeDelta.y);
+                parentRect.sizeDelta = new Vector2(0, parentRect.sizeDelta.y);
             }
             DestroyImmediate(minusBtn.transform.parent.gameObject);
 
-            if (uploadList.ContainsKey(picDicIndex1))
+            if (uploadList.ContainsKey(uploadKey))
             {
-                uploadList.Remove(picDicIndex1);
+                uploadList.Remove(uploadKey);
             }
             List<int> keys = new List<int>(uploadList.Keys);
             keys.Sort();
             foreach (int key in keys)
             {
-                if (key > picDicIndex1 && key < group * 10000 + 10000)
+                if (key > uploadKey && key < group * 10000 + 10000)
                 {
                     uploadList.Add(key - 1, uploadList[key]);
                     uploadList.Remove(key);
@@ -375,13 +375,13 @@ namespace LordeTra.Phone
                                 Transform addBtn = horizontalLayoutGroups[index].transform.GetChild(horizontalLayoutGroups[index].transform.childCount - 1);
                                 GameObject obj = Instantiate<GameObject>(prefab, horizontalLayoutGroups[index].transform);
 
-                                RectTransform delyBtnTrans = obj.transform as RectTransform;
+                                RectTransform itemTrans = obj.transform as RectTransform;
 
                                 RectTransform parentRect = horizontalLayoutGroups[index].transform as RectTransform;
 
                                 float spacing = horizontalLayoutGroups[index].transform.childCount > 1 ? horizontalLayoutGroups[index].spacing : 0;
 
-                                parentRect.sizeDelta = new Vector2(parentRect.sizeDelta.x + delyBtnTrans.sizeDelta.x + spacing, parentRect.sizeDelta.y);
+                                parentRect.sizeDelta = new Vector2(parentRect.sizeDelta.x + itemTrans.sizeDelta.x + spacing, parentRect.sizeDelta.y);
 
                                 RawImage rawImage = obj.GetComponent<RawImage>();
                                 rawImage.texture = www.texture;
@@ -433,13 +433,13 @@ namespace LordeTra.Phone
                             media.enabled = true;
                         }
 
-                        RectTransform delyBtnTrans = obj.transform as RectTransform;
+                        RectTransform itemTrans = obj.transform as RectTransform;
 
                         RectTransform parentRect = horizontalLayoutGroups[index].transform as RectTransform;
 
                         float spacing = horizontalLayoutGroups[index].transform.childCount > 1 ? horizontalLayoutGroups[index].spacing : 0;
 
-                        parentRect.sizeDelta = new Vector2(parentRect.sizeDelta.x + delyBtnTrans.sizeDelta.x + spacing, parentRect.sizeDelta.y);
+                        parentRect.sizeDelta = new Vector2(parentRect.sizeDelta.x + itemTrans.sizeDelta.x + spacing, parentRect.sizeDelta.y);
 
                         Button minusBtn = obj.GetComponentInChildren<Button>();
                         minusBtn.onClick.AddListener(() => HandleMinusCupItem(minusBtn, -1, string.Empty, index));
@@ -524,12 +524,12 @@ namespace LordeTra.Phone
                         if (string.IsNullOrEmpty(www.error) && www.isDone)
                         {
                             GameObject obj = Instantiate<GameObject>(prefab, horizontalLayoutGroups[2].transform);
-                            RectTransform delyBtnTrans = obj.transform as RectTransform;
+                            RectTransform itemTrans = obj.transform as RectTransform;
                             RectTransform pParentRect = horizontalLayoutGroups[2].transform as RectTransform;
                             float spacing = horizontalLayoutGroups[2].transform.childCount > 1
                                 ? horizontalLayoutGroups[2].spacing
                                 : 0;
-                            pParentRect.sizeDelta = new Vector2(pParentRect.sizeDelta.x + delyBtnTrans.sizeDelta.x + spacing, pParentRect.sizeDelta.y);
+                            pParentRect.sizeDelta = new Vector2(pParentRect.sizeDelta.x + itemTrans.sizeDelta.x + spacing, pParentRect.sizeDelta.y);
                             Button minusBtn = obj.GetComponentInChildren<Button>();
                             // Document pages have no delete button. The whole document is replaced
                             // as one unit.
@@ -642,13 +642,13 @@ namespace LordeTra.Phone
                     {
                         GameObject obj = Instantiate<GameObject>(prefab, horizontalLayoutGroups[2].transform);
 
-                        RectTransform delyBtnTrans = obj.transform as RectTransform;
+                        RectTransform itemTrans = obj.transform as RectTransform;
 
                         RectTransform parentRect = horizontalLayoutGroups[2].transform as RectTransform;
 
                         float spacing = horizontalLayoutGroups[2].transform.childCount > 1 ? horizontalLayoutGroups[2].spacing : 0;
 
-                        parentRect.sizeDelta = new Vector2(parentRect.sizeDelta.x + delyBtnTrans.sizeDelta.x + spacing, parentRect.sizeDelta.y);
+                        parentRect.sizeDelta = new Vector2(parentRect.sizeDelta.x + itemTrans.sizeDelta.x + spacing, parentRect.sizeDelta.y);
 
                         Button minusBtn = obj.GetComponentInChildren<Button>();
                         minusBtn.gameObject.SetActive(false);
@@ -764,7 +764,7 @@ namespace LordeTra.Phone
                 //开始更新文件
                 if (uploadList.Count > 0)
                 {
-                    List<string> _uploadList = new List<string>();
+                    List<string> uploadFiles = new List<string>();
                     foreach (var pair in uploadList)
                     {
                         string directory = Path.GetDirectoryName(pair.Value);
@@ -775,7 +775,7 @@ namespace LordeTra.Phone
                         // file and used as its preview.
                         if (ext != ".mp4")
                         {
-                            _uploadList.Add(pair.Value);
+                            uploadFiles.Add(pair.Value);
                         }
                         else
                         {
@@ -790,7 +790,7 @@ namespace LordeTra.Phone
                                 Texture2D sourceTex;
                                 string saveFile = directory + "/" + file_withoutExt + ".png";
                                 File.WriteAllBytes(saveFile, media.getRawData(out sourceTex));
-                                _uploadList.Add(pair.Value + "|" + saveFile);
+                                uploadFiles.Add(pair.Value + "|" + saveFile);
                                 // The texture from getRawData is only needed to encode the PNG, so
                                 // it is released straight away.
                                 GameObject.Destroy(sourceTex);
@@ -799,7 +799,7 @@ namespace LordeTra.Phone
                     }
 
                     //更新文件
-                    HttpManager.me.Upload(_uploadList.ToArray(), NetManager.me.tableId.ToString(), HandleUploadTip, true);//更新上传
+                    HttpManager.me.Upload(uploadFiles.ToArray(), NetManager.me.tableId.ToString(), HandleUploadTip, true);//更新上传
 
                 }
                 else
@@ -1020,10 +1020,10 @@ namespace LordeTra.Phone
                         DestroyImmediate(photo_addBtnObj);
 
 
-                        GameObject image_addBtnObj =
+                        GameObject video_addBtnObj =
                             horizontalLayoutGroups[1].transform.GetChild(horizontalLayoutGroups[1].transform.childCount - 1)
                                 .gameObject;
-                        RectTransform addbtnTrans1 = image_addBtnObj.transform as RectTransform;
+                        RectTransform addbtnTrans1 = video_addBtnObj.transform as RectTransform;
                         RectTransform parentRect1 = horizontalLayoutGroups[1].transform as RectTransform;
                         float spacing1 = horizontalLayoutGroups[1].transform.childCount > 1
                             ? horizontalLayoutGroups[1].spacing
@@ -1031,7 +1031,7 @@ namespace LordeTra.Phone
                         parentRect1.sizeDelta = new Vector2(parentRect1.sizeDelta.x - addbtnTrans1.sizeDelta.x - spacing1,
                             parentRect1.sizeDelta.y);
 
-                        DestroyImmediate(image_addBtnObj);
+                        DestroyImmediate(video_addBtnObj);
                     }
                 }
 
