@@ -28,16 +28,16 @@ namespace LordeTra
             // if that object is destroyed.
             if (!m_instance)
             {
-                GameObject a = new GameObject("LogShow");
-                a.transform.position = Vector3.zero;
+                GameObject logObject = new GameObject("LogShow");
+                logObject.transform.position = Vector3.zero;
 
-                LogShow ls = a.AddComponent<LogShow>();
-                ls.gui = a.AddComponent<GUIText>();
+                LogShow logShow = logObject.AddComponent<LogShow>();
+                logShow.gui = logObject.AddComponent<GUIText>();
                 // Pins the text near the top left: 10 px in, at 90% of the screen height taken at
                 // creation.
-                ls.gui.pixelOffset = new Vector2(10, Screen.height * 0.9f);
-                ls.gui.fontSize = 30;
-                ls.gui.color = new Color(0, 0, 0, 1);
+                logShow.gui.pixelOffset = new Vector2(10, Screen.height * 0.9f);
+                logShow.gui.fontSize = 30;
+                logShow.gui.color = new Color(0, 0, 0, 1);
 
                 m_instance = true;
             }
