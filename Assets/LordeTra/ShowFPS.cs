@@ -8,8 +8,8 @@ namespace LordeTra
     public class ShowFps : MonoBehaviour
     {
         private GUIText gui = null;
-        private float UpdateInternal = 1;
-        private double LastInternal = 0;
+        private float UpdateInterval = 1;
+        private double LastUpdateTime = 0;
         private int frames = 0;
         private float Framesavtick = 0;
         private float Framesav = 0;
@@ -18,7 +18,7 @@ namespace LordeTra
         // Use this for initialization
         void Start()
         {
-            LastInternal = Time.realtimeSinceStartup;
+            LastUpdateTime = Time.realtimeSinceStartup;
             frames = 0;
             Framesav = 0;
             _text = " ";
@@ -39,7 +39,7 @@ namespace LordeTra
         {
             ++frames;
             float timeNow = Time.realtimeSinceStartup;
-            if (timeNow > LastInternal + UpdateInternal)
+            if (timeNow > LastUpdateTime + UpdateInterval)
             {
                 if (!gui)
                 {
@@ -49,16 +49,16 @@ namespace LordeTra
                     gui.pixelOffset = new Vector2(Screen.width* 0.5f, 50);
                     gui.fontSize = 50;
                 }
-                // With 61 frames over 1.02 s: i = 59 after truncation, ms = 1000/59 ≈ 16.9, shown
+                // With 61 frames over 1.02 s: fps = 59 after truncation, ms = 1000/59 ≈ 16.9, shown
                 // as "16.9ms  59.00FPS".
-                int i = (int)(frames / (timeNow - LastInternal));                
-                // Max guards the division when i truncates to 0.
-                float ms = 1000.0f / Mathf.Max(i, 0.00001f);
+                int fps = (int)(frames / (timeNow - LastUpdateTime));                
+                // Max guards the division when fps truncates to 0.
+                float ms = 1000.0f / Mathf.Max(fps, 0.00001f);
 
-                gui.text = ms.ToString("f1") + "ms  " + i.ToString("f2") + "FPS";
+                gui.text = ms.ToString("f1") + "ms  " + fps.ToString("f2") + "FPS";
 
                 frames = 0;
-                LastInternal = timeNow;
+                LastUpdateTime = timeNow;
 
                 LogShow.log = gui.text;
                 
