@@ -34,10 +34,10 @@ namespace LordeTra.Phone
         /// <param name="path"></param>
         public SecurityElement LoadXml(string path)
         {
-            SecurityParser mSecurityParser = new SecurityParser();
+            SecurityParser parser = new SecurityParser();
             //加载XML文档
-            mSecurityParser.LoadXml(path);
-            return mSecurityParser.ToXml();
+            parser.LoadXml(path);
+            return parser.ToXml();
         }
 
     }
