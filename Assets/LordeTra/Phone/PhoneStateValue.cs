@@ -25,8 +25,8 @@ namespace LordeTra.Phone
         public enum Command
         {
             /// <summary>
-            /// Enum values are explicit, probably to match the protocol numbers; keep them as they
-            /// are.
+            /// Enum values are explicit: they are the videostatus numbers exchanged with the
+            /// phones.
             /// </summary>
             TTP_Phone_Up = 4,    //进触摸框手机态
             PTT_Stay_Standard = 1,   //从手机态回到桌面态

@@ -35,8 +35,8 @@ namespace LordeTra.Phone
     }
 
     /// <summary>
-    /// The enter, update and exit methods suggest a lifecycle order: enter once, update repeatedly,
-    /// exit once.
+    /// PhoneManager enters the effect when a phone's effect opens, and RippleEffect exits it when
+    /// the last phone leaves.
     /// </summary>
     public interface PhoneEffect
     {
