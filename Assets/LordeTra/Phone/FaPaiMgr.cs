@@ -276,7 +276,7 @@ namespace LordeTra.Phone
                 if (paiDatas.Count > 0)
                     GetPaiData(paiDatas.Dequeue());
                 else
-                    GetPaiDateMove(paiData_Ls);
+                    GetPaiDataMove(paiData_Ls);
                 fapai = false;
             }
         }
@@ -453,7 +453,7 @@ namespace LordeTra.Phone
         /// A drag deal. It updates the current drag card, or spawns one, unless a card with this id
         /// is already on the table.
         /// </summary>
-        public void GetPaiDateMove(FaPai_Internal_L faPai_Internal_L)
+        public void GetPaiDataMove(FaPai_Internal_L faPai_Internal_L)
         {
             if (curAnimation != null)
             {
