@@ -204,7 +204,7 @@ public class ResourceMgr
             // asset is not left moved.
             if (_CurShipNum > 0)
             {
-                Vector3 ori = (Vector3)CameraViewManager._Instance.GetViewPos();
+                Vector3 ori = CameraViewManager._Instance.GetViewPos();
                 _ShipPrefab.transform.position = new Vector3(ori.x, _ShipPrefab.transform.position.y, ori.y);
             }
             GameObject go = GameObject.Instantiate(_ShipPrefab);
@@ -331,17 +331,17 @@ public class ResourceMgr
             LoadDolphin();
             _loadDolphin = true;
         }
-        Vector3 temp = targetPos;
+        Vector3 worldPos = targetPos;
         // ScreenToWorldPoint takes z as distance from the camera. Using _ZDistance puts the
         // dolphins at the ships' depth. It is 0 until LoadShip has run once.
-        temp.z = _ZDistance;
-        temp = Camera.main.ScreenToWorldPoint(temp);
+        worldPos.z = _ZDistance;
+        worldPos = Camera.main.ScreenToWorldPoint(worldPos);
         // The radius argument is always overwritten, so dolphins circle at 20 whatever the caller
         // passes.
         radius = 20f;
         for (int i = 0; i < _DolphinList.Count; i++)
         {
-            _DolphinList[i].parent.position = temp;
+            _DolphinList[i].parent.position = worldPos;
             _DolphinList[i].StartMove(radius, DolphinController.MoveType.MoveWithUser);
         }
 
@@ -373,12 +373,12 @@ public class ResourceMgr
                 {
                     _CurRayAnimationNum++;
                     GameObject go = GameObject.Instantiate(_RayAnimationPrefab);
-                    Vector3 temp = targetPos;
+                    Vector3 worldPos = targetPos;
                     // Screen-to-world depth is fixed at 100 for every animation type, while ships
                     // and dolphins use _ZDistance.
-                    temp.z = 100;
-                    temp = Camera.main.ScreenToWorldPoint(temp);
-                    go.transform.position = temp;
+                    worldPos.z = 100;
+                    worldPos = Camera.main.ScreenToWorldPoint(worldPos);
+                    go.transform.position = worldPos;
                     // Dictionary.Add throws on a duplicate key. Callers must remove any entry for
                     // this finger first, as LoadAllAniamtion and UpdateGrassRemove do.
                     _RayAnimationObjList.Add(fingerId, go);
@@ -398,10 +398,10 @@ public class ResourceMgr
                 {
                     _CurRayAnimationNum++;
                     GameObject go = GameObject.Instantiate(_ValmeniaAnimationPrefab);
-                    Vector3 temp = targetPos;
-                    temp.z = 100;
-                    temp = Camera.main.ScreenToWorldPoint(temp);
-                    go.transform.position = temp;
+                    Vector3 worldPos = targetPos;
+                    worldPos.z = 100;
+                    worldPos = Camera.main.ScreenToWorldPoint(worldPos);
+                    go.transform.position = worldPos;
                     _RayAnimationObjList.Add(fingerId, go);
                     pointType.Add(fingerId, m_type);
                 }
@@ -415,10 +415,10 @@ public class ResourceMgr
                 {
                     _CurRayAnimationNum++;
                     GameObject go = GameObject.Instantiate(_RioAnimationPrefab);
-                    Vector3 temp = targetPos;
-                    temp.z = 100;
-                    temp = Camera.main.ScreenToWorldPoint(temp);
-                    go.transform.position = temp;
+                    Vector3 worldPos = targetPos;
+                    worldPos.z = 100;
+                    worldPos = Camera.main.ScreenToWorldPoint(worldPos);
+                    go.transform.position = worldPos;
                     _RayAnimationObjList.Add(fingerId, go);
                     pointType.Add(fingerId, m_type);
                 }
@@ -432,10 +432,10 @@ public class ResourceMgr
                 {
                     _CurRayAnimationNum++;
                     GameObject go = GameObject.Instantiate(_InterActiveTypePrefab);
-                    Vector3 temp = targetPos;
-                    temp.z = 100;
-                    temp = Camera.main.ScreenToWorldPoint(temp);
-                    go.transform.position = temp;
+                    Vector3 worldPos = targetPos;
+                    worldPos.z = 100;
+                    worldPos = Camera.main.ScreenToWorldPoint(worldPos);
+                    go.transform.position = worldPos;
                     _RayAnimationObjList.Add(fingerId, go);
                     pointType.Add(fingerId, m_type);
                 }
@@ -454,7 +454,7 @@ public class ResourceMgr
                     // The effect starts only while spawnPosTouchId equals -876. ShowHockey reads
                     // that value as having no touch to clear. Any other value still sets the
                     // blocking flag but skips Enter.
-                    if (PhoneStateValue.spawnPosTouchId == -876)
+                    if (PhoneStateValue.spawnPosTouchId == PhoneStateValue.DEFUALTTOUCHID)
                     {
                         carTagMgr.Enter(targetPos, m_type);
                     }
@@ -465,7 +465,7 @@ public class ResourceMgr
                 {
                     m_isBlockingEffect = true;
                 }
-                if (PhoneStateValue.spawnPosTouchId == -876 && !isHockeyShowing)
+                if (PhoneStateValue.spawnPosTouchId == PhoneStateValue.DEFUALTTOUCHID && !isHockeyShowing)
                 {
                     PQNormalEffectMgr._Instance.LoadEffect(PQNormalEffectMgr.NormalEffectType.NormalCup, fingerId, targetPos);
                 }
@@ -546,11 +546,11 @@ public class ResourceMgr
                 if (pointType.ContainsKey(fingerId))
                 {
 
-                    ObjectType temp = pointType[fingerId];
+                    ObjectType shownType = pointType[fingerId];
                     // If the same object type is still under this finger, the animation is only
                     // moved. If the type changed, it is destroyed and rebuilt, so each finger
                     // keeps one animation at most.
-                    if (temp == m_type)
+                    if (shownType == m_type)
                     {
                         Vector3 tar = targetPos;
                         tar.z = 100;
@@ -629,7 +629,7 @@ public class ResourceMgr
             IceEffect ice = GameObject.Find("ShipCamera").GetComponent<IceEffect>();
             // -876 means no spawn touch is active. Any other id gets its ripple released before
             // the overlay appears.
-            if (PhoneStateValue.spawnPosTouchId != -876 && Boot.me != null)
+            if (PhoneStateValue.spawnPosTouchId != PhoneStateValue.DEFUALTTOUCHID && Boot.me != null)
             {
                 Boot.me.rippleEffect.onTouchUp(PhoneStateValue.spawnPosTouchId);
             }
@@ -737,7 +737,6 @@ public class ResourceMgr
 
         }
 
-        int count = _RayAnimationObjList.Count;
         _RayAnimationObjList.Clear();
         pointType.Clear();
         AssetBundleMgr._Instance.UnLoadBundle("lordetra.tablesetting");
