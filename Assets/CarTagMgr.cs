@@ -141,13 +141,13 @@ public class CarTagMgr : MonoBehaviour
             scale.x *= needReflect;
             carTagParent.transform.localScale = scale;
 
-            GameObject radi = GameObject.Instantiate(tagConfig.circular, carTagParent.transform);
+            GameObject circular = GameObject.Instantiate(tagConfig.circular, carTagParent.transform);
 
 
             float xPos = enterPos.x + tagConfig.btnsFromRootDistance * needReflect;
             carTagBtnsRect.anchoredPosition = new Vector2(xPos, enterPos.y);
 
-            radi.transform.localPosition = Vector3.zero;
+            circular.transform.localPosition = Vector3.zero;
 
 
             // Starts the chain: after circularNextInteral seconds UpdatePos calls PlayRadi, then
@@ -207,10 +207,10 @@ public class CarTagMgr : MonoBehaviour
             {
                 for(int i = 0;i< tagConfigs.Length;++i)
                 {
-                    var temp = tagConfigs[i];
-                    if(type == temp.objType)
+                    var config = tagConfigs[i];
+                    if(type == config.objType)
                     {
-                        tagConfig = temp;
+                        tagConfig = config;
                         break;
                     }
                 }
@@ -233,10 +233,10 @@ public class CarTagMgr : MonoBehaviour
         {
             for (int i = 0; i < tagConfigs.Length; ++i)
             {
-                var temp = tagConfigs[i];
-                if (type == temp.objType)
+                var config = tagConfigs[i];
+                if (type == config.objType)
                 {
-                    tagConfig = temp;
+                    tagConfig = config;
 
                     if (isfullscreen)
                     {
@@ -273,7 +273,7 @@ public class CarTagMgr : MonoBehaviour
     }
     void PlayRadi()
     {
-        GameObject radiAni = GameObject.Instantiate(tagConfig.radition, carTagParent.transform);
+        GameObject.Instantiate(tagConfig.radition, carTagParent.transform);
         freshTime = Time.realtimeSinceStartup;
 
         curInternalTime = tagConfig.raditionNextInteral;
@@ -312,7 +312,7 @@ public class CarTagMgr : MonoBehaviour
                 if (carbtn)
                 {
                     carbtn.mgr = this;
-                    carbtn.index = (i);
+                    carbtn.index = i;
                     carTagBtns.Add(carbtn);
                 }
                 GameObject ar = GameObject.Instantiate(tagConfig.arrow, carTagParent.transform);
@@ -369,8 +369,8 @@ public class CarTagMgr : MonoBehaviour
     void PlayRect()
     {
         haveShowImageRect = true;
-        GameObject iag = GameObject.Instantiate(tagConfig.rectAngle, carTagParent.transform);
-        if (iag)
+        GameObject rectAngle = GameObject.Instantiate(tagConfig.rectAngle, carTagParent.transform);
+        if (rectAngle)
         {
             GameObject container = GameObject.Instantiate(tagConfig.rectContainer, carTagUIContainer.transform);
             m_ContainerImageRect = container.GetComponent<RectTransform>();
@@ -379,8 +379,8 @@ public class CarTagMgr : MonoBehaviour
             m_ContainerImageRect.anchoredPosition = new Vector2((m_ContainerImageRect.anchoredPosition.x + tagConfig.containerFromBtnDistance) * needReflect, m_ContainerImageRect.anchoredPosition.y);
             m_TweenContainerOriginPos = m_ContainerImageRect.anchoredPosition;
             containerImageScrollRect = m_ContainerImageRect.GetComponent<ScrollRect>();
-            PQDoubleClick temp = m_ContainerImageRect.GetComponent<PQDoubleClick>();
-            temp.carTagMgr = this;
+            PQDoubleClick doubleClick = m_ContainerImageRect.GetComponent<PQDoubleClick>();
+            doubleClick.carTagMgr = this;
             contentOriginSize = containerImageScrollRect.content.sizeDelta.x;
             carTagContainerLabel = containerImageScrollRect.transform.Find("TagLabs") as RectTransform;
             UpdateContainer();
@@ -421,24 +421,24 @@ public class CarTagMgr : MonoBehaviour
             else if (info is VideoClip)
             {
                 GameObject video = GameObject.Instantiate(tagConfig.rectContainerItemVideo, containerImageScrollRect.content);
-                RectTransform crect1 = video.GetComponent<RectTransform>();
+                RectTransform videoRect = video.GetComponent<RectTransform>();
                 // One render texture per video, sized to the item's rect.
-                RenderTexture r = new RenderTexture((int)crect1.sizeDelta.x, (int)crect1.sizeDelta.y, 0);
+                RenderTexture renderTexture = new RenderTexture((int)videoRect.sizeDelta.x, (int)videoRect.sizeDelta.y, 0);
                 VideoPlayer player = video.GetComponent<VideoPlayer>();
-                player.targetTexture = r;
-                player.clip = (info as VideoClip);
+                player.targetTexture = renderTexture;
+                player.clip = info as VideoClip;
                 videoPlayers[i] = player;
 
                 RawImage rimage = video.GetComponent<RawImage>();
 
 
-                rimage.texture = r;
+                rimage.texture = renderTexture;
             }
 
             // Labels are created for every resource, so label indices match videoPlayers indices
             // even for sprites, whose slot stays null.
-            GameObject videoLable = GameObject.Instantiate(tagConfig.rectContainerTagLable, carTagContainerLabel);
-            videoLable.name = "label" + i;
+            GameObject label = GameObject.Instantiate(tagConfig.rectContainerTagLable, carTagContainerLabel);
+            label.name = "label" + i;
         }
         //默认选中
         UpdateCarTagLabel(0);
@@ -535,9 +535,9 @@ public class CarTagMgr : MonoBehaviour
                 carTagParent.transform.GetChild(1).gameObject.SetActive(false);
                 // The exit animation is centred on screen in full-screen mode and half the size at
                 // the root otherwise.
-                Vector2 start = new Vector2(needReflect * 560, m_carLogo.rt.anchoredPosition.y);
+                Vector2 end = new Vector2(needReflect * 560, m_carLogo.rt.anchoredPosition.y);
 
-                iTween.ValueTo(m_carLogo.gameObject, iTween.Hash("from", m_carLogo.rt.anchoredPosition, "to", start, "time", 0.5f, "easeType", iTween.EaseType.linear, "onupdatetarget", this.gameObject, "onupdate", "TweenLogoImage"));
+                iTween.ValueTo(m_carLogo.gameObject, iTween.Hash("from", m_carLogo.rt.anchoredPosition, "to", end, "time", 0.5f, "easeType", iTween.EaseType.linear, "onupdatetarget", this.gameObject, "onupdate", "TweenLogoImage"));
 
                 // 全屏
                 if (!CarTagMgr.isfullscreen)
@@ -680,15 +680,15 @@ public class CarTagMgr : MonoBehaviour
         {
             carTagSelectBtn.Reset();
 
-            Vector2 arr2 = carTagCarmara.WorldToScreenPoint(arrows[carTagSelectBtn.index].position);
-            arr2.x -= tagConfig.arrowMoveDistance * needReflect;
-            arrows[carTagSelectBtn.index].position = GetRightWorldPos(arr2);
+            Vector2 oldArrowPos = carTagCarmara.WorldToScreenPoint(arrows[carTagSelectBtn.index].position);
+            oldArrowPos.x -= tagConfig.arrowMoveDistance * needReflect;
+            arrows[carTagSelectBtn.index].position = GetRightWorldPos(oldArrowPos);
         }
         carTagSelectBtn = btn;
 
-        Vector2 arr1 = carTagCarmara.WorldToScreenPoint(arrows[carTagSelectBtn.index].position);
-        arr1.x += tagConfig.arrowMoveDistance * needReflect;
-        arrows[btn.index].position = GetRightWorldPos(arr1);
+        Vector2 newArrowPos = carTagCarmara.WorldToScreenPoint(arrows[carTagSelectBtn.index].position);
+        newArrowPos.x += tagConfig.arrowMoveDistance * needReflect;
+        arrows[btn.index].position = GetRightWorldPos(newArrowPos);
 
         if (!haveShowImageRect)
         {
@@ -713,9 +713,9 @@ public class CarTagMgr : MonoBehaviour
         isfullscreen = true;
 
 
-        Vector3 scal1 = new Vector3(3.2f, 3.2f, 1f);
+        Vector3 fullScale = new Vector3(3.2f, 3.2f, 1f);
 
-        iTween.ValueTo(this.gameObject, iTween.Hash("from", m_ContainerImageRect.localScale, "to", scal1, "time", 0.1f, "easeType", iTween.EaseType.linear, "onupdatetarget", this.gameObject, "onupdate", "TweenScaleValue"));
+        iTween.ValueTo(this.gameObject, iTween.Hash("from", m_ContainerImageRect.localScale, "to", fullScale, "time", 0.1f, "easeType", iTween.EaseType.linear, "onupdatetarget", this.gameObject, "onupdate", "TweenScaleValue"));
 
 
 
@@ -751,8 +751,8 @@ public class CarTagMgr : MonoBehaviour
         ResetBg2();
         isfullscreen = false;
 
-        Vector3 scal1 = new Vector3(1.2f, 1.2f, 1f);
-        iTween.ValueTo(this.gameObject, iTween.Hash("from", m_ContainerImageRect.localScale, "to", scal1, "time", 0.1f, "easeType", iTween.EaseType.linear, "onupdatetarget", this.gameObject, "onupdate", "TweenScaleValue"));
+        Vector3 normalScale = new Vector3(1.2f, 1.2f, 1f);
+        iTween.ValueTo(this.gameObject, iTween.Hash("from", m_ContainerImageRect.localScale, "to", normalScale, "time", 0.1f, "easeType", iTween.EaseType.linear, "onupdatetarget", this.gameObject, "onupdate", "TweenScaleValue"));
 
         iTween.ValueTo(this.gameObject, iTween.Hash("from", m_ContainerImageRect.anchoredPosition, "to", m_TweenContainerOriginPos, "time", 0.1f, "easeType", iTween.EaseType.linear, "onupdatetarget", this.gameObject, "onupdate", "TweenPosValue"));
 
