@@ -28,7 +28,7 @@ public class FireObject : MonoBehaviour {
         showFlyObject = false;
         foreach (var touch in Input.touches)
         {
-            pointDir = touch.position - (Vector2)currentPoint;
+            pointDir = touch.position - currentPoint;
             // Only the first touch inside the radius is used; the loop stops there.
             if (pointDir.magnitude <= radius)
             {

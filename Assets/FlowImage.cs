@@ -40,7 +40,7 @@ public class FlowImage : MonoBehaviour
     private int changeDirection = 1;
     private float interal = 2;
     private float startTime = 0;
-    private bool isInterpret = false;
+    private bool isTweening = false;
 
     public bool isLoadImage = false;
     /// <summary>
@@ -151,9 +151,9 @@ public class FlowImage : MonoBehaviour
             transform.localScale = scale;
             // The sign of the cross product's z gives the twist direction. Vector3.Angle is always
             // non-negative.
-            var result = Vector3.Cross(relativeRotDir, rotDir);
+            var cross = Vector3.Cross(relativeRotDir, rotDir);
 
-            if (result.z <= 0)
+            if (cross.z <= 0)
             {
                 transform.localRotation = Quaternion.Euler(0, (transform.eulerAngles.y + angle), 0);
             }
@@ -236,7 +236,7 @@ public class FlowImage : MonoBehaviour
             }
 
             // A tap zoom or flick tween is running, so idle drifting must not fight it.
-            if (isInterpret)
+            if (isTweening)
             {
                 return;
             }
@@ -320,7 +320,7 @@ public class FlowImage : MonoBehaviour
                     float touchDis = Vector2.Distance(touchPos, PreTouchPos);
                     if (touchDis < 50)
                     {
-                        isInterpret = true;
+                        isTweening = true;
                         if (zoomState == ZoomState.ZoomOut)
                         {
                             StartScaleTween();
@@ -339,10 +339,10 @@ public class FlowImage : MonoBehaviour
                     float touchDis = Vector2.Distance(touchPos, PreTouchPos);
                     if (touchDis >= 50)
                     {
-                        isInterpret = true;
-                        Vector2 tempDir = (touchPos - PreTouchPos).normalized;
+                        isTweening = true;
+                        Vector2 flickDir = (touchPos - PreTouchPos).normalized;
                         // Screen y maps to world z because the table plane is x/z.
-                        m_flyDir = new Vector3(tempDir.x, 0, tempDir.y);
+                        m_flyDir = new Vector3(flickDir.x, 0, flickDir.y);
                         MoveForwadSmallDistance(m_flyDir, 200);
                     }
                 }
@@ -366,15 +366,15 @@ public class FlowImage : MonoBehaviour
     {
         if (isClick)
         {
-            // Clears running scale tweens so repeated taps do not stack. isInterpret stays set
+            // Clears running scale tweens so repeated taps do not stack. isTweening stays set
             // until a tween reaches CompleteTween.
             iTween.StopByName(gameObject, "CompleteScaleInfo");
             iTween.StopByName(gameObject, "StartScaleTween");
             iTween.StopByName(gameObject, "CompleteTween");
-            Vector3 ValEnd = new Vector3(FlowImageMgr._Instance.scaleSize.z, 1, FlowImageMgr._Instance.scaleSize.z / Image_Aspect); ;
+            Vector3 endScale = new Vector3(FlowImageMgr._Instance.scaleSize.z, 1, FlowImageMgr._Instance.scaleSize.z / Image_Aspect);
             // Zooms to the largest allowed width (scaleSize.z) with the picture's proportions.
             // This tween has no completion callback, so drifting stays paused while zoomed in.
-            iTween.ScaleTo(gameObject, iTween.Hash("scale", ValEnd, "time", .5f, "easetype", iTween.EaseType.linear));
+            iTween.ScaleTo(gameObject, iTween.Hash("scale", endScale, "time", .5f, "easetype", iTween.EaseType.linear));
         }
     }
     public void CompleteScaleInfo(bool isClick)
@@ -388,7 +388,7 @@ public class FlowImage : MonoBehaviour
     }
     public void CompleteTween()
     {
-        isInterpret = false;
+        isTweening = false;
         iTween.Stop(gameObject);
     }
 
@@ -407,7 +407,7 @@ public class FlowImage : MonoBehaviour
     void Reset()
     {
         transform.position = FlowImageMgr._Instance.GetOriginPosById(Flow_Image_Id);
-        isInterpret = false;
+        isTweening = false;
         iTween.Stop(gameObject);
         transform.localScale = originScale;
         isLoadImage = false;

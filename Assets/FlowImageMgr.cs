@@ -65,21 +65,21 @@ public class FlowImageMgr
         {
             return;
         }
-        GameObject temp = GameObject.Instantiate(Flow_Image_Prefab);
+        GameObject flowImageObj = GameObject.Instantiate(Flow_Image_Prefab);
         // Each id gets its own slot: 120 minus the id, so 120 and 119. GetOriginPosById repeats
         // this for respawns.
         Vector3 viewpos = CameraViewManager._Instance.GetViewPortLeftPos(120 - Cur_Exsit_Num);
         viewpos.x = -250;
         viewpos.z = 0;
-        temp.transform.position = viewpos;
-        temp.name = "FlowImage" + load_flowimage_times;
-        FlowImage temp_flow = temp.GetComponent<FlowImage>();
-        temp_flow.Is_Touched = false;
-        temp_flow.Flow_Image_Id = Cur_Exsit_Num;
-        temp_flow.isLoadImage = false;
-        Flow_Images.Add(temp_flow);
-        Material mat = temp.GetComponent<Renderer>().material;
-        temp_flow.GameCorStart(mat);
+        flowImageObj.transform.position = viewpos;
+        flowImageObj.name = "FlowImage" + load_flowimage_times;
+        FlowImage flowImage = flowImageObj.GetComponent<FlowImage>();
+        flowImage.Is_Touched = false;
+        flowImage.Flow_Image_Id = Cur_Exsit_Num;
+        flowImage.isLoadImage = false;
+        Flow_Images.Add(flowImage);
+        Material mat = flowImageObj.GetComponent<Renderer>().material;
+        flowImage.GameCorStart(mat);
         Cur_Exsit_Num++;
         load_flowimage_times++;
         // The counter wraps after 101 spawns, and it only feeds object names. FlowImage's raycast
@@ -201,8 +201,7 @@ public class FlowImageMgr
                 dirNames = new string[dirs.Length];
                 for (int i = 0; i < dirs.Length; i++)
                 {
-                    string dirname = Path.GetFileName(dirs[i]);
-                    dirNames[i] = dirname;
+                    dirNames[i] = Path.GetFileName(dirs[i]);
                 }
             }
         }

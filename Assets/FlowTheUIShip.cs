@@ -13,13 +13,12 @@ public class FlowTheUIShip : MonoBehaviour
         {
             float cur_wh = 1f;
 #if UNITY_EDITOR
-            cur_wh = 1920.0f * 1f / Screen.width;
+            cur_wh = 1920.0f / Screen.width;
 #else
-            cur_wh = 3840.0f * 1f / Screen.width;
+            cur_wh = 3840.0f / Screen.width;
 #endif
             uiShipPos = uiShipTrans.anchoredPosition / cur_wh;
-            var position = _camera.ScreenToWorldPoint(uiShipPos);
-            transform.position = position;
+            transform.position = _camera.ScreenToWorldPoint(uiShipPos);
         }
     }
 }
