@@ -439,10 +439,8 @@ public class PQMagicCup : MaskableGraphic
         {
             // Gives a 0..1 fraction. It is not finite if the duration is 0 or unknown.
             meidaSlider.value = _mediaPlayer.Control.GetCurrentTimeMs() / _mediaPlayer.Info.GetDurationMs();
-            float curerntTime = 0;
-            curerntTime = _mediaPlayer.Control.GetCurrentTimeMs();
-            float totalTime = 0;
-            totalTime = _mediaPlayer.Info.GetDurationMs();
+            float currentTime = _mediaPlayer.Control.GetCurrentTimeMs();
+            float totalTime = _mediaPlayer.Info.GetDurationMs();
             // A NaN duration is shown as 0. An infinite one, as for a live stream, is shown as
             // "Infinity".
             if (float.IsNaN(totalTime))
@@ -450,9 +448,9 @@ public class PQMagicCup : MaskableGraphic
                 totalTime = 0;
             }
 
-            string timeString = Helper.GetTimeString(curerntTime / 1000, false);
+            string timeString = Helper.GetTimeString(currentTime / 1000, false);
             string totalTimeString = "Infinity";
-            if (!float.IsInfinity(((float)totalTime)))
+            if (!float.IsInfinity(totalTime))
             {
                 totalTimeString = Helper.GetTimeString(totalTime / 1000, false);
             }

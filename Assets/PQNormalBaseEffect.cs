@@ -73,7 +73,7 @@ public abstract class PQNormalBaseEffect : MonoBehaviour, IPQNormalEffect
 	/// <returns></returns>
 	public static PQNormalBaseEffect GetOneEffect(PQNormalEffectMgr.NormalEffectType normalEffectType)
 	{
-		string assetBundleName = string.Format("lordetra.{0}", "pqnormalcupeffect");
+		string assetBundleName = "lordetra.pqnormalcupeffect";
 		AssetBundleMgr._Instance.LoadBundle(assetBundleName, true);
 		GameObject normalCupPrefab = AssetBundleMgr._Instance.LoadAssetFromBundle<GameObject>(assetBundleName, "NormalCup");
 

@@ -137,10 +137,10 @@ public class PQNormalCupEffect : PQNormalBaseEffect
     {
         if (effectObjs.ContainsKey(id))
         {
-            GameObject.DestroyImmediate((effectObjs[id].gameObject));
+            GameObject.DestroyImmediate(effectObjs[id].gameObject);
             effectObjs.Remove(id);
 
-			GameObject.DestroyImmediate((pQRandomItemsParent[id].gameObject));
+			GameObject.DestroyImmediate(pQRandomItemsParent[id].gameObject);
 			pQRandomItemsParent.Remove(id);
 			
 			container.Remove(id);
@@ -149,7 +149,7 @@ public class PQNormalCupEffect : PQNormalBaseEffect
             // The bundle is released only after the last cup is gone.
             if (effectNums <= 0)
             {
-                string assetBundleName = string.Format("lordetra.{0}", "pqnormalcupeffect");
+                string assetBundleName = "lordetra.pqnormalcupeffect";
                 AssetBundleMgr._Instance.UnLoadBundle(assetBundleName);
             }
         }
@@ -174,15 +174,15 @@ public class PQNormalCupEffect : PQNormalBaseEffect
 
 		//设置饮料颜色随机
 		Image img = normalCupPrefab.GetComponent<Image>();
-		Material m = new Material(img.material);
+		Material drinkMat = new Material(img.material);
 		// A random hue shift in the range 0 to 1, set on a copy of the material, gives each new
 		// cup its own drink colour.
-		m.SetVector("_HSVAAdjust", new Vector4(UnityEngine.Random.Range(0.0f, 1.0F) , 0.0f, 0.0f, 0.0F));
-		img.material = m;
+		drinkMat.SetVector("_HSVAAdjust", new Vector4(UnityEngine.Random.Range(0.0f, 1.0F) , 0.0f, 0.0f, 0.0F));
+		img.material = drinkMat;
 
 
         GameObject inst_NormalCup = Instantiate(normalCupPrefab, transform);
-        ((inst_NormalCup.transform as RectTransform)).anchoredPosition = pos;
+        (inst_NormalCup.transform as RectTransform).anchoredPosition = pos;
 
         GameObject pQRandomItemsParentPrefab = AssetBundleMgr._Instance.LoadAssetFromBundle<GameObject>(assetBundleName, "PQRandomItemsParent");
         GameObject inst_pQRandomItemsParent = Instantiate(pQRandomItemsParentPrefab, transform);
@@ -193,7 +193,7 @@ public class PQNormalCupEffect : PQNormalBaseEffect
         pQRandomItemsParent.Add(id, rectTransform);
 		List<PQMagicCup> childrenT = new List<PQMagicCup>();
 		container.Add(id, childrenT);
-		effectObjs.Add(id, (inst_NormalCup.transform as RectTransform));
+		effectObjs.Add(id, inst_NormalCup.transform as RectTransform);
         LoadImageFramwork(id, pos, effectNums, childrenT);
     }
 
@@ -206,15 +206,15 @@ public class PQNormalCupEffect : PQNormalBaseEffect
     /// <param name="childrenT"></param>
     private void LoadImageFramwork(int id, Vector2 pos, int index, List<PQMagicCup> childrenT)
     {
-        FileInfo[] m_FileInfos = null;
-		Dictionary<int, string> fileInfos;
+        FileInfo[] files = null;
+		Dictionary<int, string> savedLists;
         // Turns the 1-based slot into an index: the first cup uses folder or key 0, the second
         // uses 1.
         index--;
 
 		// A saved list in PlayerPrefs is used first; otherwise the subfolders of ExternalCup next
 		// to the project folder are used, one per slot.
-		if (!PQNormalEffectMgr._Instance.HasProfile(out fileInfos) || !fileInfos.ContainsKey(index))
+		if (!PQNormalEffectMgr._Instance.HasProfile(out savedLists) || !savedLists.ContainsKey(index))
 		{
 			var dirInfo = new DirectoryInfo(RenderHeads.Media.AVProVideo.MediaPlayer.GetPath(RenderHeads.Media.AVProVideo.MediaPlayer.FileLocation.RelativeToProjectFolder) + "/ExternalCup");
 			DirectoryInfo[] directoryInfos = dirInfo.GetDirectories();
@@ -223,38 +223,38 @@ public class PQNormalCupEffect : PQNormalBaseEffect
 			if (directoryInfos.Length - 1 >= index)
 			{
 				// With two subfolders, slots 0 and 1 load files and a third cup gets no pictures.
-				m_FileInfos = directoryInfos[index].GetFiles();
-				System.Array.Sort(m_FileInfos, (a, b) => System.StringComparer.OrdinalIgnoreCase.Compare(a.Name, b.Name));
+				files = directoryInfos[index].GetFiles();
+				System.Array.Sort(files, (a, b) => System.StringComparer.OrdinalIgnoreCase.Compare(a.Name, b.Name));
 			}
 
 		}
 		else
 		{
-			string[] paths = fileInfos[index].Split(';');
+			string[] paths = savedLists[index].Split(';');
 			// Saved entries end with ';', so Split leaves an empty last piece that is skipped:
 			// "a.png;b.png;" gives two files.
-			m_FileInfos = new FileInfo[paths.Length - 1];
-			for (int i = 0; i < m_FileInfos.Length; i++)
+			files = new FileInfo[paths.Length - 1];
+			for (int i = 0; i < files.Length; i++)
 			{
-				m_FileInfos[i] = new FileInfo(paths[i]);
+				files[i] = new FileInfo(paths[i]);
 			}
 		}
 
 
-        if (m_FileInfos != null)
+        if (files != null)
         {
 			
-            RandomList randomList = new RandomList(m_FileInfos, maxRandomItemNum);
+            RandomList randomList = new RandomList(files, maxRandomItemNum);
             string assetBundleName = "lordetra.pqnormalcupeffect";
-            GameObject magicCub = AssetBundleMgr._Instance.LoadAssetFromBundle<GameObject>(assetBundleName, "NormalCupRandomPrefab");
+            GameObject cupItemPrefab = AssetBundleMgr._Instance.LoadAssetFromBundle<GameObject>(assetBundleName, "NormalCupRandomPrefab");
 
             // Stops after maxRandomItemNum pictures or at the first file that no longer exists.
-            for (int i = 0; i < m_FileInfos.Length && i < maxRandomItemNum && m_FileInfos[i].Exists; i++)
+            for (int i = 0; i < files.Length && i < maxRandomItemNum && files[i].Exists; i++)
             {
                 if (pQRandomItemsParent != null && pQRandomItemsParent.ContainsKey(id))
                 {
-                    GameObject itemObj = Instantiate(magicCub, pQRandomItemsParent[id]);
-                    RectTransform rt = ((itemObj.transform as RectTransform));
+                    GameObject itemObj = Instantiate(cupItemPrefab, pQRandomItemsParent[id]);
+                    RectTransform rt = itemObj.transform as RectTransform;
                     rt.anchoredPosition = Vector2.zero;
                     // Each picture starts on the cup at zero size, then moves outward and grows to
                     // twice its size over 1.3 seconds.
@@ -271,7 +271,7 @@ public class PQNormalCupEffect : PQNormalBaseEffect
                     Vector2 dir = new Vector2(distance * Mathf.Cos(delta), distance * Mathf.Sin(delta));
 
                     inst_CupItem.TweenPos(dir, 1.3f);
-					inst_CupItem .LoadItem(m_FileInfos[i].FullName);
+					inst_CupItem.LoadItem(files[i].FullName);
                     iTween.ScaleTo(itemObj, iTween.Hash("scale", Vector3.one * 2, "time", 1.3f, "easetype", "linear"));
 
 					childrenT.Add(inst_CupItem);
@@ -329,10 +329,10 @@ public class PQNormalCupEffect : PQNormalBaseEffect
 			// Each slot is removed once it is drawn, so Num calls return every slot exactly once
 			// in random order.
 			int index = UnityEngine.Random.Range(0, indexs.Count);
-			int num = indexs[index];
+			int slot = indexs[index];
 			indexs.RemoveAt(index);
-			name = fileInfos[num].Name;
-			return delta * num; 
+			name = fileInfos[slot].Name;
+			return delta * slot; 
 		}
 
 		public float GetRandomInfo(out string name,int index)

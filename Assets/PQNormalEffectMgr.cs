@@ -67,10 +67,10 @@ public class PQNormalEffectMgr : LordeTra.SingletonClass<PQNormalEffectMgr>
 		}
 		// 加载新的特效
 		OceanMainCamera._instace.PushCanves(OceanMainCamera.CanvasType.EffectCanvas);
-		PQNormalBaseEffect m_NormalEffect = PQNormalBaseEffect.GetOneEffect(normalEffectType);
-        m_NormalEffect.Load(id, pos);
-		curNormalEffect = m_NormalEffect;
-		effectsQueue.Add(m_NormalEffect);
+		PQNormalBaseEffect newEffect = PQNormalBaseEffect.GetOneEffect(normalEffectType);
+        newEffect.Load(id, pos);
+		curNormalEffect = newEffect;
+		effectsQueue.Add(newEffect);
 	}
 
 
@@ -205,8 +205,7 @@ public class PQNormalEffectMgr : LordeTra.SingletonClass<PQNormalEffectMgr>
 		{
 			var dictionary = new Dictionary<int, string>();
 			// Every path is stored with a ';' after it, so each entry always ends in a separator.
-			var strM = path + ";";
-			dictionary.Add(key, strM);
+			dictionary.Add(key, path + ";");
 			PlayerPrefs.SetString("PQNormalCupFiles", JsonUtility.ToJson(new Serialization<int, string>(dictionary)));
 		}
 		else
@@ -214,14 +213,12 @@ public class PQNormalEffectMgr : LordeTra.SingletonClass<PQNormalEffectMgr>
 			var dictionary = JsonUtility.FromJson<Serialization<int, string>>(normal).ToDictionary();
 			if (dictionary.ContainsKey(key))
 			{
-				var strM = dictionary[key] + path + ";";
-				dictionary[key] = strM;
+				dictionary[key] = dictionary[key] + path + ";";
 				PlayerPrefs.SetString("PQNormalCupFiles", JsonUtility.ToJson(new Serialization<int, string>(dictionary)));
 			}
 			else
 			{
-				var strM = path + ";";
-				dictionary.Add(key, strM);
+				dictionary.Add(key, path + ";");
 				PlayerPrefs.SetString("PQNormalCupFiles", JsonUtility.ToJson(new Serialization<int, string>(dictionary)));
 			}
 		}
