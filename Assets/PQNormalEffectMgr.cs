@@ -132,13 +132,13 @@ public class PQNormalEffectMgr : LordeTra.SingletonClass<PQNormalEffectMgr>
 		// If the stored version differs from currentProfileVersion, the saved lists are wiped
 		// before reading.
 		CheckCurrentProfileVersion();
-		string normal = PlayerPrefs.GetString("PQNormalCupFiles");
-		if (string.IsNullOrEmpty(normal))
+		string json = PlayerPrefs.GetString("PQNormalCupFiles");
+		if (string.IsNullOrEmpty(json))
 		{
 			fileInfos = null;
 			return false;
 		}
-		fileInfos = JsonUtility.FromJson<Serialization<int, string>>(normal).ToDictionary();
+		fileInfos = JsonUtility.FromJson<Serialization<int, string>>(json).ToDictionary();
 
 		// The entry is deleted and each path is added back only if its file still exists, and then
 		// the map is read again from the rebuilt entry.
@@ -157,19 +157,19 @@ public class PQNormalEffectMgr : LordeTra.SingletonClass<PQNormalEffectMgr>
 				}
 			}
 		}
-		normal = PlayerPrefs.GetString("PQNormalCupFiles");
-		fileInfos = string.IsNullOrEmpty(normal) ? null : JsonUtility.FromJson<Serialization<int, string>>(normal).ToDictionary();
+		json = PlayerPrefs.GetString("PQNormalCupFiles");
+		fileInfos = string.IsNullOrEmpty(json) ? null : JsonUtility.FromJson<Serialization<int, string>>(json).ToDictionary();
 
 		return fileInfos != null;
 	}
     public void DeleteProfilePath(string path, int key)
 	{
-		var normal = PlayerPrefs.GetString("PQNormalCupFiles");
-		if (string.IsNullOrEmpty(normal))
+		var json = PlayerPrefs.GetString("PQNormalCupFiles");
+		if (string.IsNullOrEmpty(json))
 		{
 			return;
 		}
-		var dictionary = JsonUtility.FromJson<Serialization<int, string>>(normal).ToDictionary();
+		var dictionary = JsonUtility.FromJson<Serialization<int, string>>(json).ToDictionary();
 		
 		if (dictionary.ContainsKey(key))
 		{
@@ -198,10 +198,10 @@ public class PQNormalEffectMgr : LordeTra.SingletonClass<PQNormalEffectMgr>
 	}
 	public void AddProfilePath(string path, int key)
 	{
-		string normal = PlayerPrefs.GetString("PQNormalCupFiles");
+		string json = PlayerPrefs.GetString("PQNormalCupFiles");
 
 		//如果数据库为空则添加
-		if (string.IsNullOrEmpty(normal))
+		if (string.IsNullOrEmpty(json))
 		{
 			var dictionary = new Dictionary<int, string>();
 			// Every path is stored with a ';' after it, so each entry always ends in a separator.
@@ -210,7 +210,7 @@ public class PQNormalEffectMgr : LordeTra.SingletonClass<PQNormalEffectMgr>
 		}
 		else
 		{
-			var dictionary = JsonUtility.FromJson<Serialization<int, string>>(normal).ToDictionary();
+			var dictionary = JsonUtility.FromJson<Serialization<int, string>>(json).ToDictionary();
 			if (dictionary.ContainsKey(key))
 			{
 				dictionary[key] = dictionary[key] + path + ";";
@@ -228,11 +228,11 @@ public class PQNormalEffectMgr : LordeTra.SingletonClass<PQNormalEffectMgr>
 	{
 		var hasKey = false;
 
-		var normal = PlayerPrefs.GetString("PQNormalCupFiles");
+		var json = PlayerPrefs.GetString("PQNormalCupFiles");
 
-		if (!string.IsNullOrEmpty(normal))
+		if (!string.IsNullOrEmpty(json))
 		{
-			var dictionary = JsonUtility.FromJson<Serialization<int, string>>(normal).ToDictionary();
+			var dictionary = JsonUtility.FromJson<Serialization<int, string>>(json).ToDictionary();
 			if (dictionary.ContainsKey(key))
 			{
 				 hasKey = true;
