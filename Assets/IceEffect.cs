@@ -9,7 +9,7 @@ public class IceEffect : MonoBehaviour {
 	/// Moves Before → Icing in PlayHockey, Icing → Iced in OnRenderImage, and back to Before in
 	/// StopHockey.
 	/// </summary>
-	IceStage m_HasEffect;
+	IceStage m_IceStage;
 
 	public enum IceStage
 	{
@@ -49,7 +49,7 @@ public class IceEffect : MonoBehaviour {
 	/// </summary>
 	public void PlayHockey()
 	{
-		if (m_HasEffect != IceStage.Before) {
+		if (m_IceStage != IceStage.Before) {
 			return;
 		}
 
@@ -68,7 +68,7 @@ public class IceEffect : MonoBehaviour {
 			Debug.Log(RenderTexture.active.name);
 		}
 
-		m_HasEffect = IceStage.Icing;
+		m_IceStage = IceStage.Icing;
         iceAniThreshold = 0;
         inerIceAniThreshold = 0f;
 		if (image) {
@@ -88,7 +88,7 @@ public class IceEffect : MonoBehaviour {
 	/// </summary>
 	public void StopHockey()
 	{
-		if (m_HasEffect == IceStage.Before)
+		if (m_IceStage == IceStage.Before)
 		{
 			return;
 		}
@@ -101,7 +101,7 @@ public class IceEffect : MonoBehaviour {
 				}
 			}
 		}
-		m_HasEffect = IceStage.Before;
+		m_IceStage = IceStage.Before;
 		//recover
 		RestartOceanAndShip();
 
@@ -115,7 +115,7 @@ public class IceEffect : MonoBehaviour {
 
 	void OnDestroy()
 	{
-		m_HasEffect = IceStage.Before;
+		m_IceStage = IceStage.Before;
 	}
 
 	/// <summary>
@@ -127,7 +127,7 @@ public class IceEffect : MonoBehaviour {
 	{
         if (iceMat)
         {
-			if (m_HasEffect == IceStage.Icing)
+			if (m_IceStage == IceStage.Icing)
             {
                 if (image)
                 {
@@ -145,7 +145,7 @@ public class IceEffect : MonoBehaviour {
                     {
 						Debug.Log("结冰时间： "+(Time.realtimeSinceStartup - ice_time));
 						inerIceAniThreshold = 1;
-                        m_HasEffect = IceStage.Iced;
+                        m_IceStage = IceStage.Iced;
                         StopOceanAndShip();
                         iceEffect.texture = rt;
 						iceEffect.gameObject.SetActive(true);
