@@ -10,7 +10,7 @@ public class SeaBottomMedia : MonoBehaviour
 {
     public RawImage rawImage;
     private bool startUpdate = false;
-    public RenderHeads.Media.AVProVideo.MediaPlayer mediaPlayer;
+    public MediaPlayer mediaPlayer;
 
     private void Update()
     {

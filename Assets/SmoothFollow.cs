@@ -1,10 +1,12 @@
+using UnityEngine;
+
 /// <summary>
 /// Each physics step eases the object toward a point height above and distance behind target, in
 /// target's own space, and turns it to face target; Escape quits.
 /// </summary>
-public class SmoothFollow : UnityEngine.MonoBehaviour {
+public class SmoothFollow : MonoBehaviour {
 
-	public UnityEngine.Transform target;
+	public Transform target;
 
 	public float distance = 3f;
 	public float height = 3f;
@@ -14,19 +16,19 @@ public class SmoothFollow : UnityEngine.MonoBehaviour {
 
 	private void FixedUpdate () {
 
-		UnityEngine.Vector3 wantedPosition = target.TransformPoint( 0,height, -distance);
+		Vector3 wantedPosition = target.TransformPoint( 0,height, -distance);
 		// Lerp by deltaTime × damping closes that share of the gap per step; at a 0.02 s step and
 		// damping 5, one tenth.
-		transform.position = UnityEngine.Vector3.Lerp( transform.position, wantedPosition, UnityEngine.Time.deltaTime * damping);
+		transform.position = Vector3.Lerp( transform.position, wantedPosition, Time.deltaTime * damping);
 
 		if (smoothRotation) {
-			UnityEngine.Quaternion wantedRotation = UnityEngine.Quaternion.LookRotation( target.position - transform.position, target.up);
-			transform.rotation = UnityEngine.Quaternion.Slerp (transform.rotation, wantedRotation, UnityEngine.Time.deltaTime * rotationDamping);
+			Quaternion wantedRotation = Quaternion.LookRotation( target.position - transform.position, target.up);
+			transform.rotation = Quaternion.Slerp (transform.rotation, wantedRotation, Time.deltaTime * rotationDamping);
 		} else transform.LookAt( target, target.up);
 	}
 	private void Update(){
-		if(UnityEngine.Input.GetKeyDown(UnityEngine.KeyCode.Escape)){
-			UnityEngine.Application.Quit();
+		if(Input.GetKeyDown(KeyCode.Escape)){
+			Application.Quit();
 		}
 	}
 }
