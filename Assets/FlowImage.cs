@@ -94,21 +94,21 @@ public class FlowImage : MonoBehaviour
                 Touch touchInfo = touch.Value;
                 // The depth is 80 plus the live photo count minus one. With two photos that gives
                 // 81, so the drag is projected onto that plane distance from the camera.
-                var mouse = new Vector3(touchInfo.position.x, touchInfo.position.y, 80 + FlowImageMgr._Instance.Cur_Exsit_Num - 1);
-                mouse = Camera.main.ScreenToWorldPoint(mouse);
+                var touchWorldPos = new Vector3(touchInfo.position.x, touchInfo.position.y, 80 + FlowImageMgr._Instance.Cur_Exsit_Num - 1);
+                touchWorldPos = Camera.main.ScreenToWorldPoint(touchWorldPos);
                 // The first drag frame only records anchors. Later frames move the photo by the
                 // offset from the anchor, so the photo does not jump to the finger.
                 if (!isMovedImage)
                 {
                     isMovedImage = true;
-                    PreMovedPos = mouse;
+                    PreMovedPos = touchWorldPos;
                     PreTouchPos = touchInfo.position;
                     CurImagePos = transform.position;
                     lastTouchTime = Time.realtimeSinceStartup;
                 }
                 else
                 {
-                    transform.position = CurImagePos + (mouse - PreMovedPos);
+                    transform.position = CurImagePos + (touchWorldPos - PreMovedPos);
                 }
                 // Cleared so that if a second finger arrives, the pinch starts from a fresh
                 // baseline instead of a stale distance.

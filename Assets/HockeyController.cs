@@ -242,8 +242,8 @@ public class HockeyController : MonoBehaviour
 
 		// Leads the mallet by one frame's movement: the target is pos plus its delta from the
 		// previous frame, clamped again. For example, a move from 500 to 520 targets 540.
-		Vector2 sub = pos - handHockey[index].lastScrPos;
-		Vector3 screenPos = pos + sub;
+		Vector2 delta = pos - handHockey[index].lastScrPos;
+		Vector3 screenPos = pos + delta;
 		screenPos = ClampPos(index, screenPos);
 		screenPos.z = 100;
 

@@ -96,9 +96,9 @@ public class PlayShoesAnim : MonoBehaviour
 
     }
 
-    public void setType(ObjectType index)
+    public void setType(ObjectType type)
     {
-        shoesType = index;
+        shoesType = type;
     }
 
     public void setLeftOrRight(int lr)

@@ -74,15 +74,15 @@ public abstract class ShipTarget
         // and the STAY branch is never reached.
         var randomValue = (TransformType)Random.Range(2, 2);
 
-        ShipTarget st = null;
+        ShipTarget target = null;
         if (randomValue == TransformType.MOVE)
         {
-            st = new MoveTarget(shipInfo);
+            target = new MoveTarget(shipInfo);
         }
         else if (randomValue == TransformType.STAY)
         {
 
         }
-        return st;
+        return target;
     }
 }
