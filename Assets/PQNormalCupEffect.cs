@@ -191,10 +191,10 @@ public class PQNormalCupEffect : PQNormalBaseEffect
         // through the trail in UpdateEffect.
         rectTransform.anchoredPosition = pos;
         pQRandomItemsParent.Add(id, rectTransform);
-		List<PQMagicCup> childrenT = new List<PQMagicCup>();
-		container.Add(id, childrenT);
+		List<PQMagicCup> cupItems = new List<PQMagicCup>();
+		container.Add(id, cupItems);
 		effectObjs.Add(id, inst_NormalCup.transform as RectTransform);
-        LoadImageFramwork(id, pos, effectNums, childrenT);
+        LoadCupImages(id, pos, effectNums, cupItems);
     }
 
     /// <summary>
@@ -203,8 +203,8 @@ public class PQNormalCupEffect : PQNormalBaseEffect
     /// <param name="id"></param>
     /// <param name="pos"></param>
     /// <param name="index"></param>
-    /// <param name="childrenT"></param>
-    private void LoadImageFramwork(int id, Vector2 pos, int index, List<PQMagicCup> childrenT)
+    /// <param name="cupItems"></param>
+    private void LoadCupImages(int id, Vector2 pos, int index, List<PQMagicCup> cupItems)
     {
         FileInfo[] files = null;
 		Dictionary<int, string> savedLists;
@@ -274,7 +274,7 @@ public class PQNormalCupEffect : PQNormalBaseEffect
 					inst_CupItem.LoadItem(files[i].FullName);
                     iTween.ScaleTo(itemObj, iTween.Hash("scale", Vector3.one * 2, "time", 1.3f, "easetype", "linear"));
 
-					childrenT.Add(inst_CupItem);
+					cupItems.Add(inst_CupItem);
                 }
             }
         }
