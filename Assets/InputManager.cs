@@ -474,7 +474,7 @@ public class InputManager : SingletonClass<InputManager>
         {
 
             int size = m_lTags.Count;
-            int[] cur_tag_ids = new int[size];
+            int[] curTagTypes = new int[size];
             for (int i = 0; i < size; i++)
             {
                 TagDetail detail = m_lTags[i];
@@ -482,26 +482,26 @@ public class InputManager : SingletonClass<InputManager>
                 Vector2 pos = new Vector2(detail.cx * Screen.width, (1f - detail.cy) * Screen.height);
                 int status = detail.status;
                 // The tag's type, not a per-tag id, is stored, so the sweep below compares types.
-                cur_tag_ids[i] = detail.type;
+                curTagTypes[i] = detail.type;
 
                 if (status != 2)
                 {
                     // LoadOneTag is called on every frame the tag is seen, each time with its
                     // latest position.
                     DeskTagMgr._Instance.LoadOneTag(type, pos);
-                    if (!tagTypes.Contains(cur_tag_ids[i]))
+                    if (!tagTypes.Contains(curTagTypes[i]))
                     {
-                        tagTypes.Add(cur_tag_ids[i]);
+                        tagTypes.Add(curTagTypes[i]);
                     }
 
                 }
                 else
                 {
-                    if (tagTypes.Contains(cur_tag_ids[i]))
+                    if (tagTypes.Contains(curTagTypes[i]))
                     {
                         LogShow.log = "移除事件 移除tag: " + type;
                         DeskTagMgr._Instance.RemoveTag(type);
-                        tagTypes.Remove(cur_tag_ids[i]);
+                        tagTypes.Remove(curTagTypes[i]);
                     }
                 }
             }
@@ -515,24 +515,23 @@ public class InputManager : SingletonClass<InputManager>
                 // [5] removes 3 and keeps 5.
                 for (int i = 0; i < tagTypes.Count; i++)
                 {
-                    int unique_id = tagTypes[i];
-                    bool notContains = false;
-                    for (int j = 0; j < cur_tag_ids.Length; j++)
+                    int tagType = tagTypes[i];
+                    bool found = false;
+                    for (int j = 0; j < curTagTypes.Length; j++)
                     {
-                        if (unique_id == cur_tag_ids[j])
+                        if (tagType == curTagTypes[j])
                         {
-                            // True here means the type was found in this frame.
-                            notContains = true;
+                            found = true;
                             break;
                         }
                     }
 
-                    if (!notContains)
+                    if (!found)
                     {
-                        LogShow.log = "删除不存在的type， 解决丢帧问题 移除tag: " + unique_id;
+                        LogShow.log = "删除不存在的type， 解决丢帧问题 移除tag: " + tagType;
                         tagTypes.RemoveAt(i);
                         i--;
-                        DeskTagMgr._Instance.RemoveTag((DeskTagMgr.TagType)unique_id);
+                        DeskTagMgr._Instance.RemoveTag((DeskTagMgr.TagType)tagType);
                     }
                 }
             }
@@ -575,34 +574,34 @@ public class InputManager : SingletonClass<InputManager>
     {
         if (curSize > 0)
         {
-            int val;
+            int trackedId;
             for (int i = 0; i < grassId.Count; i++)
             {
-                val = grassId[i];
-                bool notContains = false;
+                trackedId = grassId[i];
+                bool found = false;
                 for (int j = 0; j < curSize; j++)
                 {
-                    if (val == curIds[j])
+                    if (trackedId == curIds[j])
                     {
-                        notContains = true;
+                        found = true;
                         break;
                     }
                 }
-                if (!notContains)
+                if (!found)
                 {
                     grassId.RemoveAt(i);
                     // Step back so the element that shifted into slot i is checked too.
                     i--;
 
-                    if (hasSpecialModel && val == specialModelId)
+                    if (hasSpecialModel && trackedId == specialModelId)
                     {
-                        Debug.Log("酒瓶的id这一帧被删除了，移除酒瓶特效： id " + val);
+                        Debug.Log("酒瓶的id这一帧被删除了，移除酒瓶特效： id " + trackedId);
                         ResourceMgr._Instance.RemoveCarEffect();
                         hasSpecialModel = false;
                     }
                     else
                     {
-                        ResourceMgr._Instance.UpdateGrassRemove(val);
+                        ResourceMgr._Instance.UpdateGrassRemove(trackedId);
                     }
                 }
             }
@@ -614,9 +613,9 @@ public class InputManager : SingletonClass<InputManager>
             // the list is empty. Remove finds the right entry because ids are unique.
             for (int i = 0; i < grassId.Count;)
             {
-                int temp = grassId[i];
-                ResourceMgr._Instance.UpdateGrassRemove(temp);
-                grassId.Remove(temp);
+                int trackedId = grassId[i];
+                ResourceMgr._Instance.UpdateGrassRemove(trackedId);
+                grassId.Remove(trackedId);
             }
             if (hasSpecialModel)
             {
@@ -759,8 +758,7 @@ public class InputManager : SingletonClass<InputManager>
             // Only touch pointers are tracked; mouse, pen and object pointers are ignored.
             if (p.Type == Pointer.PointerType.Touch)
             {
-                PQTouch pqTouch;
-                pqTouch = new PQTouch();
+                PQTouch pqTouch = new PQTouch();
                 pqTouch.id = p.Id;
                 pqTouch.position = p.Position;
                 pqTouch.Inter_Phase = PQTouchState.Begin;
