@@ -4,7 +4,7 @@
  * Calculate reads positions by ID from the shared Blob.blobs table. With one touch, only
  * translation is derived, from the centre's movement between frames. With several touches, each
  * one is paired with the group centre and the per-touch results are averaged.
- * UpdateCaptureTouchInfor copies a touch event into its blob and keeps the previous position as
+ * UpdateCaptureTouchInfo copies a touch event into its blob and keeps the previous position as
  * LastX and LastY.
  */
 using System;
@@ -96,24 +96,24 @@ namespace RALNOLIO.Multitouch
 						return;
 					}
 					
-					Vector temTransV = new Vector ();
-					double temV = 0;
-					double temVScale = 0;
+					Vector sumTranslate = new Vector ();
+					double sumAngle = 0;
+					double sumScale = 0;
 					for (int i = 0; i < TouchIDs.Count; ++i) {
 						// Each call overwrites the shared velocity fields, so they are summed here
 						// touch by touch and divided by the count afterwards.
 						CalculateDualManipulation (Center, lastCenter,
 						                          new Point (Blob.blobs [TouchIDs [i]].X, Blob.blobs [TouchIDs [i]].Y),
 						                          new Point (Blob.blobs [TouchIDs [i]].LastX, Blob.blobs [TouchIDs [i]].LastY));
-						temTransV.X += _translateVelocity.X;
-						temTransV.Y += _translateVelocity.Y;
-						temV += _angleVelocity;
-						temVScale += _scaleVelocity;
+						sumTranslate.X += _translateVelocity.X;
+						sumTranslate.Y += _translateVelocity.Y;
+						sumAngle += _angleVelocity;
+						sumScale += _scaleVelocity;
 					}					
-					_translateVelocity.X = temTransV.X / TouchIDs.Count;
-					_translateVelocity.Y = temTransV.Y / TouchIDs.Count;
-					_angleVelocity = temV / TouchIDs.Count;
-					_scaleVelocity = temVScale / TouchIDs.Count;
+					_translateVelocity.X = sumTranslate.X / TouchIDs.Count;
+					_translateVelocity.Y = sumTranslate.Y / TouchIDs.Count;
+					_angleVelocity = sumAngle / TouchIDs.Count;
+					_scaleVelocity = sumScale / TouchIDs.Count;
 				}
 				lastCenter = Center;
 				_isTouchPointsChanged = false;
@@ -132,9 +132,9 @@ namespace RALNOLIO.Multitouch
 			Vector vCurrent = new Vector (p1.Y - p3.Y, p1.X - p3.X);
 			Vector vLast = new Vector (p2.Y - p4.Y, p2.X - p4.X);
 			double radian = TouchUtil.RadianBetween (vCurrent, vLast);
-			double _radian = Math.PI - radian;
+			double supplement = Math.PI - radian;
 			//360 degree rotat judgement
-			double degOfRotat = Math.Min (radian, _radian);
+			double degOfRotat = Math.Min (radian, supplement);
 			if (degOfRotat > ANGLE_THRESHOLD) {
 				//ignore this rotate event
 				return;
@@ -142,7 +142,7 @@ namespace RALNOLIO.Multitouch
 
 			// When the supplement is the smaller angle, the last-frame points are swapped so the
 			// pair is matched the other way round.
-			if (radian > _radian) {
+			if (radian > supplement) {
 				Point temp = p2;
 				p2 = p4;
 				p4 = temp;
@@ -164,9 +164,9 @@ namespace RALNOLIO.Multitouch
 			} else if (angle1 - angle2 < -Math.PI) {
 				positive = true;
 			} else {
-				positive = angle1 > angle2 ? true : false;
+				positive = angle1 > angle2;
 			}
-			_angleVelocity = positive == true ? degOfRotat : -degOfRotat;
+			_angleVelocity = positive ? degOfRotat : -degOfRotat;
 		}
 
 		#endregion
@@ -217,7 +217,7 @@ namespace RALNOLIO.Multitouch
 				}
 				AddTouchPoint (e.TouchID);
 				Blob.blobs [e.TouchID] = new BlobInfo (e.TouchID, (int)e.X, (int)e.Y, e.Width, e.Height, e.FrameID);
-			} else if (!UpdateCaptureTouchInfor (e)) {
+			} else if (!UpdateCaptureTouchInfo (e)) {
 				return;
 			}
 			e.DownObj = Obj;
@@ -279,7 +279,7 @@ namespace RALNOLIO.Multitouch
 			return Blob.blobs [touchID];
 		}
 
-		private bool UpdateCaptureTouchInfor (TouchEventArgs e)
+		private bool UpdateCaptureTouchInfo (TouchEventArgs e)
 		{            
 			if (TouchIDs != null && TouchIDs.IndexOf(e.TouchID) >= 0) {
 				BlobInfo blob = GetBlobInfo (e.TouchID);
