@@ -31,15 +31,14 @@ namespace RALNOLIO.Multitouch
 
 		#region internal class methods
 
-        internal static void UpdateTouchEntry(int id, TouchAction action, int xx, int yy, int width, int height)
+        internal static void UpdateTouchEntry(int id, TouchAction action, int x, int y, int width, int height)
         {
             // Records each new ID once in the shared Blob.touchIDs list, before the event is
             // dispatched.
             if (Blob.touchIDs.IndexOf(id) < 0)
                 Blob.touchIDs.Add(id);
 
-            Point scalePoint = new Point(xx, yy);
-            HandleE(id, (int)scalePoint.X, (int)scalePoint.Y, width, height, action);
+            HandleTouchEvent(id, x, y, width, height, action);
         }
 
         internal static void OnResolutionUpdate(int x, int y)
@@ -72,9 +71,9 @@ namespace RALNOLIO.Multitouch
             m_touchEventManager.onTouchFrameEnd();
         }
 			
-		private static void HandleE (int id, int xx, int yy, int width, int height, TouchAction action)
+		private static void HandleTouchEvent (int id, int x, int y, int width, int height, TouchAction action)
 		{
-			TouchEventArgs te = new TouchEventArgs (id, xx, yy, width, height);
+			TouchEventArgs te = new TouchEventArgs (id, x, y, width, height);
 			switch (action) {
 			case TouchAction.TouchDown:
                 m_touchEventManager.onTouchDown(te);
