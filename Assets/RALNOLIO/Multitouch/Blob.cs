@@ -13,7 +13,7 @@ namespace RALNOLIO.Multitouch
         internal static System.Collections.ObjectModel.Collection<Int32> touchIDs = new System.Collections.ObjectModel.Collection<int>();
 
         /// <summary> 光斑的数组 存放的是对象 有需要的信息 </summary>
-        internal static BlobInfo[] blobs = new BlobInfo[33];
+        internal static BlobInfo[] blobs = new BlobInfo[TouchOptions.INPUT_COUNT_UPPERLIMIT];
 
 
         private bool _isClicked;

@@ -69,17 +69,15 @@ namespace RALNOLIO.Multitouch.Client
         {
             // Row layout is ID, action, X, Y, width, height. The mouse always uses touch ID 32,
             // the last slot of the 33-entry blob table, with a fixed 25 by 25 size.
-            var touchData = new[] { 32, this.MouseAction, this.CurrMouseX, this.CurrMouseY, 25, 25 };
-            // Action 0 is reported once and then advances to 1, so a press yields one down row
-            // followed by move rows. Action 2 stays set until the next press.
-            if (this.MouseAction == 0)
+            var touchData = new[] { TouchOptions.MOUSE_TOUCH_ID, this.MouseAction, this.CurrMouseX, this.CurrMouseY, 25, 25 };
+            // A down is reported once and then advances to a move, so a press yields one down row
+            // followed by move rows. An up stays set until the next press.
+            if (this.MouseAction == RawBlob.TouchDown)
             {
-                // Down
-                this.MouseAction = 1;
+                this.MouseAction = RawBlob.TouchMove;
             }
-            else if (this.MouseAction == 2)
+            else if (this.MouseAction == RawBlob.TouchUp)
             {
-                // Up
                 this.IsValidTouch = false;
             }
 
@@ -95,7 +93,7 @@ namespace RALNOLIO.Multitouch.Client
                 this.MouseDownX = this.CurrMouseX = xx;
                 this.MouseDownY = this.CurrMouseY = yy;
                 this.IsMouseDown = true;
-                this.MouseAction = 0;
+                this.MouseAction = RawBlob.TouchDown;
                 this.MouseDownFrame = TouchEntry.CurrFrameID;
                 this.IsValidTouch = false;
             }
@@ -119,7 +117,7 @@ namespace RALNOLIO.Multitouch.Client
             this.CurrMouseX = xx;
             this.CurrMouseY = yy;
             this.IsMouseDown = false;
-            this.MouseAction = 2;
+            this.MouseAction = RawBlob.TouchUp;
         }
     }
 

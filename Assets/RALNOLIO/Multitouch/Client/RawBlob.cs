@@ -17,9 +17,9 @@ namespace RALNOLIO.Multitouch.Client
             if (rawTouchBlobs == null)
             {
                 // 33 slots, matching the 0..32 id range kept by the frame parser.
-                rawTouchBlobs = new RawBlob[33];
+                rawTouchBlobs = new RawBlob[TouchOptions.INPUT_COUNT_UPPERLIMIT];
             }
-            for (int i = 0; i < 33; i++)
+            for (int i = 0; i < TouchOptions.INPUT_COUNT_UPPERLIMIT; i++)
             {
                 rawTouchBlobs[i] = new RawBlob();
                 rawTouchBlobs[i].id = i;
@@ -39,11 +39,9 @@ namespace RALNOLIO.Multitouch.Client
                 // Subtracting gives old minus new. For example, (10,10) and (13,14) give (-3,-4)
                 // and a distance of 5.
                 Point sub = Point.Subtract(new Point(oldx, oldy), new Size(newx, newy));
-                // Despite its name, this holds the actual distance, not the square, and it is
-                // compared directly with the threshold.
-                double distSquare = Math.Sqrt(sub.X * sub.X + sub.Y * sub.Y);
+                double distance = Math.Sqrt(sub.X * sub.X + sub.Y * sub.Y);
 
-                if (distSquare >= TouchOptions.MoveDistThreshold)
+                if (distance >= TouchOptions.MoveDistThreshold)
                 {
                     return true;
                 }
@@ -113,11 +111,11 @@ namespace RALNOLIO.Multitouch.Client
         //[important note] these two function must be operate 
         //in main thread. Or there would cause a crash while using in other thread.
         #region enqueue / dequeue (read only and add only)
-        public void QueueRawTouch(ref RawBlobStruct obj)
+        public void QueueRawTouch(ref RawBlobStruct rawTouch)
         {
             // lastAction tracks what was queued, not what has been shifted out, so it can run
             // ahead of body.action.
-            lastAction = obj.action;
+            lastAction = rawTouch.action;
             int listCount = waitingList.Count;
 
             //filter out repeat moving
@@ -125,14 +123,14 @@ namespace RALNOLIO.Multitouch.Client
             {
                 //case 1: validate move event, we want that one frame has one move event.
                 if (waitingList[listCount - 1].action == RawBlob.TouchMove
-                    && obj.action == RawBlob.TouchMove)
+                    && rawTouch.action == RawBlob.TouchMove)
                 {
-                    waitingList[listCount - 1] = obj;
+                    waitingList[listCount - 1] = rawTouch;
                     return;
                 }
             }
 
-            waitingList.Add(obj);
+            waitingList.Add(rawTouch);
         }
 
         /// <summary>
@@ -143,16 +141,16 @@ namespace RALNOLIO.Multitouch.Client
         {
             if (waitingList.Count > 0)
             {
-                RawBlobStruct objs = waitingList[0];
+                RawBlobStruct oldest = waitingList[0];
 
-                this.body.x = objs.x;
-                this.body.y = objs.y;
-                this.body.w = objs.w;
-                this.body.h = objs.h;
-                this.body.action = objs.action;
+                this.body.x = oldest.x;
+                this.body.y = oldest.y;
+                this.body.w = oldest.w;
+                this.body.h = oldest.h;
+                this.body.action = oldest.action;
 
                 waitingList.RemoveAt(0);
-                return objs;
+                return oldest;
             }
             return null;
         }
@@ -163,16 +161,16 @@ namespace RALNOLIO.Multitouch.Client
             : this(-1, 0, 0, 0, 0, RawBlob.TouchUp, false)
         { }
 
-        public RawBlob(int id, int x, int y, int w, int h, int a, bool b)
+        public RawBlob(int id, int x, int y, int w, int h, int action, bool isNewAction)
         {
             this.id = id;
             this.body.x = x;
             this.body.y = y;
             this.body.w = w;
             this.body.h = h;
-            this.body.action = a;
+            this.body.action = action;
             this.lastAction = RawBlob.TouchUp;
-            this.isNewAction = b;
+            this.isNewAction = isNewAction;
 
             //[important note] the waitingList must not be operate in other thread, there 
             //would be a crash. To operate on this list, the function (queue & shift) must 
