@@ -40,9 +40,9 @@ namespace RALNOLIO.Multitouch.Client
 
                 // Connecting runs on its own thread so Init returns at once; every later callback
                 // arrives on socket worker threads, not the caller's thread.
-                System.Threading.Thread NewThread = new System.Threading.Thread(Connect);
-                NewThread.Name = "SocketThread";
-                NewThread.Start();
+                System.Threading.Thread thread = new System.Threading.Thread(Connect);
+                thread.Name = "SocketThread";
+                thread.Start();
             }
             catch (Exception)
             {
@@ -78,9 +78,9 @@ namespace RALNOLIO.Multitouch.Client
                 SOCKET.Connect(TouchOptions.IP_Address, TouchOptions.Port);
 
             }
-            catch (Exception e2)
+            catch (Exception e)
             {
-                Console.WriteLine(e2.Message);
+                Console.WriteLine(e.Message);
             }
         }
 
@@ -227,28 +227,28 @@ namespace RALNOLIO.Multitouch.Client
                     {
                         // The third child of arguments holds the touch properties. Each one has an
                         // array of six integers, and the first is the blob id.
-                        XmlNodeList argumentslNodes = node.SelectNodes("arguments")[0].ChildNodes;
+                        XmlNodeList argumentsNodes = node.SelectNodes("arguments")[0].ChildNodes;
                         try
                         {
                             
-                            XmlNode objectNode = argumentslNodes.Item(2);
+                            XmlNode objectNode = argumentsNodes.Item(2);
                             XmlNodeList propertyNodes = objectNode.SelectNodes("property");
 
                             for (int pindex = 0; pindex < propertyNodes.Count; ++pindex)
                             {
-                                XmlNode pindextNode = propertyNodes.Item(pindex);
-                                XmlNodeList touConNodes = pindextNode.SelectNodes("array")[0].ChildNodes;
-                                int[] touCon = new int[6];
-                                touCon[0] = int.Parse(touConNodes[0].InnerText);
+                                XmlNode propertyNode = propertyNodes.Item(pindex);
+                                XmlNodeList valueNodes = propertyNode.SelectNodes("array")[0].ChildNodes;
+                                int[] touchData = new int[6];
+                                touchData[0] = int.Parse(valueNodes[0].InnerText);
                                 // Ids outside 0..32 are skipped because the raw blob buffer holds
                                 // only 33 slots.
-                                if (touCon[0] < 0 || touCon[0] >= 33)
+                                if (touchData[0] < 0 || touchData[0] >= TouchOptions.INPUT_COUNT_UPPERLIMIT)
                                     continue;
-                                for (int touConIndex = 1; touConIndex < 6; touConIndex++)
+                                for (int valueIndex = 1; valueIndex < 6; valueIndex++)
                                 {
-                                    touCon[touConIndex] = int.Parse(touConNodes[touConIndex].InnerText);
+                                    touchData[valueIndex] = int.Parse(valueNodes[valueIndex].InnerText);
                                 }
-                                TouchCollections.Add(touCon);
+                                TouchCollections.Add(touchData);
                             }
                         }
                         catch ( Exception )

@@ -86,14 +86,14 @@ namespace RALNOLIO.Multitouch.Client
                 {
                     // A node with no arguments child throws outside the try, and the exception
                     // reaches the caller.
-                    XmlNodeList argumentslNodes = node.SelectNodes("arguments")[0].ChildNodes;
+                    XmlNodeList argumentsNodes = node.SelectNodes("arguments")[0].ChildNodes;
                     try
                     {
-                        int major = int.Parse(argumentslNodes[0].InnerText);
-                        int minor = int.Parse(argumentslNodes[1].InnerText);
-                        int release = int.Parse(argumentslNodes[2].InnerText);
-                        int build = int.Parse(argumentslNodes[3].InnerText);
-                        string builddate = argumentslNodes[4].InnerText;
+                        int major = int.Parse(argumentsNodes[0].InnerText);
+                        int minor = int.Parse(argumentsNodes[1].InnerText);
+                        int release = int.Parse(argumentsNodes[2].InnerText);
+                        int build = int.Parse(argumentsNodes[3].InnerText);
+                        string builddate = argumentsNodes[4].InnerText;
 
                         InitVersion(major, minor, release, build, builddate);
                     }
