@@ -57,12 +57,12 @@ namespace RALNOLIO.Multitouch.Client
             try
             {
                 IPAddress ip = IPAddress.Parse(TouchOptions.IP_Address);
-                IPEndPoint port2 = new IPEndPoint(ip, TouchOptions.Port);
+                IPEndPoint endPoint = new IPEndPoint(ip, TouchOptions.Port);
                 //create the socket instance
                 this.Sock = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
 
                 // Completion runs in ConnectOrNotCallback on a thread-pool thread.
-                this.Sock.BeginConnect(port2, new AsyncCallback(ConnectOrNotCallback), this.Sock);
+                this.Sock.BeginConnect(endPoint, new AsyncCallback(ConnectOrNotCallback), this.Sock);
             }
             catch (Exception)
             {
@@ -80,11 +80,9 @@ namespace RALNOLIO.Multitouch.Client
             {
                 Socket s = (Socket)ar.AsyncState;
                 s.EndConnect(ar);
-                //send connect event to main thread.
                 if (OnConnect != null)
                 {
-                    // Despite the nearby comment, the handlers run on the socket callback thread,
-                    // not the main thread.
+                    // The handlers run on the socket callback thread, not the main thread.
                     OnConnect(this, new SocketEventArgs(this.Sock));
                 }
             }

@@ -9,10 +9,10 @@ namespace RALNOLIO.Multitouch.Client
     internal class DataReceivedEventArgs : SocketEventArgs
     {
         private string text;
-        public DataReceivedEventArgs(string tex, Socket socket)
+        public DataReceivedEventArgs(string text, Socket socket)
             : base(socket)
         {
-            this.text = tex;
+            this.text = text;
         }
 
         public string Text
