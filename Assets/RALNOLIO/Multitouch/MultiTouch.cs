@@ -41,7 +41,7 @@ namespace RALNOLIO.Multitouch
 			TouchEntry.Init(m_touchEventManager);
 			if (currClient != null)
 				currClient.Dispose ();
-			currClient = Activator.CreateInstance (typeof(MTSocketClient)) as MTDataClient;
+			currClient = new MTSocketClient ();
 			currClient.Init ();
 		}
 
@@ -113,7 +113,7 @@ namespace RALNOLIO.Multitouch
 
 		public static void EnableGameObjectGesture (GameObject g)
 		{
-			EventDispatcher ed = g.AddComponent<EventDispatcher> ();
+			g.AddComponent<EventDispatcher> ();
 			TouchManager manager = new TouchManager ();
 			manager.Obj = g;
 			lock (objTouchManagerDict.SyncRoot)
