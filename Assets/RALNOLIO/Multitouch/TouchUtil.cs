@@ -109,13 +109,13 @@ namespace RALNOLIO.Multitouch
             {
                 return true;
             }
-            double delt = value1 - value2;
-            return ((delt < Epsilon) && (delt > -Epsilon));
+            double delta = value1 - value2;
+            return ((delta < Epsilon) && (delta > -Epsilon));
         }
 
         /// <summary>
         /// Ratio 0 gives pt1, 0.5 the midpoint and 1 gives pt2; for example, (0,0) and (10,4) at
-        /// 0.5 give (5,2). The computed coordinates are also written back into pt1.
+        /// 0.5 give (5,2).
         /// </summary>
         internal static Point Interpolate(Point pt1, Point pt2, double ratio)
         {
@@ -195,33 +195,33 @@ namespace RALNOLIO.Multitouch
 			// sector's upper bound inclusive. Whatever no branch matches is LEFT; that is the
 			// sector around ±180. Example: (1,1) is at 45 degrees, so it gives DOWNRIGHT.
 			double radian = Math.Atan2 (vect.Y, vect.X);
-			double seta = radian * RADIAN2DEGREEFACTOR;           
+			double degrees = radian * RADIAN2DEGREEFACTOR;           
 			Direction dire = Direction.UP;
-			if (seta <= 22.5 && seta > -22.5)
+			if (degrees <= 22.5 && degrees > -22.5)
 			{	                
 				dire = Direction.RIGHT;
 			}
-			else  if (seta <= 67.5 && seta > 22.5)
+			else  if (degrees <= 67.5 && degrees > 22.5)
 			{	                
 				dire = Direction.DOWNRIGHT;
 			}
-			else if (seta <= 112.5 && seta > 67.5)
+			else if (degrees <= 112.5 && degrees > 67.5)
 			{	                
 				dire = Direction.DOWN;
 			}
-			else if (seta <= 157.5 && seta > 112.5)
+			else if (degrees <= 157.5 && degrees > 112.5)
 			{	               
 				dire = Direction.DOWNLEFT;
 			}               
-			else if (seta <= -22.5 && seta > -67.5)
+			else if (degrees <= -22.5 && degrees > -67.5)
 			{	               
 				dire = Direction.UPRIGHT;
 			}
-			else if (seta <= -67.5 && seta > -112.5)
+			else if (degrees <= -67.5 && degrees > -112.5)
 			{
 				dire = Direction.UP;
 			}
-			else if (seta <= -112.5 && seta > -157.5)
+			else if (degrees <= -112.5 && degrees > -157.5)
 			{
 				dire = Direction.UPLEFT;
 			}
