@@ -179,8 +179,7 @@ public unsafe class PQDetectionSDKTool
 
     public bool GetPlatFormInfo(ref DEVICE_PLATFORM_INFO devicePlatformInfo)
     {
-        bool res = GetPlatFormInfo_Internal(ref devicePlatformInfo);
-        return res;
+        return GetPlatFormInfo_Internal(ref devicePlatformInfo);
     }
 
     public int InitAndRunEx(string hostIP = "127.0.0.1", UInt16 port = 53607, GET_DETECTION_DATA_MODE callbackMode = GET_DETECTION_DATA_MODE.DEFAULT_MODE, PFOnDetected OnDetected = null)
@@ -199,24 +198,22 @@ public unsafe class PQDetectionSDKTool
 
         if (hostIP == null || hostIP.Length == 0)
         {
-            err = 2;
-            return err;
+            return 2;
         }
 
-        byte[] pHostIP_UTF8 = new byte[hostIP.Length * 2 + 2];
+        byte[] hostIPUtf16 = new byte[hostIP.Length * 2 + 2];
         m_baHostIP = new byte[hostIP.Length + 1];
 
         // Converts UTF-16 to ASCII, which turns characters outside ASCII into '?', so a plain
         // numeric host string passes through unchanged, ended by the zero the native side reads to.
         Encoding ansi = Encoding.ASCII;
         Encoding utf16 = Encoding.Unicode;
-        pHostIP_UTF8 = utf16.GetBytes(hostIP + "\0");
-        m_baHostIP = Encoding.Convert(utf16, ansi, pHostIP_UTF8);
+        hostIPUtf16 = utf16.GetBytes(hostIP + "\0");
+        m_baHostIP = Encoding.Convert(utf16, ansi, hostIPUtf16);
 
         if (port < 1 || port > 65535)
         {
-            err = 3;
-            return err;
+            return 3;
         }
         m_port = port;
 
