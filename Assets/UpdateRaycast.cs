@@ -13,7 +13,7 @@ using UnityEngine;
 public class UpdateRaycast : MonoBehaviour
 {
     private string curHitPageName;
-    private Painting curContenPage;
+    private Painting curContentPage;
 
 
     public HandleSelectBtn m_handleSelectBtn;
@@ -52,7 +52,7 @@ public class UpdateRaycast : MonoBehaviour
         // stroke.
         if (Input.GetMouseButton(0) && !FormMgr._Instance.isSettingPanelShow)
         {
-            RectTransform handleTcontent = null;
+            RectTransform hitPage = null;
 
             for (int i = 0; i < m_ChildTrans.Count; i++)
             {
@@ -60,35 +60,35 @@ public class UpdateRaycast : MonoBehaviour
                 // pages resolve to the earlier sibling.
                 if (RectTransformUtility.RectangleContainsScreenPoint(m_ChildTrans[i], Input.mousePosition, Camera.main))
                 {
-                    handleTcontent = m_ChildTrans[i];
+                    hitPage = m_ChildTrans[i];
                     break;
                 }
             }
 
-            if (handleTcontent != null)
+            if (hitPage != null)
             {
                 Vector2 localPos;
-                RectTransformUtility.ScreenPointToLocalPointInRectangle(handleTcontent, Input.mousePosition, Camera.main, out localPos);
+                RectTransformUtility.ScreenPointToLocalPointInRectangle(hitPage, Input.mousePosition, Camera.main, out localPos);
 
                 m_handleSelectBtn.ResetBtnStatus();
                 Debug.Log(curHitPageName);
                 // On the first frame over a different page, only the page is recorded and its
                 // OnMouseUp is called. Drawing begins on the next frame, when the names match.
-                if (curHitPageName != handleTcontent.name)
+                if (curHitPageName != hitPage.name)
                 {
-                    curHitPageName = handleTcontent.name;
-                    curContenPage = handleTcontent.GetComponent<Painting>();
-                    if (curContenPage)
+                    curHitPageName = hitPage.name;
+                    curContentPage = hitPage.GetComponent<Painting>();
+                    if (curContentPage)
                     {
-                        curContenPage.OnMouseUp();
+                        curContentPage.OnMouseUp();
                     }
 
                 }
                 else
                 {
-                    if (curContenPage)
+                    if (curContentPage)
                     {
-                        curContenPage.UpdateDraw(localPos);
+                        curContentPage.UpdateDraw(localPos);
                     }
                 }
             }
@@ -99,9 +99,9 @@ public class UpdateRaycast : MonoBehaviour
         {
             // Clearing the name makes the next press count as entering a page afresh.
             curHitPageName = string.Empty;
-            if (curContenPage)
+            if (curContentPage)
             {
-                curContenPage.OnMouseUp();
+                curContentPage.OnMouseUp();
             }
         }
 
