@@ -1,7 +1,6 @@
 /*
- * Interop layouts and enums for the detection device: platform info, a mode that selects default
- * or callback delivery of detection data, and per-object and per-tag records with centre, size and
- * status.
+ * Interop layout of the detection device's platform info, and the types of the objects it
+ * detects.
  */
 using System.Runtime.InteropServices;
 using UnityEngine;

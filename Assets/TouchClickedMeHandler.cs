@@ -6,7 +6,7 @@ using UnityEngine;
 /// </summary>
 public static class TouchClickedMeHandler
 {
-    public delegate void ClickMeEvent(Vector2 unityEvent);
+    public delegate void ClickMeEvent(Vector2 position);
 
     private static event ClickMeEvent eventsHandler;
 
