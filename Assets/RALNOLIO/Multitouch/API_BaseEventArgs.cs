@@ -19,9 +19,9 @@ namespace RALNOLIO.Multitouch
         /// Stays null until BlobInfoList is assigned, so TouchBlobs can return null.
         /// </summary>
         ReadOnlyCollection<BlobInfo> touchBlobs; 
-        public BaseGestureEventArgs(string gn, double centerx, double centery):base(centerx,centery)
+        public BaseGestureEventArgs(string gestureName, double centerx, double centery):base(centerx,centery)
         {
-            this.GestureName = gn;            
+            this.GestureName = gestureName;            
             this.GestureState = GestureState.Progress;
         }
 
@@ -54,12 +54,12 @@ namespace RALNOLIO.Multitouch
 
     public class GestureEventArgs : BaseGestureEventArgs
     {
-        public GestureEventArgs(string gn,double centerx,double centery)
-            : this(gn, centerx, centery, 0)
+        public GestureEventArgs(string gestureName,double centerx,double centery)
+            : this(gestureName, centerx, centery, 0)
         {
         }
 
-        public GestureEventArgs(string gn, double centerx, double centery,int clickcount) : base(gn,centerx,centery)
+        public GestureEventArgs(string gestureName, double centerx, double centery,int clickcount) : base(gestureName,centerx,centery)
         {
             this.ClickCount = clickcount;
         }
@@ -68,8 +68,8 @@ namespace RALNOLIO.Multitouch
         /// The chained constructors set the click count before the three measurements are assigned
         /// here.
         /// </summary>
-        public GestureEventArgs(string gn,double centerx,double centery, int clickcount,double touchDist, double angle, double touchArea)
-            : this(gn,centerx,centery,clickcount)
+        public GestureEventArgs(string gestureName,double centerx,double centery, int clickcount,double touchDist, double angle, double touchArea)
+            : this(gestureName,centerx,centery,clickcount)
         {            
             this.TouchArea = touchArea;
             this.TouchDist = touchDist;

@@ -114,8 +114,8 @@ namespace RALNOLIO.Multitouch
         /// <param name="deltaScale">manipulate sacle value</param>
         /// <param name="deltaAngle">manipulate angle value</param>
         /// <param name="rotateCt">rotate center point of this manipulate event</param>
-        public ManipulateEventArgs(string gn, double centerx, double centery, Vector deltaVector, double deltaScale, double deltaAngle, Point rotateCt)
-            : base(gn, centerx, centery)
+        public ManipulateEventArgs(string gestureName, double centerx, double centery, Vector deltaVector, double deltaScale, double deltaAngle, Point rotateCt)
+            : base(gestureName, centerx, centery)
         {
             DeltaVector = deltaVector;
             DeltaScale = deltaScale;
@@ -168,8 +168,8 @@ namespace RALNOLIO.Multitouch
         /// <param name="centery">center y coordinate of this drag event</param>
         /// <param name="totalVector">total vector of this drag event</param>
         /// <param name="deltaVector">delta vector of this drag event</param>
-        public DragEventArgs(string gn, double centerx, double centery, Vector totalVector, Vector deltaVector)
-            : base(gn, centerx, centery)
+        public DragEventArgs(string gestureName, double centerx, double centery, Vector totalVector, Vector deltaVector)
+            : base(gestureName, centerx, centery)
         {
             TotalVector = totalVector;
             DeltaVector = deltaVector;
@@ -220,8 +220,8 @@ namespace RALNOLIO.Multitouch
         /// Construct a FlickEventArgs instance.
         /// </summary>
         /// <param name="totalVector">total vector of flick gesture</param>
-        public FlickEventArgs(string gn, double centerx, double centery, Vector totalVector)
-            : base(gn, centerx, centery)
+        public FlickEventArgs(string gestureName, double centerx, double centery, Vector totalVector)
+            : base(gestureName, centerx, centery)
         {
             TotalVector = totalVector;
             // The direction is worked out once in the constructor, so it always matches the total
@@ -261,8 +261,8 @@ namespace RALNOLIO.Multitouch
         /// <param name="centery">center y coordinate of this zoom event</param>
         /// <param name="totalScale">total scale of this zoom event</param>
         /// <param name="deltaScale">delta scale of this zoom event</param>
-        public ZoomEventArgs(string gn, double centerx, double centery, double totalScale, double deltaScale)
-            : base(gn, centerx, centery)
+        public ZoomEventArgs(string gestureName, double centerx, double centery, double totalScale, double deltaScale)
+            : base(gestureName, centerx, centery)
         {
             TotalScale = totalScale;
             DeltaScale = deltaScale;
@@ -301,8 +301,8 @@ namespace RALNOLIO.Multitouch
         /// <param name="rotateCty">rotate center y coordinate of this rotate event</param>
         /// <param name="totalAngle">total angle of this rotate event</param>
         /// <param name="deltaAngle">delta angle of this rotate event</param>
-        public RotateEventArgs(string gn, double rotateCtx, double rotateCty, double totalAngle, double deltaAngle)
-            : base(gn, rotateCtx, rotateCty)
+        public RotateEventArgs(string gestureName, double rotateCtx, double rotateCty, double totalAngle, double deltaAngle)
+            : base(gestureName, rotateCtx, rotateCty)
         {
             DeltaAngle = deltaAngle;
             TotalAngle = totalAngle;
