@@ -68,11 +68,11 @@ public class AppContainerControl : MonoBehaviour
 		RotateBtn.longPressContainer = this;
 		m_HomeBtn.onClick.AddListener (HandleBackToHome);
 		m_HomeBtn.longPressContainer = this;
-		LordeTra.SingletonClass<FrameStateMgr>._Instance.sceneLoadedEvent += OnSceneLoaded;
+		FrameStateMgr._Instance.sceneLoadedEvent += OnSceneLoaded;
 		m_upBtn.onClick.AddListener (HandleMoveUpClick);
 		m_downBtn.onClick.AddListener (HandleMoveDownClick);
-		LordeTra.SingletonClass<InputManager>._Instance.TouchesAdded += HandleAddTouch;
-		LordeTra.SingletonClass<InputManager>._Instance.TouchesRemoved += HandleRemoveTouch;
+		InputManager._Instance.TouchesAdded += HandleAddTouch;
+		InputManager._Instance.TouchesRemoved += HandleRemoveTouch;
     }
 		
 	private float originWidth;
@@ -84,7 +84,7 @@ public class AppContainerControl : MonoBehaviour
 		m_container.sizeDelta = new Vector2 (currWidth, m_container.sizeDelta.y);
 	}
 	private void HandleMoreBtnClick(){
-		LordeTra.SingletonClass<InputManager>._Instance.BroastMessage ("com.lordetra.settings.SHOW_MENU_VIEW");
+		InputManager._Instance.BroastMessage ("com.lordetra.settings.SHOW_MENU_VIEW");
 	}
 
 	/// <summary>
@@ -111,16 +111,16 @@ public class AppContainerControl : MonoBehaviour
 	public void OnAddAppClick(){
 		// The toast text assumes m_MaxAppCount is 10.
 		if (AppPackInfo._Instance.App_List.Count >= AppPackInfo._Instance.m_MaxAppCount) {
-			LordeTra.SingletonClass<InputManager>._Instance.SetOneMessageToToast (AlertManager.AlertType.Weak, "Can only add up to 10 applications.", string.Empty);
+			InputManager._Instance.SetOneMessageToToast (AlertManager.AlertType.Weak, "Can only add up to 10 applications.", string.Empty);
 			return;
 		}
 		try{
 			isOpendOtherApp = true;
 			// Launches the external helper from the application base directory; a failure to start
 			// only shows a toast.
-			LordeTra.SingletonClass<InputManager>._Instance.StartLanchApp (System.AppDomain.CurrentDomain.BaseDirectory + AppPackInfo._Instance.extexc);
+			InputManager._Instance.StartLanchApp (System.AppDomain.CurrentDomain.BaseDirectory + AppPackInfo._Instance.extexc);
 		}catch(System.Exception){
-			LordeTra.SingletonClass<InputManager>._Instance.SetOneMessageToToast (AlertManager.AlertType.Weak, "can not open " + AppPackInfo._Instance.extexc + ".", string.Empty);
+			InputManager._Instance.SetOneMessageToToast (AlertManager.AlertType.Weak, "can not open " + AppPackInfo._Instance.extexc + ".", string.Empty);
 		}
 	}
 	/// <summary>
@@ -143,8 +143,8 @@ public class AppContainerControl : MonoBehaviour
 			alreadyChecked = false;
 		}
 		// Open and close are refused while a scene is loading or a file browser is open.
-		if (LordeTra.SingletonClass<FrameStateMgr>._Instance.IsTempScene || LordeTra.SingletonClass<MegaBookMgr>._Instance.m_isOpenFileBrowser || LordeTra.SingletonClass<FrameStateMgr>._Instance.IsLoadingScene()) {
-			LordeTra.SingletonClass<InputManager>._Instance.SetOneMessageToToast (AlertManager.AlertType.Weak, "Loading the scene,please wait...", string.Empty);
+		if (FrameStateMgr._Instance.IsTempScene || MegaBookMgr._Instance.m_isOpenFileBrowser || FrameStateMgr._Instance.IsLoadingScene()) {
+			InputManager._Instance.SetOneMessageToToast (AlertManager.AlertType.Weak, "Loading the scene,please wait...", string.Empty);
 			return;
 		}
 		// Ignores clicks until the running move calls TweenTapAlpha.
@@ -177,8 +177,8 @@ public class AppContainerControl : MonoBehaviour
 		if (alreadyChecked) {
 			alreadyChecked = false;
 		}
-		if (LordeTra.SingletonClass<FrameStateMgr>._Instance.IsTempScene || LordeTra.SingletonClass<MegaBookMgr>._Instance.m_isOpenFileBrowser || LordeTra.SingletonClass<FrameStateMgr>._Instance.IsLoadingScene()) {
-			LordeTra.SingletonClass<InputManager>._Instance.SetOneMessageToToast (AlertManager.AlertType.Weak, "Loading the scene,please wait...", string.Empty);
+		if (FrameStateMgr._Instance.IsTempScene || MegaBookMgr._Instance.m_isOpenFileBrowser || FrameStateMgr._Instance.IsLoadingScene()) {
+			InputManager._Instance.SetOneMessageToToast (AlertManager.AlertType.Weak, "Loading the scene,please wait...", string.Empty);
 			return;
 		}
 		if (isTweening)
@@ -213,8 +213,8 @@ public class AppContainerControl : MonoBehaviour
 			if (startPosFlag) {
 				startPosFlag = false;
 			}
-		if (!LordeTra.SingletonClass<FrameStateMgr>._Instance.IsTempScene) {
-			if (LordeTra.SingletonClass<FrameStateMgr>._Instance.IsMainOceanScene) {
+		if (!FrameStateMgr._Instance.IsTempScene) {
+			if (FrameStateMgr._Instance.IsMainOceanScene) {
 				_Log_Image.sprite = m_OceanSprite;
 				m_LogoName.text = "RALNOLIO Labs";
 			} else {
@@ -306,7 +306,7 @@ public class AppContainerControl : MonoBehaviour
 	}
 
 	private void HandleBackToHome(){
-        LordeTra.SingletonClass<DeskTagMgr>._Instance.LoadSceneByTag(DeskTagMgr.TagType.OceanTag, false);
+        DeskTagMgr._Instance.LoadSceneByTag(DeskTagMgr.TagType.OceanTag, false);
 	}
 
 	private PQTouch touchStart;

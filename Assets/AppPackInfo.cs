@@ -175,7 +175,7 @@ public class AppPackInfo {
 		{
 			// Duplicates are matched by app name only.
 			if (info.app_name.CompareTo (val.Value.app_name) == 0) {
-				LordeTra.SingletonClass<InputManager>._Instance.SetOneMessageToToast (AlertManager.AlertType.Weak, "This app has been added", string.Empty);
+				InputManager._Instance.SetOneMessageToToast (AlertManager.AlertType.Weak, "This app has been added", string.Empty);
 				return;
 			}
 		}
@@ -229,7 +229,7 @@ public class AppPackInfo {
                     break;
                 case AppIconClick.OpType.Lanch:
 				if (!info.isInteral) {
-					LordeTra.SingletonClass<DeskTagMgr>._Instance.LoadTagNotice (info.packageName);
+					DeskTagMgr._Instance.LoadTagNotice (info.packageName);
 				}else{
 					// Setting and Hockey are special only when an icon transform is passed.
 					if (info.packageName == "Setting" && appTrans != null) {
@@ -237,7 +237,7 @@ public class AppPackInfo {
 					} else if (info.packageName == "Hockey" && appTrans != null) {
 						ResourceMgr._Instance.ShowHockey ();
 					} else {
-						LordeTra.SingletonClass<DeskTagMgr>._Instance.LoadSceneByTagString (info.packageName);
+						DeskTagMgr._Instance.LoadSceneByTagString (info.packageName);
 					}
 				}
 				break;

@@ -172,7 +172,7 @@ public class DeskTagMgr : SingletonClass<DeskTagMgr>
                     string lanchApp = m_curOpenApp;
                     m_curOpenApp = null;
                     m_hasTagNotice = false;
-                    SingletonClass<InputManager>._Instance.StartLanchApp(lanchApp);
+                    InputManager._Instance.StartLanchApp(lanchApp);
                 }
 
             }
@@ -205,30 +205,30 @@ public class DeskTagMgr : SingletonClass<DeskTagMgr>
     /// </summary>
     public void LoadSceneByTag(TagType tagType,bool isForce  = false)
     {
-        if (SingletonClass<FrameStateMgr>._Instance.IsLoadingScene()  || SingletonClass<FrameStateMgr>._Instance.IsTempScene || m_hasTagNotice)
+        if (FrameStateMgr._Instance.IsLoadingScene()  || FrameStateMgr._Instance.IsTempScene || m_hasTagNotice)
         {
             return;
         }
 
         if(isForce)
         {
-            SingletonClass<TempStaticSceneMgr>._Instance.UpdateLoadingType(tagType);
-            SingletonClass<FrameStateMgr>._Instance.ChangeSceneAction("TempScene");
+            TempStaticSceneMgr._Instance.UpdateLoadingType(tagType);
+            FrameStateMgr._Instance.ChangeSceneAction("TempScene");
         }      
         else
         {
             string sceneName = GetSceneNameByTag(tagType);
             // Without isForce, placing the tag of the current scene only shows a toast instead of
             // reloading it.
-            bool hasCurScene = (sceneName == SingletonClass<FrameStateMgr>._Instance.GetCurrentSceneName());
+            bool hasCurScene = (sceneName == FrameStateMgr._Instance.GetCurrentSceneName());
             if (!hasCurScene)
             {
-                SingletonClass<TempStaticSceneMgr>._Instance.UpdateLoadingType(tagType);
-                SingletonClass<FrameStateMgr>._Instance.ChangeSceneAction("TempScene");
+                TempStaticSceneMgr._Instance.UpdateLoadingType(tagType);
+                FrameStateMgr._Instance.ChangeSceneAction("TempScene");
             }
             else
             {
-                SingletonClass<InputManager>._Instance.SetOneMessageToToast(AlertManager.AlertType.Weak, "Already in the current scene", string.Empty);
+                InputManager._Instance.SetOneMessageToToast(AlertManager.AlertType.Weak, "Already in the current scene", string.Empty);
             }
 
 
@@ -259,7 +259,7 @@ public class DeskTagMgr : SingletonClass<DeskTagMgr>
 
     public TagType GetCurrentTag()
     {
-        return GetTagTypeByString(SingletonClass<FrameStateMgr>._Instance.GetCurrentSceneName());
+        return GetTagTypeByString(FrameStateMgr._Instance.GetCurrentSceneName());
     }
 
     public void LoadSceneByTagString(string sceneName)
@@ -279,7 +279,7 @@ public class DeskTagMgr : SingletonClass<DeskTagMgr>
     public int UpdateRingNum(TagType tagType)
     {
         int playNum = 0x00;
-        if (SingletonClass<InputManager>._Instance.hasUsb)
+        if (InputManager._Instance.hasUsb)
         {
             if ((int)tagType == 0x00)
             {
@@ -312,9 +312,9 @@ public class DeskTagMgr : SingletonClass<DeskTagMgr>
     {
         //when has usb 
         int playNum = 0;
-        if (SingletonClass<InputManager>._Instance.hasUsb)
+        if (InputManager._Instance.hasUsb)
         {
-            if (SingletonClass<FrameStateMgr>._Instance.IsMainOceanScene)
+            if (FrameStateMgr._Instance.IsMainOceanScene)
             {
                 playNum = FlowImageMgr._Instance.GetFlowImageDirNum();
             }
@@ -324,7 +324,7 @@ public class DeskTagMgr : SingletonClass<DeskTagMgr>
             }
         }
 
-        TagType tagType = GetTagTypeByString(SingletonClass<FrameStateMgr>._Instance.GetCurrentSceneName());
+        TagType tagType = GetTagTypeByString(FrameStateMgr._Instance.GetCurrentSceneName());
         if (tagObjsDic.ContainsKey(tagType) && playNum >= 0x02)
         {
             tagObjsDic[tagType].playNum = playNum;
@@ -367,7 +367,7 @@ public class DeskTagMgr : SingletonClass<DeskTagMgr>
         {
             m_curOpenApp = null;
             m_hasTagNotice = false;
-            SingletonClass<InputManager>._Instance.StartLanchApp(appName);
+            InputManager._Instance.StartLanchApp(appName);
             return;
         }
 

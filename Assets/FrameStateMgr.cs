@@ -44,12 +44,12 @@ public class FrameStateMgr : SingletonClass<FrameStateMgr>
         m_currentsceneid = scene.buildIndex;
 
         OceanMainCamera._instace.allCanvas[0].gameObject.SetActive(true);
-        SingletonClass<AssetBundleMgr>._Instance.LoadBundle("lordetra.common", true);
+        AssetBundleMgr._Instance.LoadBundle("lordetra.common", true);
         if (m_curscenename.Equals("LordeTraProject"))
         {
             isMainOceanScene = true;
             LordeTra.Phone.FaPaiMgr.me.reset_image_event = "all";
-            SingletonClass<AssetBundleMgr>._Instance.LoadBundle("lordetra.tablesetting", true);
+            AssetBundleMgr._Instance.LoadBundle("lordetra.tablesetting", true);
 
             // The saved sea bottom is either a video file (.mp4 or .avi), played by
             // SeaBottomMedia, or a texture name in the tablesetting bundle.
@@ -74,7 +74,7 @@ public class FrameStateMgr : SingletonClass<FrameStateMgr>
                     Material bottomMat = Resources.Load<Material>("oceanMaterials/SeaBottom");
                     if (bottomMat)
                     {
-                        bottomMat.mainTexture = SingletonClass<AssetBundleMgr>._Instance.LoadAssetFromBundle<Texture>("lordetra.tablesetting", selectImage);
+                        bottomMat.mainTexture = AssetBundleMgr._Instance.LoadAssetFromBundle<Texture>("lordetra.tablesetting", selectImage);
 
                         loadedstate = (bottomMat.mainTexture == null ? 0 : 1);
                     }

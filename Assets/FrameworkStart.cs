@@ -81,7 +81,7 @@ public class FrameworkStart : MonoBehaviour
         // boot stop.
         if (prog.isDone && sceneName != "TempScene")
         {
-            LordeTra.SingletonClass<InputManager>._Instance.Init();
+            InputManager._Instance.Init();
             ResourceMgr._Instance.InitPrefab();
             isLoadingScene = false;
         }
@@ -95,7 +95,7 @@ public class FrameworkStart : MonoBehaviour
         // objects exist.
         if (sceneName != "TempScene")
         {
-            LordeTra.SingletonClass<InputManager>._Instance.Init();
+            InputManager._Instance.Init();
         }
         _start = true;
     }
@@ -114,8 +114,8 @@ public class FrameworkStart : MonoBehaviour
         // only starts once a load has set _start.
         if (!loadFlag)
         {
-            LordeTra.SingletonClass<InputManager>._Instance.Init();
-            LordeTra.SingletonClass<FrameStateMgr>._Instance.ChangeSceneAction("TempScene");
+            InputManager._Instance.Init();
+            FrameStateMgr._Instance.ChangeSceneAction("TempScene");
             loadFlag = true;
         }
         else if (!init && _start)
@@ -124,7 +124,7 @@ public class FrameworkStart : MonoBehaviour
         }
         if (init)
         {
-            LordeTra.SingletonClass<InputManager>._Instance.Update();
+            InputManager._Instance.Update();
         }
         if (Input.GetKeyDown(KeyCode.Escape))
         {
@@ -148,22 +148,22 @@ public class FrameworkStart : MonoBehaviour
         // on UpdateUsbInfo.
         if (string.IsNullOrEmpty(usbPath))
         {
-            LordeTra.SingletonClass<InputManager>._Instance.hasUsb = false;
-            LordeTra.SingletonClass<InputManager>._Instance.SetOneMessageToToast(AlertManager.AlertType.Weak, "Pull out!");
-            LordeTra.SingletonClass<InputManager>._Instance.UpdateUsbInfo();
-            LordeTra.SingletonClass<DeskTagMgr>._Instance.UpdateRingNum();
+            InputManager._Instance.hasUsb = false;
+            InputManager._Instance.SetOneMessageToToast(AlertManager.AlertType.Weak, "Pull out!");
+            InputManager._Instance.UpdateUsbInfo();
+            DeskTagMgr._Instance.UpdateRingNum();
         }
         else
         {
-            LordeTra.SingletonClass<InputManager>._Instance.SetOneMessageToToast(AlertManager.AlertType.Weak, "Insert!");
-            LordeTra.SingletonClass<InputManager>._Instance.UpdateUsbInfo();
-            LordeTra.SingletonClass<DeskTagMgr>._Instance.UpdateRingNum();
+            InputManager._Instance.SetOneMessageToToast(AlertManager.AlertType.Weak, "Insert!");
+            InputManager._Instance.UpdateUsbInfo();
+            DeskTagMgr._Instance.UpdateRingNum();
         }
     }
     //Copy And Paste Toast
     public void SendMsgToUnity(string msg)
     {
-        LordeTra.SingletonClass<InputManager>._Instance.SetOneMessageToToast(AlertManager.AlertType.Weak, msg,"");
+        InputManager._Instance.SetOneMessageToToast(AlertManager.AlertType.Weak, msg,"");
     }
     //apk name & save
     public void GeneratePackageIconFinished(string addAppUrl)

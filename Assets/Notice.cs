@@ -93,9 +93,9 @@ public class Notice : MonoBehaviour
         yield return new WaitForSeconds(delayTime);
         // The removal comes before the count check, so the last notice to leave is the one that
         // hides the canvas.
-        SingletonClass<AlertManager>._Instance.rectTransforms.Remove(m_RectTransform);
+        AlertManager._Instance.rectTransforms.Remove(m_RectTransform);
         DestroyImmediate(gameObject);
-        if (SingletonClass<AlertManager>._Instance.rectTransforms.Count == 0)
+        if (AlertManager._Instance.rectTransforms.Count == 0)
         {
             OceanMainCamera._instace.noticeCanvas.gameObject.SetActive(false);
         }

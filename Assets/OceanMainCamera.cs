@@ -107,7 +107,7 @@ public class OceanMainCamera : MonoBehaviour
         while (Application.isPlaying)
         {
             //透传已开启的App，视频相册，摄像头，指南针
-            int id = SingletonClass<FrameStateMgr>._Instance.GetCurrentSceneId();
+            int id = FrameStateMgr._Instance.GetCurrentSceneId();
             if (id == 1 || id == 2 || id == 3)
             {
                 if (!File.Exists(diviceExsitPath))
@@ -185,7 +185,7 @@ public class OceanMainCamera : MonoBehaviour
             if (!set4KRes)
             {
                 Debug.Log("ocean main first check");
-                SingletonClass<FrameStateMgr>._Instance.HighResF();
+                FrameStateMgr._Instance.HighResF();
                 set4KRes = true;
             }
 
