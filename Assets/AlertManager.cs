@@ -218,11 +218,11 @@ public class AlertManager : SingletonClass<AlertManager>
 
         if (strengthPrefab)
         {
-            GameObject weakObject = GameObject.Instantiate(strengthPrefab, TopCanvas.transform as RectTransform);
-            RectTransform weakRect = weakObject.GetComponent<RectTransform>();
+            GameObject noticeObject = GameObject.Instantiate(strengthPrefab, TopCanvas.transform as RectTransform);
+            RectTransform noticeRect = noticeObject.GetComponent<RectTransform>();
             Vector2 rawPos;
-            weakRect.anchoredPosition = GetRightPosForStrengthBtn(anchor, weakRect, out rawPos);
-            StrengthenNotice notice = weakObject.GetComponent<StrengthenNotice>();
+            noticeRect.anchoredPosition = GetRightPosForStrengthBtn(anchor, noticeRect, out rawPos);
+            StrengthenNotice notice = noticeObject.GetComponent<StrengthenNotice>();
             notice.m_title = title;
             notice.m_showNotice = content;
             notice.type = AlertType.Strengthen_No_Btn;
@@ -319,11 +319,11 @@ public class AlertManager : SingletonClass<AlertManager>
 
         if (strengthPrefab)
         {
-            GameObject weakObject = GameObject.Instantiate(strengthPrefab, TopCanvas.transform as RectTransform);
-            RectTransform weakRect = weakObject.GetComponent<RectTransform>();
+            GameObject noticeObject = GameObject.Instantiate(strengthPrefab, TopCanvas.transform as RectTransform);
+            RectTransform noticeRect = noticeObject.GetComponent<RectTransform>();
             Vector2 rawPos;
-            weakRect.anchoredPosition = GetRightPosForStrengthBtn(anchor, weakRect,out rawPos);
-            StrengthenNotice notice = weakObject.GetComponent<StrengthenNotice>();
+            noticeRect.anchoredPosition = GetRightPosForStrengthBtn(anchor, noticeRect,out rawPos);
+            StrengthenNotice notice = noticeObject.GetComponent<StrengthenNotice>();
             notice.m_title = title;
             notice.m_showNotice = content;
             notice.type = AlertType.Strengthen_With_Btn;
