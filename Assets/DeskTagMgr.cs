@@ -11,8 +11,7 @@ using System;
 public class DeskTagMgr : SingletonClass<DeskTagMgr>
 {
     /// <summary>
-    /// Values 0 to 2 match the order used by the `&gt;= 0` and `&lt;= 2` checks in LoadOneTag and the `== 0` ocean
-    /// checks in UpdateRingNum; None marks a scene name with no tag.
+    /// OceanTag to TimelineTag are the tags LoadOneTag places; None marks a scene name with no tag.
     /// </summary>
     public enum TagType
     {
@@ -56,11 +55,11 @@ public class DeskTagMgr : SingletonClass<DeskTagMgr>
 
     /// <summary>
     /// Only acts for the three real tag types, while no car effect is running, and only when
-    /// spawnPosTouchId is -876.
+    /// spawnPosTouchId is DEFUALTTOUCHID.
     /// </summary>
     public void LoadOneTag(TagType tagType,Vector2 pos,float angle = 0)
     {
-        if((int)tagType >= 0 && (int)tagType <= 2 && !(CarTagMgr.me && CarTagMgr.me.hasCarEffect) && PhoneStateValue.spawnPosTouchId == -876)
+        if(tagType >= TagType.OceanTag && tagType <= TagType.TimelineTag && !(CarTagMgr.me && CarTagMgr.me.hasCarEffect) && PhoneStateValue.spawnPosTouchId == PhoneStateValue.DEFUALTTOUCHID)
         {
             if(!tagObjsDic.ContainsKey(tagType))
             {
@@ -264,8 +263,7 @@ public class DeskTagMgr : SingletonClass<DeskTagMgr>
 
     public void LoadSceneByTagString(string sceneName)
     {
-        TagType tagType = TagType.None;
-        tagType = GetTagTypeByString(sceneName);
+        TagType tagType = GetTagTypeByString(sceneName);
         if (tagType != TagType.None)
         {
             LoadSceneByTag(tagType);
@@ -281,7 +279,7 @@ public class DeskTagMgr : SingletonClass<DeskTagMgr>
         int playNum = 0x00;
         if (InputManager._Instance.hasUsb)
         {
-            if ((int)tagType == 0x00)
+            if (tagType == TagType.OceanTag)
             {
                 playNum = FlowImageMgr._Instance.GetFlowImageDirNum();
             }
@@ -292,7 +290,7 @@ public class DeskTagMgr : SingletonClass<DeskTagMgr>
         }
         else
         {
-            if ((int)tagType == 0x00)
+            if (tagType == TagType.OceanTag)
             {
                 playNum = 0x00;
             }

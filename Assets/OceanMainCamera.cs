@@ -114,8 +114,8 @@ public class OceanMainCamera : MonoBehaviour
                 {
                     RippleEffect.hasCameraDevice = false;
                     // Forwards a touch-up for spawnPosTouchId to Boot.me's rippleEffect, unless
-                    // the id holds -876.
-                    if (PhoneStateValue.spawnPosTouchId != -876 && Boot.me != null)
+                    // the id holds DEFUALTTOUCHID.
+                    if (PhoneStateValue.spawnPosTouchId != PhoneStateValue.DEFUALTTOUCHID && Boot.me != null)
                     {
                         Boot.me.rippleEffect.onTouchUp(PhoneStateValue.spawnPosTouchId);
                     }
