@@ -77,10 +77,10 @@ public class AppContainerControl : MonoBehaviour
 		
 	private float originWidth;
 	public void SetRightContain(){
-		int num = AppPackInfo._Instance.App_List.Count;
+		int appCount = AppPackInfo._Instance.App_List.Count;
 		float currWidth = originWidth;
 		// Each app icon widens the dock by 136 units.
-		currWidth += num * 136;
+		currWidth += appCount * 136;
 		m_container.sizeDelta = new Vector2 (currWidth, m_container.sizeDelta.y);
 	}
 	private void HandleMoreBtnClick(){
@@ -314,8 +314,7 @@ public class AppContainerControl : MonoBehaviour
 
 	private void HandleAddTouch(object sender,PQTouchEventArgs e){
 		if (isOpendOtherApp) {
-			PQTouch tmp = e.touch;
-			Vector2 position = tmp.position;
+			Vector2 position = e.touch.position;
 			// A touch outside both the dock and the add button ends edit mode.
 			if (!RectTransformUtility.RectangleContainsScreenPoint (transform as RectTransform, position) && !RectTransformUtility.RectangleContainsScreenPoint (addAppRect, position)) {
 				isOpendOtherApp = false;
@@ -334,13 +333,12 @@ public class AppContainerControl : MonoBehaviour
 		if (e.touch.id != touchStart.id) {
 			return;
 		}
-		var endPos = e.touch;
-		Vector2 endPosV2 = endPos.position;
+		Vector2 endPos = e.touch.position;
 		if (m_posRota == PosRota.Down) {
 			// A swipe must start within 200 px of the bottom edge and within 255 px of the centre,
 			// drift under 25 px sideways, and move over 30 px vertically.
-			if (touchStart.position.y < 200 && (touchStart.position.x > Screen.width/2-255 && touchStart.position.x < Screen.width/2 + 255) && Mathf.Abs(endPosV2.x - touchStart.position.x) < 25) {
-				if (endPosV2.y - touchStart.position.y > 30) {
+			if (touchStart.position.y < 200 && (touchStart.position.x > Screen.width/2-255 && touchStart.position.x < Screen.width/2 + 255) && Mathf.Abs(endPos.x - touchStart.position.x) < 25) {
+				if (endPos.y - touchStart.position.y > 30) {
 					if (!isUp) {
 						m_upBtn.gameObject.SetActive (false);
 						m_downBtn.gameObject.SetActive(true);
@@ -349,7 +347,7 @@ public class AppContainerControl : MonoBehaviour
 						TweenTransform (CurPositionAni.x);
 						TweenSettingAlpha (1f, 0.1f);
 					}
-				} else if (endPosV2.y - touchStart.position.y < -30 && isUp) {
+				} else if (endPos.y - touchStart.position.y < -30 && isUp) {
 					m_upBtn.gameObject.SetActive (true);
 					m_downBtn.gameObject.SetActive(false);
 					isUp = false;
@@ -362,8 +360,8 @@ public class AppContainerControl : MonoBehaviour
 		} else if (m_posRota == PosRota.Up) {
 			// Same swipe rules measured from the top edge; the direction meaning is reversed for a
 			// top dock.
-			if (touchStart.position.y > Screen.height -200 && (touchStart.position.x > Screen.width/2-255 && touchStart.position.x < Screen.width/2 + 255) && Mathf.Abs(endPosV2.x - touchStart.position.x) < 25) {
-				if (endPosV2.y - touchStart.position.y > 30) {
+			if (touchStart.position.y > Screen.height -200 && (touchStart.position.x > Screen.width/2-255 && touchStart.position.x < Screen.width/2 + 255) && Mathf.Abs(endPos.x - touchStart.position.x) < 25) {
+				if (endPos.y - touchStart.position.y > 30) {
 					if (!isUp) {
 						m_upBtn.gameObject.SetActive (false);
 						m_downBtn.gameObject.SetActive(true);
@@ -374,7 +372,7 @@ public class AppContainerControl : MonoBehaviour
 						ResetAppStatus ();
 					}
 				
-				} else if (endPosV2.y - touchStart.position.y < -30 && isUp) {
+				} else if (endPos.y - touchStart.position.y < -30 && isUp) {
 					m_upBtn.gameObject.SetActive (true);
 					m_downBtn.gameObject.SetActive(false);
 					isUp = false;

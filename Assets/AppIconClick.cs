@@ -21,7 +21,7 @@ public class AppIconClick : MonoBehaviour
 
 
 	void Start () {
-		AppIconbtn.onClick.AddListener (AddOrLancherCLick);
+		AppIconbtn.onClick.AddListener (LaunchClick);
 		appIconImg = AppIconbtn.gameObject.GetComponent<Image>();        
 		MinusBtn.onClick.AddListener (MinusClick);
 		// Runs once at start, so user-added icons begin with the minus button toggled on.
@@ -30,7 +30,7 @@ public class AppIconClick : MonoBehaviour
 	void OnEnable (){
 	}
     
-	private void AddOrLancherCLick(){
+	private void LaunchClick(){
 		AppPackInfo._Instance.UpdateWhenClick (AppIconClick.OpType.Lanch, m_keyInAppList, transform);
 	}
 
