@@ -68,7 +68,6 @@ public class AppPackInfo {
 				key++;
 			}
 
-			string DIR = this.DIR;
 			if (Directory.Exists (DIR)) {
 				string[] files = Directory.GetFiles (DIR);
 				if (files.Length != 0) {
@@ -83,7 +82,7 @@ public class AppPackInfo {
 						info.app_name = result [1];
 						// The package name comes from PlayerPrefs under the app name; entries
 						// without one are skipped.
-						info.packageName = GetAppNameFromProfiler (info.app_name);
+						info.packageName = GetPackageNameFromPrefs (info.app_name);
 						if (string.IsNullOrEmpty (info.app_name) || string.IsNullOrEmpty (info.packageName)) {
 							stream.Close ();
 							stream.Dispose ();
@@ -110,7 +109,7 @@ public class AppPackInfo {
 		}
 	}
 
-	private string GetAppNameFromProfiler(string key)
+	private string GetPackageNameFromPrefs(string key)
 	{
 		string result = string.Empty;
 		if (PlayerPrefs.HasKey (key)) {
@@ -119,7 +118,7 @@ public class AppPackInfo {
 		return result;
 	}
 
-	public void SetAppNameToProfiler(string key, string value)
+	public void SetPackageNameToPrefs(string key, string value)
 	{
 		if (PlayerPrefs.HasKey (key))
 			PlayerPrefs.DeleteKey (key);
@@ -148,8 +147,7 @@ public class AppPackInfo {
 
 	public void UpdateAppInfo (RectTransform _App_List, AppContainerControl appContainerControl = null) {
 		foreach (var item in App_List) {
-			AppInfo info = item.Value;
-			GameObject go = GameObject.Instantiate (AppInfoPrefab, _App_List) as GameObject;
+			GameObject go = GameObject.Instantiate (AppInfoPrefab, _App_List);
 			AppIconClick clickApp = go.GetComponentInChildren<AppIconClick>();
 			clickApp.m_keyInAppList = item.Key;
 			clickApp.AppIconbtn.longPressContainer = appContainerControl;
@@ -167,7 +165,7 @@ public class AppPackInfo {
 		AppInfo info = new AppInfo ();
 		info.rawFilePath = appUrl;
 		info.app_name = result [1];
-		info.packageName = GetAppNameFromProfiler (info.app_name);
+		info.packageName = GetPackageNameFromPrefs (info.app_name);
 		if (string.IsNullOrEmpty (info.packageName)) {
 			return;
 		}
@@ -277,7 +275,7 @@ public class AppPackInfo {
 				containers [i].SetRightContain ();
 				switch (opType) {
 				case AppIconClick.OpType.Add:
-                    GameObject go = GameObject.Instantiate(AppInfoPrefab, containers[i]._App_List) as GameObject;
+                    GameObject go = GameObject.Instantiate(AppInfoPrefab, containers[i]._App_List);
                     AppIconClick clickApp = go.GetComponentInChildren<AppIconClick>();
 					clickApp.m_keyInAppList = key;
 					containers [i].m_app_List.Add (clickApp);

@@ -90,7 +90,7 @@ public class FrameworkStart : MonoBehaviour
     void LoadMainSceneDirect(string sceneName)
     {
         isLoadingScene = true;
-        var load = SceneManager.LoadSceneAsync(sceneName);
+        SceneManager.LoadSceneAsync(sceneName);
         // This does not wait for the load, so InputManager.Init runs before the new scene's
         // objects exist.
         if (sceneName != "TempScene")
@@ -169,7 +169,7 @@ public class FrameworkStart : MonoBehaviour
     public void GeneratePackageIconFinished(string addAppUrl)
     {
         string[] result = System.IO.Path.GetFileNameWithoutExtension(addAppUrl).Split(',');
-        AppPackInfo._Instance.SetAppNameToProfiler(result[1], result[0]);
+        AppPackInfo._Instance.SetPackageNameToPrefs(result[1], result[0]);
         AppPackInfo._Instance.AddApp(addAppUrl);
     }
 
