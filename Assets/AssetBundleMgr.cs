@@ -44,11 +44,11 @@ public class AssetBundleMgr : LordeTra.SingletonClass<AssetBundleMgr>
     public void LoadBundle(string bundleName, bool loadallAssets = true)
     {
         // The dependencies named by the manifest are loaded first, then the bundle itself.
-        string[] strs = mainAssetBundleManifest.GetAllDependencies(bundleName);
-        foreach (var str in strs)
+        string[] dependencies = mainAssetBundleManifest.GetAllDependencies(bundleName);
+        foreach (var dependency in dependencies)
         {
-            if(!string.IsNullOrEmpty(str))
-            LoadOneBundle(str);
+            if(!string.IsNullOrEmpty(dependency))
+            LoadOneBundle(dependency);
         }
         LoadOneBundle(bundleName);
     }
@@ -98,8 +98,7 @@ public class AssetBundleMgr : LordeTra.SingletonClass<AssetBundleMgr>
         ABInfo inAB;
         if (bundles.TryGetValue(bundleName, out inAB))
         {
-            T result = inAB.assetBundle.LoadAsset<T>(prefab);
-            return result;
+            return inAB.assetBundle.LoadAsset<T>(prefab);
         }
         Debug.LogError(string.Format("获取{0}上的资源{1}出错", bundleName, prefab));
         return null;

@@ -50,12 +50,12 @@ public class CameraViewManager
     /// </summary>
     public Vector3      GetRandomPosInView(int yDistance)
     {
-        Vector3 tempValue = new Vector3(0, yDistance, 0);
+        Vector3 pos = new Vector3(0, yDistance, 0);
 
         if (Camera.main == null)
         {
             Debug.LogError("设置当前场景的主摄像机" + UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
-            return tempValue;
+            return pos;
         }
         var farPlane    = Camera.main.farClipPlane;
         var height      = Camera.main.transform.position.y;
@@ -64,15 +64,13 @@ public class CameraViewManager
         _screenHeight = Screen.height + _RandomValue;
         // Half extents: with width 1910 + 10, height 20 and far plane 1000, x spans ±19.2.
         _viewPortSize = new Vector2(_screenWidth / 2 * height / farPlane, _screenHeight / 2 * height / farPlane);
-        tempValue.x = Random.Range(-_viewPortSize.x, _viewPortSize.x);
-        tempValue.z = Random.Range(-_viewPortSize.y, _viewPortSize.y);
-        return tempValue;
+        pos.x = Random.Range(-_viewPortSize.x, _viewPortSize.x);
+        pos.z = Random.Range(-_viewPortSize.y, _viewPortSize.y);
+        return pos;
     }
     public Vector3 GetViewPortLeftPos(int yDistance,bool needMinus = true)
     {
-        Vector3 tempValue = Vector3.zero;
-        tempValue = Camera.main.ScreenToWorldPoint(new Vector3(-5, -5, yDistance));
-        return tempValue;
+        return Camera.main.ScreenToWorldPoint(new Vector3(-5, -5, yDistance));
     }
 
     /// <summary>

@@ -21,8 +21,7 @@ public class TabletopSettingInfoMedia : MonoBehaviour
         // The new texture matches the RawImage's current texture size and is handed back to the
         // caller; rawImage must already have been set by a start method.
         tex = new Texture2D(rawImage.texture.width, rawImage.texture.height, TextureFormat.RGB24, false);
-        var data = mediaPlayer.ExtractFrame(tex, -1f, true, 1000, 100).EncodeToPNG();
-        return data;
+        return mediaPlayer.ExtractFrame(tex, -1f, true, 1000, 100).EncodeToPNG();
     }
 
     private void Update()
