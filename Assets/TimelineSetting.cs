@@ -57,11 +57,11 @@ public class TimelineSetting : SettingWidget
         // The smallImg value is appended to "Timeline" with no separator, so it must start with
         // one: "/img/a" becomes "Timeline/img/a". If TimelineEvents has no children the texture is
         // left unchanged.
-        var xmlAsset = Resources.Load<TextAsset>("Timeline/" + "timeline");
-        SecurityParser sp = new SecurityParser();
-        sp.LoadXml(xmlAsset.ToString());
+        var xmlAsset = Resources.Load<TextAsset>("Timeline/timeline");
+        SecurityParser parser = new SecurityParser();
+        parser.LoadXml(xmlAsset.ToString());
 
-        var root = sp.ToXml();
+        var root = parser.ToXml();
 
         var node = root.SearchForChildByTag("TimelineEvents");
 
@@ -86,9 +86,7 @@ public class TimelineSetting : SettingWidget
         file.Dispose();
         file.Close();
 
-        var doc = parser;
-
-        SecurityElement root = doc.ToXml();
+        SecurityElement root = parser.ToXml();
 
         SecurityElement section = root.SearchForChildByTag("TimelineEvents");
         if (section == null || section.Children == null)
@@ -143,9 +141,9 @@ public class TimelineSetting : SettingWidget
         openFileName.filter = "Xml File(*.xml)\0*.xml\0";
         // A 1024-character buffer is passed as unmanaged memory for the dialog to write the chosen
         // path into, and maxFile tells the dialog its size.
-        string FilePath = new string(new char[1024]);
-        openFileName.file = Marshal.StringToBSTR(FilePath);  //定义缓冲，否则中文乱码
-        openFileName.maxFile = FilePath.Length;
+        string filePath = new string(new char[1024]);
+        openFileName.file = Marshal.StringToBSTR(filePath);  //定义缓冲，否则中文乱码
+        openFileName.maxFile = filePath.Length;
         openFileName.fileTitle = new string(new char[64]);
         openFileName.maxFileTitle = openFileName.fileTitle.Length;
         // 默认路径  
