@@ -95,10 +95,10 @@ public class FrameStateMgr : SingletonClass<FrameStateMgr>
                 mat.mainTexture = Resources.Load<Texture>("oceanMaterials/background0");
             }
 
-            Ocean dh = GameObject.FindObjectOfType<Ocean>();
-            if (dh && dh.material)
+            Ocean ocean = GameObject.FindObjectOfType<Ocean>();
+            if (ocean && ocean.material)
             {
-                dh.material.SetInt("_UpdateBumpUV", 1);
+                ocean.material.SetInt("_UpdateBumpUV", 1);
             }
             FlowImageMgr._Instance.Init();
             FlowImageMgr._Instance.StartLoad();

@@ -54,12 +54,12 @@ public class GlobalSetting : SettingWidget
 
     public void OnInputFieldEndEditor()
     {
-        string str = _inputField.text;
+        string tableName = _inputField.text;
         // Saves and announces only on a real change, so ending an edit unchanged sends nothing.
-        if (str != PlayerPrefs.GetString("pq_table_name"))
+        if (tableName != PlayerPrefs.GetString("pq_table_name"))
         {
-            Debug.Log("table name : " + str);
-            PlayerPrefs.SetString("pq_table_name", str);
+            Debug.Log("table name : " + tableName);
+            PlayerPrefs.SetString("pq_table_name", tableName);
             PlayerPrefs.Save();
             NetManager.me.SendTableFlag();
         }

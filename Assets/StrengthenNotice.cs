@@ -1,7 +1,7 @@
 /*
  * A pop-up notice that either waits for its confirm or cancel button or, when it has no buttons,
  * closes after 1.5 seconds or on a touch outside it. Once its text is set, it positions its arrow
- * at the anchor point and flips the arrow to the top when that point lies below rawPas. The alert
+ * at the anchor point and flips the arrow to the top when that point lies below rawPos. The alert
  * type must be set before OnSettingTextFinished runs, because it decides which listeners are
  * wired. OnDestroy removes the same listeners and notifies AlertManager.
  */
@@ -28,7 +28,7 @@ public class StrengthenNotice : Notice
     }
 
 
-    public override void OnSettingTextFinished(RectTransform anchor, Vector2 rawPas)
+    public override void OnSettingTextFinished(RectTransform anchor, Vector2 rawPos)
     {
         //如果有按钮，就开启常时间显示
         if (alertType == AlertManager.AlertType.Strengthen_With_Btn)
@@ -57,11 +57,11 @@ public class StrengthenNotice : Notice
             localpoint += (AlertManager._Instance.TopCanvas.transform as RectTransform).sizeDelta / 2;   //localpoint左下可以设为原点，现在设置中心点为原点
 
             var arrowAnchorPos = m_arrowImage.anchoredPosition;
-            arrowAnchorPos.x -= localpoint.x - rawPas.x;//本对象的Canvas相对于AlertManager的Canvas的偏移，//自身canvas的偏移，再加上父节点anchor相对于自身canvas的偏移，正好就是箭头在对象自身canvase下的偏移
+            arrowAnchorPos.x -= localpoint.x - rawPos.x;//本对象的Canvas相对于AlertManager的Canvas的偏移，//自身canvas的偏移，再加上父节点anchor相对于自身canvas的偏移，正好就是箭头在对象自身canvase下的偏移
 
-            // When the arrow's point is below rawPas, the arrow is mirrored vertically and moved
+            // When the arrow's point is below rawPos, the arrow is mirrored vertically and moved
             // above the notice: for a 200-high notice and a 40-high arrow its y becomes 220.
-            if(localpoint.y < rawPas.y)
+            if(localpoint.y < rawPos.y)
             {
                 m_arrowImage.localScale = new Vector3(1, -1, 1);
                 arrowAnchorPos.y = m_RectTransform.sizeDelta.y + m_arrowImage.sizeDelta.y / 2;
