@@ -17,7 +17,7 @@ public class ObjectDetectionSetting : SettingWidget
     /// <summary>
     /// Per-row item limit; a row with this many children gets no add button.
     /// </summary>
-    int maxRandomItemNum = 8;
+    int maxRandomItemNum = maxShowItemsNumber;
     public const int maxShowItemsNumber = 8;
     /// <summary>
     /// Minus buttons per row index, shown only while that row is in edit mode.
@@ -50,12 +50,11 @@ public class ObjectDetectionSetting : SettingWidget
     {
         System.IO.FileInfo[] fileInfos = null;
 
-        Dictionary<int, string> profileDic = new Dictionary<int, string>();
+        Dictionary<int, string> profileDic;
         // Saved paths per row are ';'-joined; each entry ends with ';', so the last split piece is
         // empty.
         hasProfile = PQNormalEffectMgr._Instance.HasProfile(out profileDic);
 
-        int profilecount = 0;
         minusBtnTrans = new Dictionary<int, List<Transform>>();
 
         if (hasProfile)
@@ -71,7 +70,6 @@ public class ObjectDetectionSetting : SettingWidget
                 {
                     fileInfos[i] = new System.IO.FileInfo(files[i]);
                 }
-                profilecount++;
                 // The row index comes from the saved key and must be within
                 // horizontalLayoutGroups.
                 StartCoroutine(LoadCupItems(fileInfos, horizontalLayoutGroups[index].transform, index, true));
@@ -86,11 +84,11 @@ public class ObjectDetectionSetting : SettingWidget
             // With no saved profile each subfolder of ExternalCup fills one row in name order;
             // folders beyond the rows are not shown.
             System.IO.DirectoryInfo root = new System.IO.DirectoryInfo(System.Environment.CurrentDirectory + "/ExternalCup");
-            System.IO.DirectoryInfo[] dict = root.GetDirectories();
-            System.Array.Sort(dict, (a, b) => System.StringComparer.OrdinalIgnoreCase.Compare(a.Name, b.Name));
-            for (int i = 0; i < dict.Length && i < horizontalLayoutGroups.Length; i++)
+            System.IO.DirectoryInfo[] dirs = root.GetDirectories();
+            System.Array.Sort(dirs, (a, b) => System.StringComparer.OrdinalIgnoreCase.Compare(a.Name, b.Name));
+            for (int i = 0; i < dirs.Length && i < horizontalLayoutGroups.Length; i++)
             {
-                fileInfos = dict[i].GetFiles();
+                fileInfos = dirs[i].GetFiles();
                 System.Array.Sort(fileInfos, (a, b) => System.StringComparer.OrdinalIgnoreCase.Compare(a.Name, b.Name));
                 StartCoroutine(LoadCupItems(fileInfos, horizontalLayoutGroups[i].transform, i, false));
             }
@@ -232,12 +230,12 @@ public class ObjectDetectionSetting : SettingWidget
             if (PQNormalEffectMgr._Instance.HasProfileKey(index) == false)
             {
                 List<Transform> trans = minusBtnTrans[index];
-                // Removing at 0 while counting down empties the list, destroying each item shown
-                // from the folder before the first user pick.
-                for (int i = 0, count = trans.Count; i < count; count--)
+                // Empties the list, destroying each item shown from the folder before the first
+                // user pick.
+                while (trans.Count > 0)
                 {
-                    GameObject.Destroy(trans[i].parent.gameObject);
-                    trans.RemoveAt(i);
+                    GameObject.Destroy(trans[0].parent.gameObject);
+                    trans.RemoveAt(0);
                 }
                 minusBtnTrans[index].Clear();
             }
@@ -372,11 +370,9 @@ public class ObjectDetectionSetting : SettingWidget
 
         foreach (HorizontalLayoutGroup group in horizontalLayoutGroups)
         {
-            // i-- then i++ keeps i at 0, so DestroyImmediate removes the first child until the row
-            // is empty.
-            for (int i = 0; i < group.transform.childCount; i--, i++)
+            while (group.transform.childCount > 0)
             {
-                GameObject.DestroyImmediate(group.transform.GetChild(i).gameObject);
+                GameObject.DestroyImmediate(group.transform.GetChild(0).gameObject);
             }
         }
 
@@ -388,8 +384,8 @@ public class ObjectDetectionSetting : SettingWidget
         minusBtnTrans.Clear();
         System.IO.FileInfo[] fileInfos = null;
         System.IO.DirectoryInfo root = new System.IO.DirectoryInfo(RenderHeads.Media.AVProVideo.MediaPlayer.GetPath(RenderHeads.Media.AVProVideo.MediaPlayer.FileLocation.RelativeToProjectFolder) + "/ExternalCup");
-        System.IO.DirectoryInfo[] dict = root.GetDirectories();
-        System.Array.Sort(dict, (a, b) => System.StringComparer.OrdinalIgnoreCase.Compare(a.Name, b.Name));
+        System.IO.DirectoryInfo[] dirs = root.GetDirectories();
+        System.Array.Sort(dirs, (a, b) => System.StringComparer.OrdinalIgnoreCase.Compare(a.Name, b.Name));
 
         int count = editorBtn.Length;
         for (int j = 0; j < editorBtn.Length; j++)
@@ -403,9 +399,9 @@ public class ObjectDetectionSetting : SettingWidget
         {
             int tmpIndex = i;
             // Rows with no matching folder stay empty but still get an edit handler.
-            if (tmpIndex <= dict.Length - 1)
+            if (tmpIndex <= dirs.Length - 1)
             {
-                fileInfos = dict[i].GetFiles();
+                fileInfos = dirs[i].GetFiles();
                 System.Array.Sort(fileInfos, (a, b) => System.StringComparer.OrdinalIgnoreCase.Compare(a.Name, b.Name));
                 StartCoroutine(LoadCupItems(fileInfos, horizontalLayoutGroups[tmpIndex].transform, tmpIndex, false));
             }
