@@ -36,8 +36,7 @@ public class GlobalSettingMgr : MonoBehaviour {
 		// Listeners are added again each time the panel opens, so they must be cleared here or
 		// every click would fire several times.
 		for (int i = 0; i < leftBtns.Length; i++) {
-			var btn = leftBtns[i];
-			btn.onClick.RemoveAllListeners();
+			leftBtns[i].onClick.RemoveAllListeners();
 		}
 
 		if (curWidget != null) {
@@ -90,10 +89,10 @@ public class GlobalSettingMgr : MonoBehaviour {
 	/// 处理左侧边栏按钮点击
 	/// </summary>
 	/// <param name="btn">Button.</param>
-	/// <param name="type">Type.</param>
-	void HandleBtnClick(Button btn, int type) {
+	/// <param name="siblingIndex">The tab's sibling index.</param>
+	void HandleBtnClick(Button btn, int siblingIndex) {
 		// Tapping the tab that is already shown does nothing, so the page is not rebuilt.
-		LeftClickSettingType leftClickSettingType = (LeftClickSettingType)(type + 1);
+		LeftClickSettingType leftClickSettingType = (LeftClickSettingType)(siblingIndex + 1);
 		if (curWidget != null) {
 			if (curWidget.widgetType != leftClickSettingType) {
 				curWidget.OnChange();
