@@ -219,8 +219,8 @@ public class DeskTagMgr : SingletonClass<DeskTagMgr>
             string sceneName = GetSceneNameByTag(tagType);
             // Without isForce, placing the tag of the current scene only shows a toast instead of
             // reloading it.
-            bool hasCurScene = (sceneName == FrameStateMgr._Instance.GetCurrentSceneName());
-            if (!hasCurScene)
+            bool isCurrentScene = (sceneName == FrameStateMgr._Instance.GetCurrentSceneName());
+            if (!isCurrentScene)
             {
                 TempStaticSceneMgr._Instance.UpdateLoadingType(tagType);
                 FrameStateMgr._Instance.ChangeSceneAction("TempScene");
@@ -420,10 +420,10 @@ public class DeskTagMgr : SingletonClass<DeskTagMgr>
             for (int index = 0; index < list.Count; index++)
             {
                 TagType key = list[index];
-                TagNotice obj = tagNoticeDic[key];
-                if (obj)
+                TagNotice notice = tagNoticeDic[key];
+                if (notice)
                 {
-                    tagNoticeDic[key].DestroyTag();
+                    notice.DestroyTag();
                     tagNoticeDic[key] = null;
                 }
             }
