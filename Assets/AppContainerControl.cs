@@ -68,23 +68,23 @@ public class AppContainerControl : MonoBehaviour
 		RotateBtn.longPressContainer = this;
 		m_HomeBtn.onClick.AddListener (HandleBackToHome);
 		m_HomeBtn.longPressContainer = this;
-		LordeTra.SingletonClass<FrameStateMgr>._Instance.sceneLoadedEvent += OnSceneLoaded;
+		FrameStateMgr._Instance.sceneLoadedEvent += OnSceneLoaded;
 		m_upBtn.onClick.AddListener (HandleMoveUpClick);
 		m_downBtn.onClick.AddListener (HandleMoveDownClick);
-		LordeTra.SingletonClass<InputManager>._Instance.TouchesAdded += HandleAddTouch;
-		LordeTra.SingletonClass<InputManager>._Instance.TouchesRemoved += HandleRemoveTouch;
+		InputManager._Instance.TouchesAdded += HandleAddTouch;
+		InputManager._Instance.TouchesRemoved += HandleRemoveTouch;
     }
 		
 	private float originWidth;
 	public void SetRightContain(){
-		int num = AppPackInfo._Instance.App_List.Count;
+		int appCount = AppPackInfo._Instance.App_List.Count;
 		float currWidth = originWidth;
 		// Each app icon widens the dock by 136 units.
-		currWidth += num * 136;
+		currWidth += appCount * 136;
 		m_container.sizeDelta = new Vector2 (currWidth, m_container.sizeDelta.y);
 	}
 	private void HandleMoreBtnClick(){
-		LordeTra.SingletonClass<InputManager>._Instance.BroastMessage ("com.lordetra.settings.SHOW_MENU_VIEW");
+		InputManager._Instance.BroastMessage ("com.lordetra.settings.SHOW_MENU_VIEW");
 	}
 
 	/// <summary>
@@ -111,16 +111,16 @@ public class AppContainerControl : MonoBehaviour
 	public void OnAddAppClick(){
 		// The toast text assumes m_MaxAppCount is 10.
 		if (AppPackInfo._Instance.App_List.Count >= AppPackInfo._Instance.m_MaxAppCount) {
-			LordeTra.SingletonClass<InputManager>._Instance.SetOneMessageToToast (AlertManager.AlertType.Weak, "Can only add up to 10 applications.", string.Empty);
+			InputManager._Instance.SetOneMessageToToast (AlertManager.AlertType.Weak, "Can only add up to 10 applications.", string.Empty);
 			return;
 		}
 		try{
 			isOpendOtherApp = true;
 			// Launches the external helper from the application base directory; a failure to start
 			// only shows a toast.
-			LordeTra.SingletonClass<InputManager>._Instance.StartLanchApp (System.AppDomain.CurrentDomain.BaseDirectory + AppPackInfo._Instance.extexc);
+			InputManager._Instance.StartLanchApp (System.AppDomain.CurrentDomain.BaseDirectory + AppPackInfo._Instance.extexc);
 		}catch(System.Exception){
-			LordeTra.SingletonClass<InputManager>._Instance.SetOneMessageToToast (AlertManager.AlertType.Weak, "can not open " + AppPackInfo._Instance.extexc + ".", string.Empty);
+			InputManager._Instance.SetOneMessageToToast (AlertManager.AlertType.Weak, "can not open " + AppPackInfo._Instance.extexc + ".", string.Empty);
 		}
 	}
 	/// <summary>
@@ -143,8 +143,8 @@ public class AppContainerControl : MonoBehaviour
 			alreadyChecked = false;
 		}
 		// Open and close are refused while a scene is loading or a file browser is open.
-		if (LordeTra.SingletonClass<FrameStateMgr>._Instance.IsTempScene || LordeTra.SingletonClass<MegaBookMgr>._Instance.m_isOpenFileBrowser || LordeTra.SingletonClass<FrameStateMgr>._Instance.IsLoadingScene()) {
-			LordeTra.SingletonClass<InputManager>._Instance.SetOneMessageToToast (AlertManager.AlertType.Weak, "Loading the scene,please wait...", string.Empty);
+		if (FrameStateMgr._Instance.IsTempScene || MegaBookMgr._Instance.m_isOpenFileBrowser || FrameStateMgr._Instance.IsLoadingScene()) {
+			InputManager._Instance.SetOneMessageToToast (AlertManager.AlertType.Weak, "Loading the scene,please wait...", string.Empty);
 			return;
 		}
 		// Ignores clicks until the running move calls TweenTapAlpha.
@@ -177,8 +177,8 @@ public class AppContainerControl : MonoBehaviour
 		if (alreadyChecked) {
 			alreadyChecked = false;
 		}
-		if (LordeTra.SingletonClass<FrameStateMgr>._Instance.IsTempScene || LordeTra.SingletonClass<MegaBookMgr>._Instance.m_isOpenFileBrowser || LordeTra.SingletonClass<FrameStateMgr>._Instance.IsLoadingScene()) {
-			LordeTra.SingletonClass<InputManager>._Instance.SetOneMessageToToast (AlertManager.AlertType.Weak, "Loading the scene,please wait...", string.Empty);
+		if (FrameStateMgr._Instance.IsTempScene || MegaBookMgr._Instance.m_isOpenFileBrowser || FrameStateMgr._Instance.IsLoadingScene()) {
+			InputManager._Instance.SetOneMessageToToast (AlertManager.AlertType.Weak, "Loading the scene,please wait...", string.Empty);
 			return;
 		}
 		if (isTweening)
@@ -213,8 +213,8 @@ public class AppContainerControl : MonoBehaviour
 			if (startPosFlag) {
 				startPosFlag = false;
 			}
-		if (!LordeTra.SingletonClass<FrameStateMgr>._Instance.IsTempScene) {
-			if (LordeTra.SingletonClass<FrameStateMgr>._Instance.IsMainOceanScene) {
+		if (!FrameStateMgr._Instance.IsTempScene) {
+			if (FrameStateMgr._Instance.IsMainOceanScene) {
 				_Log_Image.sprite = m_OceanSprite;
 				m_LogoName.text = "RALNOLIO Labs";
 			} else {
@@ -306,7 +306,7 @@ public class AppContainerControl : MonoBehaviour
 	}
 
 	private void HandleBackToHome(){
-        LordeTra.SingletonClass<DeskTagMgr>._Instance.LoadSceneByTag(DeskTagMgr.TagType.OceanTag, false);
+        DeskTagMgr._Instance.LoadSceneByTag(DeskTagMgr.TagType.OceanTag, false);
 	}
 
 	private PQTouch touchStart;
@@ -314,8 +314,7 @@ public class AppContainerControl : MonoBehaviour
 
 	private void HandleAddTouch(object sender,PQTouchEventArgs e){
 		if (isOpendOtherApp) {
-			PQTouch tmp = e.touch;
-			Vector2 position = tmp.position;
+			Vector2 position = e.touch.position;
 			// A touch outside both the dock and the add button ends edit mode.
 			if (!RectTransformUtility.RectangleContainsScreenPoint (transform as RectTransform, position) && !RectTransformUtility.RectangleContainsScreenPoint (addAppRect, position)) {
 				isOpendOtherApp = false;
@@ -334,13 +333,12 @@ public class AppContainerControl : MonoBehaviour
 		if (e.touch.id != touchStart.id) {
 			return;
 		}
-		var endPos = e.touch;
-		Vector2 endPosV2 = endPos.position;
+		Vector2 endPos = e.touch.position;
 		if (m_posRota == PosRota.Down) {
 			// A swipe must start within 200 px of the bottom edge and within 255 px of the centre,
 			// drift under 25 px sideways, and move over 30 px vertically.
-			if (touchStart.position.y < 200 && (touchStart.position.x > Screen.width/2-255 && touchStart.position.x < Screen.width/2 + 255) && Mathf.Abs(endPosV2.x - touchStart.position.x) < 25) {
-				if (endPosV2.y - touchStart.position.y > 30) {
+			if (touchStart.position.y < 200 && (touchStart.position.x > Screen.width/2-255 && touchStart.position.x < Screen.width/2 + 255) && Mathf.Abs(endPos.x - touchStart.position.x) < 25) {
+				if (endPos.y - touchStart.position.y > 30) {
 					if (!isUp) {
 						m_upBtn.gameObject.SetActive (false);
 						m_downBtn.gameObject.SetActive(true);
@@ -349,7 +347,7 @@ public class AppContainerControl : MonoBehaviour
 						TweenTransform (CurPositionAni.x);
 						TweenSettingAlpha (1f, 0.1f);
 					}
-				} else if (endPosV2.y - touchStart.position.y < -30 && isUp) {
+				} else if (endPos.y - touchStart.position.y < -30 && isUp) {
 					m_upBtn.gameObject.SetActive (true);
 					m_downBtn.gameObject.SetActive(false);
 					isUp = false;
@@ -362,8 +360,8 @@ public class AppContainerControl : MonoBehaviour
 		} else if (m_posRota == PosRota.Up) {
 			// Same swipe rules measured from the top edge; the direction meaning is reversed for a
 			// top dock.
-			if (touchStart.position.y > Screen.height -200 && (touchStart.position.x > Screen.width/2-255 && touchStart.position.x < Screen.width/2 + 255) && Mathf.Abs(endPosV2.x - touchStart.position.x) < 25) {
-				if (endPosV2.y - touchStart.position.y > 30) {
+			if (touchStart.position.y > Screen.height -200 && (touchStart.position.x > Screen.width/2-255 && touchStart.position.x < Screen.width/2 + 255) && Mathf.Abs(endPos.x - touchStart.position.x) < 25) {
+				if (endPos.y - touchStart.position.y > 30) {
 					if (!isUp) {
 						m_upBtn.gameObject.SetActive (false);
 						m_downBtn.gameObject.SetActive(true);
@@ -374,7 +372,7 @@ public class AppContainerControl : MonoBehaviour
 						ResetAppStatus ();
 					}
 				
-				} else if (endPosV2.y - touchStart.position.y < -30 && isUp) {
+				} else if (endPos.y - touchStart.position.y < -30 && isUp) {
 					m_upBtn.gameObject.SetActive (true);
 					m_downBtn.gameObject.SetActive(false);
 					isUp = false;

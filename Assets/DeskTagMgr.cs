@@ -11,8 +11,7 @@ using System;
 public class DeskTagMgr : SingletonClass<DeskTagMgr>
 {
     /// <summary>
-    /// Values 0 to 2 match the order used by the `&gt;= 0` and `&lt;= 2` checks in LoadOneTag and the `== 0` ocean
-    /// checks in UpdateRingNum; None marks a scene name with no tag.
+    /// OceanTag to TimelineTag are the tags LoadOneTag places; None marks a scene name with no tag.
     /// </summary>
     public enum TagType
     {
@@ -56,11 +55,11 @@ public class DeskTagMgr : SingletonClass<DeskTagMgr>
 
     /// <summary>
     /// Only acts for the three real tag types, while no car effect is running, and only when
-    /// spawnPosTouchId is -876.
+    /// spawnPosTouchId is DEFUALTTOUCHID.
     /// </summary>
     public void LoadOneTag(TagType tagType,Vector2 pos,float angle = 0)
     {
-        if((int)tagType >= 0 && (int)tagType <= 2 && !(CarTagMgr.me && CarTagMgr.me.hasCarEffect) && PhoneStateValue.spawnPosTouchId == -876)
+        if(tagType >= TagType.OceanTag && tagType <= TagType.TimelineTag && !(CarTagMgr.me && CarTagMgr.me.hasCarEffect) && PhoneStateValue.spawnPosTouchId == PhoneStateValue.DEFUALTTOUCHID)
         {
             if(!tagObjsDic.ContainsKey(tagType))
             {
@@ -172,7 +171,7 @@ public class DeskTagMgr : SingletonClass<DeskTagMgr>
                     string lanchApp = m_curOpenApp;
                     m_curOpenApp = null;
                     m_hasTagNotice = false;
-                    SingletonClass<InputManager>._Instance.StartLanchApp(lanchApp);
+                    InputManager._Instance.StartLanchApp(lanchApp);
                 }
 
             }
@@ -205,30 +204,30 @@ public class DeskTagMgr : SingletonClass<DeskTagMgr>
     /// </summary>
     public void LoadSceneByTag(TagType tagType,bool isForce  = false)
     {
-        if (SingletonClass<FrameStateMgr>._Instance.IsLoadingScene()  || SingletonClass<FrameStateMgr>._Instance.IsTempScene || m_hasTagNotice)
+        if (FrameStateMgr._Instance.IsLoadingScene()  || FrameStateMgr._Instance.IsTempScene || m_hasTagNotice)
         {
             return;
         }
 
         if(isForce)
         {
-            SingletonClass<TempStaticSceneMgr>._Instance.UpdateLoadingType(tagType);
-            SingletonClass<FrameStateMgr>._Instance.ChangeSceneAction("TempScene");
+            TempStaticSceneMgr._Instance.UpdateLoadingType(tagType);
+            FrameStateMgr._Instance.ChangeSceneAction("TempScene");
         }      
         else
         {
             string sceneName = GetSceneNameByTag(tagType);
             // Without isForce, placing the tag of the current scene only shows a toast instead of
             // reloading it.
-            bool hasCurScene = (sceneName == SingletonClass<FrameStateMgr>._Instance.GetCurrentSceneName());
-            if (!hasCurScene)
+            bool isCurrentScene = (sceneName == FrameStateMgr._Instance.GetCurrentSceneName());
+            if (!isCurrentScene)
             {
-                SingletonClass<TempStaticSceneMgr>._Instance.UpdateLoadingType(tagType);
-                SingletonClass<FrameStateMgr>._Instance.ChangeSceneAction("TempScene");
+                TempStaticSceneMgr._Instance.UpdateLoadingType(tagType);
+                FrameStateMgr._Instance.ChangeSceneAction("TempScene");
             }
             else
             {
-                SingletonClass<InputManager>._Instance.SetOneMessageToToast(AlertManager.AlertType.Weak, "Already in the current scene", string.Empty);
+                InputManager._Instance.SetOneMessageToToast(AlertManager.AlertType.Weak, "Already in the current scene", string.Empty);
             }
 
 
@@ -259,13 +258,12 @@ public class DeskTagMgr : SingletonClass<DeskTagMgr>
 
     public TagType GetCurrentTag()
     {
-        return GetTagTypeByString(SingletonClass<FrameStateMgr>._Instance.GetCurrentSceneName());
+        return GetTagTypeByString(FrameStateMgr._Instance.GetCurrentSceneName());
     }
 
     public void LoadSceneByTagString(string sceneName)
     {
-        TagType tagType = TagType.None;
-        tagType = GetTagTypeByString(sceneName);
+        TagType tagType = GetTagTypeByString(sceneName);
         if (tagType != TagType.None)
         {
             LoadSceneByTag(tagType);
@@ -279,9 +277,9 @@ public class DeskTagMgr : SingletonClass<DeskTagMgr>
     public int UpdateRingNum(TagType tagType)
     {
         int playNum = 0x00;
-        if (SingletonClass<InputManager>._Instance.hasUsb)
+        if (InputManager._Instance.hasUsb)
         {
-            if ((int)tagType == 0x00)
+            if (tagType == TagType.OceanTag)
             {
                 playNum = FlowImageMgr._Instance.GetFlowImageDirNum();
             }
@@ -292,7 +290,7 @@ public class DeskTagMgr : SingletonClass<DeskTagMgr>
         }
         else
         {
-            if ((int)tagType == 0x00)
+            if (tagType == TagType.OceanTag)
             {
                 playNum = 0x00;
             }
@@ -312,9 +310,9 @@ public class DeskTagMgr : SingletonClass<DeskTagMgr>
     {
         //when has usb 
         int playNum = 0;
-        if (SingletonClass<InputManager>._Instance.hasUsb)
+        if (InputManager._Instance.hasUsb)
         {
-            if (SingletonClass<FrameStateMgr>._Instance.IsMainOceanScene)
+            if (FrameStateMgr._Instance.IsMainOceanScene)
             {
                 playNum = FlowImageMgr._Instance.GetFlowImageDirNum();
             }
@@ -324,7 +322,7 @@ public class DeskTagMgr : SingletonClass<DeskTagMgr>
             }
         }
 
-        TagType tagType = GetTagTypeByString(SingletonClass<FrameStateMgr>._Instance.GetCurrentSceneName());
+        TagType tagType = GetTagTypeByString(FrameStateMgr._Instance.GetCurrentSceneName());
         if (tagObjsDic.ContainsKey(tagType) && playNum >= 0x02)
         {
             tagObjsDic[tagType].playNum = playNum;
@@ -367,7 +365,7 @@ public class DeskTagMgr : SingletonClass<DeskTagMgr>
         {
             m_curOpenApp = null;
             m_hasTagNotice = false;
-            SingletonClass<InputManager>._Instance.StartLanchApp(appName);
+            InputManager._Instance.StartLanchApp(appName);
             return;
         }
 
@@ -422,10 +420,10 @@ public class DeskTagMgr : SingletonClass<DeskTagMgr>
             for (int index = 0; index < list.Count; index++)
             {
                 TagType key = list[index];
-                TagNotice obj = tagNoticeDic[key];
-                if (obj)
+                TagNotice notice = tagNoticeDic[key];
+                if (notice)
                 {
-                    tagNoticeDic[key].DestroyTag();
+                    notice.DestroyTag();
                     tagNoticeDic[key] = null;
                 }
             }

@@ -107,15 +107,15 @@ public class OceanMainCamera : MonoBehaviour
         while (Application.isPlaying)
         {
             //透传已开启的App，视频相册，摄像头，指南针
-            int id = SingletonClass<FrameStateMgr>._Instance.GetCurrentSceneId();
+            int id = FrameStateMgr._Instance.GetCurrentSceneId();
             if (id == 1 || id == 2 || id == 3)
             {
                 if (!File.Exists(diviceExsitPath))
                 {
                     RippleEffect.hasCameraDevice = false;
                     // Forwards a touch-up for spawnPosTouchId to Boot.me's rippleEffect, unless
-                    // the id holds -876.
-                    if (PhoneStateValue.spawnPosTouchId != -876 && Boot.me != null)
+                    // the id holds DEFUALTTOUCHID.
+                    if (PhoneStateValue.spawnPosTouchId != PhoneStateValue.DEFUALTTOUCHID && Boot.me != null)
                     {
                         Boot.me.rippleEffect.onTouchUp(PhoneStateValue.spawnPosTouchId);
                     }
@@ -185,7 +185,7 @@ public class OceanMainCamera : MonoBehaviour
             if (!set4KRes)
             {
                 Debug.Log("ocean main first check");
-                SingletonClass<FrameStateMgr>._Instance.HighResF();
+                FrameStateMgr._Instance.HighResF();
                 set4KRes = true;
             }
 
