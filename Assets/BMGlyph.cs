@@ -68,26 +68,26 @@ public class BMGlyph
     {
         // The far edges are taken before the near edges move. With x=2, width=10, xMin=4, xMax=10:
         // x becomes 4, width 8, offsetX +2, then the right edge 12 cuts width to 6.
-        int x0 = x + width;
-        int y0 = y + height;
+        int xEnd = x + width;
+        int yEnd = y + height;
 
         if (x < xMin)
         {
-            int harm = xMin - x;
-            x += harm;
-            width -= harm;
-            offsetX += harm;
+            int offset = xMin - x;
+            x += offset;
+            width -= offset;
+            offsetX += offset;
         }
 
         if (y < yMin)
         {
-            int harm = yMin - y;
-            y += harm;
-            height -= harm;
-            offsetY += harm;
+            int offset = yMin - y;
+            y += offset;
+            height -= offset;
+            offsetY += offset;
         }
 
-        if (x0 > xMax) width -= x0 - xMax;
-        if (y0 > yMax) height -= y0 - yMax;
+        if (xEnd > xMax) width -= xEnd - xMax;
+        if (yEnd > yMax) height -= yEnd - yMax;
     }
 }
