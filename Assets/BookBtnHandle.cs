@@ -29,7 +29,7 @@ public class BookBtnHandle : MonoBehaviour
 
         // MegaBookMgr calls ChangeBackImage and HandleOpen back through this registration.
         MegaBookMgr._Instance.RegisterCallBack(ChangeBackImage,HandleOpen);
-        MegaBookMgr._Instance.ResgisterPdfCallback(ChangePdfEnable);
+        MegaBookMgr._Instance.RegisterPdfCallback(ChangePdfEnable);
 
         pdfTextTip.enabled = false;
 

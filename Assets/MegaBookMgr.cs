@@ -18,7 +18,7 @@ public class MegaBookMgr : SingletonClass<MegaBookMgr>
 
     private List<MegaBookPageParams> m_params;//图片集合
 
-    private Action BtnCallback;//改背景事件回调
+    private Action ChangeBackCallback;//改背景事件回调
     private Action OpenCallback;//打开文件回调
     private Action<bool> changePdfTipCallback;//改变pdf内容可见性回调
 
@@ -57,7 +57,7 @@ public class MegaBookMgr : SingletonClass<MegaBookMgr>
                 // Two files make one page, rounded down: 7 files give 3 pages, and the last file
                 // is never read.
                 numPages = files.Length / 2;
-                MakeImageCor(files);
+                MakePageTextures(files);
             }
         }
         else
@@ -70,7 +70,7 @@ public class MegaBookMgr : SingletonClass<MegaBookMgr>
 
     }
 
-    private void MakeImageCor(string[] files)
+    private void MakePageTextures(string[] files)
     {
         // Page i uses files[2i] as its front and files[2i+1] as its back; e.g. page 1 uses files 2
         // and 3, in name order. The extension test is case-sensitive, so ".JPG" does not match and
@@ -137,9 +137,9 @@ public class MegaBookMgr : SingletonClass<MegaBookMgr>
             m_params.Clear();
             m_params = null;
         }
-        if (BtnCallback != null)
+        if (ChangeBackCallback != null)
         {
-            BtnCallback = null;
+            ChangeBackCallback = null;
         }
         if (OpenCallback != null)
         {
@@ -153,9 +153,9 @@ public class MegaBookMgr : SingletonClass<MegaBookMgr>
 
     public void HandleChangeBackGround()
     {
-        if (BtnCallback != null)
+        if (ChangeBackCallback != null)
         {
-            BtnCallback();
+            ChangeBackCallback();
         }
     }
     public void OpenFileBrowser()
@@ -168,13 +168,13 @@ public class MegaBookMgr : SingletonClass<MegaBookMgr>
     /// <summary>
     /// Replaces any earlier callbacks; only one pair is ever kept.
     /// </summary>
-    public void RegisterCallBack(Action btn_callBack, Action openFileBrowswer)
+    public void RegisterCallBack(Action changeBackCallback, Action openFileBrowser)
     {
-        BtnCallback = btn_callBack;
-        OpenCallback = openFileBrowswer;
+        ChangeBackCallback = changeBackCallback;
+        OpenCallback = openFileBrowser;
     }
 
-    public void ResgisterPdfCallback(Action<bool> pdf_callback)
+    public void RegisterPdfCallback(Action<bool> pdf_callback)
     {
         changePdfTipCallback = pdf_callback;
     }
