@@ -8,7 +8,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Runtime.InteropServices.ComTypes;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -176,8 +175,7 @@ public class FormMgr : LordeTra.SingletonClass<FormMgr>
                 Array.Sort(imgPaths, StringComparer.OrdinalIgnoreCase);
                 for (int i = 0; i < imgPaths.Length; i++)
                 {
-                    Sprite sp = CreateOneSpriteFromPath(imgPaths[i]);
-                    m_curAllSprites.Add(sp);
+                    m_curAllSprites.Add(CreateOneSpriteFromPath(imgPaths[i]));
                 }
             }
         }
@@ -192,8 +190,7 @@ public class FormMgr : LordeTra.SingletonClass<FormMgr>
             Array.Sort(imgPaths, StringComparer.OrdinalIgnoreCase);
             for (int i = 0; i < imgPaths.Length; i++)
             {
-                Sprite sp = CreateOneSpriteFromPath(imgPaths[i]);
-                m_curAllSprites.Add(sp);
+                m_curAllSprites.Add(CreateOneSpriteFromPath(imgPaths[i]));
             }
         }
 
@@ -232,11 +229,9 @@ public class FormMgr : LordeTra.SingletonClass<FormMgr>
                 m_TotalHeight += height;
             }
 
-            Sprite sp = Sprite.Create(texture,
+            return Sprite.Create(texture,
                 new Rect(0, 0, texture.width, texture.height),
                 Vector2.zero);
-
-            return sp;
         }
 
         return null;
@@ -248,11 +243,9 @@ public class FormMgr : LordeTra.SingletonClass<FormMgr>
 
         float aspectRatio = texture.width * 1f / texture.height;
         int newHeight = Mathf.RoundToInt(1288 / aspectRatio);
-        Sprite sp = Sprite.Create(texture,
+        return Sprite.Create(texture,
             new Rect(0, 0, 1288, newHeight),
             Vector2.zero);
-
-        return sp;
     }
 
     /// <summary>
@@ -505,13 +498,13 @@ public class FormMgr : LordeTra.SingletonClass<FormMgr>
         /// <summary>
         /// 设置是否为橡皮擦属性
         /// </summary>
-        /// <param name="isEarser"></param>
-        public void SetEraserProperty(bool isEarser)
+        /// <param name="isEraser"></param>
+        public void SetEraserProperty(bool isEraser)
         {
             // Only flips the flag; the stored type, width and colour id are kept.
-            if (m_isEraser != isEarser)
+            if (m_isEraser != isEraser)
             {
-                m_isEraser = isEarser;
+                m_isEraser = isEraser;
             }
         }
     }
