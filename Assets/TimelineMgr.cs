@@ -66,15 +66,15 @@ using UnityEngine;
         {
             // Matches ContentDis, so the first node sits 240 in and the content gets the same
             // margin past the last node.
-            prePos = 240;
+            prePos = ContentDis;
             xmlInited = false;
             string path = PlayerPrefs.GetString("TimelineSelectPath");
             if(!string.IsNullOrEmpty(path))
             {
                 //文件夹
-                FileInfo t = new FileInfo(path);
+                FileInfo xmlFile = new FileInfo(path);
                 // Image paths from this XML are resolved against the folder that holds it.
-                rootPath = @t.Directory.FullName;
+                rootPath = xmlFile.Directory.FullName;
                 xmlPath = path;
                 InitXmlConfig();
             }
@@ -100,7 +100,7 @@ using UnityEngine;
 				}
 				all_events = new List<TimelineEvent>();
 				//Parse xml
-				string rootPath = "Timeline";
+				string resourceRoot = "Timeline";
 				TextAsset textAssets = Resources.Load<TextAsset>("Timeline/timeline");
 				SecurityParser security = new SecurityParser();
 				security.LoadXml(textAssets.ToString());
@@ -110,17 +110,17 @@ using UnityEngine;
 				// attributes and child elements carrying "img".
 				m_timelineTitle = root.SearchForChildByTag("title").Attribute("text");
 				SecurityElement events = root.SearchForChildByTag("TimelineEvents");
-				foreach(SecurityElement eventAttrab in events.Children)
+				foreach(SecurityElement eventElement in events.Children)
 				{
         			TimelineEvent newTimelineEvent = new TimelineEvent();
         
-					string time_str = eventAttrab.Attribute("time");
+					string time_str = eventElement.Attribute("time");
 					//去除时间的空格
-					string removeEmpty = time_str.Replace(" ", string.Empty);
+					string timeWithoutSpaces = time_str.Replace(" ", string.Empty);
 					// The time must be a year and a month joined by '-'; spaces are dropped first,
 					// and the day is always the 1st. Three or more parts overrun the two-slot
 					// array, and a single part leaves month 0, which DateTime rejects.
-					string[] nums = removeEmpty.Split(new char[]{'-'});
+					string[] nums = timeWithoutSpaces.Split(new char[]{'-'});
 
 					int[] nums_int = new int[2];
 					for(int i = 0 ; i < nums.Length; i++)
@@ -129,23 +129,23 @@ using UnityEngine;
 					}
         
 					newTimelineEvent.time = new DateTime(nums_int[0],nums_int[1],1);
-					newTimelineEvent.m_smallSprite = Resources.Load<Sprite>(rootPath + eventAttrab.Attribute("smallImg"));
-					newTimelineEvent.m_briefTitle = eventAttrab.Attribute("briefTitle");
+					newTimelineEvent.m_smallSprite = Resources.Load<Sprite>(resourceRoot + eventElement.Attribute("smallImg"));
+					newTimelineEvent.m_briefTitle = eventElement.Attribute("briefTitle");
         
 					newTimelineEvent.m_detailSprites = new List<Sprite>();
         
 					// SecurityElement.Children is null for an element without children, so each
 					// event needs at least one child element; children with no "img" value are
 					// skipped.
-					foreach (SecurityElement imageElement in eventAttrab.Children)
+					foreach (SecurityElement imageElement in eventElement.Children)
 					{
 						var value = imageElement.Attribute("img");
 						if(!string.IsNullOrEmpty(value))
 						{
-							newTimelineEvent.m_detailSprites.Add(Resources.Load<Sprite>(rootPath + value));
+							newTimelineEvent.m_detailSprites.Add(Resources.Load<Sprite>(resourceRoot + value));
 						}
 					}
-					newTimelineEvent.m_briefDes = eventAttrab.Attribute("briefDes");
+					newTimelineEvent.m_briefDes = eventElement.Attribute("briefDes");
         
 					all_events.Add(newTimelineEvent);
 				}
@@ -213,21 +213,21 @@ using UnityEngine;
                 InitXmlWithOutUsb();
 				return ;
 			}
-			StreamReader t = new StreamReader(xmlPath);
-			security.LoadXml(t);
-			t.Dispose();
-			t.Close();
+			StreamReader reader = new StreamReader(xmlPath);
+			security.LoadXml(reader);
+			reader.Dispose();
+			reader.Close();
 			SecurityElement root = security.ToXml();
             m_timelineTitle = root.SearchForChildByTag("title").Attribute("text");
 			SecurityElement events = root.SearchForChildByTag("TimelineEvents");
-			foreach(SecurityElement eventAttrab in events.Children)
+			foreach(SecurityElement eventElement in events.Children)
 			{
             	TimelineEvent newTimelineEvent = new TimelineEvent();
 
-				string time_str = eventAttrab.Attribute("time");
+				string time_str = eventElement.Attribute("time");
 				//去除时间的空格
-				string removeEmpty = time_str.Replace(" ", string.Empty);
-				string[] nums = removeEmpty.Split(new char[]{'-'});
+				string timeWithoutSpaces = time_str.Replace(" ", string.Empty);
+				string[] nums = timeWithoutSpaces.Split(new char[]{'-'});
 				int[] nums_int = new int[2];
 				for(int i = 0 ; i < nums.Length; i++)
 				{
@@ -235,12 +235,12 @@ using UnityEngine;
 				}
             
 				newTimelineEvent.time = new DateTime(nums_int[0],nums_int[1],1);
-				newTimelineEvent.m_smallSprite = CreateOneSpriteFromPath(eventAttrab.Attribute("smallImg"));
-				newTimelineEvent.m_briefTitle = eventAttrab.Attribute("briefTitle");
+				newTimelineEvent.m_smallSprite = CreateOneSpriteFromPath(eventElement.Attribute("smallImg"));
+				newTimelineEvent.m_briefTitle = eventElement.Attribute("briefTitle");
             
 				newTimelineEvent.m_detailSprites = new List<Sprite>();
             
-				foreach (SecurityElement imageElement in eventAttrab.Children)
+				foreach (SecurityElement imageElement in eventElement.Children)
 				{
 					var path = imageElement.Attribute("img");
 					if(!string.IsNullOrEmpty(path))
@@ -248,7 +248,7 @@ using UnityEngine;
 						newTimelineEvent.m_detailSprites.Add(CreateOneSpriteFromPath(path));
 					}
 				}
-				newTimelineEvent.m_briefDes = eventAttrab.Attribute("briefDes");
+				newTimelineEvent.m_briefDes = eventElement.Attribute("briefDes");
             
 				all_events.Add(newTimelineEvent);
             }
@@ -275,8 +275,7 @@ using UnityEngine;
                 Texture2D t2d = new Texture2D(1,1);
                 t2d.LoadImage(bytes);
 
-                Sprite sp = Sprite.Create(t2d, new Rect(0, 0, t2d.width, t2d.height), Vector2.zero);
-                return sp;
+                return Sprite.Create(t2d, new Rect(0, 0, t2d.width, t2d.height), Vector2.zero);
             }
             return null;
         }
@@ -312,7 +311,7 @@ using UnityEngine;
 				all_events.Clear();
 			}
 			all_events = null;
-			prePos = 240f;
+			prePos = ContentDis;
 			m_isShowDetailPanel = false;
 			if(ChangeBackground != null)
 			{
@@ -359,10 +358,10 @@ using UnityEngine;
                         // dis is raised so event i lands exactly 250 past event i-2: with event 0
                         // at 240 and event 1 at 248, a gap of 8 becomes 242 and event 2 sits at
                         // 490.
-                        float detailPos = dis + prePos - prePrePos;
-                        if(detailPos < eventPrefabDistance)
+                        float distanceFromTwoBack = dis + prePos - prePrePos;
+                        if(distanceFromTwoBack < eventPrefabDistance)
                         {
-                            dis = eventPrefabDistance - (detailPos - dis);
+                            dis = eventPrefabDistance - (distanceFromTwoBack - dis);
                         }
                     }
                     if(i > 0)
@@ -379,10 +378,10 @@ using UnityEngine;
 
                 // Even indexes get -1 and odd ones +1; multiplying the prefab's default y by this
                 // puts the connector line and card on alternating sides of the line.
-                int bUp = 1;//true up false down
+                int side = 1;//1 up, -1 down
                 if (i % 2 == 0)
                 {
-                    bUp = -1;
+                    side = -1;
                 }
                 if (i == 0 || i == all_events.Count - 1)
                 {
@@ -391,7 +390,7 @@ using UnityEngine;
                     peer.anchoredPosition = new Vector2(prePos + dis, 0);
 
                     RectTransform peerlinetrans = peer.Find("LineImage") as RectTransform;
-                    peerlinetrans.anchoredPosition = new Vector2(0, bUp * peerlinetrans.anchoredPosition.y);
+                    peerlinetrans.anchoredPosition = new Vector2(0, side * peerlinetrans.anchoredPosition.y);
                 }
                 else
                 {
@@ -400,7 +399,7 @@ using UnityEngine;
                     centerDot.anchoredPosition = new Vector2(prePos + dis, 0);
 
                     RectTransform centerLineTran = centerDot.Find("LineImage") as RectTransform;
-                    centerLineTran.anchoredPosition = new Vector2(0, bUp * centerLineTran.anchoredPosition.y);
+                    centerLineTran.anchoredPosition = new Vector2(0, side * centerLineTran.anchoredPosition.y);
      
                 }
 
@@ -410,7 +409,7 @@ using UnityEngine;
                 }
                 GameObject eventObj = GameObject.Instantiate<GameObject>(EventPrefab, parent);
                 RectTransform eventRect = eventObj.GetComponent<RectTransform>();
-                eventRect.anchoredPosition = new Vector2(prePos + dis, bUp * eventRect.anchoredPosition.y);
+                eventRect.anchoredPosition = new Vector2(prePos + dis, side * eventRect.anchoredPosition.y);
                 prePos = prePos + dis;
                 TimelineEventObj eventObjScript = eventObj.GetComponent<TimelineEventObj>();
                 eventObjScript.indexInEvents = i;
@@ -426,11 +425,11 @@ using UnityEngine;
         /// <summary>
         /// Only the first callback is kept; later ones are ignored until Reset clears it.
         /// </summary>
-        public void RegisterCallback(System.Action changCallback)
+        public void RegisterCallback(System.Action callback)
         {
             if(ChangeBackground == null)
             {
-                ChangeBackground = changCallback;
+                ChangeBackground = callback;
             }
         }
 
