@@ -15,17 +15,17 @@ public class QRCode : MonoBehaviour
     RawImage rawImage;
 
 
-    const string wx_appid = "https://open.weixin.qq.com/sns/getexpappinfo?appid=YOUR_WX_APPID&path=pages/index/index.html?";
+    const string wxCodePageUrl = "https://open.weixin.qq.com/sns/getexpappinfo?appid=YOUR_WX_APPID&path=pages/index/index.html?";
 
     /// <summary>
     /// The QR code is flagged for regeneration only when the serial number changes or none is set
     /// yet.
     /// </summary>
-    public void GenerateQRBySerialNum(string serinalNum)
+    public void GenerateQRBySerialNum(string serialNum)
     {
-        if (string.IsNullOrEmpty(m_serialNum) || m_serialNum != serinalNum)
+        if (string.IsNullOrEmpty(m_serialNum) || m_serialNum != serialNum)
         {
-            m_serialNum = serinalNum;
+            m_serialNum = serialNum;
             genEvent = true;
         }
     }
@@ -69,7 +69,7 @@ public class QRCode : MonoBehaviour
                 if (bitMatrix[i, j])
                 {
                     //转为黑色
-                    texture.SetPixel(j, i, UnityEngine.Color.black);
+                    texture.SetPixel(j, i, Color.black);
                 }
                 else
                 {
@@ -127,7 +127,7 @@ public class QRCode : MonoBehaviour
         {
             genEvent = false;
             rawImage = GetComponent<RawImage>();
-            StartCoroutine(GenerateQRImage(wx_appid + m_serialNum, 256, 256, icon));
+            StartCoroutine(GenerateQRImage(wxCodePageUrl + m_serialNum, 256, 256, icon));
         }
     }
     string codePath;
@@ -190,20 +190,20 @@ public class QRCode : MonoBehaviour
             // A token reply that has errcode is treated as a failure and nothing more is done.
             if(json.ContainsKey("errcode") == false)
             {
-                JsonData datas = new JsonData();
+                JsonData requestBody = new JsonData();
             
                 // The scene string carries the table ID, so each table gets its own code.
-                datas["scene"] = "tableSerialNumber=" + tableId;
-                WWW parseTokenWWW = new WWW("https://api.weixin.qq.com/wxa/getwxacodeunlimit?access_token=" + (string)json["access_token"], System.Text.Encoding.UTF8.GetBytes(datas.ToJson()));
-                yield return parseTokenWWW;
-                if (parseTokenWWW.isDone && string.IsNullOrEmpty(parseTokenWWW.error))
+                requestBody["scene"] = "tableSerialNumber=" + tableId;
+                WWW codeWWW = new WWW("https://api.weixin.qq.com/wxa/getwxacodeunlimit?access_token=" + (string)json["access_token"], System.Text.Encoding.UTF8.GetBytes(requestBody.ToJson()));
+                yield return codeWWW;
+                if (codeWWW.isDone && string.IsNullOrEmpty(codeWWW.error))
                 {
-                    Debug.Log("数据长度: " + parseTokenWWW.bytes.Length);
+                    Debug.Log("数据长度: " + codeWWW.bytes.Length);
                     // Only a non-empty reply is cached and shown; an empty or failed download
                     // leaves no file, so the next start tries again.
-                    if(parseTokenWWW.bytes != null && parseTokenWWW.bytes.Length > 0)
+                    if(codeWWW.bytes != null && codeWWW.bytes.Length > 0)
                     {
-                        System.IO.File.WriteAllBytes(codePath, parseTokenWWW.bytes);
+                        System.IO.File.WriteAllBytes(codePath, codeWWW.bytes);
                         HttpManager.me.StartCoroutine(showImageByPath());
                     }
                 }
