@@ -32,7 +32,7 @@ public class PdfCore
     private static extern int getSize(int fd);
 
     [DllImport("jniPdfium", EntryPoint = "GetPage")]
-    private static extern void GetPage(int pt, int pageIndex, string path);
+    private static extern void GetPage(int ptr, int pageIndex, string path);
 
     [DllImport("jniPdfium", EntryPoint = "GetPageWithSize")]
     private static extern void GetPageWithSize(int ptr, int pageIndex, int width, int height, string path);
@@ -69,9 +69,7 @@ public class PdfCore
         AndroidJavaClass jc = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
         // Does a fresh activity lookup into a local that shadows the field jo.
         AndroidJavaObject jo = jc.GetStatic<AndroidJavaObject>("currentActivity");
-        int fd = jo.Call<int>("getFileDescriptor", path);
-
-        return fd;
+        return jo.Call<int>("getFileDescriptor", path);
     }
     public bool isReady;
     public void getPage(PdfDocument pdf, int pageIndex, string path)
@@ -121,8 +119,7 @@ public class PdfCore
     {
         PdfDocument doc = new PdfDocument();
 
-        int f = getFileDescriptor(path);
-        doc.docPtr = OpenDocument(f);
+        doc.docPtr = OpenDocument(getFileDescriptor(path));
         // Zero or a negative value means the open failed. The document is still returned, so
         // callers must check docPtr themselves.
         if (doc.docPtr <= 0)
@@ -137,8 +134,7 @@ public class PdfCore
     {
         lock (pdf.obj)
         {
-            int count = GetPageCount(pdf.docPtr);
-            return count;
+            return GetPageCount(pdf.docPtr);
         }
     }
 
@@ -152,7 +148,7 @@ public class PdfCore
         AndroidJavaClass jc = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
         AndroidJavaObject jo = jc.GetStatic<AndroidJavaObject>("currentActivity");
         // Asks the activity to close the file whose descriptor was handed to OpenDocument.
-        jo.Call("FileClose"); ;
+        jo.Call("FileClose");
 
     }
 }

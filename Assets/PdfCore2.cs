@@ -68,7 +68,7 @@ public class PdfCore2
     [DllImport("Raw2Jpeg", EntryPoint = "?CompressRawtoJPEG@@YAXPEAEHHPEAD@Z")]
     public static extern void CompressRawtoJPEG(byte[] buffer,int width,int height,string path);
 
-    GCHandle data; // PDFium reads the loaded file's bytes until the document is closed: they must not move
+    GCHandle pinnedFile; // PDFium reads the loaded file's bytes until the document is closed: they must not move
 
     public PdfCore2()
     {
@@ -90,7 +90,7 @@ public class PdfCore2
             PdfDocument doc = new PdfDocument();
             // PDFium returns IntPtr.Zero here if it cannot parse the data. The document is
             // returned either way.
-            data = GCHandle.Alloc(buffer, GCHandleType.Pinned);
+            pinnedFile = GCHandle.Alloc(buffer, GCHandleType.Pinned);
             doc.filePtr = FPDF_LoadMemDocument(buffer, len, string.Empty);
 
             return doc;
@@ -106,8 +106,7 @@ public class PdfCore2
 
     public int getPageCount(PdfDocument pdf)
     {
-        int count = FPDF_GetPageCount(pdf.filePtr);
-        return count;
+        return FPDF_GetPageCount(pdf.filePtr);
     }
 
     public byte[] getPage(PdfDocument pdf, int pageIndex, out int width, out int height)
@@ -132,7 +131,7 @@ public class PdfCore2
         int stride = (width * 3 + 3) / 4 * 4;
 
         // A null buffer and a stride of 0 make PDFium allocate the pixel memory itself.
-        IntPtr bitmap = FPDFBitmap_CreateEx(width, height, FPDFBitmap_BGR, System.IntPtr.Zero, 0);
+        IntPtr bitmap = FPDFBitmap_CreateEx(width, height, FPDFBitmap_BGR, IntPtr.Zero, 0);
         if (bitmap != IntPtr.Zero)
         {
             // Paints the bitmap opaque white first, because rendering draws over the existing
@@ -155,7 +154,7 @@ public class PdfCore2
     public void closeDocument(PdfDocument pdf)
     {
         FPDF_CloseDocument(pdf.filePtr);
-        if (data.IsAllocated) data.Free();
+        if (pinnedFile.IsAllocated) pinnedFile.Free();
         // After this call the library is uninitialized, so this instance can open no further
         // documents.
         FPDF_DestroyLibrary();
