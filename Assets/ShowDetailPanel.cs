@@ -223,9 +223,7 @@ public class ShowDetailPanel : MonoBehaviour
         {
             if(Time.realtimeSinceStartup - touchStartTime <= checkDragTime)
             {
-                float dragValueX;
-                PQTouch currentTouch = e.touch;
-                dragValueX = currentTouch.position.x - touchStart.position.x;
+                float dragValueX = e.touch.position.x - touchStart.position.x;
                 if(dragValueX > checkDragValue)
                 {
                     //向右滑动 向前一张翻动一张
