@@ -15,7 +15,7 @@ public class TagObject : MonoBehaviour
 {
     public Animator m_playAnimator;
 
-	bool m_playerover = false;
+	bool m_startChecked = false;
 
 	public RectTransform m_ringParentTrans;
 	public Button[] m_SelectBtns;
@@ -139,14 +139,14 @@ public class TagObject : MonoBehaviour
 
 	void Update()
 	{
-		// m_playerover makes the scene check run once, on the first frame past 0.49 of the start
+		// m_startChecked makes the scene check run once, on the first frame past 0.49 of the start
 		// state.
-		if(!m_playerover)
+		if(!m_startChecked)
 		{
 			AnimatorStateInfo info = m_playAnimator.GetCurrentAnimatorStateInfo(0);
 			if(info.IsName("tagStart") && info.normalizedTime >= 0.49f)
 			{
-				m_playerover = true;
+				m_startChecked = true;
 				CheckFunctionOpen(LordeTra.SingletonClass<FrameStateMgr>._Instance.GetCurrentSceneName());
 			}
 		}
@@ -198,7 +198,7 @@ public class TagObject : MonoBehaviour
         // playNum has just been changed by DeskTagMgr.UpdateRingNum. Before the start check nothing
         // is shown yet; an open ring shows the pairs of the new count and clears the others; a ring
         // that had no pairs to open opens now if the scene matches.
-        if(!m_playerover)
+        if(!m_startChecked)
         {
             return;
         }
@@ -335,7 +335,7 @@ public class TagObject : MonoBehaviour
         m_curPlayNum = 1;
         m_playReverse = false;
         playNum = 5;
-        m_playerover = false;
+        m_startChecked = false;
         m_OpenFunctionStatus = false;
         // The event belongs to a singleton that outlives this tag, so the handler must be removed
         // here.
