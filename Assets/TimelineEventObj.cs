@@ -40,10 +40,10 @@ public class TimelineEventObj : MonoBehaviour
         // been filled.
         if(!LordeTra.SingletonClass<TimelineMgr>._Instance.m_isShowDetailPanel)
         {
-            GameObject obj = Resources.Load<GameObject>("Prefabs/DetailPanelPrefab");
+            GameObject panelPrefab = Resources.Load<GameObject>("Prefabs/DetailPanelPrefab");
             // Parents the panel under the first Timelime in the scene and uses the event cached by
             // LoadRightPeer.
-            GameObject detailPanelObj = GameObject.Instantiate<GameObject>(obj, GameObject.FindObjectOfType<Timelime>().transform);
+            GameObject detailPanelObj = GameObject.Instantiate<GameObject>(panelPrefab, GameObject.FindObjectOfType<Timelime>().transform);
             ShowDetailPanel panel = detailPanelObj.GetComponent<ShowDetailPanel>();
             if(panel != null)
             {
