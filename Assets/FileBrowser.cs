@@ -26,7 +26,7 @@ public class FileBrowser : MonoBehaviour
     public Sprite dirSprite;
 
     private GameObject ContentItemPrefab;
-    private RectTransform m_ufileBroserRect;
+    private RectTransform m_fileBrowserRect;
 
     private string m_OpenDir = "/Books";
     /// <summary>
@@ -49,7 +49,7 @@ public class FileBrowser : MonoBehaviour
 
         m_megabookBuilder = GameObject.FindObjectOfType<MegaBookBuilder>();
 
-        m_ufileBroserRect = GetComponent<RectTransform>();
+        m_fileBrowserRect = GetComponent<RectTransform>();
 
         m_OpenFileBtn.onClick.AddListener(HandleOpenFile);
 
