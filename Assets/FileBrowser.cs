@@ -133,15 +133,15 @@ public class FileBrowser : MonoBehaviour
         string[] files = Directory.GetFileSystemEntries(m_OpenDir);
         for (int index = 0; index < files.Length; index++) 
         {
-            string dir = files[index];
-            if (File.Exists(dir))
+            string entry = files[index];
+            if (File.Exists(entry))
             {
-                string ext = Path.GetExtension(dir);
+                string ext = Path.GetExtension(entry);
                 if (ext == ".jpg" || ext == ".png")
                 {
                     GameObject obj = GameObject.Instantiate(ContentItemPrefab, m_ContentTransform);
                     FileContentItem cur = obj.GetComponent<FileContentItem>();
-                    cur.curName.text = Path.GetFileName(dir);
+                    cur.curName.text = Path.GetFileName(entry);
                     cur.curImage.sprite = imgSprite;
                     cur.curFileType = FileContentItem.FileType.JPG;
                     cur.callBack = OnSelectCallback;
@@ -149,30 +149,30 @@ public class FileBrowser : MonoBehaviour
                     // shown items.
                     cur.id = index;
 
-                    cur.dirPath = dir;
+                    cur.dirPath = entry;
                 }
                 else if (ext == ".pdf")
                 {
                     GameObject obj = GameObject.Instantiate(ContentItemPrefab, m_ContentTransform);
                     FileContentItem cur = obj.GetComponent<FileContentItem>();
-                    cur.curName.text = Path.GetFileName(dir);
+                    cur.curName.text = Path.GetFileName(entry);
                     cur.curImage.sprite = pdfSprite;
                     cur.curFileType = FileContentItem.FileType.PDF;
                     cur.callBack = OnSelectCallback;
                     cur.id = index;
 
-                    cur.dirPath = dir;
+                    cur.dirPath = entry;
                 }
             }
-            else if (Directory.Exists(dir))
+            else if (Directory.Exists(entry))
             {
                 GameObject obj = GameObject.Instantiate(ContentItemPrefab, m_ContentTransform);
                 FileContentItem cur = obj.GetComponent<FileContentItem>();
-                cur.curName.text = Path.GetFileName(dir);
+                cur.curName.text = Path.GetFileName(entry);
                 cur.curImage.sprite = dirSprite;
                 cur.curFileType = FileContentItem.FileType.DIR;
 
-                cur.dirPath = dir;
+                cur.dirPath = entry;
                 cur.callBack = OnSelectCallback;
             }
         }
@@ -220,44 +220,44 @@ public class FileBrowser : MonoBehaviour
             string[] files = Directory.GetFileSystemEntries(m_OpenDir);
             for (int index = 0; index < files.Length; index++)
             {
-                string dir = files[index];
-                if (File.Exists(dir))
+                string entry = files[index];
+                if (File.Exists(entry))
                 {
-                    string ext = Path.GetExtension(dir);
+                    string ext = Path.GetExtension(entry);
                     if (ext == ".jpg" || ext == ".png")
                     {
                         GameObject obj = GameObject.Instantiate(ContentItemPrefab, m_ContentTransform);
                         FileContentItem cur = obj.GetComponent<FileContentItem>();
-                        cur.curName.text = Path.GetFileName(dir);
+                        cur.curName.text = Path.GetFileName(entry);
                         cur.curImage.sprite = imgSprite;
                         cur.curFileType = FileContentItem.FileType.JPG;
                         cur.callBack = OnSelectCallback;
                         cur.id = index;
 
-                        cur.dirPath = dir;
+                        cur.dirPath = entry;
                     }
                     else if (ext == ".pdf")
                     {
                         GameObject obj = GameObject.Instantiate(ContentItemPrefab, m_ContentTransform);
                         FileContentItem cur = obj.GetComponent<FileContentItem>();
-                        cur.curName.text = Path.GetFileName(dir);
+                        cur.curName.text = Path.GetFileName(entry);
                         cur.curImage.sprite = pdfSprite;
                         cur.curFileType = FileContentItem.FileType.PDF;
                         cur.callBack = OnSelectCallback;
                         cur.id = index;
 
-                        cur.dirPath = dir;
+                        cur.dirPath = entry;
                     }
                 }
-                else if (Directory.Exists(dir))
+                else if (Directory.Exists(entry))
                 {
                     GameObject obj = GameObject.Instantiate(ContentItemPrefab, m_ContentTransform);
                     FileContentItem cur = obj.GetComponent<FileContentItem>();
-                    cur.curName.text = Path.GetFileName(dir);
+                    cur.curName.text = Path.GetFileName(entry);
                     cur.curImage.sprite = dirSprite;
                     cur.curFileType = FileContentItem.FileType.DIR;
 
-                    cur.dirPath = dir;
+                    cur.dirPath = entry;
                     cur.callBack = OnSelectCallback;
                 }
             }
