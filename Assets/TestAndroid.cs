@@ -21,8 +21,8 @@ public class TestAndroid : MonoBehaviour
         jc = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
         jo = jc.GetStatic<AndroidJavaObject>("currentActivity");
         // Arguments are 3 and a random integer from 1 to 99.
-        int testInt = jo.Call<int>("GetTestNum", new object[] { 3, (int)Random.Range(1, 100) });
-        float setSize = jo.Call<float>("GetFingerTouchSize");
-        _Text.text = testInt.ToString() + "size : " + setSize;
+        int testInt = jo.Call<int>("GetTestNum", new object[] { 3, Random.Range(1, 100) });
+        float touchSize = jo.Call<float>("GetFingerTouchSize");
+        _Text.text = testInt.ToString() + "size : " + touchSize;
     }
 }

@@ -9,11 +9,11 @@ public class TestItweenPath : MonoBehaviour
     // Use this for initialization
     void Start ()
     {
-		Vector3[] array =iTweenPath.GetPath("PathOne");
+		Vector3[] path =iTweenPath.GetPath("PathOne");
 
          iTween.MoveTo(this.gameObject,
             iTween.Hash(
-                "path",array,
+                "path",path,
                 "orienttopath",true,
                 "lookahead",1,
                 "time",1.0f,

@@ -21,8 +21,8 @@ public class TestLoadBundle : MonoBehaviour
         AssetBundleMgr._Instance.LoadBundle("lordetra.pqnormalcupeffect", true);
 
         // Loading the asset needs the bundle to have been loaded by the line above first.
-        var obj = AssetBundleMgr._Instance.LoadAssetFromBundle<GameObject>("lordetra.pqnormalcupeffect", "NormalCup");
-        var go = Instantiate(obj);
+        var prefab = AssetBundleMgr._Instance.LoadAssetFromBundle<GameObject>("lordetra.pqnormalcupeffect", "NormalCup");
+        Instantiate(prefab);
     }
 
     // Update is called once per frame
