@@ -1,7 +1,7 @@
 /*
  * Drives an Android native PDFium bridge. A document is opened from a file descriptor that the
  * current Unity activity supplies, and the integer handle that comes back is stored in a
- * PdfDocument. Every native call on an open document locks that document's obj, so calls for one
+ * PdfDocument. Every native call on an open document locks that document's lockObject, so calls for one
  * document run one at a time. The native side renders pages straight to a file path and returns
  * page sizes as a JNI int array. Closing releases the native document and then asks the activity
  * to close its file.
@@ -75,7 +75,7 @@ public class PdfCore
     public void getPage(PdfDocument pdf, int pageIndex, string path)
     {
         isReady = false;
-        lock (pdf.obj)
+        lock (pdf.lockObject)
         {
             GetPage(pdf.docPtr, pageIndex, path);
         }
@@ -83,7 +83,7 @@ public class PdfCore
 
     public void getPageWithSize(PdfDocument pdf, int pageIndex, int width, int height, string path)
     {
-        lock(pdf.obj)
+        lock(pdf.lockObject)
         {
             GetPageWithSize(pdf.docPtr, pageIndex, width, height, path);
         }
@@ -96,7 +96,7 @@ public class PdfCore
     public void getPageSize(PdfDocument pdf, int index, out int width, out int height)
     {
         width = height = 0;
-        lock (pdf.obj)
+        lock (pdf.lockObject)
         {
             IntPtr p = GetPageSize(pdf.docPtr, index);
             // Copies the native int array into managed memory. If it holds fewer than two values,
@@ -132,7 +132,7 @@ public class PdfCore
 
     public int getPageCount(PdfDocument pdf)
     {
-        lock (pdf.obj)
+        lock (pdf.lockObject)
         {
             return GetPageCount(pdf.docPtr);
         }
@@ -141,7 +141,7 @@ public class PdfCore
     // 关闭文档
     public void closeDocument(PdfDocument pdf)
     {
-        lock (pdf.obj)
+        lock (pdf.lockObject)
         {
             CloseDocument(pdf.docPtr);
         }

@@ -20,5 +20,5 @@ public class PdfDocument
         return Pages.ContainsKey(index);
     }
 
-    public UnityEngine.Object obj = new UnityEngine.Object();
+    public UnityEngine.Object lockObject = new UnityEngine.Object();
 }
