@@ -85,10 +85,10 @@ public class MegaBookMgr : SingletonClass<MegaBookMgr>
                 Texture2D[] pageTex = new Texture2D[] { new Texture2D(1, 1, TextureFormat.RGB24, true), new Texture2D(1, 1, TextureFormat.RGB24, true) };
                 pageTex[0].filterMode = FilterMode.Bilinear;
                 pageTex[0].wrapMode = TextureWrapMode.Repeat;
-                pageTex[0].LoadImage(ReadJpg(files[i * 2]));
+                pageTex[0].LoadImage(ReadImageBytes(files[i * 2]));
                 pageTex[1].filterMode = FilterMode.Bilinear;
                 pageTex[1].wrapMode = TextureWrapMode.Repeat;
-                pageTex[1].LoadImage(ReadJpg(files[i * 2 + 1]));
+                pageTex[1].LoadImage(ReadImageBytes(files[i * 2 + 1]));
                 param.front = pageTex[0];
                 param.back = pageTex[1];
 
@@ -103,7 +103,7 @@ public class MegaBookMgr : SingletonClass<MegaBookMgr>
         return ext == ".jpg" || ext == ".png" || ext == ".jpeg";
     }
 
-    private byte[] ReadJpg(string path)
+    private byte[] ReadImageBytes(string path)
     {
         // A missing file clears the shared USB state and yields null for that page image.
         if (!File.Exists(path))
