@@ -28,7 +28,7 @@ public class TimelineEventObj : MonoBehaviour
         timelineEvent = LordeTra.SingletonClass<TimelineMgr>._Instance.all_events[indexInEvents];
         // The en-us culture keeps month names in English on any system; the first three letters
         // give text such as "Mar, " followed by the year.
-        string timeTitle = (timelineEvent.time).ToString("MMMM", new System.Globalization.CultureInfo("en-us")).Substring(0, 3);
+        string timeTitle = timelineEvent.time.ToString("MMMM", new CultureInfo("en-us")).Substring(0, 3);
         m_time.text = timeTitle + ", " + timelineEvent.time.Year;
         m_briefTitle.text = timelineEvent.m_briefTitle;
         m_smallImage.sprite = timelineEvent.m_smallSprite;
@@ -47,7 +47,7 @@ public class TimelineEventObj : MonoBehaviour
             ShowDetailPanel panel = detailPanelObj.GetComponent<ShowDetailPanel>();
             if(panel != null)
             {
-            string timeTitle = (timelineEvent.time).ToString("MMMM", new System.Globalization.CultureInfo("en-us")).Substring(0, 3);
+            string timeTitle = timelineEvent.time.ToString("MMMM", new CultureInfo("en-us")).Substring(0, 3);
                 panel.m_time.text = timeTitle + ", " + timelineEvent.time.Year;
                 // Shows the first detail image, so each event needs at least one.
                 panel.m_detailImg.sprite = timelineEvent.m_detailSprites[0];
