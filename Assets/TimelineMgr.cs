@@ -64,8 +64,8 @@ using UnityEngine;
         bool xmlInited = false;
         public void Init()
         {
-            // Matches ContentDis, so the first node sits 240 in and the content gets the same
-            // margin past the last node.
+            // The first node sits ContentDis (240) in, and the content gets the same margin past
+            // the last node.
             prePos = ContentDis;
             xmlInited = false;
             string path = PlayerPrefs.GetString("TimelineSelectPath");
