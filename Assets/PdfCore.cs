@@ -1,7 +1,7 @@
 /*
  * Drives an Android native PDFium bridge. A document is opened from a file descriptor that the
  * current Unity activity supplies, and the integer handle that comes back is stored in a
- * PdfDocument. Every native call on an open document locks that document's obj, so calls for one
+ * PdfDocument. Every native call on an open document locks that document's lockObject, so calls for one
  * document run one at a time. The native side renders pages straight to a file path and returns
  * page sizes as a JNI int array. Closing releases the native document and then asks the activity
  * to close its file.
@@ -32,7 +32,7 @@ public class PdfCore
     private static extern int getSize(int fd);
 
     [DllImport("jniPdfium", EntryPoint = "GetPage")]
-    private static extern void GetPage(int pt, int pageIndex, string path);
+    private static extern void GetPage(int ptr, int pageIndex, string path);
 
     [DllImport("jniPdfium", EntryPoint = "GetPageWithSize")]
     private static extern void GetPageWithSize(int ptr, int pageIndex, int width, int height, string path);
@@ -69,15 +69,13 @@ public class PdfCore
         AndroidJavaClass jc = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
         // Does a fresh activity lookup into a local that shadows the field jo.
         AndroidJavaObject jo = jc.GetStatic<AndroidJavaObject>("currentActivity");
-        int fd = jo.Call<int>("getFileDescriptor", path);
-
-        return fd;
+        return jo.Call<int>("getFileDescriptor", path);
     }
     public bool isReady;
     public void getPage(PdfDocument pdf, int pageIndex, string path)
     {
         isReady = false;
-        lock (pdf.obj)
+        lock (pdf.lockObject)
         {
             GetPage(pdf.docPtr, pageIndex, path);
         }
@@ -85,7 +83,7 @@ public class PdfCore
 
     public void getPageWithSize(PdfDocument pdf, int pageIndex, int width, int height, string path)
     {
-        lock(pdf.obj)
+        lock(pdf.lockObject)
         {
             GetPageWithSize(pdf.docPtr, pageIndex, width, height, path);
         }
@@ -98,7 +96,7 @@ public class PdfCore
     public void getPageSize(PdfDocument pdf, int index, out int width, out int height)
     {
         width = height = 0;
-        lock (pdf.obj)
+        lock (pdf.lockObject)
         {
             IntPtr p = GetPageSize(pdf.docPtr, index);
             // Copies the native int array into managed memory. If it holds fewer than two values,
@@ -121,8 +119,7 @@ public class PdfCore
     {
         PdfDocument doc = new PdfDocument();
 
-        int f = getFileDescriptor(path);
-        doc.docPtr = OpenDocument(f);
+        doc.docPtr = OpenDocument(getFileDescriptor(path));
         // Zero or a negative value means the open failed. The document is still returned, so
         // callers must check docPtr themselves.
         if (doc.docPtr <= 0)
@@ -135,24 +132,23 @@ public class PdfCore
 
     public int getPageCount(PdfDocument pdf)
     {
-        lock (pdf.obj)
+        lock (pdf.lockObject)
         {
-            int count = GetPageCount(pdf.docPtr);
-            return count;
+            return GetPageCount(pdf.docPtr);
         }
     }
 
     // 关闭文档
     public void closeDocument(PdfDocument pdf)
     {
-        lock (pdf.obj)
+        lock (pdf.lockObject)
         {
             CloseDocument(pdf.docPtr);
         }
         AndroidJavaClass jc = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
         AndroidJavaObject jo = jc.GetStatic<AndroidJavaObject>("currentActivity");
         // Asks the activity to close the file whose descriptor was handed to OpenDocument.
-        jo.Call("FileClose"); ;
+        jo.Call("FileClose");
 
     }
 }
