@@ -91,7 +91,7 @@ public class FileBrowser : MonoBehaviour
             // still be readable after DestroyImmediate.
             DestroyImmediate(this.gameObject);
             //关闭
-            SingletonClass<MegaBookMgr>._Instance.m_isOpenFileBrowser = false;
+            MegaBookMgr._Instance.m_isOpenFileBrowser = false;
             // With no PDF chosen the whole current folder is opened.
             if (string.IsNullOrEmpty(m_curSelectPdfPath))
             {
@@ -116,13 +116,13 @@ public class FileBrowser : MonoBehaviour
 
     private void InitFileBrowser()
     {
-        SingletonClass<MegaBookMgr>._Instance.m_isOpenFileBrowser = true;
+        MegaBookMgr._Instance.m_isOpenFileBrowser = true;
         //清空
         RemoveAllContentItem();
 
         ContentItemPrefab = Resources.Load<GameObject>("Prefabs/ContentItem");
 
-        m_OpenDir = SingletonClass<InputManager>._Instance.usbPath + "/Books";
+        m_OpenDir = InputManager._Instance.usbPath + "/Books";
         // Without a Books folder the list stays empty and the history stack stays empty too.
         if (!Directory.Exists(m_OpenDir))
         {
@@ -328,7 +328,7 @@ public class FileBrowser : MonoBehaviour
         if (!RectTransformUtility.RectangleContainsScreenPoint(this.transform as RectTransform, pos))
         {
             RemoveAllContentItem();
-            SingletonClass<MegaBookMgr>._Instance.m_isOpenFileBrowser = false;
+            MegaBookMgr._Instance.m_isOpenFileBrowser = false;
 
             DestroyImmediate(this.gameObject);
         }

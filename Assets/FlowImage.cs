@@ -172,7 +172,7 @@ public class FlowImage : MonoBehaviour
     {
         // While the input manager reports hasBigPoint, the photo shrinks to nothing and all touch
         // handling stops. When that clears, it grows back to originScale.
-        if (LordeTra.SingletonClass<InputManager>._Instance.hasBigPoint)
+        if (InputManager._Instance.hasBigPoint)
         {
             if (!m_min)
             {

@@ -41,7 +41,7 @@ public class FlowImageMgr
     {
         Cur_Exsit_Num = 0;
         Flow_Images = new List<FlowImage>();
-        UpdateFileDir(LordeTra.SingletonClass<DeskTagMgr>._Instance.m_TagObjectSelectIndex - 1);
+        UpdateFileDir(DeskTagMgr._Instance.m_TagObjectSelectIndex - 1);
     }
     //load 
     public void StartLoad()
@@ -93,7 +93,7 @@ public class FlowImageMgr
     public IEnumerator LoadImageFormDir(FlowImage flowImage, Transform trans, Material mat)
     {
         string path = GetLoadImageDir();
-        if (LordeTra.SingletonClass<InputManager>._Instance.hasUsb && !string.IsNullOrEmpty(path))
+        if (InputManager._Instance.hasUsb && !string.IsNullOrEmpty(path))
         {
             string[] files = Directory.GetFiles(path);
             if (files.Length > 0)
@@ -181,9 +181,9 @@ public class FlowImageMgr
     /// </summary>
     public void UpdateFileDir(int index = 0)
     {
-        if (LordeTra.SingletonClass<InputManager>._Instance.hasUsb)
+        if (InputManager._Instance.hasUsb)
         {
-            flowimagesdir = LordeTra.SingletonClass<InputManager>._Instance.usbPath + "/FlowImage";
+            flowimagesdir = InputManager._Instance.usbPath + "/FlowImage";
             if (Directory.Exists(flowimagesdir))
             {
                 string[] dirs = Directory.GetDirectories(flowimagesdir);
@@ -213,8 +213,8 @@ public class FlowImageMgr
     public int GetFlowImageDirNum()
     {
         // One ring pair of the ocean tag per picture folder under <usb>/FlowImage.
-        string dir = LordeTra.SingletonClass<InputManager>._Instance.usbPath + "/FlowImage";
-        return LordeTra.SingletonClass<InputManager>._Instance.hasUsb && Directory.Exists(dir) ? Directory.GetDirectories(dir).Length : 0;
+        string dir = InputManager._Instance.usbPath + "/FlowImage";
+        return InputManager._Instance.hasUsb && Directory.Exists(dir) ? Directory.GetDirectories(dir).Length : 0;
     }
 
     public string GetLoadImageDir()

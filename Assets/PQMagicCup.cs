@@ -499,7 +499,7 @@ public class PQMagicCup : MaskableGraphic
             // rewinds to 0 on the first play.
             _mediaPlayer.Control.Seek(60000);
             _mediaPlayer.Events.AddListener(OnVideoEvent);
-            Material mat = SingletonClass<AssetBundleMgr>._Instance.LoadAssetFromBundle<Material>("lordetra.common", "PQNormalCupVideoMat");
+            Material mat = AssetBundleMgr._Instance.LoadAssetFromBundle<Material>("lordetra.common", "PQNormalCupVideoMat");
             // Builds a fresh material from the shader alone, so the material's other property
             // values are not copied over.
             material = new Material(mat.shader);

@@ -248,7 +248,7 @@ public class ShowDetailPanel : MonoBehaviour
 
         // Stopping a waiting CheckClick first keeps it from running against a destroyed panel.
         StopAllCoroutines();
-        SingletonClass<TimelineMgr>._Instance.m_isShowDetailPanel = false;
+        TimelineMgr._Instance.m_isShowDetailPanel = false;
         InputManager._Instance.TouchesAdded -= HandleAddTouch;
         InputManager._Instance.TouchesRemoved -= HandleRemoveTouch;
     }

@@ -56,8 +56,8 @@ public class TagObject : MonoBehaviour
 	{
         m_OpenFunctionStatus = false;
 		// Starts from the index last picked on any tag.
-		m_SelectIndex = LordeTra.SingletonClass<DeskTagMgr>._Instance.m_TagObjectSelectIndex;
-        LordeTra.SingletonClass<FrameStateMgr>._Instance.sceneLoadedEvent += OnSceneLoaded;
+		m_SelectIndex = DeskTagMgr._Instance.m_TagObjectSelectIndex;
+        FrameStateMgr._Instance.sceneLoadedEvent += OnSceneLoaded;
 	}
 
 	/// <summary>
@@ -107,7 +107,7 @@ public class TagObject : MonoBehaviour
 			Material m4 = m_ringParentTrans.GetChild(2*m_SelectIndex-1).GetComponent<SpriteRenderer>().material;
 			m3.color = new Color(1,1,1,1);
 			m4.color = new Color(1,1,1,1);
-			LordeTra.SingletonClass<DeskTagMgr>._Instance.m_TagObjectSelectIndex = index;
+			DeskTagMgr._Instance.m_TagObjectSelectIndex = index;
 			FlowImageMgr._Instance.UpdateFileDir(index - 1);
 		}
 	}
@@ -121,10 +121,10 @@ public class TagObject : MonoBehaviour
             switch(m_tagType)
             {
                 case DeskTagMgr.TagType.BookTag:
-                    LordeTra.SingletonClass<MegaBookMgr>._Instance.HandleChangeBackGround();
+                    MegaBookMgr._Instance.HandleChangeBackGround();
                     break;
                 case DeskTagMgr.TagType.TimelineTag:
-                    LordeTra.SingletonClass<TimelineMgr>._Instance.HandleChangeBackground();
+                    TimelineMgr._Instance.HandleChangeBackground();
                     break;
             }
         }
@@ -132,7 +132,7 @@ public class TagObject : MonoBehaviour
         {
             if(m_tagType == DeskTagMgr.TagType.BookTag)
             {
-                LordeTra.SingletonClass<MegaBookMgr>._Instance.OpenFileBrowser();
+                MegaBookMgr._Instance.OpenFileBrowser();
             }
         }
     }
@@ -147,7 +147,7 @@ public class TagObject : MonoBehaviour
 			if(info.IsName("tagStart") && info.normalizedTime >= 0.49f)
 			{
 				m_startChecked = true;
-				CheckFunctionOpen(LordeTra.SingletonClass<FrameStateMgr>._Instance.GetCurrentSceneName());
+				CheckFunctionOpen(FrameStateMgr._Instance.GetCurrentSceneName());
 			}
 		}
 
@@ -215,7 +215,7 @@ public class TagObject : MonoBehaviour
         }
         else
         {
-            CheckFunctionOpen(LordeTra.SingletonClass<FrameStateMgr>._Instance.GetCurrentSceneName());
+            CheckFunctionOpen(FrameStateMgr._Instance.GetCurrentSceneName());
         }
     }
 
@@ -339,7 +339,7 @@ public class TagObject : MonoBehaviour
         m_OpenFunctionStatus = false;
         // The event belongs to a singleton that outlives this tag, so the handler must be removed
         // here.
-        LordeTra.SingletonClass<FrameStateMgr>._Instance.sceneLoadedEvent -= OnSceneLoaded;
-		LordeTra.SingletonClass<DeskTagMgr>._Instance.RemoveDicTag(m_tagType);
+        FrameStateMgr._Instance.sceneLoadedEvent -= OnSceneLoaded;
+		DeskTagMgr._Instance.RemoveDicTag(m_tagType);
     }
 }

@@ -19,14 +19,14 @@ public class Timelime : MonoBehaviour
     void Start()
     {
         m_scrollRect.onValueChanged.AddListener(ScrollRectChanged);
-        LordeTra.SingletonClass<TimelineMgr>._Instance.InitPrefab(m_contentRect);
+        TimelineMgr._Instance.InitPrefab(m_contentRect);
         Vector2 newSizeDelta = m_contentRect.sizeDelta;
         // Must follow InitPrefab, which advances the final position; with the last node at 1700,
         // the content becomes 1940 wide.
-        newSizeDelta.x = LordeTra.SingletonClass<TimelineMgr>._Instance.GetFinalPos() + LordeTra.SingletonClass<TimelineMgr>._Instance.ContentDis;
+        newSizeDelta.x = TimelineMgr._Instance.GetFinalPos() + TimelineMgr._Instance.ContentDis;
         m_contentRect.sizeDelta = newSizeDelta;
-        m_timeLineTitle.text = LordeTra.SingletonClass<TimelineMgr>._Instance.m_timelineTitle;
-        LordeTra.SingletonClass<TimelineMgr>._Instance.RegisterCallback(ChangeBackImage);
+        m_timeLineTitle.text = TimelineMgr._Instance.m_timelineTitle;
+        TimelineMgr._Instance.RegisterCallback(ChangeBackImage);
     }
 
     void ChangeBackImage()

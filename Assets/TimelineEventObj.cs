@@ -25,7 +25,7 @@ public class TimelineEventObj : MonoBehaviour
 
     public void LoadRightPeer()
     {
-        timelineEvent = LordeTra.SingletonClass<TimelineMgr>._Instance.all_events[indexInEvents];
+        timelineEvent = TimelineMgr._Instance.all_events[indexInEvents];
         // The en-us culture keeps month names in English on any system; the first three letters
         // give text such as "Mar, " followed by the year.
         string timeTitle = timelineEvent.time.ToString("MMMM", new CultureInfo("en-us")).Substring(0, 3);
@@ -38,7 +38,7 @@ public class TimelineEventObj : MonoBehaviour
     {
         // The shared flag allows one detail panel at a time; it is raised only after a panel has
         // been filled.
-        if(!LordeTra.SingletonClass<TimelineMgr>._Instance.m_isShowDetailPanel)
+        if(!TimelineMgr._Instance.m_isShowDetailPanel)
         {
             GameObject panelPrefab = Resources.Load<GameObject>("Prefabs/DetailPanelPrefab");
             // Parents the panel under the first Timelime in the scene and uses the event cached by
@@ -56,7 +56,7 @@ public class TimelineEventObj : MonoBehaviour
                 panel.m_AllSprite = timelineEvent.m_detailSprites;
                 panel.cur_index = 0;
 
-                LordeTra.SingletonClass<TimelineMgr>._Instance.m_isShowDetailPanel = true;
+                TimelineMgr._Instance.m_isShowDetailPanel = true;
                 panel.UpdateBtnStatus();
             }
         }

@@ -289,7 +289,7 @@ namespace LordeTra.Phone
             // The 80.11 divisor converts table pixels to the unit the phones use. Offsets are
             // measured from the phone's centre with Y flipped. For example, a 160.22 px wide card
             // at scale 1 is sent as width "2.000".
-            if (SingletonClass<FrameStateMgr>._Instance.IsMainOceanScene && !phoneManager.showeffect)
+            if (FrameStateMgr._Instance.IsMainOceanScene && !phoneManager.showeffect)
                 return;
                 // curSynImage is cached. The list is searched again only when a different rect is
                 // passed in.

@@ -288,7 +288,7 @@ namespace LordeTra.Phone
 		{
 
 			// Commands that arrive outside the main ocean scene are thrown away, not queued.
-			if (SingletonClass<FrameStateMgr>._Instance.IsMainOceanScene == false)
+			if (FrameStateMgr._Instance.IsMainOceanScene == false)
 				return;
 
 			JsonData data = JsonMapper.ToObject<JsonData>(str);
