@@ -212,9 +212,9 @@ public class FlowImageMgr
     }
     public int GetFlowImageDirNum()
     {
-        // One ring pair of the ocean tag per picture folder under <usb>/FlowImage.
+        // One ring pair of the ocean tag per picture folder under <usb>/FlowImage, up to the five pairs the ring holds.
         string dir = InputManager._Instance.usbPath + "/FlowImage";
-        return InputManager._Instance.hasUsb && Directory.Exists(dir) ? Directory.GetDirectories(dir).Length : 0;
+        return InputManager._Instance.hasUsb && Directory.Exists(dir) ? Mathf.Min(Directory.GetDirectories(dir).Length, 5) : 0;
     }
 
     public string GetLoadImageDir()

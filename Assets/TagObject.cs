@@ -319,6 +319,7 @@ public class TagObject : MonoBehaviour
         // A closed tag has no ring to clear, so it reverses at once.
         if(m_OpenFunctionStatus)
         {
+            m_curPlayNum = playNum;
             StartCoroutine(ExecutePlayOut(0.1f, true));
         }
         else

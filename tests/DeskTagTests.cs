@@ -153,5 +153,26 @@ public class DeskTagTests : IDisposable
         Assert.True(StandInHost.Press("Select2"));
         Assert.Equal(1f, Find("Pair2b").GetComponent<SpriteRenderer>().material.color.a);
         Assert.Equal(2, DeskTagMgr._Instance.m_TagObjectSelectIndex);
+
+        // Five sets fill the ring: placed anew it opens all five, and lifted it still fades out and goes.
+        Directory.CreateDirectory("LordeTraExt/FlowImage/d");
+        Directory.CreateDirectory("LordeTraExt/FlowImage/e");
+        TableRun.Place("");
+        StandInHost.Frames(70);
+        TableRun.Place("tag 1 0 0 0.5 0.5 0.05 0.05");
+        StandInHost.Frames(120);
+        ring = Ring(DeskTagMgr.TagType.OceanTag);
+        Assert.Equal(5, ring.playNum);
+        TableRun.Place("");
+        StandInHost.Frames(70);
+        Assert.True(ring == null);
+        Assert.Empty(DeskTagMgr._Instance.tagObjsDic);
+
+        // A sixth set gets no pair of its own: the ring still opens and shows its select buttons.
+        Directory.CreateDirectory("LordeTraExt/FlowImage/f");
+        TableRun.Place("tag 1 0 0 0.5 0.5 0.05 0.05");
+        StandInHost.Frames(120);
+        Assert.True(Ring(DeskTagMgr.TagType.OceanTag).m_OpenFunctionStatus);
+        Assert.True(Find("SelectBtns").activeSelf);
     }
 }
