@@ -208,7 +208,7 @@ namespace UnityEngine
                 for (string dir = start; !string.IsNullOrEmpty(dir); dir = Path.GetDirectoryName(dir))
                 {
                     string candidate = Path.Combine(dir, "Assets");
-                    if (Directory.Exists(candidate))
+                    if (Directory.Exists(Path.Combine(candidate, "Resources")))
                     {
                         return candidate;
                     }
